@@ -1,0 +1,11 @@
+namespace Dorvorio.Shared.Models.Generic.Currency;
+
+/// <summary>
+/// Currency units used for monetary values.
+/// </summary>
+public enum CurrencyType
+{
+    Nok,
+    Mnok,
+    Usd
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Runtime.CompilerServices;
+using Dorvorio.Pres.MapObjects.Drawables.SlotLayout;
+using UnityEngine;
+
+namespace Dorvorio.Core.Util
+{
+    public interface ILabelPair
+    {
+        string Label { get; }
+        /// <summary>
+        /// Tells how the label's entry is rendered.
+        /// </summary>
+        LabelPairType Type { get; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Dorvorio.Core.Util
+{
+    /// <summary>
+    /// A three-step size scale.
+    /// </summary>
+    public enum Size
+    {
+        Small,
+        Medium,
+        Large
+    }
+}

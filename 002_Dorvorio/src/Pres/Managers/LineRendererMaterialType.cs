@@ -1,0 +1,11 @@
+namespace Dorvorio.Pres.Managers
+{
+    /// <summary>
+    /// Picks the material for drawn lines.
+    /// </summary>
+    public enum LineRendererMaterialType
+    {
+        Solid, 
+        Dotted
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using Dorvorio.Pres.Layers;
+using Dorvorio.Pres.MapObjects.GeoJson.Models;
+using GeoJSON.Net.Feature;
+using Dorvorio.IO.utils;
+using Dorvorio.Shared.Models.Internal.DataManagement;
+using UnityEngine;
+
+namespace Dorvorio.Pres.MapObjects
+{
+    public class SubArea : AbstractPolygonMapObject
+    {
+        public override Action OnPropertiesUpdated { get; set; }
+        public override DataType DataType { get; } = DataType.SubArea;
+
+        /// <summary>
+        /// Adds nothing to the base polygon object beyond its DataType, SubArea.
+        /// </summary>
+        public SubArea(Feature f, SubLayer layer) : base(f, layer)
+        {
+            
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Dorvorio.Pres.MonoBehaviours.Navigation
+{
+    /// <summary>
+    /// The kinds of view the navigation can switch between.
+    /// </summary>
+    public enum ViewType
+    {
+        Map,
+        Utm,
+        Globe,
+        Wellbore,
+        Document
+    }
+}

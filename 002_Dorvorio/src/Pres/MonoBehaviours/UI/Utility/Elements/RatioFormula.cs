@@ -1,0 +1,12 @@
+namespace Dorvorio.Pres.MonoBehaviours.UI.Utility.Elements
+{
+    /// <summary>
+    /// How two values are combined into one.
+    /// </summary>
+    public enum RatioFormula
+    {
+        None,
+        Ratio,
+        Difference,
+    }
+}
