@@ -11,6 +11,7 @@ namespace Dorvorio.Shared.Models.GeoJson
         Point,
         Line,
         Polygon,
-        None
+        None,
+        Unknown
     }
 }

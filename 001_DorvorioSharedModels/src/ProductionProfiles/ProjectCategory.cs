@@ -27,5 +27,8 @@ namespace Dorvorio.Shared.Models.ProductionProfiles
         [DescriptionAttribute( "First (development of new discoveries and deposits)" )]
         [EnumMember( Value = "F" )]
         F,
+        [DescriptionAttribute( "Unknown project category" )] NotSet = Unknown,
+        [DescriptionAttribute( "Additional (measures leading to improved recovery of petroleum from a deposit)" )] LinCommitted = A,
+        [DescriptionAttribute( "First (development of new discoveries and deposits)" )] LinFuture = F,
     }
 }

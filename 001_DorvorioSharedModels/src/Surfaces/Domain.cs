@@ -14,6 +14,9 @@ namespace Dorvorio.Shared.Models.Surfaces
         /// </summary>
         Meter,
         Feet,
-        Millisecond
+        Millisecond,
+        Depth = Meter,
+        Time = Millisecond,
+        TimeSeries
     }
 }

@@ -1,5 +1,5 @@
 using Dorvorio.Shared.Models.API.Content;
-using Dorvorio.Shared.Models.Generic.DataSource;
+using Dorvorio.Models.DataSourceLayer;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using System;
 using System.Collections.Generic;

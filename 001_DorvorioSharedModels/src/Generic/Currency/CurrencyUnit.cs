@@ -9,6 +9,7 @@ namespace Dorvorio.Shared.Models.Generic.Currency
         Hundreds,
         Thousands,
         Millions,
-        Billions
+        Billions,
+        Dollar
     }
 }

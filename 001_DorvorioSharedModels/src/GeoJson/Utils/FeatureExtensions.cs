@@ -3,6 +3,8 @@ using GeoJSON.Net.Feature;
 using Newtonsoft.Json;
 using System;
 using GeoJSON.Net.Geometry;
+using System.Collections.Generic;
+using Dorvorio.Shared.Models.Internal.DataManagement;
 
 namespace Dorvorio.Shared.Models.GeoJson.Utils
 {
@@ -12,6 +14,23 @@ namespace Dorvorio.Shared.Models.GeoJson.Utils
     /// </summary>
     public static class FeatureExtensions
     {
+        /// <summary>
+        /// The properties every drawn feature starts with: ContentType, ContentId, Name, DataType
+        /// (as its name) and UtmPosition. Callers add their own keys after these.
+        /// </summary>
+        public static Dictionary<string, object> CreateBaseProperties(string contentType, Guid contentId, string name,
+            DataType dataType, UtmCoordinate utmPosition)
+        {
+            return new Dictionary<string, object>
+            {
+                { "ContentType", contentType },
+                { "ContentId", contentId.ToString() },
+                { "Name", name },
+                { "DataType", dataType.ToString() },
+                { "UtmPosition", utmPosition }
+            };
+        }
+
         /// <summary>
         /// Returns the "Name" property, or failing that the "properties.Name" key, or an empty
         /// string when neither exists. "Name" wins when both are present.

@@ -10,6 +10,9 @@ namespace Dorvorio.Shared.Models.Internal.DataManagement
         Shapefile,
         Xyz,
         Binary,
-        Dev
+        Dev,
+        DEV = Dev,
+        WellpathPetrelDev,
+        GeoLogFile
     }
 }

@@ -7,6 +7,8 @@ namespace Dorvorio.Shared.Models.Internal.DataManagement
     {
         Visualizable,
         NonVisualizable,
-        NotSet
+        NotSet,
+        Layer,
+        MapObject
     }
 }

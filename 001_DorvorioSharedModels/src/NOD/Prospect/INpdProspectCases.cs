@@ -1,3 +1,4 @@
+using Dorvorio.Shared.Models.NPD.Prospect;
 namespace Dorvorio.Shared.Models.NOD.Prospect
 {
     /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using Dorvorio.Shared.Models.NPD.Prospect;
 
 namespace Dorvorio.Shared.Models.NOD.Prospect
 {
@@ -11,7 +12,7 @@ namespace Dorvorio.Shared.Models.NOD.Prospect
         private static readonly IFormatProvider _cultureFormat = CultureInfo.GetCultureInfo("en-US");
 
 
-        public static string TryParseString(object input)
+        public static string TryParseString(this object input)
         {
             if (input == null)
             {
@@ -32,7 +33,7 @@ namespace Dorvorio.Shared.Models.NOD.Prospect
         /// Tries a plain parse, then a cleaned parse if a cleaner is given, then falls back to the
         /// default. A null string gives the default, or reaches the cleaner.
         /// </summary>
-        public static int ParseInt(string strIntVal, int defaultValue, IStringNumberCleaner cleaner = null)
+        public static int ParseInt(this string strIntVal, int defaultValue, IStringNumberCleaner cleaner = null)
         {
             if (!int.TryParse(strIntVal, NumberStyles.Integer, _cultureFormat,
                 out var result))
@@ -55,7 +56,7 @@ namespace Dorvorio.Shared.Models.NOD.Prospect
             return result;
         }
 
-        public static int ParseInt(string strIntVal)
+        public static int ParseInt(this string strIntVal)
         {
             return ParseInt(strIntVal, 0);
         }
@@ -64,7 +65,7 @@ namespace Dorvorio.Shared.Models.NOD.Prospect
         /// Null returns the default at once. Otherwise tries invariant parsing, then with commas
         /// turned into points, then cleaned, then the default.
         /// </summary>
-        public static double ParseDouble(string strDoubleVal, double defaultValue, IStringNumberCleaner cleaner = null)
+        public static double ParseDouble(this string strDoubleVal, double defaultValue, IStringNumberCleaner cleaner = null)
         {
             if (strDoubleVal == null)
             {
@@ -100,7 +101,7 @@ namespace Dorvorio.Shared.Models.NOD.Prospect
             return result;
         }
 
-        public static double ParseDouble(string strDoubleVal)
+        public static double ParseDouble(this string strDoubleVal)
         {
             // NaN marks an unparsable value, so it can be told apart from a real zero.
             return ParseDouble(strDoubleVal, double.NaN);

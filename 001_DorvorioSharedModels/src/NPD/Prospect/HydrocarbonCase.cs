@@ -9,6 +9,9 @@ namespace Dorvorio.Shared.Models.NPD.Prospect
         Gas,
         OilAndGas,
         Other,
-        NotSet
+        NotSet,
+        Undefined = NotSet,
+        C,
+        LowCase
     }
 }

@@ -8,6 +8,9 @@ namespace Dorvorio.Shared.Models.NPD.Prospect
         Discovery,
         Prospect,
         Lead, 
-        NotSet
+        NotSet,
+        Undefined = NotSet,
+        Unknown = NotSet,
+        Other
     }
 }

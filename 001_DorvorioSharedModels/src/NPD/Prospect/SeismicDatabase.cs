@@ -6,6 +6,11 @@ namespace Dorvorio.Shared.Models.NPD.Prospect
     public enum SeismicDatabase
     {
         TwoDimensional,
-        ThreeDimensional
+        ThreeDimensional,
+        TwoD = TwoDimensional,
+        ThreeD = ThreeDimensional,
+        Seismic2D = TwoDimensional,
+        Seismic3D = ThreeDimensional,
+        NotSet
     }
 }

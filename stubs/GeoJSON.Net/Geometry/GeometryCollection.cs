@@ -1,0 +1,21 @@
+// Stands in for GeoJSON.Net (not served by NuGet): the GeometryCollection geometry.
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Newtonsoft.Json;
+
+namespace GeoJSON.Net.Geometry
+{
+    [JsonConverter(typeof(GeometryConverter))]
+    public class GeometryCollection : IGeometryObject
+    {
+        public GeometryCollection(IEnumerable<IGeometryObject> geometries)
+        {
+            Geometries = new ReadOnlyCollection<IGeometryObject>(geometries?.ToList() ?? new List<IGeometryObject>());
+        }
+
+        public GeoJSONObjectType Type => GeoJSONObjectType.GeometryCollection;
+
+        public ReadOnlyCollection<IGeometryObject> Geometries { get; }
+    }
+}
