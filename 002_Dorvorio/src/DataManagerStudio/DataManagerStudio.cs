@@ -9,6 +9,8 @@ using Dorvorio.IO.API;
 using Dorvorio.Models.API.Content;
 using Dorvorio.Shared.Models.Internal;
 using Dorvorio.Startup;
+using Dorvorio.Models.API.Filter;
+using Dorvorio.Shared.Models.API.Content;
 using Newtonsoft.Json;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Dorvorio.Pres.MonoBehaviours.UI.Components;
 using Dorvorio.Pres.Theme;
-using Dorvorio.Pres.Theme.CanvasBuilder;
 using Dorvorio.Pres.Utils;
 using UnityEngine.SceneManagement;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using File = System.IO.File;
 using BestHTTP;
 using Dorvorio.Core.Managers;
 using Dorvorio.Core.Managers.AppManagers;

@@ -17,6 +17,7 @@ namespace Dorvorio.Startup
         public static UserInterfaceElements UiElements { get; set; }
         
         private static MapSetup[] _generalMapSetups = new MapSetup[0];
+        public static MapSetup[] GeneralMapSetups => _generalMapSetups;
         
         private static ILocalUserSettings _localUserSettings;
         

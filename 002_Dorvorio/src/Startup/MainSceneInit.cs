@@ -6,6 +6,7 @@ using Dorvorio.IO.ApplicationSettings;
 using Dorvorio.Pres.Content;
 using Dorvorio.Pres.Theme;
 using Dorvorio.Pres.Utils;
+using Dorvorio.Startup.LocalData;
 using JetBrains.Annotations;
 using Sentry.Unity;
 using UnityEngine;

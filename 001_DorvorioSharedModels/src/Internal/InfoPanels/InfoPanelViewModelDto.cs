@@ -5,6 +5,8 @@ namespace Dorvorio.Shared.Models.Internal.InfoPanels
 	/// </summary>
 	public class InfoPanelViewModelDto
 	{
+		public string id { get; set; }
+		public string ContentId { get; set; }
 		public string ReferenceContentType { get; set; }
 		public string ReferenceContentId { get; set; }
 		public string ReferenceDataType { get; set; }

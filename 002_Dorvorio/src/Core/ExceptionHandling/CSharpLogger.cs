@@ -1,4 +1,5 @@
 using System;
+using Dorvorio.Core.Logger;
 
 namespace Dorvorio.Core.ExceptionHandling
 {

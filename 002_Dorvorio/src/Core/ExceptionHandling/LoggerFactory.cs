@@ -1,3 +1,5 @@
+using Dorvorio.Core.Logger;
+
 namespace Dorvorio.Core.ExceptionHandling
 {
 	/// <summary>

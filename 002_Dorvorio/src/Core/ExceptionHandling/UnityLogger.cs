@@ -1,4 +1,5 @@
 using System;
+using Dorvorio.Core.Logger;
 using UnityEngine;
 
 namespace Dorvorio.Core.ExceptionHandling

@@ -6,6 +6,7 @@ using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Pres.Content;
 using Dorvorio.Pres.Range;
 using Dorvorio.Shared.Models.API.Content;
+using Dorvorio.Models.API.Filter;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;

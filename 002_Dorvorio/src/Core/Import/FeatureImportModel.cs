@@ -3,6 +3,7 @@ using GeoJSON.Net.Feature;
 using Dorvorio.Core.Watchables;
 using Dorvorio.Pres.MonoBehaviours.UI.Modals.Import.ShapeImport;
 using Dorvorio.Pres.Utils;
+using Dorvorio.Shared.Models.GeoJson.Utils;
 
 namespace Dorvorio.Core.Import
 {

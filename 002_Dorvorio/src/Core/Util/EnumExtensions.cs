@@ -28,7 +28,7 @@ namespace Dorvorio.Core.Util
         /// also returns defaultValue. Enum.Parse is case-sensitive here and accepts numeric text,
         /// so "7" yields (TEnum)7 even if no member has that value.
         /// </summary>
-        public static TEnum ParseEnum<TEnum>(string serialized, TEnum defaultValue) where TEnum : Enum
+        public static TEnum ParseEnum<TEnum>(this string serialized, TEnum defaultValue) where TEnum : Enum
         {
             try
             {

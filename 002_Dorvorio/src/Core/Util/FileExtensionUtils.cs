@@ -19,7 +19,7 @@ namespace Dorvorio.Core.Util
         /// <summary>
         /// Accepts either a bare extension or a whole file name.
         /// </summary>
-        public static bool HasImageExtension(string extension)
+        public static bool HasImageExtension(this string extension)
         {
             return SupportedImageExtensions.HasAny(x => extension.ToLower().EndsWith(x));
         }
@@ -29,7 +29,7 @@ namespace Dorvorio.Core.Util
             return SupportedFileExtensions.HasAny(y => fileName.ToLower().EndsWith(y));
         }
 
-        public static bool HasApprovedDataExtension(string fileName)
+        public static bool HasApprovedDataExtension(this string fileName)
         {
             bool hasApprovedDataExtension = SupportedDataExtensions.HasAny(y => fileName.ToLower().EndsWith(y));
             if (hasApprovedDataExtension) return true;

@@ -13,7 +13,7 @@ namespace Dorvorio.Core.Util
         /// <summary>
         /// Never throws: null, blank or malformed text gives Guid.Empty.
         /// </summary>
-        public static Guid TryParse(string idString)
+        public static Guid TryParse(this string idString)
         {
             if (idString.IsNullOrWhitespace()) return Guid.Empty;
             return Guid.TryParse(idString, out var result) ? result : Guid.Empty;

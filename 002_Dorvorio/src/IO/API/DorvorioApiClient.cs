@@ -17,6 +17,7 @@ using Dorvorio.Shared.Models.GeoJson.Models;
 using Dorvorio.Shared.Models.Generic.Countries;
 using Dorvorio.Shared.Models.Internal;
 using System.IO;
+using File = System.IO.File;
 using Newtonsoft.Json.Linq;
 using Dorvorio.Shared.Core.Extensions;
 using Dorvorio.Shared.Models.NPD.Prospect;

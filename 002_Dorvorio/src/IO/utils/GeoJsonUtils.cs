@@ -38,7 +38,7 @@ namespace Dorvorio.IO.utils
         }
 
         // Gets all coordinates from geo, including inner points
-        public static IEnumerable<LatLonCoordinate> GetCoordinates(IGeometryObject geo)
+        public static IEnumerable<LatLonCoordinate> GetCoordinates(this IGeometryObject geo)
         {
             // Casts run here, but apart from Point the positions are read lazily when the result
             // is enumerated. GeometryCollection and other types throw FormatException.
@@ -97,7 +97,7 @@ namespace Dorvorio.IO.utils
             return coordinates.Select(x => x.ToLatLonCoordinate());
         }
         
-        public static IEnumerable<IPosition> GetPositions(IGeometryObject geo)
+        public static IEnumerable<IPosition> GetPositions(this IGeometryObject geo)
         {
             // Polygons include every ring, and multi-geometries are flattened into one sequence in
             // source order.
@@ -130,7 +130,7 @@ namespace Dorvorio.IO.utils
             }
         }
         
-        public static LatLonCoordinate FindMidPointLatLonPosition(IGeometryObject geo)
+        public static LatLonCoordinate FindMidPointLatLonPosition(this IGeometryObject geo)
         {
             switch (geo.Type)
             {

@@ -1,6 +1,6 @@
 using System;
 
-namespace Dorvorio.Pres.ExceptionHandling
+namespace Dorvorio.Core.Logger
 {
     /// <summary>
     /// Logging service used to report messages, warnings and errors.

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using BestHTTP;
 using Dorvorio.Core;
+using Dorvorio.Core.Managers.AppManagers;
+using Dorvorio.Core.Watchables;
 using Dorvorio.Pres.Content;
 using Dorvorio.Pres.MonoBehaviours.Map.Content;
 using Dorvorio.Shared.Models.API.Content;

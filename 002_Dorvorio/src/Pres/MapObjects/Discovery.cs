@@ -39,7 +39,7 @@ namespace Dorvorio.Pres.MapObjects
             : base(discovery, layer)
         {
             // A missing FieldName property yields "N/A" rather than throwing.
-            FieldName = discovery.GetPropertyIfExists("FieldName", "N/A");
+            FieldName = Shared.Models.GeoJson.Utils.FeatureExtensions.GetPropertyIfExists(discovery, "FieldName", "N/A");
             HcType = discovery.TryGetPropertyWithName("HcType");
             // Depth is always 0 for objects built here.
             Depth = 0;

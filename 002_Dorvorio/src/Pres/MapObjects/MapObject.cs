@@ -51,6 +51,7 @@ using Mapbox.Utils;
 using Mapbox.Unity.Utilities;
 using Newtonsoft.Json;
 using UnityEngine;
+using IWatchable = Dorvorio.Core.Watchables.IWatchable;
 
 namespace Dorvorio.Pres.MapObjects
 {

@@ -14,6 +14,7 @@ using GeoJSON.Net.Feature;
 using Dorvorio.IO.utils;
 using Dorvorio.Pres.MapObjects.Utils;
 using Dorvorio.Pres.Utils;
+using Dorvorio.Shared.Models.GeoJson.Utils;
 using GeoJSON.Net.Geometry;
 using UnityEngine;
 

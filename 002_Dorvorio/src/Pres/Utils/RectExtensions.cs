@@ -23,7 +23,7 @@ namespace Dorvorio.Pres.Utils
 			return a.xMin <= b.xMin && a.xMax >= b.xMax && a.yMin <= b.yMin && a.yMax >= b.yMax;
 		}
 
-		public static Rect Combine(IEnumerable<Rect> rects) {
+		public static Rect Combine(this IEnumerable<Rect> rects) {
 			var minX = float.PositiveInfinity;
 			var maxX = float.NegativeInfinity;
 			var minY = float.PositiveInfinity;
@@ -44,7 +44,7 @@ namespace Dorvorio.Pres.Utils
 		/// <summary>
 		/// Yields a zero-size rect at the point.
 		/// </summary>
-		public static Rect CreateFrom(Vector2 point)
+		public static Rect CreateFrom(this Vector2 point)
 		{
 			var minX = float.PositiveInfinity;
 			var maxX = float.NegativeInfinity;
@@ -59,7 +59,7 @@ namespace Dorvorio.Pres.Utils
 			return float.IsPositiveInfinity(minX) ? Rect.zero : Rect.MinMaxRect(minX, minY, maxX, maxY);
 		}
 		
-		public static Rect CreateFrom(IEnumerable<Vector2> points)
+		public static Rect CreateFrom(this IEnumerable<Vector2> points)
 		{
 			var minX = float.PositiveInfinity;
 			var maxX = float.NegativeInfinity;
@@ -80,7 +80,7 @@ namespace Dorvorio.Pres.Utils
 		/// <summary>
 		/// Works on the x/z plane; y is ignored and the rect's y axis holds z.
 		/// </summary>
-		public static Rect CreateFrom(IEnumerable<Vector3> points)
+		public static Rect CreateFrom(this IEnumerable<Vector3> points)
 		{
 			var minX = float.PositiveInfinity;
 			var maxX = float.NegativeInfinity;

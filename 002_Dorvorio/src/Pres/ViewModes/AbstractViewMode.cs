@@ -24,6 +24,8 @@ namespace Dorvorio.Pres.ViewModes
 	{
 		public ViewType View { get; }
 		public void InitDrawing(SubLayer layer);
+		public IEnumerable<MapObject> ScreenBoxSelect(Rect screenRect);
+		public IEnumerable<MapObject> ScreenPointSelect(Vector2 screenPoint);
 	}
 	
 	/// <summary>

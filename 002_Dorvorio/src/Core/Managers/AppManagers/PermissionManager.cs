@@ -6,6 +6,7 @@ using Dorvorio.Models.Entities;
 using Permission = Dorvorio.Core.PermissionHandling.IPermission; 
 using BestHTTP;
 using Dorvorio.Models.Permissions;
+using Dorvorio.Shared.Models.API.ContentPermissions;
 
 namespace Dorvorio.Core.Managers.AppManagers
 {
@@ -25,7 +26,7 @@ namespace Dorvorio.Core.Managers.AppManagers
             {
                 if (response.IsNonNullAndSuccess())
                 {
-                    var permissions = Newtonsoft.Json.JsonConvert.DeserializeObject<GetPermissionsForContentModel>(response.DataAsText);
+                    var permissions = Newtonsoft.Json.JsonConvert.DeserializeObject<GetAllPermissionsForContentResponseModel>(response.DataAsText);
 
                    
                     // An empty result never invokes the callback, so callers waiting on it receive
@@ -57,7 +58,7 @@ namespace Dorvorio.Core.Managers.AppManagers
             {
                 if (response.IsNonNullAndSuccess())
                 {
-                    var permissions = Newtonsoft.Json.JsonConvert.DeserializeObject<GetPermissionsForContentModel>(response.DataAsText);
+                    var permissions = Newtonsoft.Json.JsonConvert.DeserializeObject<GetAllPermissionsForContentResponseModel>(response.DataAsText);
                     // Deserialization can yield null for an empty or "null" body; that is reported
                     // as a failure rather than silently dropped.
                     if (permissions == null)

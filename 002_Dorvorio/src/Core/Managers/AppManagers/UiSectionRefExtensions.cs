@@ -1,6 +1,3 @@
-using Dorvorio.Pres.AppSections;
-using Dorvorio.Pres.MonoBehaviours.ActiveObjects.Installations;
-
 namespace Dorvorio.Core.Managers.AppManagers
 {
     public static class UiSectionRefExtensions

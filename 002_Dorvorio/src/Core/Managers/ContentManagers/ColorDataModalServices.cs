@@ -9,6 +9,7 @@ using Dorvorio.Pres.Utils;
 using Dorvorio.Shared.Models.API.Content;
 using Dorvorio.Shared.Models.Internal;
 using Dorvorio.Shared.Models.Internal.Colors;
+using Dorvorio.Models.API.Content;
 using Newtonsoft.Json;
 using UnityEngine;
 

@@ -170,7 +170,7 @@ namespace Dorvorio.Core.Managers.ContentManagers
         public void GetProfileSetNameFromId(Guid id, Action<string, bool> onFinished)
         {
             SearchFilterDto filter = new(
-            new("AND", "ContentType", "=", ContentTypeConstants.ProductionProfileSet),
+            new QueryParameterDto("AND", "ContentType", "=", ContentTypeConstants.ProductionProfileSet),
             new("AND", "ContentId", "=", id));
 
             SessionManager.Instance.WebClient.Search(filter, (req, res) =>
@@ -230,7 +230,7 @@ namespace Dorvorio.Core.Managers.ContentManagers
             OnProfileAndSetLoading?.Invoke(true);
 
             SearchFilterDto filter = new(
-            new("and", "ContentType", "=", ContentTypeConstants.ProductionProfile),
+            new QueryParameterDto("and", "ContentType", "=", ContentTypeConstants.ProductionProfile),
             new("and", "ReferenceContentId", "=", mapObject.ContentId));
 
             SessionManager.Instance.WebClient.Search(filter, (_, res) =>
@@ -288,7 +288,7 @@ namespace Dorvorio.Core.Managers.ContentManagers
         public void GetProductionProfilesInProfileSet(IProfileSet profileSet, Action<ProductionProfile[], bool> onFinished)
         {
             SearchFilterDto filter = new(
-            new("and", "ContentType", "=", ContentTypeConstants.ProductionProfile),
+            new QueryParameterDto("and", "ContentType", "=", ContentTypeConstants.ProductionProfile),
             new("and", "ParentSet", "=", profileSet.ContentId));
 
             SessionManager.Instance.WebClient.Search(filter, (_, res) =>
@@ -332,7 +332,7 @@ namespace Dorvorio.Core.Managers.ContentManagers
 
         public void GetAvailableProfileSets(Action<ProfileSet[], bool> onFinished)
         {
-            SearchFilterDto filter = new SearchFilterDto(new("and", "ContentType", "=", ContentTypeConstants.ProductionProfileSet));
+            SearchFilterDto filter = new SearchFilterDto(new QueryParameterDto("and", "ContentType", "=", ContentTypeConstants.ProductionProfileSet));
             SessionManager.Instance.WebClient.Search(filter, (_, res) =>
             {
                 if (res.IsNonNullAndSuccess())

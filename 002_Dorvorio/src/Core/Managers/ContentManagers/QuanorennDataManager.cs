@@ -13,6 +13,7 @@ using Dorvorio.Pres.Utils.Collections;
 using Dorvorio.Shared.Models.API.Content;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using Dorvorio.Shared.Models.JALLATOR;
+using Dorvorio.Models.API.Content;
 using Newtonsoft.Json;
 using UnityEngine;
 

@@ -25,6 +25,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Utils.Conditions;
 using Object = UnityEngine.Object;
+using AppManagers = Dorvorio.Core.Managers.AppManagers;
 
 namespace Dorvorio.Models.ApplicationSettings.UserPreferences
 {

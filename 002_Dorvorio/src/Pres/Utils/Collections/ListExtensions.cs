@@ -240,7 +240,7 @@ namespace Dorvorio.Pres.Utils.Collections
 		/// new ones. Null collections count as empty. Returns true if anything was added or
 		/// removed.
 		/// </summary>
-		public static bool SyncCollection<T>(IEnumerable<T> source, IEnumerable<T> currentCollection, Action<T> add, Action<T> remove,
+		public static bool SyncCollection<T>(this IEnumerable<T> source, IEnumerable<T> currentCollection, Action<T> add, Action<T> remove,
 			Action<T> sync = null)
 		{
 			var currentArr = (currentCollection as T[]) ?? (currentCollection != null ? currentCollection.ToArray() : Array.Empty<T>());

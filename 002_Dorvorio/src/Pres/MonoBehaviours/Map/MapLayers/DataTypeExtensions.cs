@@ -194,7 +194,7 @@ namespace Dorvorio.Pres.MonoBehaviours.Map.MapLayers
         /// gets the polygon icon even if it also names a data type. Anything else falls back to the
         /// best-fit parse, and text that parses to NotSet gets the Boulder icon.
         /// </summary>
-        public static Sprite TryGetSprite(string dataTypeName)
+        public static Sprite TryGetSprite(this string dataTypeName)
         {
             var name = dataTypeName?.ToLower() ?? string.Empty;
             if(name.Contains("poly"))
@@ -277,7 +277,7 @@ namespace Dorvorio.Pres.MonoBehaviours.Map.MapLayers
         /// does not match. Unmatched text is logged as an error and returns NotSet instead of
         /// throwing.
         /// </summary>
-        public static DataType GetDataType(string dataTypeString)
+        public static DataType GetDataType(this string dataTypeString)
         {
             return dataTypeString switch
             {
@@ -590,7 +590,7 @@ namespace Dorvorio.Pres.MonoBehaviours.Map.MapLayers
         /// Case-insensitive match on the enum member name, so "wellbore" gives Wellbore. Empty,
         /// null or unmatched text gives NotSet. Enum.TryParse also accepts numeric strings.
         /// </summary>
-        public static DataType Parse(string dataTypeString)
+        public static DataType Parse(this string dataTypeString)
         {
             return string.Empty != dataTypeString && Enum.TryParse(dataTypeString, true, out DataType result) ? 
                 result : 
@@ -600,7 +600,7 @@ namespace Dorvorio.Pres.MonoBehaviours.Map.MapLayers
         /// <summary>
         /// Case-insensitive. Empty, null or unmatched text falls back to Layer.
         /// </summary>
-        public static DataKind ParseKind(string dataKindString)
+        public static DataKind ParseKind(this string dataKindString)
         {
             return string.Empty != dataKindString && Enum.TryParse(dataKindString, true, out DataKind result) ? 
                 result : 

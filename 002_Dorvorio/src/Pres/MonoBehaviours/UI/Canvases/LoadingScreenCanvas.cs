@@ -23,7 +23,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Canvases
         public Image BackgroundImage;
         public Image ApplicationLogo;
         public TMP_Text VersionText;
-        public LoadingSettingsUi1 LoadingSettingsPanel;
+        public LoadingSettingsUi LoadingSettingsPanel;
         public DotNetWarningUi DotNetWarningPanel;
         public LoadingScreenUi LoadingPanel;
         public LogInPanelUi LogInPanel;

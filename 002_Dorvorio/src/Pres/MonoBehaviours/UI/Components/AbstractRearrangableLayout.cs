@@ -373,7 +373,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components
 		private int GetIndexTarget(int currentIndex)
 		{
 			var listCount = _list.Count;
-			var mousePos = Input.mousePosition.FromAxis(Alignment);
+			var mousePos = UnityEngine.Input.mousePosition.FromAxis(Alignment);
 			var currentIndexCenter = _centers[currentIndex];
 
 			int GetIndex()

@@ -34,17 +34,17 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components
         public bool CanTab => _tabbingQueue.HasContent() && _tabbingQueue.Count > 1;
         
         private EventSystem EventSystem => EventSystem.current;
-        private bool ShiftPressed => Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift);
+        private bool ShiftPressed => UnityEngine.Input.GetKey(KeyCode.LeftShift) || UnityEngine.Input.GetKey(KeyCode.RightShift);
         
         [UsedImplicitly] // reserved by Unity
         private void Update()
         {
-            if (Input.GetKeyDown(KeyCode.Tab))
+            if (UnityEngine.Input.GetKeyDown(KeyCode.Tab))
             {
                 Tab();
             }
 
-            if (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter))
+            if (UnityEngine.Input.GetKeyDown(KeyCode.Return) || UnityEngine.Input.GetKeyDown(KeyCode.KeypadEnter))
             {
                 TrySubmit();
             }

@@ -68,7 +68,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components
                 bool isSelected = _tabIndex == i;
                 Button button = _tabs[i].Button;
                 button.SetSelectableColors(isSelected ? SelectableStyle.Selected : SelectableStyle.Default);
-                button.GetComponent<MultiGraphicsColorTintSelectable>().ForceRefreshColors(isInit: false);
+                button.GetComponent<MultiGraphicsColorTintSelectable>().ForceRefreshColors(tryTween: true);
             }
             _border.StyleBorder(style);
         }

@@ -18,6 +18,7 @@ using Sirenix.Utilities;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using AppManagers = Dorvorio.Core.Managers.AppManagers;
 using static Self_Reference_Lib.Unity.RoundedUI.RoundedRect;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Dockables

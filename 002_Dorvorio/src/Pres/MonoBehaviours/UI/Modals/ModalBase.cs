@@ -24,6 +24,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals
     {
         Behind,
         Above,
+        GoingToFront,
         OverlayOnMouseMove
     }
 

@@ -20,6 +20,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Application = UnityEngine.Application;
 using Button = UnityEngine.UI.Button;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Modals

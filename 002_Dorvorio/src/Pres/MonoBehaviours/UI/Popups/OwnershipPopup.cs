@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Dorvorio.Core.Utils;
-using Dorvorio.Core.Utils.Collections;
+using Dorvorio.Pres.Utils.Collections;
 using Dorvorio.Pres.MonoBehaviours.UI.Components;
 using Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView;
 using Dorvorio.Pres.MonoBehaviours.UI.Utility;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Dorvorio.Core.Util.EnumerableExtensions;
+using static Dorvorio.Core.Util.EnumerableExtensions;
 using Dorvorio.Pres.MonoBehaviours.Map.Content;
 using Dorvorio.Pres.MonoBehaviours.UI.Components;
 using Dorvorio.Pres.Theme;
@@ -57,6 +57,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Popups
             // base type.
             return _popupPrefabs?.FirstOrDefault(p => typeof(TPopup) == p.GetType()) as TPopup;
         }
+
+        public OptionsPopup GetPooledOptionsPopup() => OptionsPopupPool.Get();
 
         public TPopup GetPopupNullable<TPopup>() where TPopup : PopupPanel
         {

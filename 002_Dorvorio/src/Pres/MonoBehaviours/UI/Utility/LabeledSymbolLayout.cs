@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Dorvorio.Core.Managers;
 using Dorvorio.Core.Utils;
-using Dorvorio.Core.Utils.Collections;
+using Dorvorio.Pres.Utils.Collections;
 using Dorvorio.Pres.Theme;
 using UnityEngine;
 using UnityEngine.EventSystems;

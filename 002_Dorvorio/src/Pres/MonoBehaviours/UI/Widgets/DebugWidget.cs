@@ -7,6 +7,7 @@ using Dorvorio.Pres.MonoBehaviours.UI.Dockables;
 using Dorvorio.Pres.Theme;
 using Dorvorio.Pres.Utils;
 using Dorvorio.Pres.Utils.WebGlUtils;
+using Dorvorio.Startup;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -1,4 +1,5 @@
 using System;
+using DG.Tweening;
 using Dorvorio.Core.Watchables;
 using Dorvorio.Pres.Utils.Collections;
 using JetBrains.Annotations;

@@ -19,6 +19,7 @@ using Dorvorio.Pres.Web;
 using Dorvorio.Shared.Models.API.Content;
 using Dorvorio.Shared.Models.Internal.Filters;
 using Dorvorio.Startup;
+using Dorvorio.Models.API.Content;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;

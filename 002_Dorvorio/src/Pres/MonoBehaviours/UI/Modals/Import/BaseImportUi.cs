@@ -34,6 +34,7 @@ using Sirenix.Utilities;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using Self_Reference_Lib.Unity.RoundedUI;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Import
 {

@@ -17,6 +17,7 @@ using Dorvorio.Shared.Models.API.Content;
 using Dorvorio.Shared.Models.API.Search;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using Dorvorio.Shared.Models.Internal.Search;
+using Dorvorio.Models.API.Content;
 using Sirenix.OdinInspector;
 
 

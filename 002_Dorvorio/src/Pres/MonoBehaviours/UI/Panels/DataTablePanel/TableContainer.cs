@@ -8,6 +8,7 @@ using Dorvorio.Pres.MonoBehaviours.Map.MapLayers;
 using Dorvorio.Shared.Models.API.Content;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using Dorvorio.Shared.Models.Internal.Table;
+using Dorvorio.Models.API.Content;
 using Newtonsoft.Json;
 using UnityEngine;
 

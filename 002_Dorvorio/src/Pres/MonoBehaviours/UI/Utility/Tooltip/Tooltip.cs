@@ -148,7 +148,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Utility.Tooltip
             switch (targetType)
             {
                 case TooltipTargetType.Pointer:
-                    _rectTr.position = Input.mousePosition - _mouseOffsetPosition;
+                    _rectTr.position = UnityEngine.Input.mousePosition - _mouseOffsetPosition;
                     break;
                 case TooltipTargetType.RectTransform:
                     _rectTr.PlaceOnSide(_state.ArrowTarget, _state.Alignment, _placementSettings);
@@ -165,7 +165,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Utility.Tooltip
 
             // Clamping moves the box off its target, so the arrow is hidden whenever clamping
             // happened.
-            bool hasClamped = _rectTr.KeepInBounds(_bounds, soft: false);
+            bool hasClamped = _rectTr.KeepInBounds(_bounds);
             
             // A tooltip taller than the screen area is pinned so its overflow stays on one side.
             if (_rectTr.Height() > _bounds.Height())

@@ -12,6 +12,7 @@ using Dorvorio.Startup;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Self_Reference_Lib.Unity.RoundedUI;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.ToolsWidget
 {

@@ -18,6 +18,8 @@ using UnityEngine.UI;
 using Tacticsoft;
 using Sirenix.OdinInspector;
 using Dorvorio.Core.Filters;
+using Sirenix.Utilities;
+using AppManagers = Dorvorio.Core.Managers.AppManagers;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Dockables.PanelComponents.SearchableList
 {

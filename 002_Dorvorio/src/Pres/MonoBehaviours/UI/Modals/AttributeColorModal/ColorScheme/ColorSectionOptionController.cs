@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Dorvorio.Core.Colors;
+using Dorvorio.Core.Watchables;
 using Dorvorio.Pres.Managers;
 using Dorvorio.Pres.MonoBehaviours.Map.Content;
 using Dorvorio.Pres.MonoBehaviours.UI.Panels.ColorLegends;
@@ -25,7 +26,7 @@ namespace Dorvorio.pres.MonoBehaviours.UI.Modals.AttributeColorModal.ColorScheme
         private Dictionary<string, bool> _activeColorMap = new Dictionary<string, bool>();
         public ColorDataModal _colorModal;
         public List<ColorSectionSubOption> SubOption { get; set; }
-        public BoolWatchable MainDrawerOpen = new BoolWatchable(value: true);
+        public BoolWatchable MainDrawerOpen = new BoolWatchable(initialValue: true);
 
         public void InitController(List<ColorSectionSubOption> subOption) {
             SubOption = subOption;

@@ -17,7 +17,6 @@ using System;
 using System.Globalization;
 using System.Linq;
 using Dorvorio.Core.DataLayer;
-using Dorvorio.Pres.Themes.ThemeData;
 using Sirenix.Utilities;
 using TMPro;
 using UnityEngine;

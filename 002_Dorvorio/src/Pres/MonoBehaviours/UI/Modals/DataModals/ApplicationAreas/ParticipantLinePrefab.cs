@@ -5,7 +5,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Core.Utils;
-using Dorvorio.Core.Utils.Collections;
+using Dorvorio.Pres.Utils.Collections;
 using Dorvorio.Core.Watchables;
 using Dorvorio.Pres.MonoBehaviours.UI.Dockables.PanelComponents.SearchableList;
 using Dorvorio.Pres.MonoBehaviours.UI.Utility;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Dorvorio.Core.Utils;
-using Dorvorio.Core.Utils.Collections;
+using Dorvorio.Pres.Utils.Collections;
 using Dorvorio.Pres.Input;
 using Dorvorio.Pres.MonoBehaviours.UI.Components;
 using Dorvorio.Pres.MonoBehaviours.UI.Dockables.PanelComponents.SearchableList;

@@ -16,6 +16,7 @@ using Dorvorio.Pres.MonoBehaviours.Map.MapLayers;
 using Dorvorio.Pres.MonoBehaviours.UI.Components;
 using Dorvorio.Pres.MonoBehaviours.UI.Components.Layers;
 using Dorvorio.Pres.MonoBehaviours.UI.Modals.Import.TabularImport;
+using Dorvorio.Pres.Theme;
 using Dorvorio.Pres.Utils;
 using Dorvorio.Pres.Utils.Collections;
 using Dorvorio.Shared.Models.Internal.DataManagement;

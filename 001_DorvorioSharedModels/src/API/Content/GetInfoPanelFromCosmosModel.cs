@@ -1,0 +1,17 @@
+using Dorvorio.Shared.Models.Internal.InfoPanels;
+
+namespace Dorvorio.Shared.Models.API.Content
+{
+    /// <summary>
+    /// Reply of the info-panel search for one content item.
+    /// </summary>
+    public class GetInfoPanelFromCosmosModel
+    {
+        public InfoPanelViewModelDto[] result { get; set; }
+        public object targetUrl { get; set; }
+        public bool success { get; set; }
+        public object error { get; set; }
+        public bool unAuthorizedRequest { get; set; }
+        public bool __abp { get; set; }
+    }
+}

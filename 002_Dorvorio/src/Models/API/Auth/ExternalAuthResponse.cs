@@ -1,0 +1,25 @@
+namespace Dorvorio.Models.API.Auth
+{
+    /// <summary>
+    /// Reply of TokenAuth/ExternalAuthenticate.
+    /// </summary>
+    public class ExternalAuthResponse
+    {
+        public Results Result;
+        public string TargetUrl;
+        public bool Success;
+        public object Error;
+        public bool UnAuthorizedRequest;
+
+        /// <summary>
+        /// The token issued for the external sign-in.
+        /// </summary>
+        public class Results
+        {
+            public string accessToken;
+            public string encryptedAccessToken;
+            public int expireInSeconds;
+            public bool waitingForActivation;
+        }
+    }
+}

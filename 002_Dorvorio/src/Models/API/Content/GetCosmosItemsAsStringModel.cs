@@ -1,0 +1,18 @@
+namespace Dorvorio.Models.API.Content
+{
+    /// <summary>
+    /// Reply carrying stored items as raw JSON; result.ToString() gives the JSON array, which callers parse into their own types.
+    /// </summary>
+    public class GetCosmosItemsAsStringModel
+    {
+        /// <summary>
+        /// Null when the call fails; check success first.
+        /// </summary>
+        public object result { get; set; }
+        public object targetUrl { get; set; }
+        public bool success { get; set; }
+        public object error { get; set; }
+        public bool unAuthorizedRequest { get; set; }
+        public bool __abp { get; set; }
+    }
+}

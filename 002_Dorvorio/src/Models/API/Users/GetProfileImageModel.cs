@@ -1,0 +1,26 @@
+namespace Dorvorio.Models.API.Users
+{
+    /// <summary>
+    /// Reply of the Profile/GetProfilePicture calls.
+    /// </summary>
+    public class GetProfileImageModel
+    {
+        /// <summary>
+        /// Null when the call fails; check success first.
+        /// </summary>
+        public ProfilePicture result { get; set; }
+        public object targetUrl { get; set; }
+        public bool success { get; set; }
+        public object error { get; set; }
+        public bool unAuthorizedRequest { get; set; }
+        public bool __abp { get; set; }
+
+        /// <summary>
+        /// The picture as a Base64 string; empty when the user has none.
+        /// </summary>
+        public class ProfilePicture
+        {
+            public string profilePicture { get; set; }
+        }
+    }
+}

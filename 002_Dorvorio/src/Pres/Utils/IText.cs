@@ -1,0 +1,11 @@
+using Dorvorio.IO.Serialization;
+
+namespace Dorvorio.Pres.Utils
+{
+    /// <summary>
+    /// A stored text.
+    /// </summary>
+    public interface IText : IReferenceTo<string>
+    {
+    }
+}

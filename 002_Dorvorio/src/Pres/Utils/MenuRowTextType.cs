@@ -1,0 +1,8 @@
+namespace Dorvorio.Pres.Utils
+{
+    public enum MenuRowTextType
+    {
+        Header,
+        Note
+    }
+}

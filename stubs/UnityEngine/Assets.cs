@@ -1,0 +1,237 @@
+// Plain stand-in for the Unity engine: asset types (textures, sprites, materials, shaders, fonts, text assets,
+// scriptable objects) as plain values holding what is set (PLAN.md "The Unity stand-in"). Nothing is drawn.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Texture : Object
+    {
+        public virtual int width { get; set; }
+        public virtual int height { get; set; }
+        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+    }
+
+    public enum FilterMode
+    {
+        Point,
+        Bilinear,
+        Trilinear
+    }
+
+    public enum TextureFormat
+    {
+        Alpha8 = 1,
+        RGB24 = 3,
+        RGBA32 = 4,
+        ARGB32 = 5
+    }
+
+    public sealed class Texture2D : Texture
+    {
+        private Color[] _pixels;
+
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false)
+        {
+        }
+
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+        {
+            Resize(width, height);
+            format = textureFormat;
+        }
+
+        public TextureFormat format { get; private set; }
+
+        /// <summary>The encoded image bytes last loaded (kept as they are; nothing is decoded but the PNG/JPEG size).</summary>
+        internal byte[] EncodedData { get; private set; }
+
+        private void Resize(int w, int h)
+        {
+            base.width = Math.Max(w, 0);
+            base.height = Math.Max(h, 0);
+            _pixels = new Color[base.width * base.height];
+        }
+
+        public void SetPixel(int x, int y, Color color)
+        {
+            if (x >= 0 && y >= 0 && x < width && y < height) _pixels[y * width + x] = color;
+        }
+
+        public void Apply()
+        {
+        }
+
+        /// <summary>Takes the size from a PNG or JPEG header and keeps the bytes; false when they are neither.</summary>
+        public bool LoadImage(byte[] data)
+        {
+            if (!ImageSize(data, out var w, out var h)) return false;
+            Resize(w, h);
+            EncodedData = data;
+            return true;
+        }
+
+        public byte[] EncodeToPNG() => EncodedData;
+
+        private static bool ImageSize(byte[] d, out int w, out int h)
+        {
+            w = h = 0;
+            if (d == null || d.Length < 24) return false;
+            if (d[0] == 0x89 && d[1] == 0x50 && d[2] == 0x4E && d[3] == 0x47)
+            {
+                w = (d[16] << 24) | (d[17] << 16) | (d[18] << 8) | d[19];
+                h = (d[20] << 24) | (d[21] << 16) | (d[22] << 8) | d[23];
+                return true;
+            }
+            if (d[0] != 0xFF || d[1] != 0xD8) return false;
+            for (var i = 2; i + 9 < d.Length;)
+            {
+                if (d[i] != 0xFF)
+                {
+                    i++;
+                    continue;
+                }
+                var marker = d[i + 1];
+                var length = (d[i + 2] << 8) | d[i + 3];
+                if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
+                {
+                    h = (d[i + 5] << 8) | d[i + 6];
+                    w = (d[i + 7] << 8) | d[i + 8];
+                    return true;
+                }
+                i += 2 + length;
+            }
+            return false;
+        }
+    }
+
+    public sealed class Sprite : Object
+    {
+        private Sprite()
+        {
+        }
+
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        public Vector2 pivot { get; private set; }
+        public float pixelsPerUnit { get; private set; } = 100f;
+        public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f));
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) =>
+            new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture?.name ?? "" };
+    }
+
+    public sealed class Shader : Object
+    {
+        private Shader()
+        {
+        }
+
+        public static Shader Find(string name) => new Shader { name = name };
+    }
+
+    public class Material : Object
+    {
+        private readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
+
+        public Material(Shader shader)
+        {
+            this.shader = shader;
+        }
+
+        public Material(Material source)
+        {
+            shader = source.shader;
+            _properties = new Dictionary<string, object>(source._properties);
+            name = source.name;
+        }
+
+        public Shader shader { get; set; }
+
+        public Color color
+        {
+            get => GetColor("_Color");
+            set => SetColor("_Color", value);
+        }
+
+        public Texture mainTexture
+        {
+            get => GetTexture("_MainTex");
+            set => SetTexture("_MainTex", value);
+        }
+
+        public Vector2 mainTextureScale
+        {
+            get => _properties.TryGetValue("_MainTex_ST", out var v) ? (Vector2)v : Vector2.one;
+            set => _properties["_MainTex_ST"] = value;
+        }
+
+        public Color GetColor(string property) => _properties.TryGetValue(property, out var v) && v is Color c ? c : Color.white;
+        public void SetColor(string property, Color value) => _properties[property] = value;
+        public float GetFloat(string property) => _properties.TryGetValue(property, out var v) && v is float f ? f : 0f;
+        public void SetFloat(string property, float value) => _properties[property] = value;
+        public Texture GetTexture(string property) => _properties.TryGetValue(property, out var v) ? v as Texture : null;
+        public void SetTexture(string property, Texture value) => _properties[property] = value;
+        public bool HasProperty(string property) => _properties.ContainsKey(property);
+
+        internal override Object CloneAsset() => new Material(this);
+    }
+
+    public class Font : Object
+    {
+        public Font()
+        {
+        }
+
+        public Font(string name)
+        {
+            this.name = name;
+        }
+    }
+
+    public class TextAsset : Object
+    {
+        private readonly byte[] _bytes;
+
+        public TextAsset() : this("")
+        {
+        }
+
+        public TextAsset(string text)
+        {
+            _bytes = System.Text.Encoding.UTF8.GetBytes(text ?? "");
+        }
+
+        internal TextAsset(byte[] bytes)
+        {
+            _bytes = bytes;
+        }
+
+        public string text => System.Text.Encoding.UTF8.GetString(_bytes);
+
+        public byte[] bytes => _bytes;
+
+        public override string ToString() => text;
+    }
+
+    public class ScriptableObject : Object
+    {
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            var instance = (ScriptableObject)Activator.CreateInstance(type, true);
+            instance.name = "";
+            return instance;
+        }
+
+        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
+
+        internal override Object CloneAsset()
+        {
+            var copy = CreateInstance(GetType());
+            Cloner.CopyFields(this, copy, new Dictionary<Object, Object>(), 0);
+            return copy;
+        }
+    }
+}

@@ -1,0 +1,209 @@
+// Plain stand-in for the Unity engine: UnityEngine.GameObject (PLAN.md "The Unity stand-in").
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> _components = new List<Component>();
+        internal bool _activeSelf = true;
+
+        /// <summary>True for a prefab asset made by the scene-loading fill: outside the scene, no lifecycle.</summary>
+        internal bool _asset;
+
+        private Transform _transform;
+
+        public GameObject() : this("New Game Object")
+        {
+        }
+
+        public GameObject(string name) : this(name, false)
+        {
+        }
+
+        public GameObject(string name, params Type[] components) : this(name, components.Contains(typeof(RectTransform)))
+        {
+            foreach (var type in components)
+            {
+                if (!typeof(Transform).IsAssignableFrom(type)) AddComponent(type);
+            }
+        }
+
+        internal GameObject(string name, bool rect)
+        {
+            this.name = name;
+            _transform = rect ? new RectTransform() : new Transform();
+            _transform._gameObject = this;
+            _components.Add(_transform);
+            FrameLoop.Register(this);
+        }
+
+        public Transform transform => _transform;
+
+        public GameObject gameObject => this;
+
+        public string tag { get; set; } = "Untagged";
+
+        public int layer { get; set; }
+
+        public bool activeSelf => _activeSelf;
+
+        public bool activeInHierarchy => _activeSelf && (_transform._parent == null || _transform._parent._gameObject.activeInHierarchy);
+
+        /// <summary>Part of the running scene (not a prefab asset, not destroyed).</summary>
+        internal bool IsLive => !_destroyed && !_transform.root._gameObject._asset;
+
+        public void SetActive(bool value)
+        {
+            if (_activeSelf == value || _destroyed) return;
+            var was = activeInHierarchy;
+            _activeSelf = value;
+            if (was != activeInHierarchy) Lifecycle.ActiveChanged(this, !was);
+        }
+
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+
+        public Component AddComponent(Type type)
+        {
+            if (type.IsAbstract || !typeof(Component).IsAssignableFrom(type))
+            {
+                Debug.LogError($"AddComponent: cannot add {type.Name} to {name}");
+                return null;
+            }
+            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                foreach (var needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                {
+                    if (needed == null) continue;
+                    if (needed == typeof(RectTransform)) MakeRectTransform();
+                    else if (GetComponent(needed) == null && !needed.IsAbstract) AddComponent(needed);
+                }
+            }
+            if (typeof(Transform).IsAssignableFrom(type))
+            {
+                if (type == typeof(RectTransform)) return MakeRectTransform();
+                return _transform;
+            }
+            var component = (Component)Activator.CreateInstance(type, true);
+            Attach(component);
+            if (component is MonoBehaviour mb) Lifecycle.Added(mb);
+            return component;
+        }
+
+        internal void Attach(Component component)
+        {
+            component._gameObject = this;
+            _components.Add(component);
+        }
+
+        /// <summary>Unity turns the Transform into a RectTransform when a UI component needs one.</summary>
+        internal RectTransform MakeRectTransform()
+        {
+            if (_transform is RectTransform rt) return rt;
+            var old = _transform;
+            rt = new RectTransform { _gameObject = this };
+            rt._localPosition = old._localPosition;
+            rt._localRotation = old._localRotation;
+            rt._localScale = old._localScale;
+            rt._parent = old._parent;
+            if (old._parent != null) old._parent._children[old._parent._children.IndexOf(old)] = rt;
+            foreach (var child in old._children)
+            {
+                child._parent = rt;
+                rt._children.Add(child);
+            }
+            _components[_components.IndexOf(old)] = rt;
+            _transform = rt;
+            old._destroyed = true;
+            return rt;
+        }
+
+        public T GetComponent<T>()
+        {
+            foreach (var c in _components)
+            {
+                if (c is T t && !c._destroyed) return t;
+            }
+            return default;
+        }
+
+        public Component GetComponent(Type type) => _components.FirstOrDefault(c => !c._destroyed && type.IsInstanceOfType(c));
+
+        public bool TryGetComponent<T>(out T component)
+        {
+            component = GetComponent<T>();
+            return component != null;
+        }
+
+        public T[] GetComponents<T>() => _components.Where(c => !c._destroyed).OfType<T>().ToArray();
+
+        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
+
+        public T GetComponentInChildren<T>(bool includeInactive) => InChildren<T>(includeInactive).FirstOrDefault();
+
+        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => InChildren<T>(includeInactive).ToArray();
+
+        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
+
+        public T GetComponentInParent<T>(bool includeInactive) => InParents<T>(includeInactive).FirstOrDefault();
+
+        private IEnumerable<T> InChildren<T>(bool includeInactive)
+        {
+            if (!includeInactive && !activeInHierarchy) yield break;
+            foreach (var t in GetComponents<T>()) yield return t;
+            foreach (var child in _transform._children.ToArray())
+            {
+                foreach (var t in child._gameObject.InChildren<T>(includeInactive)) yield return t;
+            }
+        }
+
+        private IEnumerable<T> InParents<T>(bool includeInactive)
+        {
+            for (var t = _transform; t != null; t = t._parent)
+            {
+                if (!includeInactive && !t._gameObject.activeInHierarchy) continue;
+                foreach (var c in t._gameObject.GetComponents<T>()) yield return c;
+            }
+        }
+
+        /// <summary>An active scene object by name, or by path ("A/B") from a root.</summary>
+        public static GameObject Find(string name)
+        {
+            if (string.IsNullOrEmpty(name)) return null;
+            if (name.Contains("/"))
+            {
+                var path = name.TrimStart('/');
+                var first = path.Split('/')[0];
+                foreach (var root in FrameLoop.SceneObjects().Where(g => g._transform._parent == null && g.name == first))
+                {
+                    var found = root._transform.Find(path.Substring(first.Length).TrimStart('/'));
+                    if (found != null && found._gameObject.activeInHierarchy) return found._gameObject;
+                }
+                return null;
+            }
+            return FrameLoop.SceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+        }
+
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            var go = new GameObject(type.ToString());
+            go.AddComponent<MeshFilter>().mesh = new Mesh { name = type.ToString() };
+            go.AddComponent<MeshRenderer>();
+            return go;
+        }
+    }
+
+    public enum PrimitiveType
+    {
+        Sphere,
+        Capsule,
+        Cylinder,
+        Cube,
+        Plane,
+        Quad
+    }
+}

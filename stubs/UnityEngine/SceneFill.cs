@@ -1,0 +1,227 @@
+// Plain stand-in for the Unity engine: the scene-loading fill that stands in for scene and prefab assets
+// (PLAN.md "The Unity stand-in", last paragraph). On the objects placed in a scene load and on every prefab
+// they reach, serialized fields still empty get what a scene would assign:
+// - a component, GameObject or Transform field: a child GameObject named after the field carrying that component;
+// - the same where the field's name says Prefab or a ...Container class holds it: a blank prefab (outside the scene);
+// - an array or list of components: one element per concrete type it can hold, by the same rule;
+// - sprites, textures, materials, fonts and ScriptableObjects: blank instances (an array of them: one);
+// - plain [Serializable] classes: a new instance (its fields filled the same way); strings ""; other arrays and lists empty.
+// A type already on the path is not filled again. One scene load makes one blank prefab (and one scriptable object)
+// per type, shared by the fields that ask for it, as a scene shares its prefab assets. Objects made at run time get nothing.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    internal static class SceneFill
+    {
+        private static readonly Dictionary<Type, Type[]> ConcreteCache = new Dictionary<Type, Type[]>();
+        private static readonly Dictionary<Type, Object> Assets = new Dictionary<Type, Object>();
+
+        internal static void Fill(IList<GameObject> placed)
+        {
+            var path = new List<Type>();
+            Assets.Clear();
+            try
+            {
+                foreach (var go in placed)
+                {
+                    FillComponents(go, path);
+                }
+            }
+            finally
+            {
+                Assets.Clear();
+            }
+        }
+
+        private static void FillComponents(GameObject go, List<Type> path)
+        {
+            foreach (var c in go._components.ToArray())
+            {
+                if (c is Transform || path.Contains(c.GetType())) continue;
+                path.Add(c.GetType());
+                FillFields(c, go, path);
+                path.RemoveAt(path.Count - 1);
+            }
+        }
+
+        /// <summary>Fills the empty serialized fields of a component, scriptable object or plain class.</summary>
+        private static void FillFields(object target, GameObject owner, List<Type> path)
+        {
+            var container = target.GetType().Name.EndsWith("Container");
+            foreach (var f in Serialized.Fields(target.GetType(), false))
+            {
+                var type = f.FieldType;
+                var current = f.GetValue(target);
+                var prefab = owner == null || container || f.DeclaringType.Name.EndsWith("Container")
+                             || f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+                var element = Serialized.ElementType(type);
+                if (typeof(Object).IsAssignableFrom(type))
+                {
+                    if (!Object.IsNull(current as Object)) continue;
+                    var value = Make(type, null, f.Name, owner, prefab, path);
+                    if (value != null) f.SetValue(target, value);
+                }
+                else if (element != null)
+                {
+                    if (current is IList list && list.Count > 0) continue;
+                    var items = new List<object>();
+                    if (IsHolder(element))
+                    {
+                        var types = element == typeof(GameObject) || typeof(Transform).IsAssignableFrom(element)
+                            ? new[] { element }
+                            : ConcreteTypes(element).Where(t => !path.Contains(t)).ToArray();
+                        foreach (var t in types)
+                        {
+                            var name = types.Length == 1 ? f.Name : f.Name + "_" + t.Name;
+                            var item = Make(element, t, name, owner, prefab, path);
+                            if (item != null) items.Add(item);
+                        }
+                    }
+                    else if (typeof(Object).IsAssignableFrom(element))
+                    {
+                        var item = Make(element, null, f.Name, owner, prefab, path);
+                        if (item != null) items.Add(item);
+                    }
+                    if (current == null || items.Count > 0) f.SetValue(target, ToCollection(type, element, items));
+                }
+                else if (type == typeof(string))
+                {
+                    if (current == null) f.SetValue(target, "");
+                }
+                else if (Serialized.IsPlainClass(type) && !path.Contains(type))
+                {
+                    if (current == null)
+                    {
+                        current = Serialized.New(type);
+                        f.SetValue(target, current);
+                    }
+                    path.Add(type);
+                    FillFields(current, owner, path);
+                    path.RemoveAt(path.Count - 1);
+                }
+            }
+        }
+
+        private static bool IsHolder(Type t) => t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t);
+
+        private static object ToCollection(Type type, Type element, List<object> items)
+        {
+            if (type.IsArray)
+            {
+                var array = Array.CreateInstance(element, items.Count);
+                for (var i = 0; i < items.Count; i++) array.SetValue(items[i], i);
+                return array;
+            }
+            var list = (IList)Activator.CreateInstance(type);
+            foreach (var item in items) list.Add(item);
+            return list;
+        }
+
+        /// <summary>The value for one engine-object field; concrete is the component type to use (null: pick one).</summary>
+        private static Object Make(Type type, Type concrete, string name, GameObject owner, bool prefab, List<Type> path)
+        {
+            if (type == typeof(GameObject)) return Holder(name, owner, prefab, null);
+            if (typeof(Transform).IsAssignableFrom(type))
+            {
+                var go = Holder(name, owner, prefab, null);
+                return type == typeof(RectTransform) ? go.MakeRectTransform() : go.transform;
+            }
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                if (type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
+                concrete = concrete ?? ConcreteTypes(type).FirstOrDefault();
+                if (concrete == null || path.Contains(concrete)) return null;
+                if (prefab && Assets.TryGetValue(concrete, out var shared)) return shared;
+                if (!prefab && owner != null)
+                {
+                    var existing = owner.transform._children.FirstOrDefault(c => c.name == name)?._gameObject.GetComponent(concrete);
+                    if (existing != null) return existing;
+                }
+                var holder = Holder(name, owner, prefab, concrete);
+                var component = holder.AddComponent(concrete);
+                if (prefab) Assets[concrete] = component;
+                FillComponents(holder, path);
+                return component;
+            }
+            if (type == typeof(Sprite)) return Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f)).Named(name);
+            if (type == typeof(Texture2D) || type == typeof(Texture)) return new Texture2D(1, 1).Named(name);
+            if (type == typeof(Material)) return new Material((Shader)null).Named(name);
+            if (type == typeof(Font)) return new Font().Named(name);
+            if (typeof(ScriptableObject).IsAssignableFrom(type))
+            {
+                concrete = ConcreteTypes(type).FirstOrDefault();
+                if (concrete == null || path.Contains(concrete)) return null;
+                if (Assets.TryGetValue(concrete, out var shared)) return shared;
+                var asset = ScriptableObject.CreateInstance(concrete);
+                asset.name = name;
+                Assets[concrete] = asset;
+                path.Add(concrete);
+                FillFields(asset, null, path);
+                path.RemoveAt(path.Count - 1);
+                return asset;
+            }
+            return null;
+        }
+
+        private static T Named<T>(this T obj, string name) where T : Object
+        {
+            obj.name = name;
+            return obj;
+        }
+
+        /// <summary>A child of the owner named after the field, or a blank prefab outside the scene.</summary>
+        private static GameObject Holder(string name, GameObject owner, bool prefab, Type component)
+        {
+            var rect = (owner != null && owner.transform is RectTransform) || component == typeof(RectTransform);
+            var go = new GameObject(name, rect);
+            if (prefab) go._asset = true;
+            else go.transform.SetParent(owner.transform, false);
+            return go;
+        }
+
+        /// <summary>Concrete types a field can hold, from the loaded assemblies: the field type's own assembly first, nearest first.</summary>
+        private static Type[] ConcreteTypes(Type type)
+        {
+            lock (ConcreteCache)
+            {
+                if (ConcreteCache.TryGetValue(type, out var found)) return found;
+                var types = AppDomain.CurrentDomain.GetAssemblies()
+                    .Where(a => a == Serialized.Engine || a.GetReferencedAssemblies().Any(r => r.Name == Serialized.Engine.GetName().Name))
+                    .SelectMany(Types)
+                    .Where(t => t.IsClass && !t.IsAbstract && !t.ContainsGenericParameters && type.IsAssignableFrom(t))
+                    .OrderBy(t => t.Assembly == type.Assembly ? 0 : 1)
+                    .ThenBy(t => t.Namespace == type.Namespace ? 0 : 1)
+                    // A UI scene uses the canvas variant of a text (TextMeshProUGUI, not the world-space TextMeshPro).
+                    .ThenBy(t => t.Name.EndsWith("UGUI") ? 0 : 1)
+                    .ThenBy(Depth)
+                    .ThenBy(t => t.FullName, StringComparer.Ordinal)
+                    .ToArray();
+                return ConcreteCache[type] = types;
+            }
+        }
+
+        private static IEnumerable<Type> Types(Assembly a)
+        {
+            try
+            {
+                return a.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(t => t != null);
+            }
+        }
+
+        private static int Depth(Type t)
+        {
+            var depth = 0;
+            for (; t != null; t = t.BaseType) depth++;
+            return depth;
+        }
+    }
+}

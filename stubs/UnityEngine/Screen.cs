@@ -1,0 +1,57 @@
+// Plain stand-in for the Unity engine: UnityEngine.Screen with one resolution (PLAN.md "The Unity stand-in").
+namespace UnityEngine
+{
+    public static class Screen
+    {
+        public static int width { get; private set; } = 1920;
+        public static int height { get; private set; } = 1080;
+        public static float dpi => 96f;
+        public static FullScreenMode fullScreenMode { get; set; }
+
+        public static Resolution currentResolution => new Resolution { width = 1920, height = 1080, refreshRate = 60 };
+
+        public static Resolution[] resolutions => new[] { currentResolution };
+
+        internal static void Reset()
+        {
+            width = 1920;
+            height = 1080;
+            fullScreenMode = FullScreenMode.FullScreenWindow;
+        }
+
+        public static void SetResolution(int w, int h, FullScreenMode mode)
+        {
+            width = w;
+            height = h;
+            fullScreenMode = mode;
+        }
+
+        public static void SetResolution(int w, int h, bool fullscreen) =>
+            SetResolution(w, h, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed);
+    }
+
+    public struct Resolution
+    {
+        public int width { get; set; }
+        public int height { get; set; }
+        public int refreshRate { get; set; }
+
+        public override string ToString() => $"{width} x {height} @ {refreshRate}Hz";
+    }
+
+    public enum FullScreenMode
+    {
+        ExclusiveFullScreen,
+        FullScreenWindow,
+        MaximizedWindow,
+        Windowed
+    }
+}
+
+namespace UnityEngine.Device
+{
+    /// <summary>Imported under an alias only; UnityEngine.Screen holds the values.</summary>
+    public static class Screen
+    {
+    }
+}

@@ -1,0 +1,88 @@
+// Plain stand-in for Unity UI's legacy Dropdown: options and the chosen index as values,
+// onValueChanged when the index really changes.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+    public class Dropdown : Selectable
+    {
+        [Serializable]
+        public class OptionData
+        {
+            public OptionData() { }
+            public OptionData(string text) { this.text = text; }
+            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
+
+            public string text { get; set; }
+            public Sprite image { get; set; }
+        }
+
+        [Serializable]
+        public class DropdownEvent : UnityEvent<int> { }
+
+        private int m_Value;
+        private List<OptionData> m_Options = new List<OptionData>();
+        [SerializeField] private Text m_CaptionText;
+
+        public DropdownEvent onValueChanged = new DropdownEvent();
+
+        public List<OptionData> options
+        {
+            get => m_Options;
+            set
+            {
+                m_Options = value;
+                RefreshShownValue();
+            }
+        }
+
+        public int value
+        {
+            get => m_Value;
+            set => Set(value, true);
+        }
+
+        public void SetValueWithoutNotify(int input) => Set(input, false);
+
+        private void Set(int input, bool sendCallback)
+        {
+            input = Math.Clamp(input, 0, Math.Max(0, m_Options.Count - 1));
+            if (m_Value == input)
+            {
+                return;
+            }
+            m_Value = input;
+            RefreshShownValue();
+            if (sendCallback)
+            {
+                onValueChanged.Invoke(m_Value);
+            }
+        }
+
+        public void RefreshShownValue()
+        {
+            if (m_CaptionText != null)
+            {
+                m_CaptionText.text = m_Value < m_Options.Count ? m_Options[m_Value].text : "";
+            }
+        }
+
+        public void AddOptions(List<string> options)
+        {
+            foreach (var option in options)
+            {
+                m_Options.Add(new OptionData(option));
+            }
+            RefreshShownValue();
+        }
+
+        public void ClearOptions()
+        {
+            m_Options.Clear();
+            m_Value = 0;
+            RefreshShownValue();
+        }
+    }
+}

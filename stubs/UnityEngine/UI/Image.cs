@@ -1,0 +1,20 @@
+// Plain stand-in for Unity UI's Image: the sprite and how it would be drawn, as values.
+namespace UnityEngine.UI
+{
+    public class Image : MaskableGraphic
+    {
+        public enum Type
+        {
+            Simple,
+            Sliced,
+            Tiled,
+            Filled
+        }
+
+        public Sprite sprite { get; set; }
+        public Type type { get; set; }
+        public bool preserveAspect { get; set; }
+
+        public override Texture mainTexture => sprite == null ? null : sprite.texture;
+    }
+}

@@ -1,0 +1,58 @@
+// Plain stand-in for Unity UI's Toggle: isOn as a value, onValueChanged when it really changes, a click
+// flips it.
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        [Serializable]
+        public class ToggleEvent : UnityEvent<bool> { }
+
+        private bool m_IsOn;
+
+        public Graphic graphic;
+        public ToggleEvent onValueChanged = new ToggleEvent();
+
+        public bool isOn
+        {
+            get => m_IsOn;
+            set => Set(value, true);
+        }
+
+        public void SetIsOnWithoutNotify(bool value) => Set(value, false);
+
+        private void Set(bool value, bool sendCallback)
+        {
+            if (m_IsOn == value)
+            {
+                return;
+            }
+            m_IsOn = value;
+            if (sendCallback)
+            {
+                onValueChanged.Invoke(m_IsOn);
+            }
+        }
+
+        private void InternalToggle()
+        {
+            if (IsActive() && IsInteractable())
+            {
+                isOn = !isOn;
+            }
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left)
+            {
+                InternalToggle();
+            }
+        }
+
+        public virtual void OnSubmit(BaseEventData eventData) => InternalToggle();
+    }
+}
