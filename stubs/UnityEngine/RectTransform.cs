@@ -85,7 +85,10 @@ namespace UnityEngine
         {
             get
             {
-                var size = Vector2.Scale(ParentRect.size, _anchorMax - _anchorMin) + _sizeDelta;
+                // A root canvas covers the screen, as a screen-space canvas does in Unity.
+                var size = !(_parent is RectTransform) && GetComponent<Canvas>() != null
+                    ? new Vector2(Screen.width, Screen.height)
+                    : Vector2.Scale(ParentRect.size, _anchorMax - _anchorMin) + _sizeDelta;
                 return new Rect(-_pivot.x * size.x, -_pivot.y * size.y, size.x, size.y);
             }
         }

@@ -21,7 +21,7 @@ namespace Dorvorio.DataManagerStudio
 
         public event Action<Guid> OnCreated;
         
-        public NpdPublishedPlaysDataManagerStudioTools() : base(nameof(NpdPublishedPlaysRaw)) 
+        public NpdPublishedPlaysDataManagerStudioTools() : base("NpdPublishedPlaysRaw") 
         {
             FileImportExtensions = new []
             {

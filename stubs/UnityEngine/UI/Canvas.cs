@@ -12,6 +12,7 @@ namespace UnityEngine
         Tangent = 16
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
     {
         public AdditionalCanvasShaderChannels additionalShaderChannels { get; set; }

@@ -28,5 +28,6 @@ namespace Dorvorio.Shared.Models.API.ContentPermissions
 		/// </summary>
 		public int type { get; set; }
 		public int tenantId { get; set; }
+		public int ownerId { get; set; }
 	}
 }

@@ -11,6 +11,7 @@ using Dorvorio.Shared.Models.Generic.Time;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using Dorvorio.Shared.Models.ProductionProfiles;
 using FlexFramework.Excel;
+using AppManagers = Dorvorio.Core.Managers.AppManagers;
 
 namespace Dorvorio.IO.ProductionProfiles
 {

@@ -3,6 +3,7 @@ using Dorvorio.Pres.Utils;
 using Dorvorio.Core.Managers;
 using UnityEngine;
 using UnityEngine.UI;
+using AppManagers = Dorvorio.Core.Managers.AppManagers;
 
 namespace Dorvorio.Pres.Managers
 {

@@ -19,6 +19,14 @@ namespace Dorvorio.Pres.Utils
         }
 
         /// <summary>
+        /// The colour with its RGB channels scaled by factor (below 1 darkens it); alpha is kept.
+        /// </summary>
+        public static Color Tint(this Color color, float factor)
+        {
+            return new Color(color.r * factor, color.g * factor, color.b * factor, color.a);
+        }
+
+        /// <summary>
         /// The colour as stored RGB; alpha is dropped and channels are rounded.
         /// </summary>
         public static RGB ToRbg(this Color color)

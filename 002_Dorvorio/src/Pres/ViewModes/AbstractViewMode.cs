@@ -17,6 +17,7 @@ using Mapbox.Utils;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using RectExtensions = Dorvorio.Pres.Utils.RectExtensions;
+using AppManagers = Dorvorio.Core.Managers.AppManagers;
 
 namespace Dorvorio.Pres.ViewModes
 {

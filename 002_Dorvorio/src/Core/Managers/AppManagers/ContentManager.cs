@@ -3,13 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using BestHTTP;
-using DataLayer;
 using Dorvorio.Core.DataLayer;
 using Dorvorio.Core.Managers;
 using Dorvorio.Core.Managers.ContentManagers;
-using Dorvorio.Core.Managers.DataManagers;
-using Dorvorio.Core.Managers.FileManager;
-using Dorvorio.Core.Managers.Licences;
 using Dorvorio.Core.Search;
 using Dorvorio.Core.Util;
 using Dorvorio.Core.Watchables;
@@ -34,19 +30,17 @@ using Dorvorio.Pres.Utils;
 using Dorvorio.Pres.Utils.Collections;
 using Dorvorio.Pres.ViewModes;
 using Dorvorio.Shared.Models.API.Content;
-using Dorvorio.Shared.Models.API.Files;
 using Dorvorio.Shared.Models.Internal;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using Dorvorio.Shared.Models.Internal.Table;
-using Dorvorio.Shared.Models.Internal.TestData;
 using Dorvorio.Startup;
 using GeoJSON.Net.Feature;
 using GeoJSON.Net.Geometry;
-using DorvorioAssets.Scripts.Handlers;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using SubLayer = Dorvorio.Pres.Layers.SubLayer;
+using MainCanvasUtility = Dorvorio.Pres.MonoBehaviours.UI.Canvases.MainCanvasUtility;
 
 namespace Dorvorio.Core.Managers.AppManagers {
     public class ContentManager : Singleton<ContentManager> {
@@ -150,7 +144,7 @@ namespace Dorvorio.Core.Managers.AppManagers {
             // globe and wellbore views, which do not draw this content.
             CameraManager.OnInitialized(() => {
                 CameraManager.Instance.CurrentViewType.OnChanged += viewMode => {
-                    if (viewMode != ViewType.Map2D) {
+                    if (viewMode != ViewType.Map) {
                         foreach (var t in LayerManager.Instance.MainLayerTransforms.Values) {
                             t.position = Vector3.zero;
                         }
@@ -187,7 +181,7 @@ namespace Dorvorio.Core.Managers.AppManagers {
             Singleton<DataManager>.Instance.OnDataSourcesUpdated += CheckIfPreviouslyLoaded;
             Singleton<DataManager>.Instance.GetDataSources();
 
-            CustomPolygonsContent = new MapObjectContent("Custom polygons");
+            CustomPolygonsContent = new MapObjectContent("Custom polygons", null);
             CustomPolygonsContent.OverrideCreateSubLayer("Polygons", DataType.CustomPolygon);
             CustomPolygonsContent.Layer.Settings.LayerName = "Custom polygons";
 
@@ -281,6 +275,18 @@ namespace Dorvorio.Core.Managers.AppManagers {
             _userSettings.LoadedDataSourcesSettings = _loadedDataSourcesSettings;
 
             OnDataSourcesUpdated?.Invoke();
+        }
+
+        /// <summary>
+        /// Unloads some layers of a source by unloading it and loading the layers that stay.
+        /// </summary>
+        public void UnLoadData(IEditableDataSource source, IEnumerable<IEditableSublayer> layers) {
+            var remaining = source.LoadedSubLayers.Except(layers).ToList();
+            RemoveData(source.ContentId);
+
+            if (remaining.Count > 0) {
+                LoadAndDrawData(source, remaining);
+            }
         }
 
         public bool TryGetDataTypeContent(DataType dataType, out DataTypeContent dataTypeContent) {
@@ -1034,7 +1040,7 @@ namespace Dorvorio.Core.Managers.AppManagers {
             // whatever its type.
             foreach (var mapObject in mapObjectsArray) {
                 Singleton<DataManager>.Instance.DeleteItemFromSublayer(mapObject.ContentId);
-                mapObject.Layer.RemoveAndDeleteMapObjects(mapObject);
+                ((MapObjectSubLayer) mapObject.Layer).RemoveAndDeleteMapObjects(new[] { mapObject });
             }
 
             if (mapObjectsArray.Length > 0) {
@@ -1044,7 +1050,7 @@ namespace Dorvorio.Core.Managers.AppManagers {
 
         public void DeleteMapObjectFromId(Guid id) {
             var mapObject = ContentFactory.FindMapObject(id);
-            mapObject.Layer.RemoveAndDeleteMapObjects(mapObject);
+            ((MapObjectSubLayer) mapObject.Layer).RemoveAndDeleteMapObjects(new[] { mapObject });
         }
 
         private void DeleteMapObject(MapObject mapObject) {
@@ -1073,7 +1079,7 @@ namespace Dorvorio.Core.Managers.AppManagers {
                     (content.Layer as MapObjectMainLayer).AddSubLayer(layer as Dorvorio.Core.DataLayer.SubLayer);
                 }
 
-                (content as AbstractContent).CreateOrUpdate(features, layer);
+                (content as AbstractContent).CreateOrUpdate(features, layer, true);
                 return;
             }
             

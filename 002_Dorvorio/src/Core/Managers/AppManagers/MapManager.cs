@@ -1,9 +1,9 @@
 using System;
 using System.Linq;
+using Dorvorio.Assets.Pres.MonoBehaviours.Map;
 using Dorvorio.Assets.Pres.MonoBehaviours.Map.Minimap;
 using Dorvorio.IO;
 using Dorvorio.IO.ApplicationSettings;
-using Dorvorio.Models.View.Document.DocumentLayers;
 using Dorvorio.Pres.MonoBehaviours.Container;
 using Dorvorio.Pres.MonoBehaviours.Navigation;
 using Dorvorio.Pres.MonoBehaviours.Navigation.NavigationHandlers;
@@ -185,10 +185,10 @@ namespace Dorvorio.Core.Managers.AppManagers
 
         private void ViewChanged(ViewType viewMode)
         {
-            MainMap.gameObject.SetActive(viewMode == ViewType.Definition || viewMode == ViewType.Document);
+            MainMap.gameObject.SetActive(viewMode == ViewType.Map || viewMode == ViewType.Document);
             GlobeMap.gameObject.SetActive(viewMode == ViewType.Globe);
             
-            if (viewMode == ViewType.Definition)
+            if (viewMode == ViewType.Map)
                 UpdateMap();
         }
         
@@ -315,7 +315,7 @@ namespace Dorvorio.Core.Managers.AppManagers
         {
             // Only the flat map views drive the 2D map; in the globe view camera changes are
             // ignored here.
-            if (CameraManager.Instance.CurrentViewType != ViewType.Definition && CameraManager.Instance.CurrentViewType != ViewType.Document)
+            if (CameraManager.Instance.CurrentViewType != ViewType.Map && CameraManager.Instance.CurrentViewType != ViewType.Document)
                 return;
             
             var newZoom = MapNav.CameraZoom;

@@ -1,6 +1,5 @@
 using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Pres.MapObjects;
-using Dorvorio.Pres.RenderingScripts.Camera;
 using Dorvorio.Pres.Utils;
 using PrimitiveUI;
 using UnityEngine;

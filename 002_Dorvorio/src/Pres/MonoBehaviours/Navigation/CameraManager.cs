@@ -7,7 +7,6 @@ using Dorvorio.Models.ApplicationSettings.WellView;
 using Dorvorio.Pres.Input;
 using Dorvorio.Pres.MapObjects;
 using Dorvorio.Pres.MapObjects.Tags;
-using Dorvorio.Pres.MapObjects.Wellbores;
 using Dorvorio.Pres.MonoBehaviours.Map.Content;
 using Dorvorio.Pres.MonoBehaviours.Navigation.NavigationHandlers;
 using Dorvorio.Pres.Theme;

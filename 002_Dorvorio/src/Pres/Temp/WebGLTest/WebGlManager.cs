@@ -1,7 +1,6 @@
 using System.Runtime.InteropServices;
 using BestHTTP;
 using Dorvorio.IO.API;
-using Dorvorio.IO.API.Models;
 using Dorvorio.Startup;
 using TMPro;
 using UnityEngine;

@@ -68,6 +68,7 @@ namespace Dorvorio.Pres.Utils.Collections
 			array[index2] = temp;
 		}
 
+#if !NET6_0_OR_GREATER
 		public static IEnumerable<TSource> DistinctBy<TSource, TKey>(this IEnumerable<TSource> source,
 			Func<TSource, TKey> keySelector)
 		{
@@ -80,6 +81,7 @@ namespace Dorvorio.Pres.Utils.Collections
 				}
 			}
 		}
+#endif
 
 		/// <summary>
 		///     Returns new IEnumerable from the source IEnumerable containing maxiumum of 'count' last values.

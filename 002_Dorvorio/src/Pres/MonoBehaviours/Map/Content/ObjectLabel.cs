@@ -1,6 +1,5 @@
 using System;
 using Dorvorio.Core.Util;
-using Dorvorio.Pres.Export;
 using Dorvorio.Pres.Layers;
 using Dorvorio.Pres.MonoBehaviours.Map.Content;
 using Dorvorio.Pres.MonoBehaviours.Map.Content.WellboreBar;

@@ -1,17 +1,15 @@
 using DG.Tweening;
 using Dorvorio.Core.Managers;
 using Dorvorio.Pres.MonoBehaviours.Navigation;
-using Dorvorio.Pres.MonoBehaviours.Tabs;
-using Dorvorio.Pres.MonoBehaviours.Tabs.ToolBar;
 using Dorvorio.Pres.MonoBehaviours.UI.Canvases;
 using Dorvorio.Pres.Utils;
-using Dorvorio.Pres.Utils.Extensions;
 using Mapbox.CheapRulerCs;
 using Mapbox.Utils;
 using System;
 using System.Linq;
 using TMPro;
 using UnityEngine;
+using AppManagers = Dorvorio.Core.Managers.AppManagers;
 
 namespace Dorvorio.Pres.MonoBehaviours.Map.MapTools
 {

@@ -11,6 +11,7 @@ using Sentry.Protocol;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using AppManagers = Dorvorio.Core.Managers.AppManagers;
 
 namespace Dorvorio.Pres.MonoBehaviours.Map.MapTools
 {

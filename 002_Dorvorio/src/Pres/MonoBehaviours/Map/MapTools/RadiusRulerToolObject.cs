@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dorvorio.Core.Helpers;
 using Dorvorio.Core.Managers;
 using Dorvorio.Core.Watchables;
 using Dorvorio.Pres.Input;
@@ -20,6 +19,7 @@ using Mapbox.Utils;
 using Newtonsoft.Json;
 using TMPro;
 using UnityEngine;
+using AppManagers = Dorvorio.Core.Managers.AppManagers;
 
 namespace Dorvorio.Pres.MonoBehaviours.Map.MapTools
 {

@@ -9,7 +9,6 @@ using Dorvorio.Models.ApplicationSettings.WellView;
 using Dorvorio.Pres.Input;
 using Dorvorio.Pres.MapObjects;
 using Dorvorio.Pres.MapObjects.Tags;
-using Dorvorio.Pres.MonoBehaviours.Navigation.NavigationHandlers.ViewInputHandler;
 using Dorvorio.Pres.Theme;
 using Dorvorio.Pres.Utils;
 using Mapbox.Utils;

@@ -1,5 +1,4 @@
 using System;
-using Dorvorio.Pres.MonoBehaviours.UI.Buttons;
 using Dorvorio.Pres.Utils;
 using TormeNia.Updater.Scripts.Core;
 using TormeNia.Updater.Scripts.UI;

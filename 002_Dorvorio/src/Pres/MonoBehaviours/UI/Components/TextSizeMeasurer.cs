@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using TMPro;
+using UnityEngine;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Components
 {
@@ -17,5 +18,30 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components
 
         public static IEnumerable<float> MeasureWidths(TMP_Text textComponent, IEnumerable<string> texts) =>
             texts.Select(text => MeasureWidth(textComponent, text));
+
+        /// <summary>
+        /// The height of the text wrapped at the width: as many line heights as the one-line width
+        /// needs lines, at least one.
+        /// </summary>
+        public static float MeasureHeight(TMP_Text textComponent, string text, float width)
+        {
+            var size = textComponent.GetPreferredValues(text ?? string.Empty);
+            var lines = width > 0 ? Mathf.Max(1, Mathf.CeilToInt(size.x / width)) : 1;
+            return size.y * lines;
+        }
+
+        /// <summary>
+        /// The widest cell of each column; rows shorter than others leave their missing cells out.
+        /// </summary>
+        public static float[] GetColumnWidths(TMP_Text textComponent, string[][] rows)
+        {
+            var columnCount = rows.Length == 0 ? 0 : rows.Max(row => row.Length);
+            var widths = new float[columnCount];
+            foreach (var row in rows)
+            {
+                for (var i = 0; i < row.Length; i++) widths[i] = Mathf.Max(widths[i], MeasureWidth(textComponent, row[i]));
+            }
+            return widths;
+        }
     }
 }

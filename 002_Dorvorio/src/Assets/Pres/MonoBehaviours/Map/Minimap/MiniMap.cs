@@ -4,13 +4,13 @@ using DG.Tweening;
 using Dorvorio.Pres.MapObjects;
 using Dorvorio.Pres.MonoBehaviours.Navigation;
 using Dorvorio.Pres.MonoBehaviours.UI.Widgets.Minimap;
-using Dorvorio.Pres.MonoBehaviours.UI.Windows;
 using Dorvorio.Pres.Theme;
 using Dorvorio.Pres.Utils;
 using Dorvorio.Core.Managers;
 using Dorvorio.Shared.Models;
 using Mapbox.Utils;
 using UnityEngine;
+using AppManagers = Dorvorio.Core.Managers.AppManagers;
 
 namespace Dorvorio.Assets.Pres.MonoBehaviours.Map.Minimap
 {

@@ -24,6 +24,7 @@ using Random = System.Random;
 using Dorvorio.Core;
 using Dorvorio.Pres.MonoBehaviours.MapSymbolization;
 using Dorvorio.Startup;
+using AppManagers = Dorvorio.Core.Managers.AppManagers;
 
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.ColorLegends

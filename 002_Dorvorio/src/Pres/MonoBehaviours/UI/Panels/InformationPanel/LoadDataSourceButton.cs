@@ -12,6 +12,7 @@ using UnityEngine.UI;
 using Sirenix.Utilities;
 using System.Linq;
 using System;
+using AppManagers = Dorvorio.Core.Managers.AppManagers;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel
 {

@@ -13,6 +13,7 @@ using Dorvorio.Pres.Utils;
 using Dorvorio.Pres.Utils.Collections;
 using UnityEngine;
 using UnityEngine.UI;
+using AppManagers = Dorvorio.Core.Managers.AppManagers;
 
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Utility.Tooltip

@@ -2,8 +2,6 @@ using System.Linq;
 using Dorvorio.Core.Managers;
 using Dorvorio.Core.Util;
 using Dorvorio.Pres.Input;
-using Dorvorio.Pres.Input.Commands.Commands;
-using Dorvorio.Pres.MapObjects.MapTools;
 using Dorvorio.Pres.MonoBehaviours.Map.MapTools;
 using Dorvorio.Pres.MonoBehaviours.Navigation;
 using Dorvorio.Pres.MonoBehaviours.UI.Components;
@@ -14,6 +12,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using AppManagers = Dorvorio.Core.Managers.AppManagers;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Views.PolygonEditView {
     /// <summary>

@@ -6,7 +6,6 @@ using Dorvorio.Models.ApplicationSettings.Layout;
 using Dorvorio.Pres.Content;
 using Dorvorio.Pres.MonoBehaviours.Map.Content;
 using Dorvorio.Pres.MonoBehaviours.Map.MapLayers;
-using Dorvorio.Pres.MonoBehaviours.Map.Views.Worldspace;
 using Dorvorio.Pres.MonoBehaviours.UI.Canvases;
 using Dorvorio.Pres.MonoBehaviours.UI.Dockables;
 using Dorvorio.Pres.MonoBehaviours.UI.Utility;

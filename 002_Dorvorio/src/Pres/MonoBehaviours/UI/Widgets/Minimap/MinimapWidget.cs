@@ -4,13 +4,9 @@ using DG.Tweening;
 using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Core.Watchables;
 using Dorvorio.Models.ApplicationSettings.Layout;
-using Dorvorio.Pres.Content.Utility;
 using Dorvorio.Pres.Input;
 using Dorvorio.Pres.MonoBehaviours.Map.MapTools;
-using Dorvorio.Pres.MonoBehaviours.Map.Views;
-using Dorvorio.Pres.MonoBehaviours.Map.Views.Worldspace;
 using Dorvorio.Pres.MonoBehaviours.Navigation;
-using Dorvorio.Pres.MonoBehaviours.Taskbar;
 using Dorvorio.Pres.MonoBehaviours.UI.Canvases;
 using Dorvorio.Pres.MonoBehaviours.UI.Dockables;
 using Dorvorio.Pres.Theme;
@@ -96,8 +92,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.Minimap
             {
                 switch (t)
                 {
-                    case MinimapUi.RenderType.ColorGrid:
-                    case MinimapUi.RenderType.Shapefile:
+                    case MinimapUi.RenderType.Area:
+                    case MinimapUi.RenderType.Position:
                         UpdateLatLongTextPosition(true, MinimapUi.CenterRatio);
                         break;
                     case MinimapUi.RenderType.Points:

@@ -3,7 +3,6 @@ using System.Linq;
 using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using Dorvorio.IO.utils;
-using Dorvorio.Pres.MonoBehaviours.UI.Utility.Toast;
 using Mapbox.Utils;
 using UnityEngine;
 using GeoJSON.Net.Geometry;

@@ -9,15 +9,11 @@ using Dorvorio.Pres.Input;
 using Dorvorio.Pres.Input.Tools;
 using Dorvorio.Pres.MapObjects.Tags;
 using Dorvorio.Pres.MonoBehaviours.UI.Dockables;
-using Dorvorio.Pres.MonoBehaviours.Scene;
 using Dorvorio.Pres.MonoBehaviours.UI.Modals.Preferences;
 using Dorvorio.Pres.MonoBehaviours.UI.Utility;
 using Dorvorio.Pres.MonoBehaviours.UI.Utility.Tooltip;
-using Dorvorio.Pres.MonoBehaviours.UI.Widgets.Legend;
-using Dorvorio.Pres.MonoBehaviours.UI.Widgets.SelectionWidget;
 using Dorvorio.Pres.Theme;
 using Dorvorio.Pres.Utils;
-using Dorvorio.Pres.Utils.Extensions;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using Dorvorio.Startup;
 using Sentry;
@@ -25,6 +21,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using AppManagers = Dorvorio.Core.Managers.AppManagers;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.ToolsWidget {
     public class ToolsWidget : UiWidget {

@@ -11,6 +11,7 @@ using Dorvorio.Startup;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using AppManagers = Dorvorio.Core.Managers.AppManagers;
 using static Dorvorio.Pres.MonoBehaviours.UI.Components.FadeableElement;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ApplicationAreas

@@ -15,6 +15,7 @@ using Dorvorio.Shared.Models.Views.Attachments.Models;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using AppManagers = Dorvorio.Core.Managers.AppManagers;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Import.DocumentImport
 {

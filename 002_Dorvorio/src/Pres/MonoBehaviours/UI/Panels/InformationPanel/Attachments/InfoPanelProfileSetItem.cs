@@ -39,6 +39,7 @@ using Image = UnityEngine.UI.Image;
 using Random = UnityEngine.Random;
 using ShareLevel = Dorvorio.Core.PermissionHandling.ShareLevel;
 using Toggle = UnityEngine.UI.Toggle;
+using AppManagers = Dorvorio.Core.Managers.AppManagers;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel.Attachments
 {

@@ -20,6 +20,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using AppManagers = Dorvorio.Core.Managers.AppManagers;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel.Attachments
 {

@@ -1,0 +1,13 @@
+using Dorvorio.Pres.Layers;
+
+namespace Dorvorio.Core.Filters
+{
+    /// <summary>
+    /// A named yes/no condition read on demand, such as whether an object passes a filter.
+    /// </summary>
+    public interface IBoolReference
+    {
+        Id Id { get; }
+        bool Value { get; }
+    }
+}

@@ -1,0 +1,20 @@
+using Dorvorio.Core.Portfolio;
+
+namespace Dorvorio.Models.API.Content
+{
+    /// <summary>
+    /// Reply of a production-profile-set search.
+    /// </summary>
+    public class GetProductionProfileSetModel
+    {
+        /// <summary>
+        /// Null when the call fails; check success first.
+        /// </summary>
+        public ProfileSetDto[] result { get; set; }
+        public object targetUrl { get; set; }
+        public bool success { get; set; }
+        public object error { get; set; }
+        public bool unAuthorizedRequest { get; set; }
+        public bool __abp { get; set; }
+    }
+}

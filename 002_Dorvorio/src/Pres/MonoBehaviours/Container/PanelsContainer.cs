@@ -1,0 +1,28 @@
+using Dorvorio.Pres.MonoBehaviours.UI.Panels.CustomFilterPanel;
+using Dorvorio.Pres.MonoBehaviours.UI.Panels.DataTablePanel;
+using Dorvorio.Pres.MonoBehaviours.UI.Panels.FiltersPanel;
+using Dorvorio.Pres.MonoBehaviours.UI.Panels.FiltersPanel.FilterControllers;
+using UnityEngine;
+
+namespace Dorvorio.Pres.MonoBehaviours.Container
+{
+    /// <summary>
+    /// Prefabs of the dockable panels' contents and of the rows and controllers they fill
+    /// themselves with.
+    /// </summary>
+    public class PanelsContainer : MonoBehaviour
+    {
+        [Header("Panel contents")]
+        public FilterPanelContent FilterPanelContentPrefab;
+        public CustomFilterPanelContent CustomFilterPanelContentPrefab;
+        public DataTablePanelContent DataTablePanelContentPrefab;
+
+        [Header("Filter controllers")]
+        public BooleanFilterController BooleanFilterControllerPrefab;
+        public ListFilterController ListFilterControllerPrefab;
+        public RangeFilterController RangeFilterControllerPrefab;
+        public CuttingsFilterController CuttingsFilterControllerPrefab;
+        public SpatialFilterController SpatialFilterControllerPrefab;
+        public CustomFilterPrefab CustomFilterPrefab;
+    }
+}
