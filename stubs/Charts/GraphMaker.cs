@@ -24,3 +24,9 @@ public class WMG_Axis_Graph : MonoBehaviour
     {
     }
 }
+
+/// <summary>A pie graph: keeps its rotation offset in degrees; nothing is drawn.</summary>
+public class WMG_Pie_Graph : MonoBehaviour
+{
+    public float pieModeDegreeOffset;
+}

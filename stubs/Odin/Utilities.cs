@@ -23,6 +23,12 @@ namespace Sirenix.Utilities
 
         public static bool IsNullOrEmpty<T>(this IList<T> list) => list == null || list.Count == 0;
 
+        /// <summary>Adds every element of the collection to the end of the list.</summary>
+        public static void AddRange<T>(this IList<T> list, IEnumerable<T> collection)
+        {
+            foreach (var item in collection) list.Add(item);
+        }
+
         /// <summary>Sorts the list in place by the default order of its elements.</summary>
         public static IList<T> Sort<T>(this IList<T> list) => list.Sort(Comparer<T>.Default.Compare);
 

@@ -58,6 +58,29 @@ namespace UnityEngine
             if (x >= 0 && y >= 0 && x < width && y < height) _pixels[y * width + x] = color;
         }
 
+        /// <summary>The pixels of a block, row by row from its bottom-left corner.</summary>
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            var block = new Color[blockWidth * blockHeight];
+            for (var j = 0; j < blockHeight; j++)
+            for (var i = 0; i < blockWidth; i++)
+                if (x + i < width && y + j < height) block[j * blockWidth + i] = _pixels[(y + j) * width + x + i];
+            return block;
+        }
+
+        public void SetPixels(Color[] colors) => Array.Copy(colors, _pixels, Math.Min(colors.Length, _pixels.Length));
+
+        /// <summary>The colour at normalised coordinates (u, v), blended from the four nearest pixels.</summary>
+        public Color GetPixelBilinear(float u, float v)
+        {
+            if (width == 0 || height == 0) return default;
+            float x = Mathf.Clamp(u * width - 0.5f, 0, width - 1), y = Mathf.Clamp(v * height - 0.5f, 0, height - 1);
+            int x0 = (int)x, y0 = (int)y, x1 = Math.Min(x0 + 1, width - 1), y1 = Math.Min(y0 + 1, height - 1);
+            var bottom = Color.Lerp(_pixels[y0 * width + x0], _pixels[y0 * width + x1], x - x0);
+            var top = Color.Lerp(_pixels[y1 * width + x0], _pixels[y1 * width + x1], x - x0);
+            return Color.Lerp(bottom, top, y - y0);
+        }
+
         public void Apply()
         {
         }

@@ -191,4 +191,12 @@ namespace UnityEngine
             return keys[keys.Length - 1].value;
         }
     }
+
+    /// <summary>Thrown when a destroyed or missing object is used; here a plain exception with a message.</summary>
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message)
+        {
+        }
+    }
 }

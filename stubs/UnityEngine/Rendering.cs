@@ -194,6 +194,13 @@ namespace UnityEngine
         internal override Bounds LocalBounds => sharedMesh != null ? sharedMesh.bounds : default;
     }
 
+    /// <summary>Physics body settings, held as values (nothing simulates them).</summary>
+    public sealed class Rigidbody : Component
+    {
+        public bool useGravity { get; set; } = true;
+        public bool isKinematic { get; set; }
+    }
+
     public sealed class CanvasRenderer : Component
     {
     }

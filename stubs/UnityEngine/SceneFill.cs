@@ -6,8 +6,9 @@
 // - an array or list of components: one element per concrete type it can hold, by the same rule;
 // - sprites, textures, materials, fonts and ScriptableObjects: blank instances (an array of them: one);
 // - plain [Serializable] classes: a new instance (its fields filled the same way); strings ""; other arrays and lists empty.
-// A type already on the path is not filled again. One scene load makes one blank prefab (and one scriptable object)
-// per type, shared by the fields that ask for it, as a scene shares its prefab assets. Objects made at run time get nothing.
+// A scriptable object set by hand has its own empty fields filled. A type already on the path is not filled
+// again. One scene load makes one blank prefab (and one scriptable object) per type, shared by the fields that
+// ask for it, as a scene shares its prefab assets. Objects made at run time get nothing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -62,13 +63,21 @@ namespace UnityEngine
                 var element = Serialized.ElementType(type);
                 if (typeof(Object).IsAssignableFrom(type))
                 {
-                    if (!Object.IsNull(current as Object)) continue;
+                    if (!Object.IsNull(current as Object))
+                    {
+                        Complete(current, path);
+                        continue;
+                    }
                     var value = Make(type, null, f.Name, owner, prefab, path);
                     if (value != null) f.SetValue(target, value);
                 }
                 else if (element != null)
                 {
-                    if (current is IList list && list.Count > 0) continue;
+                    if (current is IList list && list.Count > 0)
+                    {
+                        foreach (var item in list) Complete(item, path);
+                        continue;
+                    }
                     var items = new List<object>();
                     if (IsHolder(element))
                     {
@@ -105,6 +114,15 @@ namespace UnityEngine
                     path.RemoveAt(path.Count - 1);
                 }
             }
+        }
+
+        /// <summary>A scriptable object set by hand stands for a whole asset: its empty fields are filled too.</summary>
+        private static void Complete(object value, List<Type> path)
+        {
+            if (!(value is ScriptableObject asset) || Object.IsNull(asset) || path.Contains(asset.GetType())) return;
+            path.Add(asset.GetType());
+            FillFields(asset, null, path);
+            path.RemoveAt(path.Count - 1);
         }
 
         private static bool IsHolder(Type t) => t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t);

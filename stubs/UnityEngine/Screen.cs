@@ -30,6 +30,16 @@ namespace UnityEngine
             SetResolution(w, h, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed);
     }
 
+    /// <summary>Nothing is drawn, so a capture is a blank texture of the screen's size and no file is written.</summary>
+    public static class ScreenCapture
+    {
+        public static Texture2D CaptureScreenshotAsTexture() => new Texture2D(Screen.width, Screen.height);
+
+        public static void CaptureScreenshot(string filename)
+        {
+        }
+    }
+
     public struct Resolution
     {
         public int width { get; set; }

@@ -1,5 +1,6 @@
 using System;
 using Dorvorio.Shared.Models.Generic.AuditInfo;
+using Dorvorio.Pres.Presentations;
 
 namespace Dorvorio.Shared.Models.ProductionProfiles
 {

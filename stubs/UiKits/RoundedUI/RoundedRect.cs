@@ -8,6 +8,9 @@ namespace Self_Reference_Lib.Unity.RoundedUI
     {
         public Color fillColor = Color.white;
 
+        /// <summary>Tint laid over the fill, as a graphic's colour.</summary>
+        public Color color { get; set; } = Color.white;
+
         public BoxRadius CornerBoxRadius = new BoxRadius(0f);
 
         /// <summary>Corner radii: top left, top right, bottom left, bottom right.</summary>

@@ -140,7 +140,10 @@ namespace Dorvorio.Shared.Models.Internal.InfoPanels
 	    {
 		    HalfPie,
 		    WholePie,
-		    Rings
+		    Rings,
+		    Pie,
+		    Doughnut,
+		    Regular
 	    }
 
 	    /// <summary>
@@ -183,7 +186,8 @@ namespace Dorvorio.Shared.Models.Internal.InfoPanels
 	    {
 		    Line,
 		    Bar,
-		    BarStacked
+		    BarStacked,
+		    Year
 	    }
 
         public AxisType Type;

@@ -37,5 +37,10 @@ namespace Dorvorio.Shared.Models.NPD.Facilities
         Transformer,
         Vessel,
         WindTurbine,
+        MooredFpso,
+        OnshoreTerminal,
+        SubSeaFacility,
+        MaritimeInstallation,
+        Substation,
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using Dorvorio.Shared.Models.Internal.DataManagement;
 
 namespace Dorvorio.Shared.Models.NPD.Prospect
 {
@@ -9,6 +10,19 @@ namespace Dorvorio.Shared.Models.NPD.Prospect
     /// </summary>
     public class Case
     {
+        /// <summary>
+        /// Which case of how many, as "1 of 2"; stored in CaseNumber as its index.
+        /// </summary>
+        public enum ProspectCaseNumber
+        {
+            Case1Of1,
+            Case1Of2,
+            Case1Of3,
+            Case2Of2,
+            Case2Of3,
+            Case3Of3
+        }
+
         public static readonly String[] DhiCases = new [] { "No","Flatspot","AVO","Amplitude","Dispersion","CSEM" };
         public static readonly String[] PlayCases = new[] { "" };
         public static readonly String[] ReservoirCases = new[] { "" };
@@ -21,7 +35,7 @@ namespace Dorvorio.Shared.Models.NPD.Prospect
         public string Name { get; }
         public string Block { get; set; }
         public ProspectType ProspectType { get; }
-        public HydrocarbonCase HcCase { get; }
+        public HydrocarbonCase HcCase { get; set; }
         public string ReportedByCompany { get; set; }
         public string ReferenceDocument { get; set; }
         public int AssessmentYear { get; set; }
@@ -58,6 +72,44 @@ namespace Dorvorio.Shared.Models.NPD.Prospect
 
         public string Play { get; set; }
         public string BelongsToLicence { get; set; }
+
+        public ContentIdentifier NearestRelevantInfrastructure { get; set; }
+        public double NearestRelevantInfraKm { get; set; }
+
+        public Case(ProspectCaseNumber caseNumber) : this(null, (int)caseNumber)
+        {
+        }
+
+        /// <summary>
+        /// The case that a single-case prospect holds.
+        /// </summary>
+        public Case(INpdProspect prospect) : this(prospect.Name, prospect.ProspectType, prospect.Case, prospect.Play, prospect.CaseNumber)
+        {
+            _comments = prospect.Comments;
+            Block = prospect.Block;
+            ReportedByCompany = prospect.ReportedByCompany;
+            ReferenceDocument = prospect.ReferenceDocument;
+            AssessmentYear = prospect.AssessmentYear;
+            StructuralElement = prospect.StructuralElement;
+            TypeOfTrap = prospect.TypeOfTrap;
+            WaterDepthMeterMsl = prospect.WaterDepthMeterMsl;
+            SeismicDatabase = prospect.SeismicDatabase;
+            InPlaceResources = prospect.InPlaceResources;
+            RecoverableResources = prospect.RecoverableResources;
+            Reservoir = prospect.Reservoir;
+            Probability = prospect.Probability;
+            Parameters = prospect.Parameters;
+            TemperatureTopRes = prospect.TemperatureTopRes;
+            PressureTopRes = prospect.PressureTopRes;
+            CutoffCriteria1 = prospect.CutoffCriteria1;
+            CutoffCriteria2 = prospect.CutoffCriteria2;
+            CutoffCriteria3 = prospect.CutoffCriteria3;
+            Source = prospect.Source;
+            Evaluation = prospect.Evaluation;
+            Result = prospect.Result;
+            MainRisk = prospect.MainRisk;
+            BelongsToLicence = prospect.BelongsToLicence;
+        }
 
         public Case(string prospectName, int caseNumber) : this (prospectName, ProspectType.NotSet,
             HydrocarbonCase.NotSet, "Not Set", caseNumber)

@@ -6,6 +6,8 @@ using Dorvorio.Shared.Models.Internal.DataManagement;
 
 namespace Dorvorio.Core.Comments
 {
+    using AuditInfo = Dorvorio.Shared.Models.Generic.AuditInfo.AuditInfo;
+
     /// <summary>
     /// A comment attached to one map object, with the fixed content type "Comment".
     /// </summary>

@@ -60,6 +60,11 @@ namespace Dorvorio.Core.DataLayer
         {
         }
 
+        public DataSource(DataSourceDto dto) : this(dto.ContentId, dto.Name, dto.Description, dto.UpdatedOn,
+            dto.SubLayers?.Select(l => (IEditableSublayer) l.ToObject()))
+        {
+        }
+
         private DataSource(Guid contentId, string name, string description, DateTime updatedOn,
             IEnumerable<IEditableSublayer> layers)
         {

@@ -10,7 +10,7 @@ namespace Dorvorio.Core.DataLayer
     /// <summary>
     /// A named data source grouping sub-layers, which can be loaded, renamed and changed.
     /// </summary>
-    public interface IEditableDataSource
+    public interface IEditableDataSource : IPermissionObject
     {
         SWatchable<ContentLoadingState> State { get; }
         Guid ContentId { get; }
@@ -18,7 +18,6 @@ namespace Dorvorio.Core.DataLayer
         string Description { get; }
         DateTime UpdatedOn { get; }
         Sprite Icon { get; }
-        PermissionLoader PermissionLoader { get; }
         IEnumerable<IEditableSublayer> SubLayers { get; }
         IEnumerable<IEditableSublayer> LoadedSubLayers { get; }
         int SubLayerCount { get; }

@@ -2,20 +2,18 @@ using System;
 using System.Collections.Generic;
 using Dorvorio.Core.Watchables;
 using Dorvorio.IO.DataSources;
+using Dorvorio.Models.DataSourceLayer;
 
 namespace Dorvorio.Core.DataLayer
 {
     /// <summary>
     /// A typed layer of a data source holding the content ids of its objects.
     /// </summary>
-    public interface IEditableSublayer : IDisposable
+    public interface IEditableSublayer : ISubLayer, IDisposable
     {
         SWatchable<LoadingState> State { get; }
         IEditableDataSource Parent { get; set; }
-        Guid ContentId { get; }
-        string Name { get; }
         string Description { get; }
-        DataTypeInfo DataTypeInfo { get; }
         DataSetInfo[] SetInfos { get; }
         int NumberOfObjects { get; }
         List<Guid> LayerContent { get; }

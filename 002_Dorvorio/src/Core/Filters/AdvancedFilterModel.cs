@@ -8,6 +8,7 @@ using Dorvorio.Pres.Content;
 using Newtonsoft.Json;
 using System;
 using UnityEngine;
+using Dorvorio.Pres.Managers;
 
 namespace Dorvorio.Core.Filters
 {

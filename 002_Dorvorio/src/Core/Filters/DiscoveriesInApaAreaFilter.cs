@@ -4,7 +4,6 @@ using Dorvorio.Core.Util;
 using Dorvorio.IO.utils;
 using Dorvorio.Models.API.Filter;
 using Dorvorio.Pres.Content;
-using Dorvorio.Pres.Data;
 using Dorvorio.Shared.Models.API.Content;
 using Dorvorio.Shared.Models.Internal;
 using Dorvorio.Shared.Models.Surfaces;
@@ -15,7 +14,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BestHTTP;
 using Dorvorio.Core.PermissionHandling;
-using Dorvorio.Pres.MonoBehaviours.UI.Views.Common;
 using UnityEngine;
 
 namespace Dorvorio.Core.Filters

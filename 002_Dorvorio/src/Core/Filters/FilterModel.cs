@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Dorvorio.Core.Filters.InternalLogic;
 using Dorvorio.Core.Managers.ContentManagers;
 using Dorvorio.Core.PermissionHandling;
 using Dorvorio.Core.Watchables;
@@ -87,7 +86,7 @@ namespace Dorvorio.Core.Filters
         protected FilterModel(TOptionsModel options, TValue defaultValue, IFilterBase filter, CloudFilterHandler<TValue> cloudFilterHandler, DataTypeContent content)
             : this(options, defaultValue, defaultValue, filter, cloudFilterHandler, content) { }
         
-        protected FilterModel(TOptionsModel options, TValue defaultValue, TValue initialValue, IFilterBase filter, CloudFilterHandler<TValue> filterHandler, DataTypeContent content)
+        protected FilterModel(TOptionsModel optionRange, TValue defaultValue, TValue initial, IFilterBase filter, CloudFilterHandler<TValue> filterHandler, DataTypeContent content)
         {
             _filter = filter;
             _content = content;
@@ -96,9 +95,9 @@ namespace Dorvorio.Core.Filters
             PermissionLoader = new PermissionLoader(filter.ContentId, filter.Name);
             PermissionLoader.Refresh();
             
-            _currentValue = initialValue;
+            _currentValue = initial;
             CurrentAppliedValue = CurrentValue;
-            OptionRange = options;
+            OptionRange = optionRange;
             DefaultValue = defaultValue;
             RefreshIsDefault();
             
@@ -162,6 +161,34 @@ namespace Dorvorio.Core.Filters
         
         public void SetValue(TValue value) => SetValue(value, IsActive);
         public void SetValue(FilterSetting<TValue> setting) => SetValue(setting.Value, setting.IsActive);
+        /// <summary>
+        /// Sets the value, restricted to the options, and whether the filter is switched on by
+        /// itself. The value is set first, so a filter being switched on queries only the new value.
+        /// </summary>
+        public void SetValue(TValue value, bool isActive)
+        {
+            CurrentValue = RestrictedValue(value);
+            IsActiveSelf = isActive;
+            RefreshActive();
+        }
+
+        /// <summary>
+        /// Takes options that arrived after construction. The subclass checks them against the old
+        /// options first; a value it changes while doing so starts no query. The value is then
+        /// restricted to the new options and the active state refreshed, so a filter that becomes
+        /// valid queries its (saved) non-default value.
+        /// </summary>
+        protected void UpdateOptionsRange(TOptionsModel options)
+        {
+            OnChanged -= HandleValueChange;
+            IsValid = ValidateAndUpdateNewOptions(options);
+            OptionRange = options;
+            CurrentValue = RestrictedValue(CurrentValue);
+            OnChanged += HandleValueChange;
+            RefreshIsDefault();
+            OnOptionsChanged?.Invoke();
+            RefreshActive();
+        }
         /// <summary>
         /// Compares IsActiveSelf rather than IsActive, so a setting can match while the collection
         /// is switched off.

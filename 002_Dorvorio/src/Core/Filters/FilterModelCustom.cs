@@ -1,8 +1,6 @@
 using System;
-using Dorvorio.Core.Managers.InputManagement;
 using Dorvorio.Core.Watchables;
 using Dorvorio.Pres.Content;
-using Dorvorio.Pres.MonoBehaviours.Filters;
 using Dorvorio.Pres.Utils;
 using Sirenix.OdinInspector;
 using UnityEngine;

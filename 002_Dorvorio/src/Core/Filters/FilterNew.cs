@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dorvorio.Core.EventsHandling.Data.Models;
 using Dorvorio.Core.PermissionHandling;
 using Dorvorio.Pres.MonoBehaviours.Map.MapLayers;
 using Dorvorio.Shared.Models.API.Content;
@@ -12,6 +11,8 @@ using UnityEngine.Events;
 
 namespace Dorvorio.Core.Filters
 {
+    using AuditInfo = Dorvorio.Shared.Models.Generic.AuditInfo.AuditInfo;
+
     /// <summary>
     /// Filter defined by a list of query rows. Identity and hash use ContentId alone.
     /// </summary>

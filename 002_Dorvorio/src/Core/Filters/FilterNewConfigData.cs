@@ -1,9 +1,7 @@
-using Dorvorio.Core.Testing.Debug;
 using Dorvorio.Pres.Content;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using UnityEngine;
-using Dorvorio.Pres.MonoBehaviours.Filters;
 using Dorvorio.Pres.MonoBehaviours.Map.MapLayers;
 using Dorvorio.Pres.Utils.Collections;
 using Dorvorio.Shared.Models.API.Content;

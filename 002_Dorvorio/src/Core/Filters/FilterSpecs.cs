@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dorvorio.Models.API.Filter;
-using Dorvorio.Pres.Datatype;
 using Dorvorio.Shared.Models.API.Content;
 using Dorvorio.Shared.Models.Internal;
 using Dorvorio.Shared.Models.Internal.DataManagement;

@@ -4,7 +4,6 @@ using System.Linq;
 using BestHTTP;
 using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Pres.Content;
-using Dorvorio.Pres.Range;
 using Dorvorio.Shared.Models.API.Content;
 using Dorvorio.Models.API.Filter;
 using Newtonsoft.Json;

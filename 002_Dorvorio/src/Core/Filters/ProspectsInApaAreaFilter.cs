@@ -4,7 +4,6 @@ using System.Linq;
 using BestHTTP;
 using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Core.Managers.ContentManagers;
-using Dorvorio.Core.Managers.DataManagement;
 using Dorvorio.IO.utils;
 using Dorvorio.Models.API.Filter;
 using Dorvorio.Pres.Content;

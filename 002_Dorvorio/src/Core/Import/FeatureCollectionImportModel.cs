@@ -5,7 +5,6 @@ using Dorvorio.Core.Managers;
 using Dorvorio.Pres.MonoBehaviours.Map.MapLayers;
 using Dorvorio.Pres.Utils.Collections;
 using Dorvorio.Shared.Models.GeoJson;
-using Dorvorio.Shared.Models.HelperObjects;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using Dorvorio.Shared.Models.NPD.Prospect;
 using Dorvorio.Shared.Models.Surfaces;
@@ -76,7 +75,7 @@ namespace Dorvorio.Core.Import
             }
         }
 
-        public void SetDataType(DataType dataType, bool resetNames)
+        public void SetDataType(DataType dataType, bool resetNames = true)
         {
             DataType = dataType;
             DataTypeKeys = Array.Empty<string>();
@@ -422,8 +421,8 @@ namespace Dorvorio.Core.Import
                     return new Feature(npdProspect.GetPolygon(), npdProspect);
 
                 case DataType.NPD_applications:
-                    IO.NPD.Applications.IApplicationAreaIo vic2 = new IO.NPD.Applications.ApplicationAreaIoJsonNet();
-                    var dataObject2 = new Models.NPD.Applications.ApplicationArea(dataName, Guid.NewGuid());
+                    Shared.Models.NPD.Applications.IApplicationAreaIo vic2 = new Shared.Models.NPD.Applications.ApplicationAreaIoJsonNet();
+                    var dataObject2 = new Shared.Models.NPD.Applications.ApplicationArea(dataName, Guid.NewGuid());
                     var poly2 = geo.ToMultiPolygon();
                     var applicationArea = vic2.LoadFromText(GetJson(poly2, dataObject2));
                     return new Feature(applicationArea.GetMultiPolygon(), applicationArea);

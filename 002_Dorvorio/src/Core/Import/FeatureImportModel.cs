@@ -4,6 +4,7 @@ using Dorvorio.Core.Watchables;
 using Dorvorio.Pres.MonoBehaviours.UI.Modals.Import.ShapeImport;
 using Dorvorio.Pres.Utils;
 using Dorvorio.Shared.Models.GeoJson.Utils;
+using Dorvorio.Pres.MonoBehaviours.UI.Modals;
 
 namespace Dorvorio.Core.Import
 {
@@ -20,7 +21,7 @@ namespace Dorvorio.Core.Import
         public Feature Feature { get; private set; }
         public Guid Id => Feature.GetContentId();
         public readonly StringWatchable Name = new StringWatchable();
-        public readonly SWatchable<PreviewState> PreviewState = new SWatchable<PreviewState>(Import.PreviewState.None);
+        public readonly SWatchable<PreviewState> PreviewState = new SWatchable<PreviewState>(Pres.MonoBehaviours.UI.Modals.PreviewState.None);
 
         public readonly BoolWatchable Include = new BoolWatchable(true);
         public readonly StringWatchable Error = new StringWatchable();

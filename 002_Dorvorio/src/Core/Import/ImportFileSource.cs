@@ -4,21 +4,17 @@ using System.IO;
 using System.Linq;
 using Dorvorio.Core.Util;
 using Dorvorio.IO.utils;
-using Dorvorio.Models.API.AreaSubdivisions;
 using Dorvorio.Pres.Utils;
 using Dorvorio.Shared.Models.API.Content;
 using Dorvorio.Shared.Models.Internal;
 using Dorvorio.Shared.Models.ProductionProfiles;
-using Dorvorio.Shared.Models.Surfaces.TopSurface;
 using Dorvorio.Shared.Models.Surfaces;
 using GeoJSON.Net.Feature;
 using Dorvorio.Shared.Models;
 using UnityEngine;
-using Dorvorio.Shared.Models.Client.Content;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using Sentry;
 using Sirenix.Utilities;
-using Colors = Dorvorio.Shared.Models.Colors;
 
 namespace Dorvorio.Core.Import
 {

@@ -18,6 +18,7 @@ namespace Dorvorio.Core.Managers
         private static IWellsManager _wellsManager;
         private static IWellLogManager _wellLogManager;
         private static IWelltopsManager _welltopsManager;
+        private static IWellpathManager _wellpathManager;
         private static IFieldManager _fieldManager;
 
         public static IPortfolioManager GetPortfolioManager() => _portfolioManager ??= new PortfolioManager();
@@ -29,6 +30,7 @@ namespace Dorvorio.Core.Managers
         public static IWellsManager GetWellsManager() => _wellsManager ??= new WellManager();
         public static IWellLogManager GetWellLogManager() => _wellLogManager ??= new WellLogManager();
         public static IWelltopsManager GetWelltopsManager() => _welltopsManager ??= new WelltopsManager();
+        public static IWellpathManager GetWellpathManager() => _wellpathManager ??= new WellpathManager();
 
         /// <summary>
         /// No field manager is part of this program, so this is null (its only callers are unused).

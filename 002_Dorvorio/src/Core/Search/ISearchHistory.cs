@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using GeoJSON.Net.Feature;
 using Dorvorio.Pres.MapObjects;
 using UnityEngine.Serialization;
-using Logger = Dorvorio.Pres.MonoBehaviours.Logging.UILogger;
 using Newtonsoft.Json;
 using UnityEngine; 
  

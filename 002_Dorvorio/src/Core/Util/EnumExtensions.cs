@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.Serialization;
-using Dorvorio.Core.Units;
 using Sirenix.Utilities;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.CompilerServices;
-using Dorvorio.Pres.MapObjects.Drawables.SlotLayout;
 using UnityEngine;
 
 namespace Dorvorio.Core.Util

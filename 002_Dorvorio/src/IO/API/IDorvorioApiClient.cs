@@ -4,7 +4,7 @@ using BestHTTP;
 using Dorvorio.Models.API.Auth;
 using Dorvorio.Models.API.Content;
 using Dorvorio.Models.API.Filter;
-using Dorvorio.Models.NPD.Applications;
+using Dorvorio.Shared.Models.NPD.Applications;
 using Dorvorio.Shared.Models.API.Content;
 using Dorvorio.Shared.Models.Generic.Countries;
 using Dorvorio.Shared.Models.NPD.Prospect;

@@ -1,8 +1,11 @@
 using System;
 using System.Linq;
 using Dorvorio.IO.ValueStorage;
+using Dorvorio.Models.ApplicationSettings.Tools;
 using Dorvorio.Models.Tags;
 using Dorvorio.Pres.MapObjects.Tags;
+using GeoJSON.Net.Feature;
+using Newtonsoft.Json;
 
 namespace Dorvorio.IO.ApplicationSettings
 {
@@ -13,6 +16,9 @@ namespace Dorvorio.IO.ApplicationSettings
     public class DataSettings : IDataSettings
     {
         private const string MapObjectTagsKey = "MapObjectTags";
+        private const string RadiusRulersKey = "RadiusRulers";
+        private const string LinearRulersKey = "LinearRulers";
+        private const string CustomPolygonsKey = "CustomPolygons";
 
         /// <summary>
         /// Fires each time the settings file has arrived (or turned out to be missing).
@@ -36,6 +42,30 @@ namespace Dorvorio.IO.ApplicationSettings
         {
             get => _values.GetJsonEnumerable<MapObjectTag, MapObjectTagJson>(MapObjectTagsKey).ToArray();
             set => _values.SetJsonEnumerable(MapObjectTagsKey, value, tag => new MapObjectTagJson(tag));
+        }
+
+        /// <summary>
+        /// The radius rulers drawn on the map; empty when none are stored.
+        /// </summary>
+        public RadiusRulerData[] RadiusRulers
+        {
+            get => _values.GetJsonEnumerable<RadiusRulerData, RadiusRulerDataDto>(RadiusRulersKey).ToArray();
+            set => _values.SetJsonEnumerable(RadiusRulersKey, value, ruler => new RadiusRulerDataDto(ruler));
+        }
+
+        public LinearRulerData[] LinearRulers
+        {
+            get => _values.GetJsonEnumerable<LinearRulerData, LinearRulerDataDto>(LinearRulersKey).ToArray();
+            set => _values.SetJsonEnumerable(LinearRulersKey, value, ruler => new LinearRulerDataDto(ruler));
+        }
+
+        /// <summary>
+        /// The polygons drawn by the user, as GeoJSON features.
+        /// </summary>
+        public Feature[] CustomPolygons
+        {
+            get => JsonConvert.DeserializeObject<Feature[]>(_values.GetString(CustomPolygonsKey, "[]"));
+            set => _values.SetString(CustomPolygonsKey, JsonConvert.SerializeObject(value));
         }
     }
 }

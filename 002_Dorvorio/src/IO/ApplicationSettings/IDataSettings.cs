@@ -1,4 +1,6 @@
+using Dorvorio.Models.ApplicationSettings.Tools;
 using Dorvorio.Pres.MapObjects.Tags;
+using GeoJSON.Net.Feature;
 
 namespace Dorvorio.IO.ApplicationSettings
 {
@@ -8,5 +10,8 @@ namespace Dorvorio.IO.ApplicationSettings
     public interface IDataSettings
     {
         MapObjectTag[] MapObjectTags { get; set; }
+        RadiusRulerData[] RadiusRulers { get; set; }
+        LinearRulerData[] LinearRulers { get; set; }
+        Feature[] CustomPolygons { get; set; }
     }
 }

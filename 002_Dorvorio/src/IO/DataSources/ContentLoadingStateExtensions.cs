@@ -19,5 +19,22 @@ namespace Dorvorio.IO.DataSources
                     return DataSources.LoadingState.NotInitialized;
             }
         }
+
+        /// <summary>
+        /// The content view of a sub-layer state: a layer that is not (or no longer) loaded is
+        /// Unloaded.
+        /// </summary>
+        public static ContentLoadingState GetContentLoadingState(this LoadingState state)
+        {
+            switch (state)
+            {
+                case DataSources.LoadingState.Loading:
+                    return ContentLoadingState.Loading;
+                case DataSources.LoadingState.Loaded:
+                    return ContentLoadingState.Loaded;
+                default:
+                    return ContentLoadingState.Unloaded;
+            }
+        }
     }
 }

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using UnityEngine.Networking;
 
 using Dorvorio.Models.WellLogs;
-using Dorvorio.IO.ZipFileSystem;
 
 namespace Dorvorio.IO.LAS
 {

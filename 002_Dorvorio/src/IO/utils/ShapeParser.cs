@@ -11,6 +11,7 @@ using Dorvorio.Core.Util.GeographicConversions;
 using ProjNet.CoordinateSystems;
 using UnityEngine;
 using System.IO;
+using Point = GeoJSON.Net.Geometry.Point;
 
 #endregion
 

@@ -7,6 +7,8 @@ using Newtonsoft.Json;
 
 namespace Dorvorio.Models.Comments
 {
+    using AuditInfo = Dorvorio.Shared.Models.Generic.AuditInfo.AuditInfo;
+
     /// <summary>
     /// Serialized form of a comment on a map object. ContentType is always "Comment".
     /// </summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Dorvorio.Core.DataLayer;
-using Dorvorio.Core.FunctionalTypes;
 using Dorvorio.Pres.MonoBehaviours.Map.Content;
 using Dorvorio.Pres.MonoBehaviours.Map.MapLayers;
 using Dorvorio.Shared.Models.Internal.DataManagement;

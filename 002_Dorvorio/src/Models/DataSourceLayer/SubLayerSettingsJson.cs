@@ -1,7 +1,6 @@
 using System;
 using Dorvorio.Core.Util;
 using Dorvorio.IO.Serialization;
-using Dorvorio.Models.WellView.LayerVisualization.ColoringStrategy;
 using Dorvorio.Pres.Layers;
 using Dorvorio.Pres.MonoBehaviours.Map.MapLayers;
 using Dorvorio.Pres.Utils;

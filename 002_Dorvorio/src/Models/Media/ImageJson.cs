@@ -12,6 +12,9 @@ namespace Dorvorio.Models.Media
     {
         public string Png;
 
+        [Newtonsoft.Json.JsonIgnore] public bool HasData => !string.IsNullOrEmpty(Png);
+        [Newtonsoft.Json.JsonIgnore] public byte[] ImageBytes => HasData ? Convert.FromBase64String(Png) : null;
+
         public ImageJson()
         {
         }

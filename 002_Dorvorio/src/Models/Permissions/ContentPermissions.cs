@@ -11,16 +11,16 @@ namespace Dorvorio.Models.Permissions
     /// </summary>
     public class ContentPermissions : IContentPermissions
     {
-        private readonly List<IPermission> _permissions;
+        private readonly List<Core.PermissionHandling.IPermission> _permissions;
 
-        public IEnumerable<IPermission> PermissionList => _permissions;
+        public IEnumerable<Core.PermissionHandling.IPermission> PermissionList => _permissions;
         public bool IsAdmin => _permissions.Any(p => p.IsAdmin);
         public bool CanWrite => IsAdmin || _permissions.Any(p => p.CanWrite);
         public ShareLevel ShareLevel => IsAdmin ? ShareLevel.Admin : CanWrite ? ShareLevel.Edit : ShareLevel.View;
 
         public ContentPermissions(IEnumerable<PermissionDto> permissions)
         {
-            _permissions = permissions.Select(p => (IPermission) new Permission(p)).ToList();
+            _permissions = permissions.Select(p => (Core.PermissionHandling.IPermission) new Permission(p)).ToList();
         }
     }
 }

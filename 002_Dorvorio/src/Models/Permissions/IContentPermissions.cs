@@ -8,7 +8,7 @@ namespace Dorvorio.Models.Permissions
     /// </summary>
     public interface IContentPermissions
     {
-        IEnumerable<IPermission> PermissionList { get; }
+        IEnumerable<Core.PermissionHandling.IPermission> PermissionList { get; }
         bool CanWrite { get; }
         bool IsAdmin { get; }
         ShareLevel ShareLevel { get; }

@@ -4,6 +4,7 @@ using Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.Plotting;
 using Dorvorio.Pres.Utils;
 using JetBrains.Annotations;
 using UnityEngine;
+using Dorvorio.Core.Util;
 
 namespace Dorvorio.Models.WellLogs
 {

@@ -23,6 +23,17 @@ namespace Dorvorio.Models.WellLogs
             var nullValues = logNulls.Union(new []{StandardNullValue}).Distinct();
             return nullValues.ToArray();
         }
+
+        /// <summary>
+        /// The depth curve of a log: the first of DEPT, DEPTH or MD (any case), else the first
+        /// curve, else "".
+        /// </summary>
+        public static string FindDepthKey(System.Collections.Generic.IDictionary<string, double[]> values)
+        {
+            var keys = values.Keys.ToArray();
+            return keys.FirstOrDefault(k => new[] { "DEPT", "DEPTH", "MD" }.Contains(k.Trim().ToUpperInvariant()))
+                ?? keys.FirstOrDefault() ?? string.Empty;
+        }
         
         
         /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dorvorio.Shared.Models.DevFiles;
 using JetBrains.Annotations;
 using UnityEngine;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dorvorio.Imp.MapControl;
-using Dorvorio.Imp.Serialization.Attributes;
 using Dorvorio.Pres.Attributes.Coloring;
 using Dorvorio.Pres.Factories;
 using Dorvorio.Pres.Layers;

@@ -5,7 +5,6 @@ using Dorvorio.Core.DataLayer;
 using Dorvorio.Pres.Factories;
 using Dorvorio.Pres.Layers;
 using Dorvorio.Pres.MapObjects;
-using Dorvorio.Core.Managers.MapManagers.Events;
 using Dorvorio.Pres.MonoBehaviours.Navigation;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using Dorvorio.IO.DataSources;

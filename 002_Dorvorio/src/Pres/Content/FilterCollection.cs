@@ -130,13 +130,13 @@ namespace Dorvorio.Pres.Content
                     var belnezaFilter = LegacyFilterFactory.WellboreBelnezaFilter();
                     AddBooleanFilter(belnezaFilter, (h, v) => CosmosFilterRunner(belnezaFilter, h, v));
 
-                    var wellHasDocsFilter = LegacyFilterFactory.HasDocumentsFilter(nameof(NpdWellbore), DataType.Wellbore);
+                    var wellHasDocsFilter = LegacyFilterFactory.HasDocumentsFilter(nameof(DataType.NpdWellbore), DataType.Wellbore);
                     AddBooleanFilter(wellHasDocsFilter, (h, v) => CosmosFilterRunner(wellHasDocsFilter, h, v));
 
                     break;
                 case DataType.Prospect:
                     var prospHasDocsFilter =
-                        LegacyFilterFactory.HasDocumentsFilter(nameof(Prospect),
+                        LegacyFilterFactory.HasDocumentsFilter(nameof(DataType.Prospect),
                             DataType.Prospect);
                     AddBooleanFilter(prospHasDocsFilter,
                         (h, v) => CosmosFilterRunner(prospHasDocsFilter, h, v));
@@ -145,7 +145,7 @@ namespace Dorvorio.Pres.Content
                 case DataType.Discovery:
                     var discHasProdProfileFilter =
                         LegacyFilterFactory.HasNodProductionProfilesFilter(
-                            nameof(NpdDiscovery), DataType.Discovery);
+                            nameof(DataType.NpdDiscovery), DataType.Discovery);
                     AddBooleanFilter(discHasProdProfileFilter,
                         (h, v) => CosmosFilterRunner(discHasProdProfileFilter, h, v));
 
@@ -154,14 +154,14 @@ namespace Dorvorio.Pres.Content
                         (h, v) => CosmosFilterRunner(discHasJallatorProdProfileData, h, v));
 
                     var discHasDocsFilter =
-                        LegacyFilterFactory.HasDocumentsFilter(nameof(NpdDiscovery), DataType.Discovery);
+                        LegacyFilterFactory.HasDocumentsFilter(nameof(DataType.NpdDiscovery), DataType.Discovery);
                     AddBooleanFilter(discHasDocsFilter,
                         (h, v) => CosmosFilterRunner(discHasDocsFilter, h, v));
 
                     break;
                 case DataType.Field:
                     var fieldHasProdProfilesFilter =
-                        LegacyFilterFactory.HasNodProductionProfilesFilter(nameof(NpdField),
+                        LegacyFilterFactory.HasNodProductionProfilesFilter(nameof(DataType.NpdField),
                             DataType.Field);
                     AddBooleanFilter(fieldHasProdProfilesFilter,
                         (h, v) => CosmosFilterRunner(fieldHasProdProfilesFilter, h, v));
@@ -171,7 +171,7 @@ namespace Dorvorio.Pres.Content
                         (h, v) => CosmosFilterRunner(fieldHasJallatorProdProfileData, h, v));
 
                     var fieldHasDocsFilter =
-                        LegacyFilterFactory.HasDocumentsFilter(nameof(NpdField), DataType.Field);
+                        LegacyFilterFactory.HasDocumentsFilter(nameof(DataType.NpdField), DataType.Field);
                     AddBooleanFilter(fieldHasDocsFilter,
                         (h, v) => CosmosFilterRunner(fieldHasDocsFilter, h, v));
 
@@ -186,7 +186,7 @@ namespace Dorvorio.Pres.Content
                         (h, v) => CosmosFilterRunner(hasJallatorBdBookData, h, v));
 
                     var licHasDocsFilter =
-                        LegacyFilterFactory.HasDocumentsFilter(nameof(NpdLicence), DataType.Licence);
+                        LegacyFilterFactory.HasDocumentsFilter(nameof(DataType.NpdLicence), DataType.Licence);
                     AddBooleanFilter(licHasDocsFilter,
                         (h, v) => CosmosFilterRunner(licHasDocsFilter, h, v));
 

@@ -12,6 +12,7 @@ using Dorvorio.Shared.Models;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using GeoJSON.Net.Feature;
 using UnityEngine;
+using SubLayer = Dorvorio.Pres.Layers.SubLayer;
 
 namespace Dorvorio.Pres.Content
 {

@@ -6,6 +6,7 @@ using Dorvorio.Pres.MapObjects.GeoJson.Visualizers;
 using Dorvorio.Pres.MonoBehaviours.Container;
 using Dorvorio.Pres.MonoBehaviours.Map.Content;
 using UnityEngine;
+using Dorvorio.Pres.Utils;
 
 namespace Dorvorio.Pres.Factories
 {

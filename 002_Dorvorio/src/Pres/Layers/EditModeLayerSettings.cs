@@ -67,7 +67,7 @@ namespace Dorvorio.Pres.Layers
         public EditableSubLayerSettings EnsureSubLayerSetting(Guid layerId, DataType dataType)
         {
             var existingState = WatchableSubLayers.FirstOrDefault(s => s.ContentId.Equals(layerId));
-            var sublayerSettings = existingState ??
+            var sublayerSettings = (ISubLayerSettings) existingState ??
                                    Singleton<LayerManager>.Instance.DefaultLayerSettings.GetSettings(dataType);
             var settings = sublayerSettings as EditableSubLayerSettings ?? new EditableSubLayerSettings(sublayerSettings.ContentId, sublayerSettings.DataType).ChangeTo(sublayerSettings);
             settings.ContentId = layerId;

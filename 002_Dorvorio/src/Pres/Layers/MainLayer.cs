@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Dorvorio.Core.DataLayer;
 using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Core.Watchables;
-using Dorvorio.MapEditor.Layers;
 using Dorvorio.Pres.Content;
 using Dorvorio.Pres.MapObjects;
 using Dorvorio.Pres.MonoBehaviours.Map.MapLayers;

@@ -119,7 +119,7 @@ namespace Dorvorio.Pres.Layers
             // its content has data or loading has started.
             bool GetIsActive() => IsPolygonLayer
                              ? HasDrawData
-                             : HasDrawData || state.HasContent || state.Loading.Value != LoadingState.Initial;
+                             : HasDrawData || state.HasContent || state.Loading.Value != ContentLoadingState.Initial;
             return !GetIsActive();
         }
     }

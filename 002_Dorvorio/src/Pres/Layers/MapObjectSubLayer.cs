@@ -10,7 +10,6 @@ using Dorvorio.Pres.Input;
 using Dorvorio.Pres.MapObjects;
 using Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor;
 using Dorvorio.Pres.Utils.Collections;
-using Dorvorio.Pres.Utils.Coroutines;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using UnityEngine;
 using DataSubLayer = Dorvorio.Core.DataLayer.SubLayer;
@@ -194,7 +193,7 @@ namespace Dorvorio.Pres.Layers
             // also active when the parent content has data or has started loading.
             bool GetIsActive() => parent != null && parent.IsPolygonLayer
                              ? HasDrawData
-                             : HasDrawData || state.HasContent || state.Loading.Value != LoadingState.Initial;
+                             : HasDrawData || state.HasContent || state.Loading.Value != ContentLoadingState.Initial;
             return !GetIsActive();
         }
 

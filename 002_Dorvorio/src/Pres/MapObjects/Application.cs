@@ -49,7 +49,7 @@ namespace Dorvorio.Pres.MapObjects
         {
             // A feature whose id differs from ContentId is rejected with an error, and all current
             // values are left unchanged.
-            string featureId = PropertyKeys.GetId(feature);
+            var featureId = PropertyKeys.GetId(feature);
             if (!featureId.Equals(ContentId))
             {
                 Debug.LogError("You're trying to update an Application Areas' properties, but the id doesn't match");

@@ -1,11 +1,8 @@
 using System;
 using GeoJSON.Net.Feature;
 using Dorvorio.Pres.Layers;
-using Dorvorio.Pres.Localization;
 using Dorvorio.Pres.MapObjects.GeoJson.Models;
-using Dorvorio.Pres.MapObjects.Interfaces;
 using Dorvorio.Pres.MapObjects.Utils;
-using Dorvorio.Pres.MonoBehaviours.Consumption;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 
 namespace Dorvorio.Pres.MapObjects

@@ -1,6 +1,5 @@
 using System;
 
-using Dorvorio.Core.Helper;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 
 using GeoJSON.Net.Feature;

@@ -3,7 +3,6 @@ using GeoJSON.Net.Feature;
 using Dorvorio.Pres.Layers;
 using Dorvorio.Pres.MapObjects.GeoJson.Models;
 using Dorvorio.Pres.Input;
-using Dorvorio.Pres.Localization;
 using Dorvorio.Pres.MonoBehaviours.Map.MapLayers;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using UnityEngine;

@@ -1,12 +1,8 @@
 using System;
 using GeoJSON.Net.Feature;
 using Dorvorio.Pres.Layers;
-using Dorvorio.Pres.Localization;
 using Dorvorio.Pres.MonoBehaviours;
-using Dorvorio.Pres.MonoBehaviours.Info;
 using Dorvorio.Pres.MonoBehaviours.UI;
-using Dorvorio.Pres.MonoBehaviours.UI.PopUps.Nametags;
-using Dorvorio.Pres.MonoBehaviours.UI.Views.MapObjectPopUps;
 using Dorvorio.Pres.Utils;
 using Dorvorio.Startup;
 using UnityEngine;

@@ -3,14 +3,12 @@ using GeoJSON.Net.Feature;
 using Dorvorio.Core.Managers;
 using Dorvorio.Pres.Layers;
 using Dorvorio.Pres.Factories;
-using Dorvorio.Pres.MapObjects.Util;
 using Dorvorio.Pres.MapObjects.GeoJson.Models;
 using Dorvorio.Shared.Models.NPD.Facilities;
 using Dorvorio.IO.utils;
 using Dorvorio.Pres.Input;
 
 using UnityEngine;
-using Dorvorio.Pres.Localization;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 
 namespace Dorvorio.Pres.MapObjects

@@ -11,6 +11,7 @@ using Dorvorio.Shared.Models.Internal.Utils;
 using Dorvorio.Pres.MapObjects.GeoJson.Models;
 using Dorvorio.Pres.MapObjects.Utils;
 using Newtonsoft.Json;
+using ILicenced = Dorvorio.Pres.MapObjects.Utils.ILicenced;
 
 namespace Dorvorio.Pres.MapObjects
 {

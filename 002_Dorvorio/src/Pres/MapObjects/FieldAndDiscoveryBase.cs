@@ -2,7 +2,6 @@ using GeoJSON.Net.Feature;
 using Dorvorio.Pres.Layers;
 using Dorvorio.Pres.MapObjects.GeoJson.Models;
 using Dorvorio.Pres.MapObjects.Utils;
-using Dorvorio.Pres.MonoBehaviours.NavBar;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using UnityEngine;
 

@@ -48,7 +48,7 @@ namespace Dorvorio.Pres.MapObjects
             // the tools are marked for saving, and only then is it disposed.
             UiManager.Instance.Canvases.MainCanvas.DeleteWarning.SetWarning(null, ()=>
             {
-                tools.PolygonsLayer.RemoveAndDeleteMapObjects(this);
+                tools.PolygonsLayer.RemoveAndDeleteMapObjects(new[] { this });
                 tools.DirtySaveAllTools();
                 Dispose();
             }, "Delete", "");

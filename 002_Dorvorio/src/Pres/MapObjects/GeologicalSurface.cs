@@ -6,13 +6,10 @@ using Dorvorio.Core.Managers;
 using Dorvorio.Pres.Layers;
 using Dorvorio.Pres.MapObjects.GeoJson.Models;
 using Dorvorio.Pres.Utils;
-using Dorvorio.Shared.Enums;
 using Dorvorio.Shared.Models.Generic;
 using Dorvorio.Shared.Models.GeoJson;
-using Dorvorio.Shared.Models.Identification;
 using Dorvorio.Shared.Models.Surfaces;
 using Dorvorio.Surfaces;
-using Dorvorio.Surfaces.Utils;
 using Newtonsoft.Json;
 namespace Dorvorio.Pres.MapObjects
 {

@@ -9,7 +9,6 @@ using Dorvorio.Pres.Layers;
 using Dorvorio.Pres.Utils;
 using Dorvorio.Shared.Models.Generic;
 using Dorvorio.Shared.Models.Generic.LicensedAssets;
-using Dorvorio.Shared.Models.Identification;
 using Dorvorio.Shared.Models.GeoJson.Utils;
 using Newtonsoft.Json;
 using UnityEngine;

@@ -8,7 +8,7 @@ using Dorvorio.Pres.MapObjects.GeoJson.Models;
 using Dorvorio.Pres.MapObjects.Utils;
 using Dorvorio.Shared.Models.Generic;
 using Dorvorio.Shared.Models.Generic.LicensedAssets;
-using Dorvorio.Shared.Models.Identification;
+using ILicenced = Dorvorio.Pres.MapObjects.Utils.ILicenced;
 
 namespace Dorvorio.Pres.MapObjects
 {

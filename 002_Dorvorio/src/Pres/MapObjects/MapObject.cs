@@ -88,7 +88,8 @@ namespace Dorvorio.Pres.MapObjects
         {
             None,
             Custom,
-            Secondary
+            Secondary,
+            Hidden
         }
 
         public enum AttributeTableState
@@ -166,7 +167,7 @@ namespace Dorvorio.Pres.MapObjects
         public readonly BoolWatchable IsRemoved = new BoolWatchable();
         public readonly BoolWatchable IsFaded = new BoolWatchable();
         public readonly BoolWatchable IsHighlighted = new BoolWatchable();
-        [NonSerialized] public readonly Watchable<stratigraphyWellbore> showStratigraphy = new Watchable<stratigraphyWellbore>();
+        [NonSerialized] public readonly Watchable<BelnezaPanel.stratigraphyWellbore> showStratigraphy = new Watchable<BelnezaPanel.stratigraphyWellbore>();
         public readonly BoolWatchable IsLoadingAttachments = new BoolWatchable();
         public readonly BoolWatchable IsUploadingDocument = new BoolWatchable();
         public readonly BoolWatchable IsUploadingData = new BoolWatchable();
@@ -800,6 +801,8 @@ namespace Dorvorio.Pres.MapObjects
         {
             _isActiveByTags.Value = active;
         }
+
+        public void SetActiveByTags(Func<bool> isActive) => SetActiveByTags(isActive());
         #endregion
 
         #region MenuOptions

@@ -57,7 +57,7 @@ namespace Dorvorio.Pres.MapObjects
 			var mapObjArr = layer.MapObjects.ToArray();
 			
 			// The tree starts with the bounds of the initial objects; later additions extend it.
-			_quadTree = new QuadTree<MapObject>(GetBounds(mapObjArr), MaxSubdivisionCount);
+			_quadTree = new QuadTree<MapObject>(GetBounds(mapObjArr), MaxSubdivisionCount, MaxSubdivisionCount);
 			
 			foreach (var m in mapObjArr)
 			{

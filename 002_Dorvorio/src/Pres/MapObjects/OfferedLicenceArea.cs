@@ -5,6 +5,7 @@ using Dorvorio.Shared.Models.Internal.DataManagement;
 using Dorvorio.Shared.Models.Internal.Utils;
 using GeoJSON.Net.Feature;
 using Newtonsoft.Json;
+using Dorvorio.Shared.Models.NOD.Prospect;
 
 namespace Dorvorio.Pres.MapObjects
 {

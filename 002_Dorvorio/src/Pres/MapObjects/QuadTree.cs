@@ -226,7 +226,7 @@ namespace Dorvorio.Pres.MapObjects
                 }
             }
 
-            public IEnumerable<(T, Rect)> GetItemSources()
+            public IEnumerable<(T item, Rect boundingBox)> GetItemSources()
             {
                 var allItems = _items.Select(i => (i.Item, i.BoundingBox)).ToList();
 

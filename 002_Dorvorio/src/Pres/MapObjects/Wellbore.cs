@@ -6,7 +6,6 @@ using Dorvorio.Pres.Layers;
 using Dorvorio.Models.NPD.Wells;
 using Dorvorio.Pres.MapObjects.GeoJson.Models;
 using Dorvorio.Pres.MapObjects.WellboreData;
-using Dorvorio.Serialization.Models.NPD.Wells;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using Dorvorio.Shared.Models.Internal.Utils;
 using Dorvorio.Pres.MonoBehaviours.Navigation;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Dorvorio.Core.Filters;
-using Dorvorio.Models.AuditInfo;
+using Dorvorio.Shared.Models.Generic.AuditInfo;
 using Dorvorio.Pres.MonoBehaviours.UI.Dockables;
 using Dorvorio.Pres.MonoBehaviours.Navigation;
 using UnityEngine;

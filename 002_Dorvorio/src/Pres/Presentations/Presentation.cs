@@ -2,19 +2,13 @@ using System;
 using System.Collections.Generic;
 using Dorvorio.Core.Managers;
 using Dorvorio.Core.Managers.ContentManagers;
-using Dorvorio.Core.Managers.ContentManagers.NodeManagement;
-using Dorvorio.Core.Managers.UtilityManagers;
-using Dorvorio.Core.AppContext;
 using Dorvorio.Core.AuditInfo;
 using Dorvorio.Core.PermissionHandling;
-using Dorvorio.Core.Utility;
-using Dorvorio.Core.Utility.Collections.List;
 using Dorvorio.Core.Watchables;
 using Dorvorio.Pres.Utils.Collections;
 using Dorvorio.Shared.Models.Generic.AuditInfo;
 using Dorvorio.Shared.Models.Internal;
 using Dorvorio.Shared.Models.Internal.DataManagement;
-using Dorvorio.Shared.Models.Presentations;
 using UnityEngine;
 
 namespace Dorvorio.Pres.Presentations

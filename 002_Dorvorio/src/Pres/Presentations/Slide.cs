@@ -2,17 +2,13 @@ using System;
 using Dorvorio.Core.Managers;
 using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Core.Managers.ContentManagers;
-using Dorvorio.Core.Simulators.Cameras.Navigations;
-using Dorvorio.Core.Utility;
-using Dorvorio.Core.AppContext;
 using Dorvorio.Core.Filters;
 using Dorvorio.Core.Watchables;
 using Dorvorio.Models.ApplicationSettings.Layout;
 using Dorvorio.Pres.Layers;
 using Dorvorio.Pres.MonoBehaviours.Navigation;
 using Dorvorio.Pres.MonoBehaviours.UI.Dockables;
-using Dorvorio.Pres.Surfaces.SurfaceManager;
-using Dorvorio.Pres.Toolbars;
+using Dorvorio.Pres.Surfaces;
 using Dorvorio.Shared.Models.Generic.AuditInfo;
 using UnityEngine;
 

@@ -5,6 +5,7 @@ using Dorvorio.Pres.MonoBehaviours.UI.Popups;
 using Dorvorio.Pres.Utils;
 using UnityEngine;
 using UnityEngine.UI;
+using Resolution = Dorvorio.Pres.MonoBehaviours.UI.Popups.Resolution;
 
 namespace Dorvorio.Pres.Presentations
 {
@@ -107,16 +108,16 @@ namespace Dorvorio.Pres.Presentations
              Guid contentId = Guid.NewGuid();
              
              Core.Managers.AppManagers.DataManager.Instance.UploadDocumentAndCreateImageMapping(
-                contentId: contentId,
-                objId: presentationId,
-                contentType: Shared.Models.Internal.ContentTypeConstants.Presentation,
-                layerName: string.Empty,
-                featureId: string.Empty,
-                file: imageData,
-                fileName: fileName,
-                description: string.Empty,
-                modifiedUser: Core.Managers.AppManagers.SessionManager.Instance.CurrentUserInfo.EmailAddress,
-                onDone: (bool success) =>
+                contentId,
+                presentationId,
+                Shared.Models.Internal.ContentTypeConstants.Presentation,
+                string.Empty,
+                string.Empty,
+                imageData,
+                fileName,
+                string.Empty,
+                Core.Managers.AppManagers.SessionManager.Instance.CurrentUserInfo.EmailAddress,
+                (bool success) =>
                 {
                     // On failure the id is left unchanged, so the previous image stays in place.
                     if(!success)

@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Dorvorio.Core.AppContext;
-using Dorvorio.Core.Utility;
-using Dorvorio.Core.Utility.Collections.List;
 using Dorvorio.Pres.Presentations;
 using Dorvorio.Shared.Models.Generic.AuditInfo;
 

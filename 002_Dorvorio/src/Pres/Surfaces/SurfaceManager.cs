@@ -11,10 +11,8 @@ using GeoJSON.Net.Feature;
 using GeoJSON.Net.Geometry;
 using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Core.Search;
-using Dorvorio.IO.Surfaces;
 using Dorvorio.IO.utils;
 using Dorvorio.Models.API.Content;
-using Dorvorio.Models.API.Surfaces;
 using Dorvorio.Pres.Layers;
 using Dorvorio.Pres.MapObjects;
 using Dorvorio.Pres.MapObjects.Geometry;
@@ -30,6 +28,7 @@ using Dorvorio.Surfaces;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using Application = UnityEngine.Application;
 
 namespace Dorvorio.Pres.Surfaces
 {

@@ -1,9 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using Dorvorio.Core.AppContext;
-using Dorvorio.Core.Settings;
-using Dorvorio.Core.Utility;
 using Dorvorio.Shared.Models.Surfaces;
 using Unity.Collections.LowLevel.Unsafe;
 using UnityEngine;

@@ -5,7 +5,6 @@ using System.IO;
 
 using Debug = UnityEngine.Debug;
 using System.Linq;
-using Dorvorio.Shared.Models.Utility;
 using System.Threading;
 using Object = UnityEngine.Object;
 using Thread = System.Threading.Thread;

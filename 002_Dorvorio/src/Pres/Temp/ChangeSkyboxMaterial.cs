@@ -18,7 +18,7 @@ namespace Dorvorio.Pres.Temp
 		[UsedImplicitly]
 		void Update()
 		{
-			if (Input.GetKey(KeyCode.LeftShift) && Input.GetKeyDown(KeyCode.M))
+			if (UnityEngine.Input.GetKey(KeyCode.LeftShift) && UnityEngine.Input.GetKeyDown(KeyCode.M))
 			{
 				LoopSkyboxes();
 			}

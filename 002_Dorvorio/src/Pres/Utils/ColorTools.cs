@@ -40,6 +40,11 @@ namespace Dorvorio.Pres.Utils
         }
 
         /// <summary>
+        /// The colour of 0-255 channel values, opaque.
+        /// </summary>
+        public static Color ToUnityColor(int r, int g, int b) => new Color(r / 255f, g / 255f, b / 255f);
+
+        /// <summary>
         /// A readable text colour on the given background: a dark or light tint of the same hue,
         /// chosen by the background's perceived brightness.
         /// </summary>

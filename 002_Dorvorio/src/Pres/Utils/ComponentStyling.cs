@@ -549,6 +549,18 @@ namespace Dorvorio.Pres.Utils
             arrow.RotateArrowIcon(open, tween: tween);
         }
 
+        /// <summary>
+        /// A short bounce when a toggle-like item turns on: it grows by a tenth and back. Turning
+        /// off eases it back to its normal size.
+        /// </summary>
+        public static void TweenTogglePop(this RectTransform rect, bool on)
+        {
+            if (on)
+                rect.DOScale(1.1f, 0.08f).OnComplete(() => rect.DOScale(1f, 0.08f));
+            else
+                rect.DOScale(1f, 0.08f);
+        }
+
         #endregion
     }
 }

@@ -20,6 +20,18 @@ namespace Dorvorio.Pres.Utils
             return component != null ? component : gameObject.AddComponent<T>();
         }
 
+        /// <summary>
+        /// A texture of its own holding just the sprite's part of its sprite sheet.
+        /// </summary>
+        public static Texture2D GenerateSubTextureFromSpriteSheet(Sprite sprite)
+        {
+            var rect = sprite.rect;
+            var texture = new Texture2D((int)rect.width, (int)rect.height);
+            texture.SetPixels(sprite.texture.GetPixels((int)rect.x, (int)rect.y, (int)rect.width, (int)rect.height));
+            texture.Apply();
+            return texture;
+        }
+
         public static T EnsureComponent<T>(this Component component) where T : Component
         {
             return component.gameObject.EnsureComponent<T>();

@@ -144,6 +144,13 @@ namespace Dorvorio.Pres.Utils
             return new LineString(DouglasPeuckerReduction(originalLines.Coordinates.ToList(), tolerance));
         }
 
+        /// <summary>
+        /// The same reduction for map points, x read as latitude and y as longitude.
+        /// </summary>
+        public static Vector2[] DouglasPeuckerReduction(this Vector2[] points, double tolerance) =>
+            DouglasPeuckerReduction(points.Select(p => (IPosition) new Position(p.x, p.y)).ToList(), tolerance)
+                .Select(p => new Vector2((float) p.Latitude, (float) p.Longitude)).ToArray();
+
         public static List<IPosition> DouglasPeuckerReduction(List<IPosition> points, double tolerance)
         {
             // Lines under 35 points come back as the same list, not a copy; null comes back as

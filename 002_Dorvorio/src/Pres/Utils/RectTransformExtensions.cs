@@ -148,7 +148,7 @@ namespace Dorvorio.Pres.Utils
         /// </summary>
         public static bool IsInPointerHoverStack(this GameObject go)
         {
-            var cursorCoords = new PointerEventData(EventSystem.current) { position = Input.mousePosition };
+            var cursorCoords = new PointerEventData(EventSystem.current) { position = UnityEngine.Input.mousePosition };
             
             // The static list is shared between calls to avoid an allocation on each call. This is
             // only valid while calls stay on the main thread and never overlap.
@@ -158,7 +158,7 @@ namespace Dorvorio.Pres.Utils
             return _raycastResultsCache.Select(r => r.gameObject).Contains(go);
         }
 
-        public static bool IntersectsPointer(this RectTransform rectTr) => rectTr.Intersects(Input.mousePosition);
+        public static bool IntersectsPointer(this RectTransform rectTr) => rectTr.Intersects(UnityEngine.Input.mousePosition);
 
         /// <summary>
         /// The edges are inclusive. The bounds are world corners, which match screen pixels only on
@@ -541,7 +541,7 @@ namespace Dorvorio.Pres.Utils
             }
         }
         
-        public static float CalculateLayoutHeight(this VerticalLayoutGroup layout, int itemCount, float itemSize)
+        public static float CalculateLayoutHeight(this VerticalLayoutGroup layout, int itemCount, float itemSize = 16f)
         {
             return CalculateLayoutSize(layout.GetPadding(AlignmentAxis.Vertical), layout.spacing, itemCount, itemSize);
         }

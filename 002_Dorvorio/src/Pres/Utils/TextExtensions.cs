@@ -8,6 +8,11 @@ namespace Dorvorio.Pres.Utils
     public static class TextExtensions
     {
         /// <summary>
+        /// True for null or empty text; white space counts as text.
+        /// </summary>
+        public static bool IsNullOrEmpty(this string text) => string.IsNullOrEmpty(text);
+
+        /// <summary>
         /// The text with its first letter in upper case.
         /// </summary>
         public static string Capitalize(this string text)

@@ -26,6 +26,14 @@ namespace Dorvorio.Pres.Utils
         }
 
         /// <summary>
+        /// A screen or canvas point as a Vector3 on the z = 0 plane.
+        /// </summary>
+        public static Vector3 ToVector3xy0(this Vector2 vector)
+        {
+            return new Vector3(vector.x, vector.y, 0f);
+        }
+
+        /// <summary>
         /// The vector with y and z swapped.
         /// </summary>
         public static Vector3 ToVector3xzy(this Vector3 vector)

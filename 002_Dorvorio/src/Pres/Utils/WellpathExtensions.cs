@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Dorvorio.Core.Managers.App;
 using Dorvorio.Models.NPD.Welltops;
 using Dorvorio.Pres.MapObjects.WellboreData;
 using Dorvorio.Pres.MonoBehaviours.Navigation;

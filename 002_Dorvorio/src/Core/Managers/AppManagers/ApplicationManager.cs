@@ -3,20 +3,16 @@ using System.Collections.Generic;
 using System.Linq;
 using BestHTTP;
 using Dorvorio.Core.Managers.ContentManagers;
-using Dorvorio.IO.NPD.Applications;
 using Dorvorio.IO.utils;
 using Dorvorio.Models.API.Content;
-using Dorvorio.Models.NPD.Applications;
-using Dorvorio.Models.NPD.General.Feature;
+using Dorvorio.Shared.Models.NPD.Applications;
 using Dorvorio.Pres.Utils;
-using Dorvorio.Pres.Utils.GeoJson;
-using Dorvorio.Shared.Models.API.Files;
 using Dorvorio.Shared.Models.GeoJson.Models;
 using GeoJSON.Net.Feature;
 using GeoJSON.Net.Geometry;
 using Newtonsoft.Json;
 using Feature = GeoJSON.Net.Feature.Feature;
-using TimeType = Dorvorio.Models.NPD.General.Feature.TimeType;
+using Dorvorio.Shared.Models.GeoJson.Utils;
 
 namespace Dorvorio.Core.Managers.AppManagers
 {

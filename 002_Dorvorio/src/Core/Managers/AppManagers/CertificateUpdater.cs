@@ -24,7 +24,7 @@ namespace Dorvorio.Core.Managers.AppManagers
                 // The PEM file may hold many certificates; all are imported and used as extra
                 // trust anchors below.
                 X509Certificate2Collection certificates = new X509Certificate2Collection();
-                certificates.Import(memStream.ToArray());
+                certificates.ImportFromPem(System.Text.Encoding.ASCII.GetString(memStream.ToArray()));
 
                 // Set up the server certificate validation callback
                 ServicePointManager.ServerCertificateValidationCallback =

@@ -1,6 +1,6 @@
 using System;
 using Dorvorio.Core.Managers.ContentManagers;
-using Dorvorio.Shared.Models.NOD.Applications;
+using Dorvorio.Shared.Models.NPD.Applications;
 using GeoJSON.Net.Feature;
 
 namespace Dorvorio.Core.Managers.AppManagers

@@ -2,11 +2,11 @@ using System;
 using System.Linq;
 using Dorvorio.IO.API;
 using Dorvorio.Models.API.Permissions;
-using Dorvorio.Models.Entities;
 using Permission = Dorvorio.Core.PermissionHandling.IPermission; 
 using BestHTTP;
 using Dorvorio.Models.Permissions;
 using Dorvorio.Shared.Models.API.ContentPermissions;
+using Sirenix.Utilities;
 
 namespace Dorvorio.Core.Managers.AppManagers
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DataHandling;
 using Dorvorio.Pres.Input;
 using Dorvorio.Undoables;
 

@@ -32,25 +32,23 @@ namespace Dorvorio.Core.Managers.ContentManagers
         public readonly List<ColorMapping> EditMapSectionMapping = new List<ColorMapping>();
 
         /// <summary>
-        /// Startup loads in a fixed order: mappings first, then RGB presets, and the presets only
-        /// when the mapping load succeeded. An empty mapping result counts as failure, so the
-        /// presets are then never fetched here.
+        /// Startup loads in a fixed order: mappings first, then RGB presets. The presets are
+        /// fetched also when no mapping came back (a tenant without custom mappings), since their
+        /// arrival is what lets startup continue.
         /// </summary>
         public ColorDataModalServices()
         {
             CustomColorMappings = new List<ColorMapping>();
             GotMappedColorFromCloud(onSuccess =>
             {
-                if (onSuccess)
-                {
-                    GetCosmosColorData(onComplete =>
-                    {
-                        if (!onComplete)
-                            Debug.LogError("Failed to get Color Data from Cosmos");
-                    });
-                }
-                else
+                if (!onSuccess)
                     Debug.LogError("Failed to get Mapped Color from Cosmos");
+
+                GetCosmosColorData(onComplete =>
+                {
+                    if (!onComplete)
+                        Debug.LogError("Failed to get Color Data from Cosmos");
+                });
             });
         }
 

@@ -5,7 +5,6 @@ using System.Text;
 using BestHTTP;
 using Dorvorio.Core.AuditInfo;
 using Dorvorio.Core.Comments;
-using Dorvorio.Core.Features;
 using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Models.API.Content;
 using Dorvorio.Models.Comments;

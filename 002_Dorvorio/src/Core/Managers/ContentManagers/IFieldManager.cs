@@ -3,22 +3,14 @@ using System.Collections.Generic;
 using Dorvorio.Models.NPD.Fields;
 using Dorvorio.Core.Common;
 using GeoJSON.Net.Feature;
-using Dorvorio.Models.NPD.Wells;
 using Dorvorio.Pres.MapObjects;
-using Dorvorio.Pres.MapObjects.Drawables.Curves.CartesianProjection;
-using Dorvorio.Pres.MonoBehaviours.UI.Panels.ProductionProfilesTab.Business;
-using Dorvorio.Pres.MonoBehaviours.UI.WellInfo.Business;
-using Dorvorio.Pres.MonoBehaviours.UI.WellInfo.Models;
-using Dorvorio.Shared.Models.Generic.Profile;
 using Dorvorio.Models.WellLogs;
 using Dorvorio.Pres.MapObjects.WellboreData;
-using Dorvorio.Pres.MonoBehaviours.UI.Panels.PanelElements;
-using Dorvorio.Pres.MonoBehaviours.UI.Panels.Portfolio.Settings;
-using Dorvorio.Pres.MonoBehaviours.UI.Panels.Portfolio.Settings.PortfolioViewAssetInputFields;
 using Dorvorio.Shared.Models.Generic.LicensedAssets;
 using Dorvorio.Shared.Models.NPD.Prospect;
 using Dorvorio.Shared.Models.ProductionProfiles;
 using DataType = Dorvorio.Shared.Models.Internal.DataManagement.DataType;
+using Dorvorio.Shared.Models.Generic.Assets;
 
 /*
 Interface for managing the fields of the North Sea.

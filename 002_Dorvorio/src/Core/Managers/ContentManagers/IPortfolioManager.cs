@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using Dorvorio.Core.ExceptionHandling;
 using Dorvorio.Core.Portfolio;
 using Dorvorio.Core.Watchables;
-using Dorvorio.Shared.Models.Generic.Profile;
 using System.IO;
 using Dorvorio.Pres.MonoBehaviours.UI.Panels.Portfolio.Settings;
 
@@ -39,8 +38,7 @@ namespace Dorvorio.Core.Managers.ContentManagers
         /// File import returns the parsed profiles together with the import errors found, so a bad
         /// row does not discard the good ones.
         /// </summary>
-        Task<(List<IProductionProfile>, List<ImportError>)> LoadProductionProfileFromPath(string filePath);
-        List<IProductionProfile> LoadProductionProfileFromStream(StreamReader reader);
+        Task<(List<IProductionProfile> Profiles, List<ImportError> errors)> LoadProductionProfileFromPath(string filePath);
         void GetProductionProfilesData();
 
         void GetAvailableProfileSets(Action<ProfileSet[], bool> onFinished);

@@ -5,7 +5,6 @@ using UnityEngine;
 using DataType = Dorvorio.Shared.Models.Internal.DataManagement.DataType;
 using GeoJSON.Net.Feature;
 using Dorvorio.Core.Common;
-using Dorvorio.Pres.MapObjects.Drawables.T4RegionsTab;
 using Dorvorio.Shared.Models.NPD.Prospect;
 
 /*

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using Dorvorio.Core.Watchables;
 using Dorvorio.Models.WellLogs;
 using Dorvorio.Pres.MapObjects.WellboreData;
-using Dorvorio.Pres.MonoBehaviours.Table.Business;
-using Dorvorio.Pres.MonoBehaviours.UI.Panels.PanelElements;
 using Newtonsoft.Json; 
 using UnityEngine;
 using DataType = Dorvorio.Shared.Models.Internal.DataManagement.DataType;

@@ -1,15 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Dorvorio.Models.NPD.Wells;
-using Dorvorio.Pres.MapObjects.Drawables.Wells;
 using GeoJSON.Net.Feature;
 using Dorvorio.Core.Common;
-using Dorvorio.Models.Enums;
-using Dorvorio.Pres.MonoBehaviours.UI.BasicInfoModals.Wellbore.Business;
-using Dorvorio.Pres.MonoBehaviours.UI.WellInfo.Business;
-using Dorvorio.Pres.MonoBehaviours.UI.WellInfo.Models;
-using Dorvorio.Pres.MonoBehaviours.UI.WellInfo.Panels;
-using Dorvorio.Shared.Models.Wells;
 using UnityEngine;
 
 /*

@@ -6,11 +6,6 @@ using Dorvorio.Core.Common;
 using GeoJSON.Net.Feature;
 using Dorvorio.Models.NPD.Wells;
 using Dorvorio.Pres.MapObjects;
-using Dorvorio.Pres.MapObjects.Drawables.Wells;
-using Dorvorio.Pres.MonoBehaviours.UI.WellInfo.Business;
-using Dorvorio.Pres.MonoBehaviours.UI.WellInfo.Models;
-using Dorvorio.Pres.MonoBehaviours.UI.WellInfo.Panels;
-using Dorvorio.Pres.MonoBehaviours.WaypointSystem.BusinessLogic;
 
 /*
 Interface for managing welltops (data relating to geologic structure).

@@ -5,14 +5,12 @@ using Dorvorio.Models.API.Content;
 using Dorvorio.Models.API.Filter;
 using Dorvorio.Pres.MapObjects;
 using Dorvorio.Shared.Models.API.Content;
-using Dorvorio.Shared.Models.API.Exploration;
-using Dorvorio.Shared.Models.API.Geometry;
-using Dorvorio.Shared.Models.API.Production;
 using Dorvorio.Shared.Models.Generic.LicensedAssets;
 using Dorvorio.Shared.Models.Internal;
-using Dorvorio.Shared.Models.Internal.FilterParams;
 using Newtonsoft.Json;
 using UnityEngine;
+using Dorvorio.Shared.Models.Generic.Assets;
+using AssetLicensees = Dorvorio.Shared.Models.Generic.Assets.AssetLicensees;
 
 namespace Dorvorio.Core.Managers.ContentManagers
 {

@@ -16,17 +16,13 @@ using Dorvorio.IO.ProductionProfiles;
 using Dorvorio.Models.API;
 using Dorvorio.Models.API.Content;
 using Dorvorio.Models.API.Filter;
-using Dorvorio.Models.Manager;
 using Dorvorio.Pres.MapObjects;
 using Dorvorio.Shared.Models.API.Content;
-using Dorvorio.Shared.Models.API.Content.Asset;
-using Dorvorio.Shared.Models.API.Content.Production;
 using Dorvorio.Shared.Models.Generic.AuditInfo;
 using Dorvorio.Shared.Models.Internal;
 using Dorvorio.Shared.Models.ProductionProfiles;
 using Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView;
 using Dorvorio.Shared.Models;
-using Dorvorio.Shared.Models.Info;
 using Dorvorio.Pres.Utils;
 using Newtonsoft.Json;
 using NPOI.HSSF.UserModel;
@@ -35,6 +31,7 @@ using NPOI.SS.Util;
 using NPOI.XSSF.UserModel;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
+using Dorvorio.Pres.MonoBehaviours.UI.Panels.Portfolio.Settings;
 
 namespace Dorvorio.Core.Managers.ContentManagers
 {

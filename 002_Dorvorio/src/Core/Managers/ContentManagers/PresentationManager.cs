@@ -17,7 +17,6 @@ using Dorvorio.Pres.MonoBehaviours.UI.Popups;
 using Dorvorio.Pres.Presentations;
 using Dorvorio.Pres.Utils;
 using Dorvorio.Pres.Utils.Collections;
-using Dorvorio.Shared.Models.Enums;
 using Dorvorio.Shared.Models.Generic.AuditInfo;
 using Dorvorio.Shared.Models.Internal;
 using Dorvorio.Startup;

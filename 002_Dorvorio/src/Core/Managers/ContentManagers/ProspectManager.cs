@@ -4,29 +4,23 @@ using System.Linq;
 using BestHTTP;
 using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.IO.utils;
-using Dorvorio.Models.API.Blob;
 using Dorvorio.Models.API.Content;
 using Dorvorio.Models.API.Filter;
 using Dorvorio.Pres.Utils;
 using Dorvorio.Shared.Models.API.Content;
-using Dorvorio.Shared.Models.API.Files;
 using Dorvorio.Shared.Models.Generic.Countries;
-using Dorvorio.Shared.Models.Generic.GeoPosition;
 using Dorvorio.Shared.Models.Internal;
 using Dorvorio.Shared.Models.Internal.DataManagement;
-using Dorvorio.Shared.Models.NMD;
-using Dorvorio.Shared.Models.NMD.Quadrilateral;
 using Dorvorio.Shared.Models.NPD.Prospect;
-using Dorvorio.Shared.Models.NSD;
 using GeoJSON.Net.Feature;
 using GeoJSON.Net.Geometry;
 using Dorvorio.Shared.Models.GeoJson;
 using Dorvorio.Shared.Models.GeoJson.Models;
-using Dorvorio.Shared.Models.NMD.Quadrilateral.Drawing;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Random = System.Random;
+using Dorvorio.Shared.Models.GeoJson.Utils;
 
 namespace Dorvorio.Core.Managers.ContentManagers
 {

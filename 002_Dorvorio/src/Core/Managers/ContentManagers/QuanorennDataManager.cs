@@ -187,7 +187,7 @@ namespace Dorvorio.Core.Managers.ContentManagers
             // callback.
             if (fieldOrDisc.DataType != DataType.Field && fieldOrDisc.DataType != DataType.Discovery)
             {
-                throw new NotSupportedException($"{nameof(QuanorenFieldDataModal)} only supports fields and discoveries. Entered '{fieldOrDisc.DataType.Name()}'");
+                throw new NotSupportedException($"QuanorenFieldDataModal only supports fields and discoveries. Entered '{fieldOrDisc.DataType.Name()}'");
             }
 
             var filter = new SearchFilterDto(new[]

@@ -1,11 +1,8 @@
 using BestHTTP;
 using Dorvorio.Core.Managers.AppManagers;
-using Dorvorio.IO.Container;
-using Dorvorio.IO.NPD.FactDocument;
 using Dorvorio.IO.NPD.Wells;
 using Dorvorio.Models.API.Content;
 using Dorvorio.Models.API.Filter;
-using Dorvorio.Models.NPD.Common;
 using Dorvorio.Models.NPD.Wells;
 using Dorvorio.Pres.MapObjects.WellboreData;
 using Dorvorio.Pres.MonoBehaviours.Container;
@@ -20,11 +17,8 @@ using System.Net.Http;
 using System.Text;
 using UnityEngine;
 using Newtonsoft.Json.Linq;
-using Dorvorio.IO.DataFrame;
-using Dorvorio.Models.DataFrame;
 using Dorvorio.Shared.Models;
 using Dorvorio.Shared.Models.API.Content;
-using Dorvorio.Models.API.Content.Csv;
 using Newtonsoft.Json.Converters;
 using UnityEngine.SceneManagement;
 

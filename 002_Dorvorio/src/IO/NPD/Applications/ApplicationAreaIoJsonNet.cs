@@ -1,4 +1,4 @@
-using Dorvorio.Models.NPD.Applications;
+using Dorvorio.Shared.Models.NPD.Applications;
 using System.Collections.Generic;
 using GeoJSON.Net.Feature;
 using System;

@@ -7,7 +7,6 @@ using System.IO;
 
 using CsvHelper;
 using CsvHelper.Configuration;
-using Dorvorio.IO.Config;
 
 namespace Dorvorio.IO.NPD.Companies
 {

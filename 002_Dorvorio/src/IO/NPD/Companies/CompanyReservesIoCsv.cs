@@ -7,7 +7,6 @@ using System.Text;
 using CsvHelper;
 using CsvHelper.Configuration;
 using UnityEngine;
-using Dorvorio.IO.Config;
 
 namespace Dorvorio.IO.NPD.Companies
 {

@@ -86,7 +86,7 @@ namespace Dorvorio.IO.NPD.Prospects
                 // Case sheet
                 SetCaseSheet(caseSheet, prospectCase);
 
-                excelFile.SaveAs(outputPath + "/discovery_and_prospect_data_" + CleanedName(prospectCase.Name) +
+                excelFile.Clone(outputPath + "/discovery_and_prospect_data_" + CleanedName(prospectCase.Name) +
                                  ".xlsx");
             }
         }

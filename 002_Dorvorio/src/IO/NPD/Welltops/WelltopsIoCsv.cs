@@ -85,5 +85,32 @@ namespace Dorvorio.IO.NPD.Welltops
 
             return topList;
         }
+
+        /// <summary>
+        /// Writes a header row and one row per welltop in the column order LoadWelltops reads,
+        /// with invariant-culture numbers, so the file loads back to the same welltops.
+        /// </summary>
+        public void SaveWelltops(string destination, IList<IWelltop> welltops)
+        {
+            using (var writer = new StreamWriter(destination, false, System.Text.Encoding.UTF8))
+            using (var csv = new CsvWriter(writer))
+            {
+                foreach (var column in Enum.GetNames(typeof(WelltopsCsvIndex)))
+                {
+                    csv.WriteField(column);
+                }
+                csv.NextRecord();
+
+                foreach (var welltop in welltops)
+                {
+                    csv.WriteField(welltop.Well);
+                    csv.WriteField(welltop.NpdId);
+                    csv.WriteField(welltop.Name);
+                    csv.WriteField(welltop.Top.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                    csv.WriteField(welltop.TvdTop.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                    csv.NextRecord();
+                }
+            }
+        }
     }
 }

@@ -1,10 +1,7 @@
-using Dorvorio.Core.DataLayer.Models;
-using Dorvorio.IO.Models;
 using Dorvorio.IO.Serialization;
 using Dorvorio.IO.utils;
 using Dorvorio.IO.ValueStorage;
 using Dorvorio.Pres.MonoBehaviours.Map.MapTools;
-using Dorvorio.Pres.MonoBehaviours.Map.MapTools.Common;
 using Dorvorio.Pres.Utils.Collections;
 using UnityEngine;
 

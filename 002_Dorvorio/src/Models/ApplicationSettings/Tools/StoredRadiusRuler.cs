@@ -1,15 +1,10 @@
 using GeoJSON.Net;
 using GeoJSON.Net.Feature;
 using GeoJSON.Net.Geometry;
-using Dorvorio.Core.DataLayer.Models;
-using Dorvorio.IO.Models;
 using Dorvorio.IO.Serialization;
 using Dorvorio.IO.utils;
 using Dorvorio.IO.ValueStorage;
-using Dorvorio.Pres.Events;
-using Dorvorio.Pres.MonoBehaviours.Map.MapTools.Events;
 using Dorvorio.Pres.Utils.Collections;
-using TorsaVik.Events;
 using Mapbox.Unity.Utilities;
 using Mapbox.Utils;
 using Newtonsoft.Json;

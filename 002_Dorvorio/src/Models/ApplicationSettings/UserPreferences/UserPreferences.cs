@@ -12,18 +12,13 @@ using Dorvorio.Models.DataSourceLayer;
 using Dorvorio.Pres.Content;
 using Dorvorio.Pres.Input;
 using Dorvorio.Pres.Layers;
-using Dorvorio.Pres.MonoBehaviours.Map.MapTools.Common;
 using Dorvorio.Pres.MonoBehaviours.Navigation;
-using Dorvorio.Pres.MonoBehaviours.Navigation.Player;
-using Dorvorio.Pres.MonoBehaviours.Search.Actions;
 using Dorvorio.Pres.MonoBehaviours.UI.Dockables;
 using Dorvorio.Pres.Utils;
 using Dorvorio.Pres.Utils.Collections;
-using Dorvorio.Pres.Utils.Extensions;
 using Dorvorio.Startup;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Utils.Conditions;
 using Object = UnityEngine.Object;
 using AppManagers = Dorvorio.Core.Managers.AppManagers;
 

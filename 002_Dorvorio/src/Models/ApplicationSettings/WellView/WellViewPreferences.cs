@@ -3,18 +3,15 @@ using System.Collections.Generic;
 using Dorvorio.Core.Util;
 using Dorvorio.Models.ApplicationSettings.Layout;
 using Dorvorio.Models.WellLogs;
-using Dorvorio.Models.WellView.ApplicationSettings.WellPlot;
 using Dorvorio.Pres.MapObjects;
 using Dorvorio.Pres.MapObjects.Tags;
-using Dorvorio.Pres.MonoBehaviours.Map.Elements.Wells;
-using Dorvorio.Pres.MonoBehaviours.Map.MapLayers.Layers;
-using Dorvorio.Pres.MonoBehaviours.UI.Panels.Taskbars.MapObjectTaskbar.Wellpath;
 using Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView;
 using Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.Graphs;
-using Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.LogSelection;
 using Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.Widgets;
 using Dorvorio.Pres.Utils;
 using UnityEngine;
+using Dorvorio.Pres.MonoBehaviours.UI.Panels.Taskbars.MapObjectTaskbar.Wellpath;
+using ColoringType = Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.Widgets.ColoringType;
 
 namespace Dorvorio.Models.ApplicationSettings.WellView
 {

@@ -10,7 +10,8 @@ namespace Dorvorio.Pres.MapObjects.Tags
     {
         None,
         ExclusivelyVisible,
-        Hidden
+        Hidden,
+        ActiveTags
     }
 
     /// <summary>

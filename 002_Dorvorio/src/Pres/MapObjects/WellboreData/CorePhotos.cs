@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dorvorio.Core.Models;
-using Dorvorio.Core.Services;
 using Dorvorio.Core.Util;
 using Dorvorio.Models.NPD.Wells;
 using Dorvorio.Models.WellLogs;

@@ -2,6 +2,8 @@ using Dorvorio.Pres.MonoBehaviours.UI.Panels.CustomFilterPanel;
 using Dorvorio.Pres.MonoBehaviours.UI.Panels.DataTablePanel;
 using Dorvorio.Pres.MonoBehaviours.UI.Panels.FiltersPanel;
 using Dorvorio.Pres.MonoBehaviours.UI.Panels.FiltersPanel.FilterControllers;
+using Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel;
+using Dorvorio.Pres.MonoBehaviours.UI.Panels.TagsPanel;
 using UnityEngine;
 
 namespace Dorvorio.Pres.MonoBehaviours.Container
@@ -16,6 +18,8 @@ namespace Dorvorio.Pres.MonoBehaviours.Container
         public FilterPanelContent FilterPanelContentPrefab;
         public CustomFilterPanelContent CustomFilterPanelContentPrefab;
         public DataTablePanelContent DataTablePanelContentPrefab;
+        public InfoPanelContent InfoPanelContentPrefab;
+        public TagsPanelContent TagsPanelContentPrefab;
 
         [Header("Filter controllers")]
         public BooleanFilterController BooleanFilterControllerPrefab;
@@ -24,5 +28,6 @@ namespace Dorvorio.Pres.MonoBehaviours.Container
         public CuttingsFilterController CuttingsFilterControllerPrefab;
         public SpatialFilterController SpatialFilterControllerPrefab;
         public CustomFilterPrefab CustomFilterPrefab;
+        public AdvancedFilterController AdvancedFilterController;
     }
 }

@@ -35,5 +35,6 @@ namespace Dorvorio.Pres.MonoBehaviours.Container
         public TMP_InputField InputFieldTmp;
         public TableView TableViewPrefab;
         public SearchableDropdownItem SearchableDropdownItemPrefab;
+        public DeleteElement DeleteInputField;
     }
 }

@@ -32,6 +32,9 @@ namespace Dorvorio.Pres.MonoBehaviours.Container
         public HistorySliderWidget HistorySliderWidgetPrefab;
         public LogoWidget LogoWidgetPrefab;
         public DebugWidget DebugWidgetPrefab;
+        public NorthArrowWidget NorthArrowWidgetPrefab;
+        public MapRulerWidget MapRulerWidgetPrefab;
+        public MapboxAttributionsWidget MapboxAttributionsWidgetPrefab;
 
         private readonly List<UiWidget> _widgets = new List<UiWidget>();
 
@@ -41,7 +44,8 @@ namespace Dorvorio.Pres.MonoBehaviours.Container
         {
             ToolsWidgetPrefab, ToggleViewWidgetPrefab, PresentationPlayerWidgetPrefab, HoverInfoWidgetPrefab,
             FilterInfoWidgetPrefab, SurfaceLegendWidgetPrefab, MinimapWidgetPrefab, ColorLegendWidgetPrefab,
-            HistorySliderWidgetPrefab, LogoWidgetPrefab, DebugWidgetPrefab
+            HistorySliderWidgetPrefab, LogoWidgetPrefab, DebugWidgetPrefab, NorthArrowWidgetPrefab,
+            MapRulerWidgetPrefab, MapboxAttributionsWidgetPrefab
         };
 
         /// <summary>

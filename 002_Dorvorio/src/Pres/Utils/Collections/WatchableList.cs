@@ -89,16 +89,17 @@ namespace Dorvorio.Pres.Utils.Collections
         }
 
         /// <summary>
-        /// Replaces the whole content. With notify false no handler runs.
+        /// Replaces the whole content; with sortList the new items are put in their default order
+        /// first.
         /// </summary>
-        public void ReplaceAllWith(IEnumerable<T> items, bool notify = true)
+        public void ReplaceAllWith(IEnumerable<T> items, bool sortList = false)
         {
             var newItems = items.ToArray();
+            if (sortList)
+                Array.Sort(newItems);
             var removed = ToArray();
             base.Clear();
             base.AddRange(newItems);
-            if (!notify)
-                return;
 
             foreach (var item in removed)
                 OnRemoved?.Invoke(item);

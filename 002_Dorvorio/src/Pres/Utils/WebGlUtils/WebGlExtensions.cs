@@ -1,4 +1,4 @@
-using Dorvorio.Core.Managers.App;
+using Dorvorio.Core.Managers.AppManagers;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

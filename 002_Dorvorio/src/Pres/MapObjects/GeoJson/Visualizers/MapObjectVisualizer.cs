@@ -8,7 +8,6 @@ using Dorvorio.Models.DataSourceLayer;
 using Dorvorio.Pres.Attributes;
 using Dorvorio.Pres.Factories;
 using Dorvorio.Pres.Layers;
-using Dorvorio.Pres.MapObjects.Results;
 using Dorvorio.Pres.MonoBehaviours.Map.Content;
 using Dorvorio.Pres.MonoBehaviours.Map.Content.Modifiers;
 using Dorvorio.Pres.MonoBehaviours.Map.MapLayers;

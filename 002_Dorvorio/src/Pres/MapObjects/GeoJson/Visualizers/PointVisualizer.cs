@@ -87,7 +87,7 @@ namespace Dorvorio.Pres.MapObjects.GeoJson.Visualizers
             
             var m = new MaterialPropertyBlock();
             m.SetFloat("_Thickness", lerpedWidth);
-            m.SetFloat("_UseThickness", _renderType == PolygonRenderType.Solid ? 0 : 1);
+            m.SetFloat("_UseThickness", _renderType == PolygonRenderType.Fill ? 0 : 1);
             // The outline is white in outline mode and takes the contrast colour in the other
             // modes, the same as the icon.
             m.SetColor("_Color", _renderType == PolygonRenderType.Outline ? Color.white : _contrastColor);
@@ -118,7 +118,7 @@ namespace Dorvorio.Pres.MapObjects.GeoJson.Visualizers
         private void SetVisualizerType(PolygonRenderType type)
         {
             _renderType = type;
-            _outlineRenderer.enabled= _renderType != PolygonRenderType.Solid;
+            _outlineRenderer.enabled= _renderType != PolygonRenderType.Fill;
             
             SetLineThickness(Layer.Settings.LineThickness);
 

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Apis;
 using Dorvorio.Core.Managers;
 using Dorvorio.Pres.Factories;
 using Dorvorio.Pres.Layers;

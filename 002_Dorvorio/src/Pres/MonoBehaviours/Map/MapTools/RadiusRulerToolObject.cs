@@ -88,7 +88,7 @@ namespace Dorvorio.Pres.MonoBehaviours.Map.MapTools
             transform.ResetLocalPositionY();
 
             _editLinePool = new Pool<LineRenderer>(() => AppManagers.ToolsManager.InitLineRenderer(new GameObject("LineRenderer_edit").AddComponent<LineRenderer>(),
-                transform, AppManagers.LineRendererMaterialType.Dotted), i => i.gameObject.SetActive(true), i => i.gameObject.SetActive(false));
+                transform, Dorvorio.Pres.Managers.LineRendererMaterialType.Dotted), i => i.gameObject.SetActive(true), i => i.gameObject.SetActive(false));
 
             _label = AppManagers.ToolsManager.NewLabel(gameObject, Vector3.up * BaseScale, "Radius: 0km");
             _label.alignment = TextAlignmentOptions.Top;

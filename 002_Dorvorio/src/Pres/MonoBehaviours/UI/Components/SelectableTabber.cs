@@ -66,7 +66,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components
         /// Rebuilds the queue from scratch, so calling it again replaces rather than appends.
         /// Nested tabbers contribute their own entries in place, keeping visual order.
         /// </summary>
-        public void InitTabbing(UnityEngine.UI.Selectable[] queue)
+        public void InitTabbing(params UnityEngine.UI.Selectable[] queue)
         {
             _tabbingQueue.Clear();
             foreach (Selectable selectable in queue)

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Dorvorio.Pres.Utils;
 using TMPro;
 using UnityEngine;
 
@@ -18,6 +19,12 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components
 
         public static IEnumerable<float> MeasureWidths(TMP_Text textComponent, IEnumerable<string> texts) =>
             texts.Select(text => MeasureWidth(textComponent, text));
+
+        /// <summary>
+        /// The widest label of the rows in the reference text's font, plus room for a row icon.
+        /// </summary>
+        public static float GetMaxWidth(this IEnumerable<LabeledAction> rows, TMP_Text textComponent) =>
+            MeasureWidths(textComponent, rows.Select(row => row.Label)).DefaultIfEmpty(0f).Max() + OptionsLayout.OptionItem.IconSpace;
 
         /// <summary>
         /// The height of the text wrapped at the width: as many line heights as the one-line width

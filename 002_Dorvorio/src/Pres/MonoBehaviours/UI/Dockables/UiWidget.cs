@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DG.Tweening;
-using Dorvorio.Core.Extensions;
 using Dorvorio.Core.Managers;
 using Dorvorio.Core.Util;
 using Dorvorio.Core.Watchables;

@@ -7,6 +7,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals
     {
         Fit,
         Fill,
-        Padding
+        Padding,
+        Original
     }
 }

@@ -1,3 +1,5 @@
+using Dorvorio.Pres.MonoBehaviours.UI.Components.Layers;
+using Dorvorio.Pres.MonoBehaviours.UI.Components.ListSelectionInput;
 using Dorvorio.Pres.Theme;
 using Dorvorio.Pres.Utils;
 using Dorvorio.Startup;
@@ -8,11 +10,12 @@ using UnityEngine.UI;
 namespace Dorvorio.Pres.MonoBehaviours.UI.Modals
 {
     /// <summary>
-    /// "Load data": the data sources and layers to load. It opens at startup unless the user
-    /// ticked that it should not.
+    /// "Load data": the data sources and layers to load, create, share and delete. It opens at
+    /// startup unless the user ticked that it should not.
     /// </summary>
     public class LayersModal : ModalBase
     {
+        [SerializeField] private LayersLayout _layersLayout;
         [SerializeField] private Toggle _hideOnStartupToggle;
         [SerializeField] private TMP_Text _hideOnStartupLabel;
 
@@ -29,12 +32,15 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals
             {
                 if (ApplicationSettings.UserPreferences != null) ApplicationSettings.UserPreferences.HideDataSourcesOnStartup = hide;
             });
+            _layersLayout.SetSelectionType(SelectionType.None);
+            _layersLayout.Init(new LayersLayout.Settings { ShowCreateDrawers = true });
         }
 
         public override void SetTheme(IUiStyle style)
         {
             _hideOnStartupLabel.StyleText(TextType.SmallLabel);
             _hideOnStartupToggle.SetSelectableColors(SelectableStyle.Standard);
+            _layersLayout.SetTheme(style);
         }
     }
 }

@@ -67,7 +67,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals
     protected void Resize(Vector2 newSize, bool tween = true) => ModalsContainer.SetSize(newSize, tween);
     protected void SetHeader(string header) => ModalsContainer.SetHeader(header);
     protected bool TrySetHeader(string header) => ModalsContainer.TrySetHeader(header);
-    protected void SetDocumentationUrl(string url) => ModalsContainer.SetDocumentationUrl(url);
+    protected void SetDocumentationUrl(string url = null) => ModalsContainer.SetDocumentationUrl(url);
 
     /// <summary>
     /// Checked when the dimmed background is clicked; return false to keep the modal open until

@@ -5,6 +5,7 @@ using Dorvorio.Pres.MonoBehaviours.Map.Content.WellboreBar;
 using Dorvorio.Pres.Utils;
 using Dorvorio.Pres.MonoBehaviours.UI.Panels;
 using UnityEngine;
+using Dorvorio.Pres.MonoBehaviours.UI.Panels.BelnezaPanel;
 
 
 namespace Dorvorio.Pres.MonoBehaviours.Map.Content.WellboreBar

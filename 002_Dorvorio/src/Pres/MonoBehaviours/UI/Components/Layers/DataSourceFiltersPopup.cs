@@ -68,7 +68,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.Layers
                 .OrderBy(dt => dt.Name())
                 .ToArray();
             _dataTypeInput.SetLayout(dataTypes);
-            _dataTypeInput.SetSelected(appliedFilter.DataTypes, updateGui: false);
+            _dataTypeInput.SetSelected(appliedFilter.DataTypes, invokeChanged: false);
             // Hides a section that has no options.
             _dataTypeInput.gameObject.SetActive(dataTypes.Length > 0);
             
@@ -81,7 +81,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.Layers
             _sourcesInput.SetLayout(sources);
             // First throws when an applied source is not among the current sources, so the applied
             // filter has to be a subset of them.
-            _sourcesInput.SetSelected(appliedFilter.Sources.Select(s => _sourcesInput.LayoutItems.First(p => p.Label == s)), updateGui: false);
+            _sourcesInput.SetSelected(appliedFilter.Sources.Select(s => _sourcesInput.LayoutItems.First(p => p.Label == s)), invokeChanged: false);
             _sourcesInput.gameObject.SetActive(sources.Length > 0);
             
             // Order shown: Admin, Edit, View.
@@ -89,7 +89,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.Layers
             _permissionsInput.ClearSelection();
             _permissionsInput.SetLayout(permissions.Select(s => s.ToString()));
             // Permission labels are the enum names, which FilterChanged turns back into values.
-            _permissionsInput.SetSelected(appliedFilter.ShareLevels.Select(s => _permissionsInput.LayoutItems.First(p => p.Label == s.ToString())), updateGui: false);
+            _permissionsInput.SetSelected(appliedFilter.ShareLevels.Select(s => _permissionsInput.LayoutItems.First(p => p.Label == s.ToString())), invokeChanged: false);
             _pauseFilterChanged = false;
         }
 

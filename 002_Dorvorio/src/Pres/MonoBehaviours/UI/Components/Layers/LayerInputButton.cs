@@ -20,7 +20,6 @@ using Dorvorio.Pres.MonoBehaviours.UI.Utility.Tooltip;
 using Dorvorio.Pres.Theme;
 using Dorvorio.Pres.Utils;
 using Dorvorio.Pres.Utils.Collections;
-using Dorvorio.Pres.Utils.Geometry;
 using Dorvorio.Startup;
 using Sirenix.Utilities;
 using TMPro;
@@ -28,6 +27,8 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using AppManagers = Dorvorio.Core.Managers.AppManagers;
+using ShareLevel = Dorvorio.Core.PermissionHandling.ShareLevel;
+using ListSelectionInput = Dorvorio.Pres.MonoBehaviours.UI.Components.ListSelectionInput;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Components.Layers
 {
@@ -411,7 +412,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.Layers
                 }
                 else if (_type == Type.DataSource)
                 {
-                    if (sharePermissions >= ShareLevel.Write)
+                    if (sharePermissions >= ShareLevel.Edit)
                     {
                         _optionsCache.Add(new SubMenu("Rename", _renameSprite, _popups.GetPopup<RenameContentPopup>,
                             SetRenameDialog));
@@ -474,7 +475,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.Layers
                 }
                 else if (_type == Type.Layer)
                 {
-                    if (sharePermissions >= ShareLevel.Write)
+                    if (sharePermissions >= ShareLevel.Edit)
                     {
                         _optionsCache.Add(new SubMenu("Rename", _renameSprite, _popups.GetPopup<RenameContentPopup>,
                             SetRenameDialog));

@@ -1,6 +1,5 @@
 using System;
 using DG.Tweening;
-using Dorvorio.Macros;
 using Dorvorio.Pres.Theme;
 using Dorvorio.Pres.Utils;
 using Dorvorio.Startup;

@@ -43,7 +43,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.ListSelectionInput
             _layout.SetUseFitWidth(UseFitWidth, FitWidth);
         }
 
-        public void SetLayout(IEnumerable<string> labels) { SetLayout(labels.Select(l => new IconLabelPair(l)).ToArray()); }
+        public void SetLayout(IEnumerable<string> labels) { SetLayout(labels.Select(l => new IconLabelPair(l, null)).ToArray()); }
 
         public void SetLayout(IconLabelPair[] labels)
         {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Dorvorio.Core.DataLayer;
 using Dorvorio.Core.Watchables;
-using Dorvorio.Models.Data;
 using Dorvorio.Pres.Utils.Collections;
 namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataSources
 {

@@ -1,24 +1,17 @@
 using System;
 using DG.Tweening;
-using Dorvorio.Generated.FarmMapManager.Scripts.Pres.Icons;
 using Dorvorio.Pres;
-using Dorvorio.Pres.Icons;
 using Dorvorio.Pres.MonoBehaviours.UI.Components;
-using Dorvorio.Pres.MonoBehaviours.UI.Lib;
 using Dorvorio.Pres.Theme;
 using Dorvorio.Pres.Utils;
 using Dorvorio.Shared;
 using Dorvorio.Shared.Models;
-using Dorvorio.Shared.Models.Exceptions;
-using Dorvorio.Shared.Models.Filters;
 using Dorvorio.Shared.Models.Internal.Filters;
-using Dorvorio.Shared.Requests.Filters;
 using Dorvorio.Startup;
 using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Logger = Dorvorio.Core.Debug.Logger;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.FilterEditor
 {

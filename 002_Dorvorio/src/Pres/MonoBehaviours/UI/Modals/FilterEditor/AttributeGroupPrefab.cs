@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using Dorvorio.Core.Debug;
 using Dorvorio.Core.Watchables;
-using Dorvorio.Generated.FarmMapManager.Scripts.Pres.Icons;
 using Dorvorio.Pres;
-using Dorvorio.Pres.Icons;
 using Dorvorio.Pres.MonoBehaviours.UI.Components.Layouts;
 using Dorvorio.Pres.Theme;
 using Dorvorio.Pres.Utils;
@@ -13,7 +10,6 @@ using Dorvorio.Startup;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Logger = Dorvorio.Core.Debug.Logger;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.FilterEditor
 {

@@ -35,6 +35,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Self_Reference_Lib.Unity.RoundedUI;
+using ListSelectionInput = Dorvorio.Pres.MonoBehaviours.UI.Components.ListSelectionInput;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Import
 {
@@ -80,6 +81,10 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Import
             LayerValid,
             Uploading,
             UploadSuccessful,
+            None = Empty,
+            PreviewAvailable = ImportDataValid,
+            CheckUpload = Uploading,
+            ImportCompleted = UploadSuccessful
         }
 
         #region Variable Getter
@@ -1368,7 +1373,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Import
             AssetSelectedChanged(null);
         }
 
-        protected void SearchForAsset(string text, bool showLoadingBar,
+        protected void SearchForAsset(string text, bool showLoadingBar = true,
             Func<CosmosItem, bool> filter = null)
         {
             _importModalContent.ClearSearchButton.gameObject.SetActive(true);

@@ -169,21 +169,21 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Import
                     // last active.
                     _shapeImport.FixInvisibleTabButtons();
 
-                    if (_shapeImport.ImportState.Value >= ShapeImportUi.ImportState.ImportCompleted)
+                    if (_shapeImport.ImportState.Value >= ShapeImportUi.State.ImportCompleted)
                         SetMainPage();
 
                     break;
                 case ImportType.Surface:
                     _surfaceImport.FixInvisibleTabButtons();
 
-                    if (_surfaceImport.ImportState.Value >= SurfaceImportUi.ImportState.ImportCompleted)
+                    if (_surfaceImport.ImportState.Value >= SurfaceImportUi.State.ImportCompleted)
                         SetMainPage();
 
                     break;
                 case ImportType.Attachments:
                     _documentImport.FixInvisibleTabButtons();
 
-                    if (_documentImport.ImportState.Value >= DocumentImportUi.ImportState.ImportCompleted)
+                    if (_documentImport.ImportState.Value >= DocumentImportUi.State.ImportCompleted)
                         SetMainPage();
 
                     break;
@@ -191,7 +191,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Import
                     _productionProfileImport.FixInvisibleTabButtons();
 
                     if (_productionProfileImport.ImportState.Value >=
-                        ProductionProfileImportUi.ImportState.ImportCompleted)
+                        ProductionProfileImportUi.State.ImportCompleted)
                         SetMainPage();
 
                     break;

@@ -10,7 +10,6 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.CustomFilterPanel
     using MonoBehaviours.UI.Popups.Filters;
     using Pres.Content;
     using Pres.MonoBehaviours.UI.Popups;
-    using Pres.Util;
     using Shared.Models.Internal.DataManagement;
     using Startup;
     using UnityEngine;

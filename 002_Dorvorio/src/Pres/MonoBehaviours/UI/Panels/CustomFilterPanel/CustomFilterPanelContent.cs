@@ -2,8 +2,6 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.CustomFilterPanel
 {
     using Pres.MonoBehaviours.UI.Components;
     using Pres.MonoBehaviours.UI.Panels.FiltersPanel;
-    using Pres.MonoBehaviours.UI.Panels.LayerPanel;
-    using Pres.Util;
     using Theme;
     using UnityEngine;
     using UnityEngine.UI;

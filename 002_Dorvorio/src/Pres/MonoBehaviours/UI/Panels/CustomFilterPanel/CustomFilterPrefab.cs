@@ -14,8 +14,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.CustomFilterPanel
     using MonoBehaviours.UI.Panels.FiltersPanel.FilterControllers;
     using MonoBehaviours.UI.Popups;
     using MonoBehaviours.UI.Popups.Permissions;
+    using Pres.Content;
     using Pres.Theme;
-    using Pres.Util;
     using Sirenix.OdinInspector;
     using Startup;
     using TMPro;
@@ -124,7 +124,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.CustomFilterPanel
         void ViewFilter()
         {
             AdvancedFilterModal modal = GetAdvanceFilterModal();         
-            if (Filter != null) modal.OpenAndEditFilter(Filter, ReadOnly: true);
+            if (Filter != null) modal.OpenAndEditFilter(Filter, isViewOnly: true);
         }
 
         private void CheckPermission()

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using DG.Tweening;
 using Dorvorio.Core.Managers.AppManagers;
-using Dorvorio.Core.Podam;
 using Dorvorio.Core.Util;
 using Dorvorio.Core.Watchables;
 using Dorvorio.Models.Tags;

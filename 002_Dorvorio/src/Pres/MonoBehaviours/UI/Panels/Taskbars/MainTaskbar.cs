@@ -1,12 +1,10 @@
 using System;
 using System.Linq;
 using DG.Tweening;
-using Dorvorio.Core.Localization;
 using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Core.Managers.ContentManagers;
 using Dorvorio.Core.Watchables;
 using Dorvorio.Models.ApplicationSettings;
-using Dorvorio.Models.Enums;
 using Dorvorio.Pres.MonoBehaviours.UI.Components;
 using Dorvorio.Pres.MonoBehaviours.UI.Panels.Taskbars.Selection;
 using Dorvorio.Pres.MonoBehaviours.UI.Panels.UsersPanel;

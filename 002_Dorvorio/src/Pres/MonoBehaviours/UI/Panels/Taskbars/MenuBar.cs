@@ -197,7 +197,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.Taskbars
                     new Option(new MenuRowSpacing(MenuRowSpacingType.SeparatorLine)),
                     new Option(new LabeledToggleAction("Quick filters", MainPanels.SetOpen<FilterPanel>, MainPanels.IsOpen<FilterPanel>)),
                     new Option(new LabeledToggleAction("Advanced filters", MainPanels.SetOpen<CustomFilterPanel.CustomFilterPanel>, MainPanels.IsOpen<CustomFilterPanel.CustomFilterPanel>)),
-                    new Option(new LabeledToggleAction("Strat filter", MainPanels.SetOpen<BelnezaPanel>, MainPanels.IsOpen<BelnezaPanel>)),
+                    new Option(new LabeledToggleAction("Strat filter", MainPanels.SetOpen<BelnezaPanel.BelnezaPanel>, MainPanels.IsOpen<BelnezaPanel.BelnezaPanel>)),
                     new Option(new MenuRowSpacing(MenuRowSpacingType.SeparatorLine)),
                     new Option(new LabeledToggleAction("Tags (beta)", MainPanels.SetOpen<TagsPanel.TagsPanel>, MainPanels.IsOpen<TagsPanel.TagsPanel>)),
                     new Option(new LabeledToggleAction("Attribute table", MainPanels.SetOpen<DataTablePanel.DataTablePanel>, MainPanels.IsOpen<DataTablePanel.DataTablePanel>)),

@@ -79,17 +79,17 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Popups.Permissions
         /// Overload with no child objects; only Admin level allows editing in the share interface.
         /// </summary>
         public void InitPermissions(PermissionLoader permissionLoader, string objectName, Guid contentId,
-            ShareLevel shareLevel)
+            Core.PermissionHandling.ShareLevel shareLevel)
         {
             _shareInterface.SetPermissions(permissionLoader, objectName, contentId, new Guid[] {},
-                shareLevel == ShareLevel.Admin);
+                shareLevel == Core.PermissionHandling.ShareLevel.Admin);
         }
 
         public void InitPermissions(PermissionLoader permissionLoader, string objectName, Guid contentId,
-            Guid[] childObjects, ShareLevel shareLevel)
+            Guid[] childObjects, Core.PermissionHandling.ShareLevel shareLevel)
         {
             _shareInterface.SetPermissions(permissionLoader, objectName, contentId, childObjects,
-                shareLevel == ShareLevel.Admin);
+                shareLevel == Core.PermissionHandling.ShareLevel.Admin);
         }
 
         protected override bool CanHidePanelOverride() => true;
@@ -116,9 +116,9 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Popups.Permissions
         /// Only Admin sees the share label; every other level, including unknown ones, gets the
         /// view-only label.
         /// </summary>
-        public static string GetShareOptionName(ShareLevel shareLevel) => shareLevel switch
+        public static string GetShareOptionName(Core.PermissionHandling.ShareLevel shareLevel) => shareLevel switch
         {
-            ShareLevel.Admin => "Share",
+            Core.PermissionHandling.ShareLevel.Admin => "Share",
             _ => "View permissions"
         };
     }

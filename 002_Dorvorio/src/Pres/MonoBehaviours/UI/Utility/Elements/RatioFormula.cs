@@ -7,6 +7,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Utility.Elements
     {
         None,
         Ratio,
+        Fraction = Ratio,
         Difference,
     }
 }

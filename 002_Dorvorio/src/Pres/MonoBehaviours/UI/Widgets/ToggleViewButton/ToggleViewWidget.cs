@@ -83,21 +83,21 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.ToggleViewButton
         /// <summary>
         /// Button method to set everything to map view
         /// </summary>
-        public void SetMapView() => CameraManager.ActivateCamera(CameraManager.MapCamera, focus: true);
+        public void SetMapView() => CameraManager.ActivateCamera(CameraManager.MapCamera, animateTransition: true);
 
         /// <summary>
         /// Button method to set everything to globe view
         /// </summary>
-        public void SetGlobeView() => CameraManager.ActivateCamera(CameraManager.GlobeCamera, focus: true);
+        public void SetGlobeView() => CameraManager.ActivateCamera(CameraManager.GlobeCamera, animateTransition: true);
 
         /// <summary>
         /// Button method to set everything to utm view
         /// </summary>
-        public void SetUtmView() => CameraManager.ActivateCamera(CameraManager.UtmCamera, focus: true);
+        public void SetUtmView() => CameraManager.ActivateCamera(CameraManager.UtmCamera, animateTransition: true);
 
         /// <summary>
         /// Button method to set everything to well view
         /// </summary>
-        private void SetWellView() => CameraManager.ActivateCamera(CameraManager.WellpathCamera, focus: true);
+        private void SetWellView() => CameraManager.ActivateCamera(CameraManager.WellpathCamera, animateTransition: true);
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dorvorio.Core.Colors;
+using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Pres.Managers;
 using Dorvorio.Pres.Utils;
 using Dorvorio.Shared.Models.Internal.Colors;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Dorvorio.Core.Colors;
+using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Core.Watchables;
 using Dorvorio.Pres.Managers;
 using Dorvorio.Pres.MonoBehaviours.Map.Content;

@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dorvorio.Core.Colors;
+using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Pres.Input;
 using Dorvorio.Pres.Managers;
 using Dorvorio.Pres.MonoBehaviours.Map.Content;
-using Dorvorio.Pres.MonoBehaviours.UI.Controls;
 using Dorvorio.Pres.Theme;
 using Dorvorio.Pres.Utils;
 using Dorvorio.Pres.Utils.Collections;
@@ -14,7 +13,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-namespace Dorvorio.pres.MonoBehaviours.UI.Modals.AttributeColorModal.HierarchyView {
+namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor.HierarchyView {
     /// <summary>
     /// One expandable group in the hierarchy view: a parent toggle labelled with an attribute and
     /// one button per attribute value beneath it.

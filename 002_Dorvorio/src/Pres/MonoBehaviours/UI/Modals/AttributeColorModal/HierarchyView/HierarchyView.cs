@@ -8,7 +8,7 @@ using Dorvorio.Startup;
 using UnityEngine;
 using UnityEngine.UI;
 
-namespace Dorvorio.pres.MonoBehaviours.UI.Modals.AttributeColorModal.HierarchyView {
+namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor.HierarchyView {
     /// <summary>
     /// Scrollable list of HierarchyListItem groups, one per dictionary key of attribute name to
     /// value list.

@@ -2,14 +2,12 @@ using DG.Tweening;
 using Dorvorio.Core.Managers;
 using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Core.Managers.ContentManagers;
-using Dorvorio.Models.NPD.Applications;
+using Dorvorio.Shared.Models.NPD.Applications;
 using Dorvorio.Pres.MapObjects;
 using Dorvorio.Pres.MonoBehaviours.UI.Canvases;
 using Dorvorio.Pres.MonoBehaviours.UI.Components;
-using Dorvorio.Pres.MonoBehaviours.UI.Modals.SelectDataSource;
 using Dorvorio.Pres.Theme;
 using Dorvorio.Pres.Utils;
-using Dorvorio.Pres.Utils.Logging;
 using Dorvorio.Shared.Models;
 using Dorvorio.Startup;
 using Michsky.UI.ModernUIPack;
@@ -219,7 +217,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ApplicationAreas
 
         public IApplicationArea GetCurrent()
         {
-            return new Dorvorio.Models.NPD.Applications.ApplicationArea(
+            return new Dorvorio.Shared.Models.NPD.Applications.ApplicationArea(
                             ApplicationName,
                             _currentApplicationAreaId,
                             _currentApplicationAreaGeo

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dorvorio.Core.DataLoading;
 using Dorvorio.Core.Managers;
-using Dorvorio.Core.Utils;
 using Dorvorio.Core.Watchables;
 using Dorvorio.Pres.MapObjects;
 using Dorvorio.Pres.MonoBehaviours.UI.Utility.Graphs;

@@ -1,15 +1,10 @@
 using System;
 using DG.Tweening;
-using Dorvorio.Core.Pooling;
 using Dorvorio.Core.Util;
 using Dorvorio.Core.Watchables;
-using Dorvorio.Debugging;
-using Dorvorio.Pres.Colors;
 using Dorvorio.Pres.Input;
 using Dorvorio.Pres.MapObjects;
-using Dorvorio.Pres.ModalView;
 using Dorvorio.Pres.MonoBehaviours.UI.Components;
-using Dorvorio.Pres.MonoBehaviours.UI.Controls;
 using Dorvorio.Pres.MonoBehaviours.UI.Modals.ProductionProfiles;
 using Dorvorio.Pres.MonoBehaviours.UI.Utility;
 using Dorvorio.Pres.MonoBehaviours.UI.Utility.Tooltip;
@@ -22,6 +17,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Dorvorio.Pres.Utils.Collections;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
 {
@@ -580,7 +576,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
         /// Clears the data flags and unbinds everything, so a pooled row keeps no subscriptions to
         /// the old item.
         /// </summary>
-        public override void OnPooled()
+        public void OnPooled()
         {
             _hasData = false;
             _hasError = false;

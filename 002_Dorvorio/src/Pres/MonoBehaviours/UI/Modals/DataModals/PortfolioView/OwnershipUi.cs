@@ -7,7 +7,6 @@ using Dorvorio.Core.Util;
 using Dorvorio.Core.Watchables;
 using Dorvorio.Pres.Input;
 using Dorvorio.Pres.MonoBehaviours.UI.Utility.Graphs;
-using Dorvorio.Pres.MonoBehaviours.UI.Utility.Graphs.Advanced;
 using Dorvorio.Pres.Theme;
 using Dorvorio.Pres.Utils;
 using Dorvorio.Pres.Utils.Collections;
@@ -313,7 +312,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
 
 		private IEnumerable<LicenseeShareState> OrderedShares(IEnumerable<LicenseeShareState> shares)
 		{
-			var res = shares?.OrderByDescending(s => s.CompanyName);
+			IEnumerable<LicenseeShareState> res = shares?.OrderByDescending(s => s.CompanyName);
 			return res ?? Array.Empty<LicenseeShareState>();
 		}
 		
@@ -358,7 +357,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
 			// rect keeps its 20-unit gap below the controls.
 			_selectionControlContainer.SetOffsetMaxY(singleShares ? -168 : -40);
 			_selectionControlContainer.SetDeltaHeight(16);
-			RectTr(_licenceesSelectionScrollRect).SetOffsetMaxY(singleShares ? -188 : -60);
+			_licenceesSelectionScrollRect.RectTr().SetOffsetMaxY(singleShares ? -188 : -60);
 		}
 
 		private void DirtySelectionControlsInteractivity()

@@ -6,6 +6,7 @@ using Dorvorio.Pres.Input;
 using Dorvorio.Pres.MonoBehaviours.UI.Components;
 using Dorvorio.Pres.Utils.Collections;
 using UnityEngine;
+using Dorvorio.Core.Util;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView {
   /// <summary>

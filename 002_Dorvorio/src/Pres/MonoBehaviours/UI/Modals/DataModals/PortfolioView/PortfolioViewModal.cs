@@ -4,14 +4,12 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using DG.Tweening;
-using Dorvorio.Core.Enums;
 using Dorvorio.Core.Managers;
 using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Core.Managers.ContentManagers;
 using Dorvorio.Core.Portfolio;
 using Dorvorio.Core.Util;
 using Dorvorio.Core.Watchables;
-using Dorvorio.EventSystems.Base;
 using Dorvorio.Pres.Input;
 using Dorvorio.Pres.MapObjects;
 using Dorvorio.Pres.MapObjects.Tags;
@@ -19,7 +17,6 @@ using Dorvorio.Pres.MonoBehaviours.Map.MapLayers;
 using Dorvorio.Pres.MonoBehaviours.UI.Canvases;
 using Dorvorio.Pres.MonoBehaviours.UI.Components;
 using Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.QuanorenData;
-using Dorvorio.Pres.MonoBehaviours.UI.MonoBehaviours.UI.TableViews.CellItemDescriptors;
 using Dorvorio.Pres.MonoBehaviours.UI.Utility.Graphs;
 using Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.Graphs;
 using Dorvorio.Pres.Theme;
@@ -36,6 +33,10 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using AppManagers = Dorvorio.Core.Managers.AppManagers;
+using AssetLicensees = Dorvorio.Shared.Models.Generic.Assets.AssetLicensees;
+using ListSelectionInput = Dorvorio.Pres.MonoBehaviours.UI.Components.ListSelectionInput;
+using MainCanvasUtility = Dorvorio.Pres.MonoBehaviours.UI.Canvases.MainCanvasUtility;
+using Dorvorio.Pres.MonoBehaviours.UI.Panels.Portfolio.Settings;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
 {
@@ -1159,8 +1160,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
                     int offset = first > trimmedFrom ? 0 : trimmedFrom - first;
                     
                     v.SetValues(
-                        v.YearValues.TakeLast(count - offset).Take(trimmedLength).ToArray(),
-                        v.Values.TakeLast(count - offset).Take(trimmedLength).ToArray()
+                        ListExtensions.TakeLast(v.YearValues, count - offset).Take(trimmedLength).ToArray(),
+                        ListExtensions.TakeLast(v.Values, count - offset).Take(trimmedLength).ToArray()
                     );
                 }
             }

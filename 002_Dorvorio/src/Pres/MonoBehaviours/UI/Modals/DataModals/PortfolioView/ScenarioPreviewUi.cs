@@ -10,10 +10,11 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Managers = Dorvorio.Core.Managers;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
 {
+    using Managers = Dorvorio.Core.Managers;
+
     /// <summary>
     /// Preview card for one saved scenario; call BaseInit once before the first Init, since Init
     /// and the menu depend on the popups it resolves.

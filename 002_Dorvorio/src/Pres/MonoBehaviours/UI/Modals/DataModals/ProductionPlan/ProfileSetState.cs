@@ -3,16 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using Dorvorio.Shared.Models.ProductionProfiles;
 using Dorvorio.Core.Managers.ContentManagers;
-using Dorvorio.Core.Schedules;
-using Dorvorio.Core.Utils;
 using Dorvorio.Core.Watchables;
-using Dorvorio.Pres.MonoBehaviours.Tools;
 using Dorvorio.Pres.Utils;
 using Dorvorio.Pres.Utils.Collections;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 
-namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ProductionPlan
+namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
 {
     /// <summary>
     /// UI state for one profile set. It holds loading status and the assets whose per-set profiles

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Dorvorio.Core.Utils;
 using Dorvorio.Pres.Utils.Collections;
 using Dorvorio.Pres.Input;
 using Dorvorio.Pres.MonoBehaviours.UI.Components;
@@ -12,16 +11,25 @@ using Dorvorio.Pres.Theme;
 using Dorvorio.Pres.Utils;
 using JetBrains.Annotations;
 using Dorvorio.Shared.Models.Internal.DataManagement;
-using Dorvorio.Shared.Models.NOD.Prospect;
+using Dorvorio.Shared.Models.NPD.Prospect;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Resources = Dorvorio.Shared.Models.NOD.Prospect.Resources;
+using Resources = Dorvorio.Shared.Models.NPD.Prospect.Resources;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ProspectData
 {
     public class ProspectCaseInput : MonoBehaviour
     {
+        /// <summary>
+        /// Reads a number as FormatComma writes it (invariant culture, "," between thousands);
+        /// empty or unreadable text gives 0.
+        /// </summary>
+        public static float ParseInput(TMP_InputField input)
+        {
+            return float.TryParse(input.text, NumberStyles.Any, CultureInfo.InvariantCulture, out var value) ? value : 0;
+        }
+
         private RectTransform _rectTr; 
 
         /// <summary>
@@ -105,7 +113,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ProspectData
         /// <summary>
         /// This is parsed from the text on every read, so GetCurrent sees unsaved edits.
         /// </summary>
-        public float NearestRelevantInfraKm => ProspectDataModal.ParseInput(_nearestRelevantInfraKmInput);
+        public float NearestRelevantInfraKm => ParseInput(_nearestRelevantInfraKmInput);
         private string Comments => _commentsInput.text;
 
         public Action OnEdited;
@@ -282,8 +290,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ProspectData
             }
         }
 
-        private float TemperatureTopRes => ProspectDataModal.ParseInput(_paramTempTopResInput);
-        private float PressureTopRes => ProspectDataModal.ParseInput(_paramsPressureTopResInput);
+        private float TemperatureTopRes => ParseInput(_paramTempTopResInput);
+        private float PressureTopRes => ParseInput(_paramsPressureTopResInput);
 
         [Serializable]
         public struct Volume
@@ -321,7 +329,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ProspectData
             const int nearestKmPrecision = 2;
             
             // Case
-            SetProspectCase(prospectCase.CaseNumber);
+            SetProspectCase((Case.ProspectCaseNumber)prospectCase.CaseNumber);
             
             // HC - Case
             SetHcCase(prospectCase.HcCase);
@@ -383,8 +391,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ProspectData
                 LayoutRebuilder.ForceRebuildLayoutImmediate(_nearestRelevantInfrastructureButton.RectTr);
                 
                 // If the optional infrastructure have been set somewhere else, we need to update the optionsstring index to match the loaded value
-                if (_nearestRelevantInfrastructureInput.OptionsString.Any())
-                    _nearestRelevantInfrastructureInput.SetValue(_nearestRelevantInfrastructureInput.OptionsString.GetIndex(prospectCase.NearestRelevantInfrastructure.Name));
+                if (_nearestRelevantInfrastructureInput.Options.Any())
+                    _nearestRelevantInfrastructureInput.SetValue(_nearestRelevantInfrastructureInput.Options.GetIndex(prospectCase.NearestRelevantInfrastructure.Name));
             }
 
             if (!string.IsNullOrEmpty(prospectCase.NearestRelevantInfraKm.ToString(CultureInfo.InvariantCulture)))
@@ -568,8 +576,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ProspectData
                 _nearestRelevantInfrastructureButton.gameObject.SetActive(true);
                 LayoutRebuilder.ForceRebuildLayoutImmediate(_nearestRelevantInfrastructureButton.RectTr);
 
-                if (_nearestRelevantInfrastructureInput.OptionsString.Any())
-                    _nearestRelevantInfrastructureInput.SetValue(_nearestRelevantInfrastructureInput.OptionsString.GetIndex(NearestRelevantInfrastructureRef.Name));
+                if (_nearestRelevantInfrastructureInput.Options.Any())
+                    _nearestRelevantInfrastructureInput.SetValue(_nearestRelevantInfrastructureInput.Options.GetIndex(NearestRelevantInfrastructureRef.Name));
             }
         }
 
@@ -600,7 +608,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ProspectData
                 _nearestRelevantInfrastructureButton.gameObject.SetActive(true);
                 _nearestRelevantInfrastructureButton.Init(newInfrastructureReference.ToMapObjectRef());
                 LayoutRebuilder.ForceRebuildLayoutImmediate(_nearestRelevantInfrastructureButton.RectTr);
-                _nearestRelevantInfrastructureInput.SetValue(_nearestRelevantInfrastructureInput.OptionsString.GetIndex(newInfrastructureReferenceName));
+                _nearestRelevantInfrastructureInput.SetValue(_nearestRelevantInfrastructureInput.Options.GetIndex(newInfrastructureReferenceName));
             }
         }
 

@@ -13,7 +13,6 @@ using Dorvorio.Pres.MapObjects;
 using Dorvorio.Pres.MonoBehaviours.UI.Components;
 using Dorvorio.Pres.Theme;
 using Dorvorio.Pres.Utils;
-using Dorvorio.Shared.Models.API.Files;
 using Dorvorio.Shared.Models.GeoJson.Models;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using Dorvorio.Shared.Models.NPD.Prospect;
@@ -148,7 +147,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ProspectData
 
             foreach (var input in CaseInputs)
             {
-                input.Init(_scrollRect!);
+                input.Init();
                 input.OnEdited += InvokeInputChange;
             }
 
@@ -443,7 +442,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ProspectData
                 string message = "Error importing the file, make sure the file isn't open ";
 
                 var warning = UiManager.Instance.Modals.GetModal<WarningModal>();
-                warning.SetWarning(message);
+                warning.SetWarning(message, null);
             }
         }
 
@@ -467,7 +466,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ProspectData
             else
             {
                 var warning = UiManager.Instance.Modals.GetModal<WarningModal>();
-                warning.SetWarning("File import failed.");
+                warning.SetWarning("File import failed.", null);
             }
 
             // Reset fires only on an exact match, so a count that is never set leaves the bridge
@@ -559,7 +558,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ProspectData
         void SetInput(INpdProspect prospect)
         {
             _nameInput.InputFieldTmp.text = prospect.Name;
-            _case1Input.SetInput(prospect);
+            _case1Input.SetInput(new Case(prospect), _inputCanvasGroup.interactable);
             // Passes true so the deferred callback clears the pause; it runs after the same-frame
             // change events have been suppressed.
             InvokeInputChange(true);

@@ -1,5 +1,4 @@
 using Dorvorio.Pres.MonoBehaviours.UI.Components;
-using Dorvorio.Pres.MonoBehaviours.UI.Controls;
 using Dorvorio.Pres.Utils;
 using Dorvorio.Shared.Models.NPD.Prospect;
 using TMPro;

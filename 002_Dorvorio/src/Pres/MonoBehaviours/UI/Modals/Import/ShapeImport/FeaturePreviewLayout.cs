@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Dorvorio.Core.Import;
 using Dorvorio.Pres.MapObjects;
-using Dorvorio.Pres.MapObjects.Models;
 using Dorvorio.Pres.MonoBehaviours.UI.Components;
-using Dorvorio.Pres.MonoBehaviours.UI.Components.Grid;
 using Dorvorio.Pres.Theme;
 using Dorvorio.Pres.Utils.Collections;
 

@@ -5,18 +5,14 @@ using System.Linq;
 using Dorvorio.Core.DataLayer;
 using Dorvorio.Core.Managers;
 using Dorvorio.IO.DataSources;
-using Dorvorio.IO.NPD.Applications;
 using Dorvorio.IO.NPD.Prospects;
-using Dorvorio.IO.Shapes;
-using Dorvorio.Models.NPD.Applications;
-using Dorvorio.Models.NPD.Prospect;
+using Dorvorio.Shared.Models.NPD.Applications;
 using Dorvorio.Pres.MonoBehaviours.Map.MapLayers;
 using Dorvorio.Pres.Surfaces;
 using Dorvorio.Pres.Utils.Collections;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using Dorvorio.Shared.Models.NPD.Prospect;
 using Dorvorio.Shared.Models.Surfaces;
-using Dorvorio.Shared.Models.Util;
 using Dorvorio.Core.Watchables;
 using GeoJSON.Net.Feature;
 using Newtonsoft.Json;
@@ -182,7 +178,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Import.ShapeImport
         public void LoadSuccessfulData()
         {
             // Draws only while the sublayer is still in state None.
-            if (TargetLayer != null && TargetLayer.State.Value == SubLayerState.None)
+            if (TargetLayer != null && TargetLayer.State.Value == LoadingState.NotLoaded)
                 TargetDataSource.LoadAndDrawData(new[] { TargetLayer });
         }
 

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using Dorvorio.Core.Extensions;
 using Dorvorio.Core.Managers;
 using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Core.PermissionHandling;
@@ -14,8 +13,6 @@ using Dorvorio.Pres.MapObjects.Tags;
 using Dorvorio.Pres.MonoBehaviours.Map.Content;
 using Dorvorio.Pres.MonoBehaviours.UI.Components;
 using Dorvorio.Pres.MonoBehaviours.UI.Components.ListSelectionInput;
-using Dorvorio.Pres.MonoBehaviours.UI.Panels.EditPanel;
-using Dorvorio.Pres.MonoBehaviours.UI.Panels.EditPanel.Attachments.Tools;
 using Dorvorio.Pres.MonoBehaviours.UI.Popups;
 using Dorvorio.Pres.MonoBehaviours.UI.Popups.Permissions;
 using Dorvorio.Pres.MonoBehaviours.UI.Utility;
@@ -34,7 +31,6 @@ using UnityEngine.UI;
 using Button = UnityEngine.UI.Button;
 using Color = UnityEngine.Color;
 using Debug = UnityEngine.Debug;
-using FileOpenOptions = Dorvorio.Core.PermissionHandling.FileOpenOptions;
 using Image = UnityEngine.UI.Image;
 using Random = UnityEngine.Random;
 using ShareLevel = Dorvorio.Core.PermissionHandling.ShareLevel;
@@ -327,7 +323,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel.Attachments
                             {
                                 // Deduplicating by referenced name lists each object once. For
                                 // example, three profiles on two objects produce two lines.
-                                var distinctProductionProfiles = productionProfilesToDelete?.DistinctBy(item =>
+                                var distinctProductionProfiles = ListExtensions.DistinctBy(productionProfilesToDelete, item =>
                                     item.ReferenceContentName);
 
                                 warning =

@@ -21,6 +21,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using AppManagers = Dorvorio.Core.Managers.AppManagers;
+using Resolution = Dorvorio.Pres.MonoBehaviours.UI.Popups.Resolution;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel.Attachments
 {

@@ -1,4 +1,3 @@
-using Dorvorio.Models.ApplicationSettings.ReportViewSettings;
 using Dorvorio.Models.ApplicationSettings.WellView;
 using Dorvorio.Pres.Presentations;
 using Dorvorio.Shared.Models.Generic.AuditInfo;

@@ -1,5 +1,4 @@
 using System;
-using Dorvorio.Core.Serialization;
 using Dorvorio.Core.Watchables;
 using Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.Plotting;
 using Dorvorio.Pres.Utils;

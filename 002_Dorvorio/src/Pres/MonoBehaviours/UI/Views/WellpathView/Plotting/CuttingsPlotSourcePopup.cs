@@ -136,12 +136,12 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.Plotting
             _plotTypeSelector.OnChanged = SetPlotType;
             
             _itemsPool = new Pool<PlotSourceItemUi>(
-                create: () => Instantiate(_itemPrefab, _otherSourcesLayout).BaseInit(),
-                onGetFromPool: i =>
+                constructor: () => Instantiate(_itemPrefab, _otherSourcesLayout).BaseInit(),
+                onGet: i =>
                 {
                     i.gameObject.SetActive(true);
                 },
-                onReturnToPool: i =>
+                onReturn: i =>
                 {
                     i.gameObject.SetActive(false);
                 });

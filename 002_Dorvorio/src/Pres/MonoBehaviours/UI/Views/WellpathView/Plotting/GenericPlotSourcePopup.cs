@@ -1,4 +1,3 @@
-using Dorvorio.Core.Assert;
 using Dorvorio.Models.WellLogs;
 using Dorvorio.Pres.MonoBehaviours.UI.Components;
 using Dorvorio.Pres.MonoBehaviours.UI.Components.OptionsLayout;

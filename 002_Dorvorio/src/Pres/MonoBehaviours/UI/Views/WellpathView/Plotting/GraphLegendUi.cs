@@ -1,4 +1,3 @@
-using Dorvorio.Core.Assert;
 using Dorvorio.Pres.MonoBehaviours.Map.Content;
 using Dorvorio.Pres.MonoBehaviours.UI.Utility.PeriodicTableUtils;
 using Dorvorio.Pres.Theme;

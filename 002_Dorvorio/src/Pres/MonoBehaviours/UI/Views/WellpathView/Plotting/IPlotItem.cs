@@ -1,3 +1,5 @@
+using Dorvorio.Models.WellLogs;
+
 namespace Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.Plotting
 {
     /// <summary>

@@ -12,6 +12,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Michsky.UI.ModernUIPack;
 using Color = UnityEngine.Color;
+using ListSelectionInput = Dorvorio.Pres.MonoBehaviours.UI.Components.ListSelectionInput;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.Widgets
 {
@@ -31,6 +32,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.Widgets
         [SerializeField] private TMP_Text _el1Label;
         [SerializeField] private TMP_Text _el2Label;
 
+        public RectTransform RectTr => (RectTransform) transform;
         public Action OnClicked { get; set; }
 
 

@@ -20,7 +20,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.Widgets
         /// The parameters are passed on without being looked at here, so their meaning is up to the
         /// implementation.
         /// </summary>
-        void SetSelection(IEnumerable<IPlotItem> selection, object parameters);
+        void SetSelection(IEnumerable<IPlotItem> selection, object parameters = null);
         /// <summary>
         /// A ratio for each selected item.
         /// </summary>

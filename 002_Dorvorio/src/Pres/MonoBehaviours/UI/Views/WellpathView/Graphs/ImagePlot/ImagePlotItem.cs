@@ -5,6 +5,7 @@ using Dorvorio.Pres.Utils;
 using Dorvorio.Startup;
 using UnityEngine;
 using UnityEngine.UI;
+using Resolution = Dorvorio.Pres.MonoBehaviours.UI.Popups.Resolution;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.Graphs.ImagePlot {
     public class ImagePlotItem : MonoBehaviour {

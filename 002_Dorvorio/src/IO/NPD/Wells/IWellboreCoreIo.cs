@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using Dorvorio.Models.NPD.Wells;
+
+namespace Dorvorio.IO.NPD.Wells
+{
+    /// <summary>
+    /// Reads wellbore cores; what source means (a path or the CSV text) is up to the reader.
+    /// </summary>
+    public interface IWellboreCoreIo
+    {
+        List<IWellboreCore> Load(string source);
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace Dorvorio.Models.NPD.Wells
+{
+    /// <summary>
+    /// A stored data item attached to one content item, e.g. a licence's drill status.
+    /// </summary>
+    public class MetaData
+    {
+        public Guid ContentId { get; set; }
+        public string ContentType { get; set; }
+        public string Source { get; set; }
+        public string Type { get; set; }
+        public Guid ReferenceContentId { get; set; }
+        public object Values { get; set; }
+    }
+}

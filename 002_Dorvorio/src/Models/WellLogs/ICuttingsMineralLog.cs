@@ -1,0 +1,10 @@
+namespace Dorvorio.Models.WellLogs
+{
+    /// <summary>
+    /// Mineral contents of drill cuttings per sample depth (XRD or QEMSCAN).
+    /// </summary>
+    public interface ICuttingsMineralLog
+    {
+        string WellboreName { get; }
+    }
+}

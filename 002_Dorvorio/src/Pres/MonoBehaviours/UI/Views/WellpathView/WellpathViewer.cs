@@ -1,0 +1,47 @@
+using System.Collections.Generic;
+using Dorvorio.Models.WellLogs;
+using Dorvorio.Pres.MapObjects;
+using Dorvorio.Pres.MapObjects.WellboreData;
+using UnityEngine;
+
+namespace Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView
+{
+    /// <summary>
+    /// One wellbore shown in the well view, with the lab (cuttings) logs attached to it.
+    /// </summary>
+    public class WellpathViewer : MonoBehaviour
+    {
+        /// <summary>
+        /// One line of the hover tooltip: a name, its value text and a colour swatch.
+        /// </summary>
+        public struct TooltipData
+        {
+            public string Name;
+            public string Value;
+            public Color Color;
+
+            public TooltipData(string name, string value, Color color)
+            {
+                Name = name;
+                Value = value;
+                Color = color;
+            }
+        }
+
+        public Wellbore Wellbore { get; private set; }
+        public LogInfoCollection LanmedexData { get; private set; }
+        public IEnumerable<PlotSource> LanmedexPlotSources => LanmedexData.PlotSources;
+
+        /// <summary>
+        /// Shows the wellbore and starts listing its log files.
+        /// </summary>
+        public WellpathViewer Init(Wellbore wellbore)
+        {
+            Wellbore = wellbore;
+            name = wellbore.Name.Value;
+            LanmedexData = new LogInfoCollection(wellbore.ContentId);
+            LanmedexData.Load(null, () => Debug.LogError($"Could not list the logs of {wellbore.Name.Value}"));
+            return this;
+        }
+    }
+}

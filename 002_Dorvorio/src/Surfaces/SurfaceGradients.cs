@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace Dorvorio.Surfaces
+{
+    /// <summary>
+    /// The colour gradients a surface can be drawn with, in the order the settings list them.
+    /// </summary>
+    public class SurfaceGradients : MonoBehaviour
+    {
+        public Gradient[] gradient;
+    }
+}
