@@ -94,7 +94,69 @@ namespace UnityEngine
             return true;
         }
 
-        public byte[] EncodeToPNG() => EncodedData;
+        /// <summary>The loaded image bytes, or else the pixels encoded as an RGBA PNG (top row first).</summary>
+        public byte[] EncodeToPNG() => EncodedData ?? EncodePng();
+
+        private byte[] EncodePng()
+        {
+            var raw = new System.IO.MemoryStream();
+            for (var y = height - 1; y >= 0; y--)
+            {
+                raw.WriteByte(0);
+                for (var x = 0; x < width; x++)
+                {
+                    var c = _pixels[y * width + x];
+                    foreach (var v in new[] { c.r, c.g, c.b, c.a }) raw.WriteByte((byte)Math.Round(Mathf.Clamp01(v) * 255f));
+                }
+            }
+            var idat = new System.IO.MemoryStream();
+            using (var z = new System.IO.Compression.ZLibStream(idat, System.IO.Compression.CompressionLevel.Fastest, true)) raw.WriteTo(z);
+
+            var png = new System.IO.MemoryStream();
+            png.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
+            var header = new byte[13];
+            BigEndian(header, 0, width);
+            BigEndian(header, 4, height);
+            header[8] = 8;
+            header[9] = 6;
+            Chunk(png, "IHDR", header);
+            Chunk(png, "IDAT", idat.ToArray());
+            Chunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        private static void Chunk(System.IO.Stream png, string type, byte[] data)
+        {
+            var length = new byte[4];
+            BigEndian(length, 0, data.Length);
+            png.Write(length);
+            var body = new byte[4 + data.Length];
+            System.Text.Encoding.ASCII.GetBytes(type).CopyTo(body, 0);
+            data.CopyTo(body, 4);
+            png.Write(body);
+            var crc = new byte[4];
+            BigEndian(crc, 0, (int)Crc32(body));
+            png.Write(crc);
+        }
+
+        private static uint Crc32(byte[] data)
+        {
+            var crc = 0xFFFFFFFFu;
+            foreach (var b in data)
+            {
+                crc ^= b;
+                for (var k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320u ^ (crc >> 1) : crc >> 1;
+            }
+            return crc ^ 0xFFFFFFFFu;
+        }
+
+        private static void BigEndian(byte[] target, int offset, int value)
+        {
+            target[offset] = (byte)(value >> 24);
+            target[offset + 1] = (byte)(value >> 16);
+            target[offset + 2] = (byte)(value >> 8);
+            target[offset + 3] = (byte)value;
+        }
 
         private static bool ImageSize(byte[] d, out int w, out int h)
         {

@@ -29,6 +29,7 @@ namespace Dorvorio.IO.DataSources
         private readonly Dictionary<IEditableSublayer, Action<IEnumerable<Guid>>> _onLayerDataAdded =
             new Dictionary<IEditableSublayer, Action<IEnumerable<Guid>>>();
         private int _pendingRequests;
+        private int _generation;
         private int _totalCount;
         private int _currentCount;
 
@@ -90,7 +91,11 @@ namespace Dorvorio.IO.DataSources
             {
                 var batch = idList.Skip(i).Take(BatchSize).ToList();
                 _pendingRequests++;
-                SessionManager.Instance.WebClient.GetListCosmosItems(batch, (req, res) => OnGotBatch(layer, batch.Count, res));
+                var generation = _generation;
+                SessionManager.Instance.WebClient.GetListCosmosItems(batch, (req, res) =>
+                {
+                    if (generation == _generation) OnGotBatch(layer, batch.Count, res);
+                });
             }
         }
 
@@ -134,7 +139,7 @@ namespace Dorvorio.IO.DataSources
         }
 
         /// <summary>
-        /// Answers still on their way are dropped, since their layers are no longer listed.
+        /// Answers still on their way are dropped.
         /// </summary>
         public void UnloadAll()
         {
@@ -146,6 +151,10 @@ namespace Dorvorio.IO.DataSources
 
             _loadedLayers.Clear();
             _onLayerDataAdded.Clear();
+            _generation++;
+            _pendingRequests = 0;
+            _totalCount = 0;
+            _currentCount = 0;
             Loading.Value = ContentLoadingState.Unloaded;
         }
     }

@@ -55,5 +55,14 @@ namespace Dorvorio.Pres.Utils
         public static EventTrigger SetDragEvents(this EventTrigger trigger, Action onBeginDrag, Action onEndDrag) =>
             trigger.SetTriggerEvent(EventTriggerType.BeginDrag, onBeginDrag)
                    .SetTriggerEvent(EventTriggerType.EndDrag, onEndDrag);
+
+        /// <summary>
+        /// Drops every entry, so a reused trigger can be wired again from scratch.
+        /// </summary>
+        public static EventTrigger RemoveAllTriggerEvents(this EventTrigger trigger)
+        {
+            trigger.triggers.Clear();
+            return trigger;
+        }
     }
 }

@@ -71,6 +71,15 @@ namespace Dorvorio.Pres.Utils
         }
 
         /// <summary>
+        /// Index of the Unity object with the same instance id as item, or -1.
+        /// </summary>
+        public static int FindInstanceID<T>(this List<T> list, T item) where T : Object
+        {
+            var id = item.GetInstanceID();
+            return list.FindIndex(x => x != null && x.GetInstanceID() == id);
+        }
+
+        /// <summary>
         /// The direct children, in sibling order.
         /// </summary>
         public static IEnumerable<Transform> Children(this Transform transform)

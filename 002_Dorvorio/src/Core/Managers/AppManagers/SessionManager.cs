@@ -138,7 +138,9 @@ namespace Dorvorio.Core.Managers.AppManagers
         /// <summary>
         /// Refreshes Users with the tenant's users.
         /// </summary>
-        public void GetUsers()
+        public void GetUsers() => GetUsers(null);
+
+        public void GetUsers(Action onDone)
         {
             WebClient.GetUsers((request, response) =>
             {
@@ -151,6 +153,7 @@ namespace Dorvorio.Core.Managers.AppManagers
                 var users = JObject.Parse(response.DataAsText)["result"]?["items"]?.ToObject<User[]>() ?? new User[0];
                 _users.Clear();
                 _users.AddRange(users.Select(u => new DorvorioUserInfo(u)));
+                onDone?.Invoke();
             });
         }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using GeoJSON.Net.Feature;
 using GeoJSON.Net.Geometry;
 using Dorvorio.Shared.Models.NPD.Prospect;
+using Dorvorio.Core.Managers.ContentManagers;
 
 namespace Dorvorio.Core.NPD.Prospects
 {

@@ -1,5 +1,4 @@
 using Dorvorio.Pres.MonoBehaviours.UI.Components;
-using Dorvorio.Pres.MonoBehaviours.UI.Tooltips;
 using Dorvorio.Pres.Theme;
 using Dorvorio.Pres.Utils;
 using TMPro;

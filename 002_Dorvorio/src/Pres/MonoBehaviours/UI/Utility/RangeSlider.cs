@@ -22,6 +22,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Utility
 
         private FloatRange _range = FloatRange.Zero;
         private bool _listening;
+        private bool _settingValue;
 
         /// <summary>
         /// False while the range is empty (from equals to), e.g. before the options are known.
@@ -30,6 +31,19 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Utility
         public FloatRange Value => new FloatRange(_lowSlider.value, _highSlider.value);
         public float MinValue => _lowSlider.value;
         public float MaxValue => _highSlider.value;
+
+        /// <summary>
+        /// Off snaps both handles to whole numbers.
+        /// </summary>
+        public bool UseFloatValues
+        {
+            get => !_lowSlider.wholeNumbers;
+            set
+            {
+                _lowSlider.wholeNumbers = !value;
+                _highSlider.wholeNumbers = !value;
+            }
+        }
 
         public bool Interactible
         {
@@ -50,11 +64,13 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Utility
         {
             Listen();
             _range = new FloatRange(range.Min, range.Max);
+            _settingValue = true;
             foreach (var slider in new[] {_lowSlider, _highSlider})
             {
                 slider.minValue = _range.From;
                 slider.maxValue = _range.To;
             }
+            _settingValue = false;
             SetCurrentValue(value);
         }
 
@@ -90,6 +106,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Utility
         /// </summary>
         private void OnHandleMoved(bool low, float value)
         {
+            if (_settingValue) return;
             if (low && value > _highSlider.value) _highSlider.SetValueWithoutNotify(value);
             if (!low && value < _lowSlider.value) _lowSlider.SetValueWithoutNotify(value);
             RefreshTexts();

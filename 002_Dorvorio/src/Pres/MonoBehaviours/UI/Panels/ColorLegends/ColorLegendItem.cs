@@ -8,7 +8,6 @@ using UnityEngine.UI;
 using JetBrains.Annotations;
 using Dorvorio.Core.Watchables;
 using Dorvorio.Models.Colors;
-using Dorvorio.Models.MapLayers;
 using Dorvorio.Pres.Layers;
 using Dorvorio.Pres.MonoBehaviours.Map;
 using Dorvorio.Pres.MonoBehaviours.Map.Content;
@@ -22,7 +21,6 @@ using UIEvent = UnityEngine.Events.UnityEvent;
 using Dorvorio.Pres.Input;
 using Random = System.Random;
 using Dorvorio.Core;
-using Dorvorio.Pres.MonoBehaviours.MapSymbolization;
 using Dorvorio.Startup;
 using AppManagers = Dorvorio.Core.Managers.AppManagers;
 

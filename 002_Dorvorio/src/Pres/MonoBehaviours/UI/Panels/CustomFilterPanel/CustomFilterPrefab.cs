@@ -23,6 +23,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.CustomFilterPanel
     using UnityEngine.EventSystems;
     using UnityEngine.UI;
     using Utils;
+    using ShareLevel = Dorvorio.Core.PermissionHandling.ShareLevel;
 
     /// <summary>
     /// One row of the panel: a toggle bound to a boolean filter model, its description, and an

@@ -14,9 +14,7 @@ using Dorvorio.Pres.MapObjects.Tags;
 using Dorvorio.Pres.MonoBehaviours.Map.MapLayers;
 using Dorvorio.Shared.Models;
 using Dorvorio.Shared.Models.API.Content;
-using Dorvorio.Shared.Models.API.Search;
 using Dorvorio.Shared.Models.Internal.DataManagement;
-using Dorvorio.Shared.Models.Internal.Search;
 using Dorvorio.Models.API.Content;
 using Sirenix.OdinInspector;
 

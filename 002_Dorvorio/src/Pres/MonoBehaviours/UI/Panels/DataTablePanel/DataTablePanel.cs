@@ -15,7 +15,6 @@ using Dorvorio.Pres.MonoBehaviours.UI.Components.MapObjectList;
 using Dorvorio.Pres.MonoBehaviours.UI.Dockables;
 using Dorvorio.Pres.Theme;
 using Dorvorio.Pres.Utils;
-using Dorvorio.Shared.Exceptions;
 using Dorvorio.Shared.Models.GeoJson;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using Dorvorio.Shared.Models.Internal.Table;

@@ -44,7 +44,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.DataTablePanel
         /// Applies the given style to every control in the panel, so it has to be called again
         /// after each theme switch to keep the colours current.
         /// </summary>
-        public void SetTheme1(IUiStyle style)
+        public void SetTheme(IUiStyle style)
         {
             ComponentStyling.StyleButton(ExportButton, style, SelectableStyle.Standard);
             ComponentStyling.StyleProgressBarSubtile(loadingBar,style);

@@ -52,10 +52,10 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.DataTablePanel
                 { "down", ApplicationSettings.Theme.UiStyle.UiIcons.TableSortDown }
             };
             InitTable(_mapObjectTableData);
-            SetTheme1(ApplicationSettings.Theme.UiStyle);
+            SetTheme(ApplicationSettings.Theme.UiStyle);
         }
 
-        public void SetTheme1(IUiStyle style)
+        public void SetTheme(IUiStyle style)
         {
             if (Table != null)
             {

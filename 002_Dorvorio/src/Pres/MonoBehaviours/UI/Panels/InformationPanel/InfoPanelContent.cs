@@ -70,8 +70,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel
         {
             var button = Instantiate(_tabButtonPrefab, _tabButtonsContainer);
             button.GetComponentInChildren<TMP_Text>().text = tabName;
-            var index = _tabs.Count;
-            button.onClick.AddListener(() => ShowTab(index < _tabs.Count && _tabs[index].Button == button ? index : _tabs.FindIndex(t => t.Button == button)));
+            button.onClick.AddListener(() => ShowTab(_tabs.FindIndex(t => t.Button == button)));
             _tabs.Add((button, content));
         }
 

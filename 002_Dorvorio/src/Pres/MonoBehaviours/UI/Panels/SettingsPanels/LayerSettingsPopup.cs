@@ -27,7 +27,7 @@ using Dorvorio.Shared.Models.Internal.Filters;
 using Dorvorio.Startup;
 using JetBrains.Annotations;
 using Newtonsoft.Json;
-using DataType = Dorvorio.Models.Map.DataType;
+using AppManager = Dorvorio.Core.Managers.AppManagers;
 using Michsky.UI.ModernUIPack;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.SettingsPanels

@@ -12,6 +12,8 @@ using UnityEngine;
 
 using UnityEngine.UI;
 using Toggle = UnityEngine.UI.Toggle;
+using Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor;
+using Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor.ColorScheme;
 
 namespace Dorvorio.pres.MonoBehaviours.UI.Modals.AttributeColorModal.ColorScheme {
     /// <summary>

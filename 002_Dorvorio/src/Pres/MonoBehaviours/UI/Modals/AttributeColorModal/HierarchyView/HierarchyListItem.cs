@@ -24,9 +24,13 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor.Hierarch
         [SerializeField] private RectTransform _expandToggleArrow;
         [SerializeField] private TMP_Text _hierarchyParentlabel;
         [SerializeField] private RectTransform _hierarchychildrenContainer;
-        public List<Button> attributesButtonList;
-        public Action<string, string> childElementButtonSelected;
-        public Action<Button> SelectedChildButton;
+        public List<Button> AttributesButtonList;
+        public Action<string, string> OnAttributeItemSelected;
+        public Action OnAttributeButtonSelected;
+        /// <summary>
+        /// The attribute last clicked in any group; only it shows as selected.
+        /// </summary>
+        private static Button _selectedButton;
         public Action hierarchyLayoutUpdated;
 
         /// <summary>
@@ -57,11 +61,12 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor.Hierarch
                 childButton.onClick.AddListener(() => {
                     // The value is read from the first child's text at click time rather than
                     // captured, so it follows whatever AttributeItemButton.Init wrote there.
-                    childElementButtonSelected?.Invoke(_hierarchyParentlabel.text, childButton.transform.GetChild(0).GetComponent<TMP_Text>().text);
-                    SelectedChildButton?.Invoke(childButton);
+                    OnAttributeItemSelected?.Invoke(_hierarchyParentlabel.text, childButton.transform.GetChild(0).GetComponent<TMP_Text>().text);
+                    _selectedButton = childButton;
+                    OnAttributeButtonSelected?.Invoke();
                 });
 
-                attributesButtonList.Add(childButton);
+                AttributesButtonList.Add(childButton);
             }
 
             // The listener is added before isOn is set, so if the toggle starts off this
@@ -70,7 +75,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor.Hierarch
             _hierarchyParenttToggle.isOn = true;
 
             // Runs after the loop because SetTheme styles every button already in
-            // attributesButtonList.
+            // AttributesButtonList.
             SetTheme(ApplicationSettings.Theme.UiStyle);
 
             return this;
@@ -79,7 +84,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor.Hierarch
         private void SetTheme(IUiStyle style) {
             _hierarchyParenttToggle.SetSelectableColors(SelectableStyle.Icon);
 
-            foreach (var attributeButton in attributesButtonList) {
+            foreach (var attributeButton in AttributesButtonList) {
                 var attributeItemTextObject= attributeButton.transform.GetChild(0).GetComponent<TMP_Text>();
                 attributeButton.StyleLink(attributeItemTextObject, style);
             }
@@ -104,18 +109,25 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor.Hierarch
             return _hierarchyParentlabel.text;
         }
 
+        public AttributeItemButton GetFirstAttributeItem() => AttributesButtonList.FirstOrDefault()?.GetComponent<AttributeItemButton>();
+
+        public void RefreshButtonIndicator() {
+            foreach (var attributeButton in AttributesButtonList)
+                attributeButton.GetComponent<AttributeItemButton>().SetSelected(attributeButton == _selectedButton);
+        }
+
         /// <summary>
         /// Listeners are removed first so a click during teardown cannot invoke callbacks on a
         /// destroyed item.
         /// </summary>
         private void OnDestroy() {
-            foreach (var attributeButton in attributesButtonList) {
+            foreach (var attributeButton in AttributesButtonList) {
                 attributeButton.onClick.RemoveAllListeners();
                 // This destroys the Button component only, not its GameObject; the objects go with
                 // this item's hierarchy.
                 Destroy(attributeButton);
             }
-            attributesButtonList.Clear();
+            AttributesButtonList.Clear();
         }
 
         

@@ -16,7 +16,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor.Hierarch
     public class HierarchyView : MonoBehaviour {
         [SerializeField] private HierarchyListItem _listItemPrefab;
         public ScrollRect _hierarchyLayout;
-        public List<HierarchyListItem> hierarchyListItems = new List<HierarchyListItem>();
+        public List<HierarchyListItem> HierarchyListItems = new List<HierarchyListItem>();
         [SerializeField] private Image _hierarchyViewBg;
 
         /// <summary>
@@ -29,13 +29,13 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor.Hierarch
                 var listItem = Instantiate(_listItemPrefab, _hierarchyLayout.content);
                 listItem.Init(item.Key, item.Value);
                 listItem.hierarchyLayoutUpdated += EnsureLayoutHeight;
-                hierarchyListItems.Add(listItem);
+                HierarchyListItems.Add(listItem);
             }
             
             SetTheme(ApplicationSettings.Theme.UiStyle);
         }
 
-        private void SetTheme(IUiStyle style) {
+        public void SetTheme(IUiStyle style) {
             _hierarchyLayout.StyleScrollRect(style);
             _hierarchyViewBg.color = style.UiLight;
         }
@@ -51,11 +51,11 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor.Hierarch
         }
         public void Clear() {
             // Destroys every child of the content, including any not tracked in
-            // hierarchyListItems.
+            // HierarchyListItems.
             foreach (Transform child in _hierarchyLayout.content) {
                 Destroy(child.gameObject);
             }
-            hierarchyListItems.Clear();
+            HierarchyListItems.Clear();
         }
         
         

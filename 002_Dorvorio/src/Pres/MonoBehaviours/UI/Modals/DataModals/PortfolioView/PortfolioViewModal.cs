@@ -2471,7 +2471,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
         /// </summary>
         public PortfolioViewSettings GetCurrentViewSettings()
         {
-            PortfolioViewHierarchy.HierarchySettings[] hierarchy = _hierarchy.GetSettings();
+            HierarchySettings hierarchy = _hierarchy.GetSettings();
             
             OwnershipSettings ownershipSettings = new OwnershipSettings(_licenceesUi.Source, _licenceesUi.SelectedCompanies);
 

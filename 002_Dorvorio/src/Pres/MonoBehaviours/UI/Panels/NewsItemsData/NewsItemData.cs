@@ -1,0 +1,16 @@
+using System;
+
+namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.NewsItemsData
+{
+    /// <summary>
+    /// One featured news item: its title, the feed source it came from, the provider whose logo
+    /// it shows, and its date.
+    /// </summary>
+    public class NewsItemData
+    {
+        public string Title { get; set; }
+        public string Source { get; set; }
+        public string Provider { get; set; }
+        public DateTime Date { get; set; }
+    }
+}
