@@ -13,6 +13,9 @@ using Dorvorio.Pres.MonoBehaviours.UI.Panels;
 using Dorvorio.Pres.MonoBehaviours.UI.Panels.CustomFilterPanel;
 using Dorvorio.Pres.MonoBehaviours.UI.Panels.DataTablePanel;
 using Dorvorio.Pres.MonoBehaviours.UI.Panels.FiltersPanel;
+using Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel;
+using Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel.ViewModels.ScriptableViewModels;
+using Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel.Views.Generic.Scriptable;
 using Dorvorio.Pres.MonoBehaviours.UI.Utility;
 using Dorvorio.Pres.Utils;
 using Dorvorio.Startup;
@@ -269,6 +272,14 @@ namespace Dorvorio.Core.Managers.AppManagers
         public void CloseAllInfoPanels()
         {
             foreach (var panel in UiPanel.Instances.Where(p => p && p.IsOpen && p.SectionRef.IsUiPanel()).ToArray()) panel.Close();
+        }
+
+        /// <summary>
+        /// Opens an info panel with the content of an asset view model (a custom pin's).
+        /// </summary>
+        public void MakeGenericInfoPanelFromScriptableObject(InfoPanelFromScriptableViewModel viewModel)
+        {
+            InfoPanel.OpenInfoPanel(new GenericInfoPanelView(viewModel));
         }
 
         public void AddToDataTable(IEnumerable<MapObject> mapObjects)

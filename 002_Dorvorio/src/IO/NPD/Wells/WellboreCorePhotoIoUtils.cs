@@ -35,7 +35,7 @@ namespace Dorvorio.IO.NPD.Wells
             // on.
             config.MissingFieldFound = (headerNames, index, context) =>
             {
-                Debug.Log($"Field with names ['{string.Join("', '", headerNames)}'] at index '{index}' was not found. ");
+                Debug.Log($"Field with names ['{string.Join("', '", headerNames ?? new string[0])}'] at index '{index}' was not found. ");
             };
 
             var csv = new CsvReader(new CsvParser(reader, config));

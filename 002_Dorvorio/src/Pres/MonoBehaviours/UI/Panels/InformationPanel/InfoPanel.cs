@@ -3,6 +3,7 @@ using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Pres.MapObjects;
 using Dorvorio.Pres.MonoBehaviours.Navigation;
 using Dorvorio.Pres.MonoBehaviours.UI.Dockables;
+using Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel.Views;
 using Dorvorio.Pres.Utils;
 using Dorvorio.Startup;
 using UnityEngine;
@@ -35,6 +36,29 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel
             panel.SetFocused();
             if (moveCamera) CameraManager.Instance.FocusMapObject(mapObject);
             return panel;
+        }
+
+        /// <summary>
+        /// Opens a panel for a view that belongs to no map object (a custom pin's info).
+        /// </summary>
+        public static InfoPanel OpenInfoPanel(IInfoPanelView view)
+        {
+            var panel = new GameObject("InfoPanel").AddComponent<InfoPanel>().InitInfoPanel(view);
+            panel.SetForcedOpen(true);
+            panel.SetFocused();
+            return panel;
+        }
+
+        private InfoPanel InitInfoPanel(IInfoPanelView view)
+        {
+            _content = Instantiate(UiManager.Instance.UiContainer.Panels.InfoPanelContentPrefab);
+            InitUiPanel(_content.RectTr());
+            PanelName.Value = view.Name;
+            _content.Init(view);
+            OnSetTheme += _content.SetTheme;
+            _content.SetTheme(ApplicationSettings.Theme.UiStyle);
+            OnClose += _content.Clear;
+            return this;
         }
 
         private InfoPanel InitInfoPanel(MapObject mapObject)

@@ -40,6 +40,21 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel
         }
 
         /// <summary>
+        /// A view that belongs to no map object (a custom pin's): its tabs only, without tags and
+        /// attachments.
+        /// </summary>
+        public void Init(IInfoPanelView view)
+        {
+            _nameText.text = view.Name;
+            _sidebar.gameObject.SetActive(false);
+            _attachments.gameObject.SetActive(false);
+            _view = view;
+            _messageText.gameObject.SetActive(false);
+            AddViewTabs(view);
+            ShowTab(0);
+        }
+
+        /// <summary>
         /// The view's tabs go before the attachments tab, and the first of them is shown.
         /// </summary>
         public void SetView(IInfoPanelView view)
@@ -48,14 +63,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel
             _messageText.gameObject.SetActive(false);
             var attachmentsTab = _tabs[_tabs.Count - 1];
             _tabs.RemoveAt(_tabs.Count - 1);
-            foreach (var tab in view.Tabs)
-            {
-                var content = tab.GetContent();
-                content.SetParent(_tabContainer, false);
-                content.Stretch();
-                AddTab(tab.Name, content);
-            }
-
+            AddViewTabs(view);
             _tabs.Add(attachmentsTab);
             attachmentsTab.Button.transform.SetAsLastSibling();
             ShowTab(0);
@@ -64,6 +72,17 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel
         public void SetFailed()
         {
             _messageText.text = "No information found";
+        }
+
+        private void AddViewTabs(IInfoPanelView view)
+        {
+            foreach (var tab in view.Tabs)
+            {
+                var content = tab.GetContent();
+                content.SetParent(_tabContainer, false);
+                content.Stretch();
+                AddTab(tab.Name, content);
+            }
         }
 
         private void AddTab(string tabName, RectTransform content)
