@@ -2,6 +2,7 @@ using System;
 using GeoJSON.Net.Geometry;
 using Dorvorio.Shared.Models.API.Content;
 using Dorvorio.Shared.Models.Generic.Assets;
+using Dorvorio.Models.DataSourceLayer;
 
 namespace Dorvorio.Shared.Models.NOD.Applications
 {

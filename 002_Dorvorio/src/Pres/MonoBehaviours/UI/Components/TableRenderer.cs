@@ -109,7 +109,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components
                 }
                 else
                 {
-                    rectTr.SetAnchors(Vector2.up, stretchHor: false);
+                    rectTr.SetAnchors(Vector2.up, false);
                 }
             }
             

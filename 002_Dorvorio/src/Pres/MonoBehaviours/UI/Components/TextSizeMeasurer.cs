@@ -17,6 +17,21 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components
         public static float MeasureWidth(TMP_Text textComponent, string text) =>
             string.IsNullOrEmpty(text) ? 0f : textComponent.GetPreferredValues(text).x;
 
+        /// <summary>
+        /// The width in the component's look with the properties' margins instead of its own.
+        /// </summary>
+        public static float MeasureWidth(TextProperties properties, string text) =>
+            string.IsNullOrEmpty(text) ? 0f : properties.Text.GetPreferredValues(text).x
+                - properties.Text.margin.x - properties.Text.margin.z + properties.Margin.x + properties.Margin.z;
+
+        public static TextProperties GetProperties(this TMP_Text textComponent) => new TextProperties(textComponent);
+
+        /// <summary>
+        /// True when the text is wider on one line than its rect, so part of it is cut off.
+        /// </summary>
+        public static bool HasHiddenText(this TMP_Text textComponent) =>
+            MeasureWidth(textComponent) > textComponent.rectTransform.rect.width;
+
         public static IEnumerable<float> MeasureWidths(TMP_Text textComponent, IEnumerable<string> texts) =>
             texts.Select(text => MeasureWidth(textComponent, text));
 

@@ -14,6 +14,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMP_InputField = TMPro.TMP_InputField;
 using UnityInputField = UnityEngine.UI.InputField;
+using Resources = Dorvorio.Shared.Models.NPD.Prospect.Resources;
 
 // ReSharper disable Unity.ExpensiveInlineGetter
 

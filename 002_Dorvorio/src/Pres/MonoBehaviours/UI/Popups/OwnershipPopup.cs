@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Dorvorio.Core.Utils;
+using Dorvorio.Core.Util;
 using Dorvorio.Pres.Utils.Collections;
 using Dorvorio.Pres.MonoBehaviours.UI.Components;
 using Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView;

@@ -4,10 +4,8 @@ using Dorvorio.Core.DataLayer;
 using Dorvorio.Core.Managers;
 using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Core.Managers.ContentManagers;
-using Dorvorio.Core.Managers.ContentManagers.Permissions;
 using Dorvorio.Core.Portfolio;
 using Dorvorio.Core.Util;
-using Dorvorio.Models.Collections;
 using Dorvorio.Models.DataSourceLayer;
 using Dorvorio.Models.Permissions;
 using Dorvorio.Pres.MonoBehaviours.UI.Components;
@@ -25,6 +23,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using AppManagers = Dorvorio.Core.Managers.AppManagers;
+using Dorvorio.IO.utils;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Popups
 {

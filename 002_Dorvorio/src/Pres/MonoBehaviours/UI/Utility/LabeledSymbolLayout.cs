@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Dorvorio.Core.Managers;
-using Dorvorio.Core.Utils;
+using Dorvorio.Core.Util;
+using Dorvorio.Pres.Utils;
 using Dorvorio.Pres.Utils.Collections;
 using Dorvorio.Pres.Theme;
 using UnityEngine;

@@ -29,7 +29,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
 
             // DistinctBy keeps the first entry for each company name, so later duplicates and
             // their shares are dropped from the view.
-            var distinctLicensees = ListExtensions.DistinctBy(licensees.Licensees, l => l.CompanyName).ToArray();
+            var distinctLicensees = licensees.Licensees.DistinctBy(l => l.CompanyName).ToArray();
             // A count mismatch means at least one company name appeared more than once; the error
             // is logged but construction continues.
             if (distinctLicensees.Length != licensees.Licensees.Count)

@@ -323,7 +323,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel.Attachments
                             {
                                 // Deduplicating by referenced name lists each object once. For
                                 // example, three profiles on two objects produce two lines.
-                                var distinctProductionProfiles = ListExtensions.DistinctBy(productionProfilesToDelete, item =>
+                                var distinctProductionProfiles = productionProfilesToDelete?.DistinctBy(item =>
                                     item.ReferenceContentName);
 
                                 warning =

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using TaskModel = Dorvorio.Shared.Models.Internal.InfoPanels.TaskModelDto;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel.ViewModels.Generic
 {

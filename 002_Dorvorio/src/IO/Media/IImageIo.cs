@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Dorvorio.IO.Media
+{
+    /// <summary>
+    /// Reads the images of a source (a folder, for the local reader) as textures.
+    /// </summary>
+    public interface IImageIo
+    {
+        IList<Texture2D> Load(string source);
+    }
+}
