@@ -197,7 +197,7 @@ namespace Dorvorio.Player
                 case TMP_Text tmp: return $"{name} \"{tmp.text}\"";
                 case Text label: return $"{name} \"{label.text}\"";
                 case TMP_InputField tmpField:
-                    return tmpField.contentType == TMP_InputField.ContentType.Password ? $"{name} \"***\"" : $"{name} \"{tmpField.text}\"";
+                    return tmpField.contentType == TMP_InputField.ContentType.Password && tmpField.text != "" ? $"{name} \"***\"" : $"{name} \"{tmpField.text}\"";
                 case InputField field: return $"{name} \"{field.text}\"";
                 default: return name;
             }

@@ -45,6 +45,7 @@ namespace UnityEngine
             var go = new GameObject(source.name, source.transform is RectTransform)
             {
                 _activeSelf = source._activeSelf,
+                _blank = source._blank,
                 tag = source.tag,
                 layer = source.layer
             };

@@ -13,6 +13,10 @@ namespace UnityEngine
         /// <summary>True for a prefab asset made by the scene-loading fill: outside the scene, no lifecycle.</summary>
         internal bool _asset;
 
+        /// <summary>True for an object made by the scene-loading fill (and its clones): it stands for an editor-made
+        /// object whose content is not written, so it has the children asked for by index (Transform.GetChild).</summary>
+        internal bool _blank;
+
         private Transform _transform;
 
         public GameObject() : this("New Game Object")

@@ -1,14 +1,17 @@
 // Plain stand-in for the Unity engine: the scene-loading fill that stands in for scene and prefab assets
 // (PLAN.md "The Unity stand-in", last paragraph). On the objects placed in a scene load and on every prefab
 // they reach, serialized fields still empty get what a scene would assign:
-// - a component, GameObject or Transform field: a child GameObject named after the field carrying that component;
+// - a component, GameObject or Transform field: a child GameObject named after the field carrying that component
+//   (a UI object, i.e. one under a RectTransform, also carries an Image unless it holds a graphic already; a control,
+//   i.e. a graphic or selectable, of a UI object sits in a row of its own, "<field>Row", as editor layouts place it);
 // - the same where the field's name says Prefab or a ...Container class holds it: a blank prefab (outside the scene);
-// - an array or list of components: one element per concrete type it can hold, by the same rule;
+// - an array or list of components: one element per concrete type it can hold (at least two), by the same rule;
 // - sprites, textures, materials, fonts and ScriptableObjects: blank instances (an array of them: one);
 // - plain [Serializable] classes: a new instance (its fields filled the same way); strings ""; other arrays and lists empty.
 // A scriptable object set by hand has its own empty fields filled. A type already on the path is not filled
 // again. One scene load makes one blank prefab (and one scriptable object) per type, shared by the fields that
-// ask for it, as a scene shares its prefab assets. Objects made at run time get nothing.
+// ask for it, as a scene shares its prefab assets. Objects the fill makes are blank: they have the children the
+// code asks for by index (Transform.GetChild). Objects made at run time get nothing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -90,6 +93,12 @@ namespace UnityEngine
                             var item = Make(element, t, name, owner, prefab, path);
                             if (item != null) items.Add(item);
                         }
+                        // An array in a prefab holds several objects (one would be a plain field): a second one.
+                        if (types.Length == 1 && items.Count == 1)
+                        {
+                            var item = Make(element, types[0], f.Name + "_1", owner, prefab, path);
+                            if (item != null) items.Add(item);
+                        }
                     }
                     else if (typeof(Object).IsAssignableFrom(element))
                     {
@@ -143,11 +152,12 @@ namespace UnityEngine
         /// <summary>The value for one engine-object field; concrete is the component type to use (null: pick one).</summary>
         private static Object Make(Type type, Type concrete, string name, GameObject owner, bool prefab, List<Type> path)
         {
-            if (type == typeof(GameObject)) return Holder(name, owner, prefab, null);
+            if (type == typeof(GameObject)) return WithImage(Holder(name, owner, prefab, null));
             if (typeof(Transform).IsAssignableFrom(type))
             {
                 var go = Holder(name, owner, prefab, null);
-                return type == typeof(RectTransform) ? go.MakeRectTransform() : go.transform;
+                if (type == typeof(RectTransform)) go.MakeRectTransform();
+                return WithImage(go).transform;
             }
             if (typeof(Component).IsAssignableFrom(type))
             {
@@ -157,11 +167,12 @@ namespace UnityEngine
                 if (prefab && Assets.TryGetValue(concrete, out var shared)) return shared;
                 if (!prefab && owner != null)
                 {
-                    var existing = owner.transform._children.FirstOrDefault(c => c.name == name)?._gameObject.GetComponent(concrete);
+                    var existing = (owner.transform.Find(name) ?? owner.transform.Find(name + "Row/" + name))?._gameObject.GetComponent(concrete);
                     if (existing != null) return existing;
                 }
                 var holder = Holder(name, owner, prefab, concrete);
                 var component = holder.AddComponent(concrete);
+                WithImage(holder);
                 if (prefab) Assets[concrete] = component;
                 FillComponents(holder, path);
                 return component;
@@ -186,6 +197,13 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>A UI object made in the editor (panel, button, toggle) carries its background image.</summary>
+        private static GameObject WithImage(GameObject go)
+        {
+            if (go.transform is RectTransform && go.GetComponent<UI.Graphic>() == null) go.AddComponent<UI.Image>();
+            return go;
+        }
+
         private static T Named<T>(this T obj, string name) where T : Object
         {
             obj.name = name;
@@ -196,10 +214,29 @@ namespace UnityEngine
         private static GameObject Holder(string name, GameObject owner, bool prefab, Type component)
         {
             var rect = (owner != null && owner.transform is RectTransform) || component == typeof(RectTransform);
-            var go = new GameObject(name, rect);
+            var go = new GameObject(name, rect) { _blank = true };
             if (prefab) go._asset = true;
-            else go.transform.SetParent(owner.transform, false);
+            else go.transform.SetParent(Row(name, owner, component).transform, false);
             return go;
+        }
+
+        /// <summary>A control (graphic or selectable) of a UI object sits in a row of its own, as editor layouts
+        /// place controls; other holders sit right under their owner.</summary>
+        private static GameObject Row(string name, GameObject owner, Type component)
+        {
+            if (!(owner.transform is RectTransform) || component == null
+                || !(typeof(UI.Graphic).IsAssignableFrom(component) || typeof(UI.Selectable).IsAssignableFrom(component))) return owner;
+            var row = WithImage(new GameObject(name + "Row", true) { _blank = true });
+            row.transform.SetParent(owner.transform, false);
+            return row;
+        }
+
+        /// <summary>One more blank child of a blank object (see GameObject._blank).</summary>
+        internal static void BlankChild(Transform parent)
+        {
+            var go = new GameObject("GameObject", parent is RectTransform) { _blank = true };
+            go.transform.SetParent(parent, false);
+            WithImage(go);
         }
 
         /// <summary>Concrete types a field can hold, from the loaded assemblies: the field type's own assembly first, nearest first.</summary>

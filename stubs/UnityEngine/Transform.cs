@@ -29,7 +29,11 @@ namespace UnityEngine
 
         public int childCount => _children.Count;
 
-        public Transform GetChild(int index) => _children[index];
+        public Transform GetChild(int index)
+        {
+            while (_gameObject._blank && index >= _children.Count) SceneFill.BlankChild(this);
+            return _children[index];
+        }
 
         public IEnumerator GetEnumerator() => _children.ToList().GetEnumerator();
 

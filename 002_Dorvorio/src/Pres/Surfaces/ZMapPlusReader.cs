@@ -98,7 +98,7 @@ namespace Dorvorio.Pres.Surfaces
             int.TryParse(versionParts[0], NumberStyles.Integer, CultureInfo.InvariantCulture, out var versionID);
             var versionDescriptor = 0.0;
             if (versionParts.Length > 1)
-                double.TryParse(versionParts[1], NumberStyles.Number, CultureInfo.InvariantCulture, out versionDescriptor);
+                double.TryParse(versionParts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out versionDescriptor);
 
             // Version fields after the first are optional and default to null or 0 when missing.
             var version2Descriptor = versionParts.Length > 2 ? versionParts[2] : null;
@@ -148,7 +148,7 @@ namespace Dorvorio.Pres.Surfaces
                 {
                     int dataIndex = col + headerDTO.StartingColumn - 1;
                     if (dataIndex < splitLine.Length &&
-                        double.TryParse(splitLine[dataIndex], NumberStyles.Number, CultureInfo.InvariantCulture, out double value))
+                        double.TryParse(splitLine[dataIndex], NumberStyles.Float, CultureInfo.InvariantCulture, out double value))
                     {
                         // Values within 0.1 of the null marker become NaN, so small rounding
                         // errors in the file still count as null.

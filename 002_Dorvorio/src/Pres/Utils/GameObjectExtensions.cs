@@ -94,10 +94,12 @@ namespace Dorvorio.Pres.Utils
         }
 
         /// <summary>
-        /// A sprite showing the whole texture, pivot in the centre.
+        /// A sprite showing the whole texture, pivot in the centre; null when there is no texture.
         /// </summary>
         public static Sprite GetSprite(this Texture2D texture)
         {
+            if (texture == null)
+                return null;
             return Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
         }
 

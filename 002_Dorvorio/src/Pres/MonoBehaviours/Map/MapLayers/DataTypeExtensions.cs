@@ -343,6 +343,7 @@ namespace Dorvorio.Pres.MonoBehaviours.Map.MapLayers
                 case DataType.StudyArea:
                 case DataType.SurveyArea:
                 case DataType.Baa:
+                case DataType.CustomPolygon:
                     return global::Dorvorio.Shared.Models.GeoJson.GeoType.Polygon;
 
                 case DataType.Boundary:

@@ -41,6 +41,7 @@ using UnityEngine.UI;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.Taskbars
 {
+    [RequireComponent(typeof(Canvas))]
     public class MenuBar : MonoBehaviour
     {
         /// <summary>
