@@ -46,6 +46,7 @@ namespace UnityEngine
             {
                 _activeSelf = source._activeSelf,
                 _blank = source._blank,
+                _anonymous = source._anonymous,
                 tag = source.tag,
                 layer = source.layer
             };

@@ -14,8 +14,13 @@ namespace UnityEngine
         internal bool _asset;
 
         /// <summary>True for an object made by the scene-loading fill (and its clones): it stands for an editor-made
-        /// object whose content is not written, so it has the children asked for by index (Transform.GetChild).</summary>
+        /// object whose content is not written, so it has the children asked for by index (Transform.GetChild) and
+        /// the engine components looked for (GetComponent; GetComponentInChildren, on a new child).</summary>
         internal bool _blank;
+
+        /// <summary>A blank child made only because the code asked for it: whatever it is asked to carry, it carries
+        /// (with its fields filled, as the editor-made part it stands for).</summary>
+        internal bool _anonymous;
 
         private Transform _transform;
 
@@ -130,22 +135,54 @@ namespace UnityEngine
             {
                 if (c is T t && !c._destroyed) return t;
             }
-            return default;
+            return _blank && BlankComponent(typeof(T)) is T added ? added : default;
         }
 
-        public Component GetComponent(Type type) => _components.FirstOrDefault(c => !c._destroyed && type.IsInstanceOfType(c));
+        public Component GetComponent(Type type) =>
+            _components.FirstOrDefault(c => !c._destroyed && type.IsInstanceOfType(c)) ?? (_blank ? BlankComponent(type) : null);
 
         public bool TryGetComponent<T>(out T component)
         {
-            component = GetComponent<T>();
+            component = GetComponents<T>().FirstOrDefault();
             return component != null;
+        }
+
+        /// <summary>A blank object (see _blank) has the engine components (image, canvas, event trigger, layout…) the
+        /// code looks for; controls and texts, which make an object what it is, only when the fill gave them.</summary>
+        private Component BlankComponent(Type type)
+        {
+            // The graphic of a UI object, asked for as such, is its image.
+            if (type.IsAbstract && typeof(UI.Graphic).IsAssignableFrom(type) && type.IsAssignableFrom(typeof(UI.Image))) type = typeof(UI.Image);
+            if (_anonymous) return typeof(Component).IsAssignableFrom(type) ? SceneFill.BlankPart(this, type) : null;
+            type = EngineType(type);
+            if (type == null || typeof(UI.Selectable).IsAssignableFrom(type) || (typeof(UI.Graphic).IsAssignableFrom(type) && type != typeof(UI.Image)))
+            {
+                return null;
+            }
+            return AddComponent(type);
+        }
+
+        /// <summary>The concrete engine component (Unity or TextMeshPro) to add for a type looked for, or null.</summary>
+        private static Type EngineType(Type type)
+        {
+            if (!typeof(Component).IsAssignableFrom(type) || type.Namespace == null
+                || !(type.Namespace.StartsWith("UnityEngine") || type.Namespace == "TMPro")) return null;
+            return type.IsAbstract ? SceneFill.ConcreteTypes(type).FirstOrDefault() : type;
         }
 
         public T[] GetComponents<T>() => _components.Where(c => !c._destroyed).OfType<T>().ToArray();
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
-        public T GetComponentInChildren<T>(bool includeInactive) => InChildren<T>(includeInactive).FirstOrDefault();
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            var found = InChildren<T>(includeInactive).FirstOrDefault();
+            if (found != null || !_blank || !activeInHierarchy && !includeInactive || !typeof(Component).IsAssignableFrom(typeof(T))) return found;
+            // A blank object has the part looked for (a label, an icon…) on a child.
+            var child = new GameObject("GameObject", _transform is RectTransform) { _blank = true, _anonymous = true };
+            child._transform.SetParent(_transform, false);
+            return child.GetComponent<T>();
+        }
 
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 

@@ -2,16 +2,18 @@
 // (PLAN.md "The Unity stand-in", last paragraph). On the objects placed in a scene load and on every prefab
 // they reach, serialized fields still empty get what a scene would assign:
 // - a component, GameObject or Transform field: a child GameObject named after the field carrying that component
-//   (a UI object, i.e. one under a RectTransform, also carries an Image unless it holds a graphic already; a control,
-//   i.e. a graphic or selectable, of a UI object sits in a row of its own, "<field>Row", as editor layouts place it);
-// - the same where the field's name says Prefab or a ...Container class holds it: a blank prefab (outside the scene);
+//   (a control, i.e. a graphic or selectable, of a UI object sits in a row of its own, "<field>Row", as editor layouts
+//   place it);
+// - the same where the field's name says Prefab or a ...Container class outside a UI holds it: a blank prefab
+//   (outside the scene);
 // - an array or list of components: one element per concrete type it can hold (at least two), by the same rule;
 // - sprites, textures, materials, fonts and ScriptableObjects: blank instances (an array of them: one);
 // - plain [Serializable] classes: a new instance (its fields filled the same way); strings ""; other arrays and lists empty.
 // A scriptable object set by hand has its own empty fields filled. A type already on the path is not filled
 // again. One scene load makes one blank prefab (and one scriptable object) per type, shared by the fields that
 // ask for it, as a scene shares its prefab assets. Objects the fill makes are blank: they have the children the
-// code asks for by index (Transform.GetChild). Objects made at run time get nothing.
+// code asks for by index and the engine components it looks for (GameObject._blank). Objects made at run time get
+// nothing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -56,14 +58,18 @@ namespace UnityEngine
         /// <summary>Fills the empty serialized fields of a component, scriptable object or plain class.</summary>
         private static void FillFields(object target, GameObject owner, List<Type> path)
         {
-            var container = target.GetType().Name.EndsWith("Container");
+            // A ...Container holding prefabs is an asset registry; one inside a UI (a modals or popups container) is not.
+            var registry = owner == null || !(owner.transform is RectTransform);
+            var container = registry && target.GetType().Name.EndsWith("Container");
             foreach (var f in Serialized.Fields(target.GetType(), false))
             {
                 var type = f.FieldType;
                 var current = f.GetValue(target);
-                var prefab = owner == null || container || f.DeclaringType.Name.EndsWith("Container")
+                var prefab = owner == null || container || registry && f.DeclaringType.Name.EndsWith("Container")
                              || f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
                 var element = Serialized.ElementType(type);
+                // The project's own fields are laid out as in the editor (see Row); the stand-ins' inner ones are not.
+                var own = f.DeclaringType.Assembly != Serialized.Engine;
                 if (typeof(Object).IsAssignableFrom(type))
                 {
                     if (!Object.IsNull(current as Object))
@@ -71,7 +77,7 @@ namespace UnityEngine
                         Complete(current, path);
                         continue;
                     }
-                    var value = Make(type, null, f.Name, owner, prefab, path);
+                    var value = Make(type, null, f.Name, owner, prefab, path, own);
                     if (value != null) f.SetValue(target, value);
                 }
                 else if (element != null)
@@ -90,19 +96,19 @@ namespace UnityEngine
                         foreach (var t in types)
                         {
                             var name = types.Length == 1 ? f.Name : f.Name + "_" + t.Name;
-                            var item = Make(element, t, name, owner, prefab, path);
+                            var item = Make(element, t, name, owner, prefab, path, own);
                             if (item != null) items.Add(item);
                         }
                         // An array in a prefab holds several objects (one would be a plain field): a second one.
                         if (types.Length == 1 && items.Count == 1)
                         {
-                            var item = Make(element, types[0], f.Name + "_1", owner, prefab, path);
+                            var item = Make(element, types[0], f.Name + "_1", owner, prefab, path, own);
                             if (item != null) items.Add(item);
                         }
                     }
                     else if (typeof(Object).IsAssignableFrom(element))
                     {
-                        var item = Make(element, null, f.Name, owner, prefab, path);
+                        var item = Make(element, null, f.Name, owner, prefab, path, own);
                         if (item != null) items.Add(item);
                     }
                     if (current == null || items.Count > 0) f.SetValue(target, ToCollection(type, element, items));
@@ -150,14 +156,14 @@ namespace UnityEngine
         }
 
         /// <summary>The value for one engine-object field; concrete is the component type to use (null: pick one).</summary>
-        private static Object Make(Type type, Type concrete, string name, GameObject owner, bool prefab, List<Type> path)
+        private static Object Make(Type type, Type concrete, string name, GameObject owner, bool prefab, List<Type> path, bool own)
         {
-            if (type == typeof(GameObject)) return WithImage(Holder(name, owner, prefab, null));
+            if (type == typeof(GameObject)) return Holder(name, owner, prefab, null, false);
             if (typeof(Transform).IsAssignableFrom(type))
             {
-                var go = Holder(name, owner, prefab, null);
+                var go = Holder(name, owner, prefab, null, false);
                 if (type == typeof(RectTransform)) go.MakeRectTransform();
-                return WithImage(go).transform;
+                return go.transform;
             }
             if (typeof(Component).IsAssignableFrom(type))
             {
@@ -170,9 +176,8 @@ namespace UnityEngine
                     var existing = (owner.transform.Find(name) ?? owner.transform.Find(name + "Row/" + name))?._gameObject.GetComponent(concrete);
                     if (existing != null) return existing;
                 }
-                var holder = Holder(name, owner, prefab, concrete);
+                var holder = Holder(name, owner, prefab, concrete, own);
                 var component = holder.AddComponent(concrete);
-                WithImage(holder);
                 if (prefab) Assets[concrete] = component;
                 FillComponents(holder, path);
                 return component;
@@ -197,13 +202,6 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>A UI object made in the editor (panel, button, toggle) carries its background image.</summary>
-        private static GameObject WithImage(GameObject go)
-        {
-            if (go.transform is RectTransform && go.GetComponent<UI.Graphic>() == null) go.AddComponent<UI.Image>();
-            return go;
-        }
-
         private static T Named<T>(this T obj, string name) where T : Object
         {
             obj.name = name;
@@ -211,12 +209,12 @@ namespace UnityEngine
         }
 
         /// <summary>A child of the owner named after the field, or a blank prefab outside the scene.</summary>
-        private static GameObject Holder(string name, GameObject owner, bool prefab, Type component)
+        private static GameObject Holder(string name, GameObject owner, bool prefab, Type component, bool own)
         {
-            var rect = (owner != null && owner.transform is RectTransform) || component == typeof(RectTransform);
+            var rect = (owner != null && owner.transform is RectTransform) || component == typeof(RectTransform) || HoldsUi(component);
             var go = new GameObject(name, rect) { _blank = true };
             if (prefab) go._asset = true;
-            else go.transform.SetParent(Row(name, owner, component).transform, false);
+            else go.transform.SetParent((own ? Row(name, owner, component) : owner).transform, false);
             return go;
         }
 
@@ -226,21 +224,46 @@ namespace UnityEngine
         {
             if (!(owner.transform is RectTransform) || component == null
                 || !(typeof(UI.Graphic).IsAssignableFrom(component) || typeof(UI.Selectable).IsAssignableFrom(component))) return owner;
-            var row = WithImage(new GameObject(name + "Row", true) { _blank = true });
+            var row = new GameObject(name + "Row", true) { _blank = true };
             row.transform.SetParent(owner.transform, false);
             return row;
+        }
+
+        /// <summary>A component holding UI parts (controls, texts, rect transforms) sits on a UI object.</summary>
+        private static bool HoldsUi(Type component) =>
+            component != null && Serialized.Fields(component, false).Select(f => Serialized.ElementType(f.FieldType) ?? f.FieldType)
+                .Any(t => typeof(EventSystems.UIBehaviour).IsAssignableFrom(t) || t == typeof(RectTransform));
+
+        /// <summary>A part added to an anonymous blank object (see GameObject._anonymous), filled like a scene's.</summary>
+        internal static Component BlankPart(GameObject go, Type type)
+        {
+            type = type.IsAbstract ? ConcreteTypes(type).FirstOrDefault() : type;
+            if (type == null) return null;
+            Component part;
+            FrameLoop.Suspend(true);
+            try
+            {
+                part = go.AddComponent(type);
+                FillComponents(go, new List<Type>());
+            }
+            finally
+            {
+                Assets.Clear();
+                FrameLoop.Suspend(false);
+            }
+            if (go.IsLive) Lifecycle.ActivateTree(go);
+            return part;
         }
 
         /// <summary>One more blank child of a blank object (see GameObject._blank).</summary>
         internal static void BlankChild(Transform parent)
         {
-            var go = new GameObject("GameObject", parent is RectTransform) { _blank = true };
+            var go = new GameObject("GameObject", parent is RectTransform) { _blank = true, _anonymous = true };
             go.transform.SetParent(parent, false);
-            WithImage(go);
         }
 
         /// <summary>Concrete types a field can hold, from the loaded assemblies: the field type's own assembly first, nearest first.</summary>
-        private static Type[] ConcreteTypes(Type type)
+        internal static Type[] ConcreteTypes(Type type)
         {
             lock (ConcreteCache)
             {

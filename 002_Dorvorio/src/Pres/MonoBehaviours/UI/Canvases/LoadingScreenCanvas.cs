@@ -18,7 +18,6 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Canvases
     /// Pre-login canvas that shows the version, sign-in and password-reset pages, and then a
     /// loading panel. It destroys itself when scene initialization finishes.
     /// </summary>
-    [RequireComponent(typeof(CanvasScaler))]
     public class LoadingScreenCanvas : CanvasBase
     {
         public Image BackgroundImage;

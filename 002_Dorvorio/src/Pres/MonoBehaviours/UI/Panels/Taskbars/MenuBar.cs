@@ -41,7 +41,6 @@ using UnityEngine.UI;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.Taskbars
 {
-    [RequireComponent(typeof(Canvas))]
     public class MenuBar : MonoBehaviour
     {
         /// <summary>
