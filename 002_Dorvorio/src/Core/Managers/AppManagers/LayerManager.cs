@@ -59,17 +59,31 @@ namespace Dorvorio.Core.Managers.AppManagers
             SubLayerTransforms[layer] = layerObject.transform;
             _subLayers.Add(layer);
 
-            if (layer is MapObjectSubLayer)
+            if (layer is MapObjectSubLayer mapObjectLayer)
             {
+                // While active, the layer's objects are also in their data type's content (which
+                // drops the layer when it turns inactive).
+                var added = false;
+                void Activate()
+                {
+                    if (!added)
+                    {
+                        added = true;
+                        ContentManager.Instance.MapObjectLayerAdded(mapObjectLayer);
+                        layer.OnOverrideInactive += () => added = false;
+                    }
+                    InitDrawing(layer);
+                }
+
                 layer.IsOverrideInactive.OnChanged += inactive =>
                 {
-                    if (!inactive) InitDrawing(layer);
+                    if (!inactive) Activate();
                 };
                 // Registration runs inside the sub-layer's base constructor, so its first state is
                 // read once the whole layer is built.
                 InputHandler.Instance.CallNextFrame(() =>
                 {
-                    if (!layer.IsDeleting && !layer.IsOverrideInactive) InitDrawing(layer);
+                    if (!layer.IsDeleting && !layer.IsOverrideInactive) Activate();
                 });
             }
 

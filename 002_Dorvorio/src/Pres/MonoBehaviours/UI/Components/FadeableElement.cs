@@ -146,15 +146,18 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components
             RefreshRaycasts();
         }
 
+        /// <summary>
+        /// Controls take input wherever pointer input reaches them, so a dimmed element stays usable.
+        /// </summary>
         private void RefreshRaycasts()
         {
-            CanvasGroup.interactable = QueuedVisible;
             CanvasGroup.blocksRaycasts = RaycastSettings switch
             {
                 RaycastSetting.AlwaysOn => true,
                 RaycastSetting.MatchVisibility => QueuedVisible,
                 _ => QueuedVisible || HiddenAlpha > 0f
             };
+            CanvasGroup.interactable = CanvasGroup.blocksRaycasts;
         }
 
         private void OnDestroy() => KillTween();

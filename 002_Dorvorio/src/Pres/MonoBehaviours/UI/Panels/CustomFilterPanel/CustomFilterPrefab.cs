@@ -88,7 +88,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.CustomFilterPanel
             _bgImage.sprite = style.UiElements.ButtonFill;
             _editFilterBtn.GetComponentInChildren<Image>().color = style.IconColor;
             _removeFilterBtn.GetComponentInChildren<Image>().color = style.IconColor;
-            _optionsButton.GetComponentInChildren<Image>().color = style.IconColor;
+            _optionsButton.GetComponentInChildren<Image>(true).color = style.IconColor;
         }
 
         protected override void SetControllerValue(bool value) => _filterToggle.isOn = value;
