@@ -5,7 +5,6 @@ using System.Collections;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
-using Newtonsoft.Json;
 using RESTClient;
 
 namespace Azure.StorageServices
@@ -20,19 +19,12 @@ namespace Azure.StorageServices
             _client = client;
         }
 
-        /// <summary>Gets the blob at resourcePath ("container/blob") and reads it as JSON.</summary>
+        /// <summary>Gets the blob at resourcePath ("container/blob"); the caller reads its JSON content.</summary>
         public IEnumerator GetJsonBlob<T>(Action<IRestResponse<T>> callback, string resourcePath)
         {
             var task = Send(HttpMethod.Get, resourcePath, null, null);
             while (!task.IsCompleted) yield return null;
-            var response = task.Result;
-            var data = default(T);
-            if (!response.IsError)
-            {
-                data = JsonConvert.DeserializeObject<T>(response.Content);
-            }
-
-            callback?.Invoke(new JsonResponse<T>(response, data));
+            callback?.Invoke(new JsonResponse<T>(task.Result));
         }
 
         public IEnumerator PutTextBlob(Action<RestResponse> callback, string text, string container, string blob,
@@ -44,8 +36,7 @@ namespace Azure.StorageServices
         public IEnumerator PutBlob(Action<RestResponse> callback, byte[] bytes, string container, string blob,
             string contentType, Method method)
         {
-            var httpMethod = method == Method.PUT ? HttpMethod.Put : HttpMethod.Get;
-            var task = Send(httpMethod, container + "/" + blob, bytes, contentType);
+            var task = Send(HttpMethod.Put, container + "/" + blob, bytes, contentType);
             while (!task.IsCompleted) yield return null;
             callback?.Invoke(task.Result);
         }
@@ -77,13 +68,10 @@ namespace Azure.StorageServices
 
         private class JsonResponse<T> : RestResponse, IRestResponse<T>
         {
-            public JsonResponse(RestResponse response, T data)
+            public JsonResponse(RestResponse response)
                 : base(response.StatusCode, response.Content, response.ErrorMessage)
             {
-                Data = data;
             }
-
-            public T Data { get; }
         }
     }
 }

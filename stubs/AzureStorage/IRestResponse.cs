@@ -8,6 +8,5 @@ namespace RESTClient
         int StatusCode { get; }
         string Content { get; }
         string ErrorMessage { get; }
-        T Data { get; }
     }
 }

@@ -1,9 +1,8 @@
-// Stand-in for RESTClient (Unity3D Azure Storage Services' REST layer): the request methods used.
+// Stand-in for RESTClient (Unity3D Azure Storage Services' REST layer): the request method used.
 namespace RESTClient
 {
     public enum Method
     {
-        GET,
         PUT
     }
 }

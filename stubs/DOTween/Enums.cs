@@ -9,7 +9,6 @@ namespace DG.Tweening
         Unset,
         Linear,
         InOutSine,
-        OutQuad,
         OutCubic,
         OutQuart,
         InQuint,

@@ -59,9 +59,7 @@ namespace TriangleNet
             var id = 0;
             foreach (var t in current)
             {
-                if (Array.Exists(super, t.HasVertex)) continue;
-                t.id = id;
-                triangles[id++] = t;
+                if (!Array.Exists(super, t.HasVertex)) triangles[id++] = t;
             }
         }
     }
@@ -91,15 +89,12 @@ namespace TriangleNet.Data
 
     public class Triangle
     {
-        public int id;
         private readonly Vertex[] _vertices;
 
         public Triangle(Vertex a, Vertex b, Vertex c)
         {
             _vertices = new[] { a, b, c };
         }
-
-        public Vertex GetVertex(int index) => _vertices[index];
 
         public IEnumerable<Vertex> Vertices() => _vertices;
 

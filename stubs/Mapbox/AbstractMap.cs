@@ -19,11 +19,8 @@ namespace Mapbox.Unity.Map
         public event Action OnInitialized;
         public event Action OnUpdated;
 
-        public bool IsInitialized { get; private set; }
-        public Vector2d CenterLatitudeLongitude { get; private set; }
         public Vector2d CenterMercator { get; private set; }
         public float Zoom { get; private set; }
-        public int AbsoluteZoom => (int)Math.Floor(Zoom);
 
         /// <summary>World units per Mercator metre; set when the map is initialized or rescaled.</summary>
         public float WorldRelativeScale { get; private set; } = 1f;
@@ -33,18 +30,15 @@ namespace Mapbox.Unity.Map
         public VectorLayer VectorData { get; } = new VectorLayer();
 
         public Material TileMaterial => _tileMaterial ??= new Material(Shader.Find("Standard"));
-        public Texture2D LoadingTexture { get; private set; }
 
         public void SetLoadingTexture(Texture2D texture)
         {
-            LoadingTexture = texture;
         }
 
         /// <summary>Centres the map and sets its zoom and world scale, then raises OnInitialized.</summary>
         public void Initialize(Vector2d latLon, int zoom)
         {
             SetCenterAndScale(latLon, zoom);
-            IsInitialized = true;
             OnInitialized?.Invoke();
         }
 
@@ -79,25 +73,30 @@ namespace Mapbox.Unity.Map
 
         private void SetCenterAndScale(Vector2d latLon, float zoom)
         {
-            CenterLatitudeLongitude = latLon;
             CenterMercator = Conversions.LatLonToMeters(latLon);
             Zoom = zoom;
             WorldRelativeScale = (float)(_unityTileSize / Conversions.TileSizeInMeters(zoom));
         }
     }
 
-    /// <summary>The map's imagery settings: the style id the tiles would come from and quality flags.</summary>
+    /// <summary>The map's imagery settings: the style id the tiles would come from; quality flags change nothing.</summary>
     public class ImageryLayer
     {
         public string LayerSourceId { get; private set; }
-        public bool IsRetina { get; private set; }
-        public bool IsCompressed { get; private set; }
-        public bool UsesMipMap { get; private set; }
 
         public void SetLayerSource(string styleId) => LayerSourceId = styleId;
-        public void UseRetina(bool useRetina) => IsRetina = useRetina;
-        public void UseCompression(bool useCompression) => IsCompressed = useCompression;
-        public void UseMipMap(bool useMipMap) => UsesMipMap = useMipMap;
+
+        public void UseRetina(bool useRetina)
+        {
+        }
+
+        public void UseCompression(bool useCompression)
+        {
+        }
+
+        public void UseMipMap(bool useMipMap)
+        {
+        }
     }
 
     public interface IGlobeTerrainLayer
@@ -121,8 +120,8 @@ namespace Mapbox.Unity.Map
 
     public class VectorSubLayerProperties
     {
-        public bool IsActive { get; private set; } = true;
-
-        public void SetActive(bool active) => IsActive = active;
+        public void SetActive(bool active)
+        {
+        }
     }
 }

@@ -15,10 +15,8 @@ namespace TMPro
         {
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
-            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
 
             public string text { get; set; }
-            public Sprite image { get; set; }
         }
 
         [Serializable]
@@ -27,7 +25,6 @@ namespace TMPro
         private int m_Value;
         private List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] private TMP_Text m_CaptionText;
-        private DropdownEvent m_OnValueChanged = new DropdownEvent();
 
         public List<OptionData> options
         {
@@ -45,11 +42,7 @@ namespace TMPro
             set => Set(value, true);
         }
 
-        public DropdownEvent onValueChanged
-        {
-            get => m_OnValueChanged;
-            set => m_OnValueChanged = value;
-        }
+        public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
 
         public void SetValueWithoutNotify(int input) => Set(input, false);
 
@@ -64,7 +57,7 @@ namespace TMPro
             RefreshShownValue();
             if (sendCallback)
             {
-                m_OnValueChanged.Invoke(m_Value);
+                onValueChanged.Invoke(m_Value);
             }
         }
 
@@ -82,12 +75,6 @@ namespace TMPro
             {
                 m_Options.Add(new OptionData(option));
             }
-            RefreshShownValue();
-        }
-
-        public void AddOptions(List<OptionData> options)
-        {
-            m_Options.AddRange(options);
             RefreshShownValue();
         }
 

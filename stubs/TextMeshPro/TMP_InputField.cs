@@ -13,22 +13,15 @@ namespace TMPro
         public enum ContentType
         {
             Standard,
-            Autocorrected,
             IntegerNumber,
             DecimalNumber,
-            Alphanumeric,
-            Name,
-            EmailAddress,
             Password,
-            Pin,
             Custom
         }
 
         public enum LineType
         {
-            SingleLine,
-            MultiLineSubmit,
-            MultiLineNewline
+            SingleLine
         }
 
         public delegate char OnValidateInput(string text, int charIndex, char addedChar);
@@ -39,14 +32,9 @@ namespace TMPro
         [Serializable]
         public class SubmitEvent : UnityEvent<string> { }
 
-        protected string m_Text = "";
-        [SerializeField] protected TMP_Text m_TextComponent;
-        [SerializeField] protected Graphic m_Placeholder;
-        private ContentType m_ContentType;
-        private LineType m_LineType;
-        private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-        private SubmitEvent m_OnEndEdit = new SubmitEvent();
-
+        private string m_Text = "";
+        [SerializeField] private TMP_Text m_TextComponent;
+        [SerializeField] private Graphic m_Placeholder;
         private bool _editing;
 
         public OnValidateInput onValidateInput { get; set; }
@@ -57,17 +45,9 @@ namespace TMPro
             set => SetText(value, true);
         }
 
-        public ContentType contentType
-        {
-            get => m_ContentType;
-            set => m_ContentType = value;
-        }
+        public ContentType contentType { get; set; }
 
-        public LineType lineType
-        {
-            get => m_LineType;
-            set => m_LineType = value;
-        }
+        public LineType lineType { get; set; }
 
         public TMP_Text textComponent
         {
@@ -83,17 +63,9 @@ namespace TMPro
 
         public int caretPosition { get; set; }
 
-        public OnChangeEvent onValueChanged
-        {
-            get => m_OnValueChanged;
-            set => m_OnValueChanged = value;
-        }
+        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
 
-        public SubmitEvent onEndEdit
-        {
-            get => m_OnEndEdit;
-            set => m_OnEndEdit = value;
-        }
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
 
         public void SetTextWithoutNotify(string input) => SetText(input, false);
 
@@ -112,7 +84,7 @@ namespace TMPro
             }
             if (sendCallback)
             {
-                m_OnValueChanged.Invoke(m_Text);
+                onValueChanged.Invoke(m_Text);
             }
         }
 
@@ -130,7 +102,7 @@ namespace TMPro
             if (_editing)
             {
                 _editing = false;
-                m_OnEndEdit.Invoke(m_Text);
+                onEndEdit.Invoke(m_Text);
             }
             base.OnDeselect(eventData);
         }

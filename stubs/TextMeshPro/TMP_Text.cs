@@ -37,11 +37,7 @@ namespace TMPro
             }
         }
 
-        /// <summary>Width of the text on one line: about 0.55 of the font size per character.</summary>
-        public float preferredWidth => GetPreferredValues(m_text).x;
-
-        public float preferredHeight => GetPreferredValues(m_text).y;
-
+        /// <summary>About 0.55 of the font size per character of the longest line, 1.2 of it per line.</summary>
         public Vector2 GetPreferredValues(string text)
         {
             var lines = (text ?? "").Split('\n');
@@ -52,8 +48,6 @@ namespace TMPro
             }
             return new Vector2(longest * fontSize * 0.55f + margin.x + margin.z, lines.Length * fontSize * 1.2f + margin.y + margin.w);
         }
-
-        public void SetText(string sourceText) => text = sourceText;
     }
 
     public class TextMeshProUGUI : TMP_Text

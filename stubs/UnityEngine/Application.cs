@@ -38,25 +38,19 @@ namespace UnityEngine
 
         /// <summary>Asks the host to quit: it sees FrameLoop.QuitRequested and calls FrameLoop.Quit().</summary>
         public static void Quit() => FrameLoop.QuitRequested = true;
-
-        public static void Quit(int exitCode) => Quit();
     }
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
         OSXPlayer = 1,
         WindowsPlayer = 2,
-        WindowsEditor = 7,
         LinuxPlayer = 13,
-        LinuxEditor = 16,
         WebGLPlayer = 17
     }
 
     public enum NetworkReachability
     {
         NotReachable,
-        ReachableViaCarrierDataNetwork,
         ReachableViaLocalAreaNetwork
     }
 }

@@ -14,34 +14,27 @@ namespace UnityEngine
 
     public enum FilterMode
     {
-        Point,
         Bilinear,
         Trilinear
     }
 
     public enum TextureFormat
     {
-        Alpha8 = 1,
-        RGB24 = 3,
-        RGBA32 = 4,
-        ARGB32 = 5
+        RGBA32 = 4
     }
 
     public sealed class Texture2D : Texture
     {
         private Color[] _pixels;
 
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false)
-        {
-        }
-
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+        public Texture2D(int width, int height)
         {
             Resize(width, height);
-            format = textureFormat;
         }
 
-        public TextureFormat format { get; private set; }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height)
+        {
+        }
 
         /// <summary>The encoded image bytes last loaded (kept as they are; nothing is decoded but the PNG/JPEG size).</summary>
         internal byte[] EncodedData { get; private set; }
@@ -198,14 +191,11 @@ namespace UnityEngine
 
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; } = 100f;
-        public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f));
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
+            new Sprite { texture = texture, rect = rect, name = texture?.name ?? "" };
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) =>
-            new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture?.name ?? "" };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => Create(texture, rect, pivot);
     }
 
     public sealed class Shader : Object
@@ -295,8 +285,6 @@ namespace UnityEngine
         }
 
         public string text => System.Text.Encoding.UTF8.GetString(_bytes);
-
-        public byte[] bytes => _bytes;
 
         public override string ToString() => text;
     }

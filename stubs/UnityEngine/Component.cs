@@ -28,8 +28,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
 
-        public Component GetComponent(Type type) => _gameObject.GetComponent(type);
-
         public bool TryGetComponent<T>(out T component) => _gameObject.TryGetComponent(out component);
 
         public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
@@ -43,9 +41,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive) => _gameObject.GetComponentsInChildren<T>(includeInactive);
 
         public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>(false);
-
-        public T GetComponentInParent<T>(bool includeInactive) => _gameObject.GetComponentInParent<T>(includeInactive);
-
     }
 
     public class Behaviour : Component

@@ -2,7 +2,7 @@
 // (PLAN.md "The Unity stand-in", "The start"). No device: the host presses keys and moves the mouse:
 //   Input.PressKey(KeyCode.R) / Input.ReleaseKey(KeyCode.R)   held until released
 //   Input.TapKey(KeyCode.Return)                               down for one frame, up the next
-//   Input.SetMouseButton(0, true/false), Input.ClickMouseButton(0), Input.mousePosition = ..., Input.Scroll(1f)
+//   Input.mousePosition = ...
 // GetKeyDown/GetMouseButtonDown hold for the frame after the press, GetKeyUp/GetMouseButtonUp for the frame after
 // the release; FrameLoop calls EndFrame after each frame.
 using System.Collections.Generic;
@@ -16,7 +16,6 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> Down = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> Up = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> Taps = new HashSet<KeyCode>();
-        private static float _scroll;
 
         public static Vector3 mousePosition { get; set; }
 
@@ -40,8 +39,8 @@ namespace UnityEngine
 
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 
-        /// <summary>"Mouse ScrollWheel" gives a tenth of the scroll delta, as Unity's default axis does.</summary>
-        public static float GetAxis(string axisName) => axisName == "Mouse ScrollWheel" ? _scroll * 0.1f : 0f;
+        /// <summary>No axis (scroll wheel included) moves.</summary>
+        public static float GetAxis(string axisName) => 0f;
 
         public static void PressKey(KeyCode key)
         {
@@ -59,22 +58,10 @@ namespace UnityEngine
             Taps.Add(key);
         }
 
-        public static void SetMouseButton(int button, bool pressed)
-        {
-            if (pressed) PressKey(KeyCode.Mouse0 + button);
-            else ReleaseKey(KeyCode.Mouse0 + button);
-        }
-
-        public static void ClickMouseButton(int button) => TapKey(KeyCode.Mouse0 + button);
-
-        /// <summary>Scroll wheel notches for the next frame (positive: up).</summary>
-        public static void Scroll(float notches) => _scroll += notches;
-
         internal static void EndFrame()
         {
             Down.Clear();
             Up.Clear();
-            _scroll = 0f;
             foreach (var key in Taps.ToList()) ReleaseKey(key);
             Taps.Clear();
         }
@@ -85,7 +72,6 @@ namespace UnityEngine
             Down.Clear();
             Up.Clear();
             Taps.Clear();
-            _scroll = 0f;
             mousePosition = Vector3.zero;
         }
     }

@@ -23,17 +23,11 @@ namespace UnityEngine
 
         public void StopCoroutine(Coroutine routine) => Scheduler.Stop(this, routine);
 
-        public void StopCoroutine(IEnumerator routine) => Scheduler.Stop(this, routine);
-
         public void StopCoroutine(string methodName) => Scheduler.Stop(this, methodName);
 
         public void StopAllCoroutines() => Scheduler.StopAll(this);
 
-        public void Invoke(string methodName, float time) => Scheduler.Invoke(this, methodName, time, -1f);
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Scheduler.Invoke(this, methodName, time, repeatRate);
-
-        public void CancelInvoke() => Scheduler.CancelInvoke(this, null);
+        public void Invoke(string methodName, float time) => Scheduler.Invoke(this, methodName, time);
 
         public void CancelInvoke(string methodName) => Scheduler.CancelInvoke(this, methodName);
 

@@ -78,16 +78,16 @@ namespace UnityEngine
             FrameLoop.DestroyNow(obj);
         }
 
-        public static T FindObjectOfType<T>() where T : Object => (T)Find(typeof(T), false).FirstOrDefault();
+        public static T FindObjectOfType<T>() where T : Object => (T)Find(typeof(T)).FirstOrDefault();
 
-        public static T[] FindObjectsOfType<T>() where T : Object => Find(typeof(T), false).Cast<T>().ToArray();
+        public static T[] FindObjectsOfType<T>() where T : Object => Find(typeof(T)).Cast<T>().ToArray();
 
-        /// <summary>Live scene objects only: prefabs and destroyed objects are left out.</summary>
-        private static IEnumerable<Object> Find(Type type, bool includeInactive)
+        /// <summary>Active live scene objects only: inactive ones, prefabs and destroyed objects are left out.</summary>
+        private static IEnumerable<Object> Find(Type type)
         {
             foreach (var go in FrameLoop.SceneObjects())
             {
-                if (!includeInactive && !go.activeInHierarchy) continue;
+                if (!go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go))
                 {
                     yield return go;

@@ -82,19 +82,6 @@ namespace UnityEngine
             return FromBasis(r, u, f);
         }
 
-        public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
-        {
-            var axis = Vector3.Cross(fromDirection, toDirection);
-            var angle = Vector3.Angle(fromDirection, toDirection);
-            if (axis.sqrMagnitude < 1e-12f)
-            {
-                if (angle < 90f) return identity;
-                axis = Vector3.Cross(fromDirection, Vector3.right);
-                if (axis.sqrMagnitude < 1e-12f) axis = Vector3.Cross(fromDirection, Vector3.up);
-            }
-            return AngleAxis(angle, axis);
-        }
-
         /// <summary>Rotation whose matrix has the columns r, u, f.</summary>
         private static Quaternion FromBasis(Vector3 r, Vector3 u, Vector3 f)
         {

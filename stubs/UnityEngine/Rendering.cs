@@ -68,10 +68,6 @@ namespace UnityEngine
 
         public void SetPositions(Vector3[] positions) => _positions = (Vector3[])positions.Clone();
 
-        public void SetPosition(int index, Vector3 position) => _positions[index] = position;
-
-        public Vector3 GetPosition(int index) => _positions[index];
-
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
         public float widthMultiplier { get; set; } = 1f;
@@ -226,14 +222,11 @@ namespace UnityEngine.Rendering
     public enum ShadowCastingMode
     {
         Off,
-        On,
-        TwoSided,
-        ShadowsOnly
+        On
     }
 
     public enum IndexFormat
     {
-        UInt16,
         UInt32
     }
 }

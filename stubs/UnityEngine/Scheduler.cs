@@ -21,7 +21,6 @@ namespace UnityEngine
             public MonoBehaviour Owner;
             public string Method;
             public float At;
-            public float Repeat;
         }
 
         private static readonly List<Coroutine> Running = new List<Coroutine>();
@@ -42,7 +41,7 @@ namespace UnityEngine
                 Debug.LogError($"Coroutine couldn't be started because the the game object '{owner.name}' is inactive!");
                 return null;
             }
-            var co = new Coroutine { Owner = owner, Root = routine, MethodName = methodName };
+            var co = new Coroutine { Owner = owner, MethodName = methodName };
             co.Stack.Push(routine);
             Running.Add(co);
             Advance(co);
@@ -146,11 +145,6 @@ namespace UnityEngine
             if (routine != null && routine.Owner == owner) Kill(routine);
         }
 
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (var co in Running.Where(c => c.Owner == owner && c.Root == routine).ToList()) Kill(co);
-        }
-
         internal static void Stop(MonoBehaviour owner, string methodName)
         {
             foreach (var co in Running.Where(c => c.Owner == owner && c.MethodName == methodName).ToList()) Kill(co);
@@ -173,19 +167,17 @@ namespace UnityEngine
             Invocations.RemoveAll(i => i.Owner == owner);
         }
 
-        internal static void Invoke(MonoBehaviour owner, string method, float time, float repeat) =>
-            Invocations.Add(new Invocation { Owner = owner, Method = method, At = Time.time + time, Repeat = repeat });
+        internal static void Invoke(MonoBehaviour owner, string method, float time) =>
+            Invocations.Add(new Invocation { Owner = owner, Method = method, At = Time.time + time });
 
         internal static void CancelInvoke(MonoBehaviour owner, string method) =>
-            Invocations.RemoveAll(i => i.Owner == owner && (method == null || i.Method == method));
+            Invocations.RemoveAll(i => i.Owner == owner && i.Method == method);
 
         internal static void RunInvokes()
         {
             foreach (var inv in Invocations.ToArray())
             {
-                if (Time.time < inv.At || !Invocations.Contains(inv)) continue;
-                if (inv.Repeat > 0f) inv.At += inv.Repeat;
-                else Invocations.Remove(inv);
+                if (Time.time < inv.At || !Invocations.Remove(inv)) continue;
                 if (!inv.Owner._destroyed) Lifecycle.Call(inv.Owner, inv.Method);
             }
         }

@@ -25,9 +25,6 @@ namespace UnityEngine
             height = h;
             fullScreenMode = mode;
         }
-
-        public static void SetResolution(int w, int h, bool fullscreen) =>
-            SetResolution(w, h, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed);
     }
 
     /// <summary>Nothing is drawn, so a capture is a blank texture of the screen's size and no file is written.</summary>
@@ -51,9 +48,7 @@ namespace UnityEngine
 
     public enum FullScreenMode
     {
-        ExclusiveFullScreen,
         FullScreenWindow,
-        MaximizedWindow,
         Windowed
     }
 }

@@ -5,9 +5,10 @@ namespace UnityEngine
     public sealed class AudioSource : Behaviour
     {
         public bool playOnAwake { get; set; } = true;
-        public bool isPlaying { get; private set; }
 
-        public void Pause() => isPlaying = false;
+        public void Pause()
+        {
+        }
     }
 }
 
@@ -52,25 +53,16 @@ namespace UnityEngine.Video
 
     public enum VideoSource
     {
-        VideoClip,
-        Url
+        VideoClip
     }
 
     public enum VideoAudioOutputMode
     {
-        None,
-        AudioSource,
-        Direct,
-        APIOnly
+        None
     }
 
     public enum VideoAspectRatio
     {
-        NoScaling,
-        FitVertically,
-        FitHorizontally,
-        FitInside,
-        FitOutside,
-        Stretch
+        FitVertically
     }
 }

@@ -3,53 +3,41 @@
 using System;
 using System.Net;
 using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW
     {
-        internal static readonly HttpClient Http = new HttpClient();
+        private static readonly HttpClient Http = new HttpClient();
         private volatile bool _isDone;
 
+        /// <summary>Fetches the URL; bytes are what the server sent (an error page too), none when it could not connect.</summary>
         public WWW(string url)
         {
-            this.url = url;
             Task.Run(async () =>
             {
                 byte[] data = null;
-                string failure = null;
                 try
                 {
                     using var response = await Http.GetAsync(url);
                     data = await response.Content.ReadAsByteArrayAsync();
-                    if (!response.IsSuccessStatusCode) failure = $"{(int)response.StatusCode} {response.ReasonPhrase}";
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    failure = e.Message;
+                    // No connection: no bytes, and the request is done all the same.
                 }
                 FrameLoop.Post(() =>
                 {
                     bytes = data ?? new byte[0];
-                    error = failure;
                     _isDone = true;
                 });
             });
         }
 
-        public string url { get; }
         public bool isDone => _isDone;
         public float progress => _isDone ? 1f : 0f;
         public byte[] bytes { get; private set; } = new byte[0];
-        public string text => Encoding.UTF8.GetString(bytes);
-        public string error { get; private set; }
-        public override bool keepWaiting => !_isDone;
-
-        public void Dispose()
-        {
-        }
     }
 }
 

@@ -15,8 +15,6 @@ namespace Dorvorio.Shared.Models.Surfaces
         Meter,
         Feet,
         Millisecond,
-        Depth = Meter,
-        Time = Millisecond,
         TimeSeries
     }
 }

@@ -29,10 +29,7 @@ namespace GeoJSON.Net.Feature
         [JsonProperty("crs", Order = 1, NullValueHandling = NullValueHandling.Ignore)]
         public JToken CRS { get; set; }
 
-        [JsonProperty("bbox", Order = 2, NullValueHandling = NullValueHandling.Ignore)]
-        public double[] BoundingBoxes { get; set; }
-
-        [JsonProperty("features", Order = 3)]
+        [JsonProperty("features", Order = 2)]
         public List<Feature> Features { get; }
     }
 }

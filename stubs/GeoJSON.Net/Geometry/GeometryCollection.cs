@@ -2,11 +2,9 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Newtonsoft.Json;
 
 namespace GeoJSON.Net.Geometry
 {
-    [JsonConverter(typeof(GeometryConverter))]
     public class GeometryCollection : IGeometryObject
     {
         public GeometryCollection(IEnumerable<IGeometryObject> geometries)

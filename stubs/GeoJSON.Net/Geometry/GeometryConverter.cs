@@ -155,11 +155,8 @@ namespace GeoJSON.Net.Geometry
                 case LineString lineString:
                     WriteArray(writer, lineString.Coordinates, p => WritePosition(writer, p));
                     return;
-                case MultiLineString multiLineString:
-                    WriteArray(writer, multiLineString.Coordinates, l => WriteCoordinates(writer, l));
-                    return;
-                case Polygon polygon:
-                    WriteArray(writer, polygon.Coordinates, l => WriteCoordinates(writer, l));
+                case MultiPartGeometry<LineString> lines: // a MultiLineString or a Polygon
+                    WriteArray(writer, lines.Coordinates, l => WriteCoordinates(writer, l));
                     return;
                 case MultiPolygon multiPolygon:
                     WriteArray(writer, multiPolygon.Coordinates, p => WriteCoordinates(writer, p));

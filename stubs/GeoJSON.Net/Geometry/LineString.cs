@@ -1,22 +1,13 @@
 // Stands in for GeoJSON.Net (not served by NuGet): the LineString geometry (also a polygon's ring).
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Linq;
-using Newtonsoft.Json;
 
 namespace GeoJSON.Net.Geometry
 {
-    [JsonConverter(typeof(GeometryConverter))]
-    public class LineString : IGeometryObject
+    public class LineString : MultiPartGeometry<IPosition>
     {
-        public LineString(IEnumerable<IPosition> coordinates)
+        public LineString(IEnumerable<IPosition> coordinates) : base(GeoJSONObjectType.LineString, coordinates)
         {
-            Coordinates = new ReadOnlyCollection<IPosition>(coordinates?.ToList() ?? new List<IPosition>());
         }
-
-        public GeoJSONObjectType Type => GeoJSONObjectType.LineString;
-
-        public ReadOnlyCollection<IPosition> Coordinates { get; }
 
         /// <summary>
         /// True when the first and last positions are the same.

@@ -1,21 +1,12 @@
 // Stands in for GeoJSON.Net (not served by NuGet): the MultiLineString geometry.
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Linq;
-using Newtonsoft.Json;
 
 namespace GeoJSON.Net.Geometry
 {
-    [JsonConverter(typeof(GeometryConverter))]
-    public class MultiLineString : IGeometryObject
+    public class MultiLineString : MultiPartGeometry<LineString>
     {
-        public MultiLineString(IEnumerable<LineString> coordinates)
+        public MultiLineString(IEnumerable<LineString> coordinates) : base(GeoJSONObjectType.MultiLineString, coordinates)
         {
-            Coordinates = new ReadOnlyCollection<LineString>(coordinates?.ToList() ?? new List<LineString>());
         }
-
-        public GeoJSONObjectType Type => GeoJSONObjectType.MultiLineString;
-
-        public ReadOnlyCollection<LineString> Coordinates { get; }
     }
 }

@@ -74,10 +74,6 @@ namespace SLS.Widgets.Table
             _table = table;
         }
 
-        public int Count => _items.Count;
-
-        public Datum this[int index] => _items[index];
-
         public void Add(Datum datum)
         {
             _items.Add(datum);
@@ -132,7 +128,6 @@ namespace SLS.Widgets.Table
         public Row headerRow { get; private set; }
         public List<Row> rows { get; } = new List<Row>();
         public HashSet<Datum> selectedDatumSet { get; } = new HashSet<Datum>();
-        public Dictionary<string, Sprite> icons { get; private set; } = new Dictionary<string, Sprite>();
 
         /// <summary>The object the body rows sit in; its parent holds the body background.</summary>
         public RectTransform bodySizer
@@ -171,7 +166,6 @@ namespace SLS.Widgets.Table
             bool multiSelect, Action<Column, PointerEventData> headerClickCallback)
         {
             this.selectionCallback = selectionCallback;
-            this.icons = icons ?? new Dictionary<string, Sprite>();
             _multiSelect = multiSelect;
             _headerClickCallback = headerClickCallback;
 

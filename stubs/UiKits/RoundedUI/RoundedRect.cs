@@ -1,5 +1,5 @@
-// Stand-in for the RoundedUI rounded rectangle: a plain component holding its fill colour and corner
-// radii (nothing is drawn).
+// Stand-in for the RoundedUI rounded rectangle: a plain component holding its fill colour; corner radii are
+// taken and dropped (nothing is drawn).
 using UnityEngine;
 
 namespace Self_Reference_Lib.Unity.RoundedUI
@@ -13,25 +13,16 @@ namespace Self_Reference_Lib.Unity.RoundedUI
 
         public BoxRadius CornerBoxRadius = new BoxRadius(0f);
 
-        /// <summary>Corner radii: top left, top right, bottom left, bottom right.</summary>
+        /// <summary>Corner radii: top left, top right, bottom left, bottom right (nothing is drawn with them).</summary>
         [System.Serializable]
         public struct BoxRadius
         {
-            public float TopLeft;
-            public float TopRight;
-            public float BottomLeft;
-            public float BottomRight;
-
-            public BoxRadius(float radius) : this(radius, radius, radius, radius)
+            public BoxRadius(float radius)
             {
             }
 
             public BoxRadius(float topLeft, float topRight, float bottomLeft, float bottomRight)
             {
-                TopLeft = topLeft;
-                TopRight = topRight;
-                BottomLeft = bottomLeft;
-                BottomRight = bottomRight;
             }
         }
     }

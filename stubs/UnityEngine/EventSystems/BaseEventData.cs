@@ -1,5 +1,4 @@
 // Plain stand-in for Unity's UnityEngine.EventSystems event data (BaseEventData, PointerEventData).
-using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
 {
@@ -14,9 +13,7 @@ namespace UnityEngine.EventSystems
     {
         public enum InputButton
         {
-            Left = 0,
-            Right = 1,
-            Middle = 2
+            Left = 0
         }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
@@ -27,7 +24,5 @@ namespace UnityEngine.EventSystems
         public int clickCount { get; set; }
         public GameObject pointerEnter { get; set; }
         public GameObject pointerPress { get; set; }
-        public RaycastResult pointerCurrentRaycast { get; set; }
-        public List<GameObject> hovered { get; } = new List<GameObject>();
     }
 }

@@ -31,8 +31,6 @@ namespace UnityEngine.EventSystems
 
         public bool IsPointerOverGameObject() => hoveredGameObject != null && hoveredGameObject.activeInHierarchy;
 
-        public bool IsPointerOverGameObject(int pointerId) => IsPointerOverGameObject();
-
         /// <summary>Gives the hovered object and its parents, innermost first.</summary>
         public void RaycastAll(PointerEventData eventDataCurrentPosition, List<RaycastResult> raycastResults)
         {

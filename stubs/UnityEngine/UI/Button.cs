@@ -1,39 +1,23 @@
-// Plain stand-in for Unity UI's Button: a pointer click (or submit) fires onClick while interactable.
+// Plain stand-in for Unity UI's Button: a pointer click fires onClick while interactable.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent { }
 
-        private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-
-        public ButtonClickedEvent onClick
-        {
-            get => m_OnClick;
-            set => m_OnClick = value;
-        }
-
-        private void Press()
-        {
-            if (IsActive() && IsInteractable())
-            {
-                m_OnClick.Invoke();
-            }
-        }
+        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (eventData.button == PointerEventData.InputButton.Left)
+            if (eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable())
             {
-                Press();
+                onClick.Invoke();
             }
         }
-
-        public virtual void OnSubmit(BaseEventData eventData) => Press();
     }
 }

@@ -4,12 +4,9 @@ namespace UnityEngine
     [System.Flags]
     public enum AdditionalCanvasShaderChannels
     {
-        None = 0,
         TexCoord1 = 1,
         TexCoord2 = 2,
-        TexCoord3 = 4,
-        Normal = 8,
-        Tangent = 16
+        TexCoord3 = 4
     }
 
     [RequireComponent(typeof(RectTransform))]

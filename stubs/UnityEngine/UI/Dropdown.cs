@@ -13,10 +13,8 @@ namespace UnityEngine.UI
         {
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
-            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
 
             public string text { get; set; }
-            public Sprite image { get; set; }
         }
 
         [Serializable]
@@ -41,22 +39,15 @@ namespace UnityEngine.UI
         public int value
         {
             get => m_Value;
-            set => Set(value, true);
-        }
-
-        public void SetValueWithoutNotify(int input) => Set(input, false);
-
-        private void Set(int input, bool sendCallback)
-        {
-            input = Math.Clamp(input, 0, Math.Max(0, m_Options.Count - 1));
-            if (m_Value == input)
+            set
             {
-                return;
-            }
-            m_Value = input;
-            RefreshShownValue();
-            if (sendCallback)
-            {
+                var input = Math.Clamp(value, 0, Math.Max(0, m_Options.Count - 1));
+                if (m_Value == input)
+                {
+                    return;
+                }
+                m_Value = input;
+                RefreshShownValue();
                 onValueChanged.Invoke(m_Value);
             }
         }

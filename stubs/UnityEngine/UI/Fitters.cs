@@ -8,7 +8,6 @@ namespace UnityEngine.UI
         public enum FitMode
         {
             Unconstrained,
-            MinSize,
             PreferredSize
         }
 
@@ -20,9 +19,6 @@ namespace UnityEngine.UI
     {
         public enum AspectMode
         {
-            None,
-            WidthControlsHeight,
-            HeightControlsWidth,
             FitInParent,
             EnvelopeParent
         }

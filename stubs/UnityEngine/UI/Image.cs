@@ -5,16 +5,12 @@ namespace UnityEngine.UI
     {
         public enum Type
         {
-            Simple,
             Sliced,
-            Tiled,
             Filled
         }
 
         public Sprite sprite { get; set; }
         public Type type { get; set; }
         public bool preserveAspect { get; set; }
-
-        public override Texture mainTexture => sprite == null ? null : sprite.texture;
     }
 }

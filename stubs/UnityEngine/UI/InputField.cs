@@ -8,20 +8,6 @@ namespace UnityEngine.UI
 {
     public class InputField : Selectable
     {
-        public enum ContentType
-        {
-            Standard,
-            Autocorrected,
-            IntegerNumber,
-            DecimalNumber,
-            Alphanumeric,
-            Name,
-            EmailAddress,
-            Password,
-            Pin,
-            Custom
-        }
-
         [Serializable]
         public class OnChangeEvent : UnityEvent<string> { }
 
@@ -29,7 +15,6 @@ namespace UnityEngine.UI
         public class SubmitEvent : UnityEvent<string> { }
 
         private string m_Text = "";
-        private ContentType m_ContentType;
         [SerializeField] private Text m_TextComponent;
         [SerializeField] private Graphic m_Placeholder;
 
@@ -41,13 +26,20 @@ namespace UnityEngine.UI
         public string text
         {
             get => m_Text;
-            set => SetText(value, true);
-        }
-
-        public ContentType contentType
-        {
-            get => m_ContentType;
-            set => m_ContentType = value;
+            set
+            {
+                value ??= "";
+                if (m_Text == value)
+                {
+                    return;
+                }
+                m_Text = value;
+                if (m_TextComponent != null)
+                {
+                    m_TextComponent.text = value;
+                }
+                onValueChanged.Invoke(value);
+            }
         }
 
         public Text textComponent
@@ -60,26 +52,6 @@ namespace UnityEngine.UI
         {
             get => m_Placeholder;
             set => m_Placeholder = value;
-        }
-
-        public void SetTextWithoutNotify(string input) => SetText(input, false);
-
-        private void SetText(string value, bool sendCallback)
-        {
-            value ??= "";
-            if (m_Text == value)
-            {
-                return;
-            }
-            m_Text = value;
-            if (m_TextComponent != null)
-            {
-                m_TextComponent.text = value;
-            }
-            if (sendCallback)
-            {
-                onValueChanged.Invoke(value);
-            }
         }
 
         public override void OnSelect(BaseEventData eventData)

@@ -6,20 +6,9 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public abstract class LayoutGroup : UIBehaviour
     {
-        protected RectOffset m_Padding = new RectOffset();
-        protected TextAnchor m_ChildAlignment = TextAnchor.UpperLeft;
+        public RectOffset padding { get; set; } = new RectOffset();
 
-        public RectOffset padding
-        {
-            get => m_Padding;
-            set => m_Padding = value;
-        }
-
-        public TextAnchor childAlignment
-        {
-            get => m_ChildAlignment;
-            set => m_ChildAlignment = value;
-        }
+        public TextAnchor childAlignment { get; set; } = TextAnchor.UpperLeft;
     }
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
@@ -46,8 +35,7 @@ namespace UnityEngine.UI
         {
             UpperLeft,
             UpperRight,
-            LowerLeft,
-            LowerRight
+            LowerLeft
         }
 
         public enum Axis

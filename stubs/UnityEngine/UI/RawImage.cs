@@ -4,7 +4,5 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         public Texture texture { get; set; }
-
-        public override Texture mainTexture => texture;
     }
 }

@@ -11,9 +11,7 @@ namespace UnityEngine.UI
     {
         public enum ScrollbarVisibility
         {
-            Permanent,
-            AutoHide,
-            AutoHideAndExpandViewport
+            AutoHide
         }
 
         [Serializable]
@@ -21,11 +19,7 @@ namespace UnityEngine.UI
 
         [SerializeField] private RectTransform m_Content;
         [SerializeField] private RectTransform m_Viewport;
-        [SerializeField] private Scrollbar m_VerticalScrollbar;
-        private float m_ScrollSensitivity = 1f;
-        private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
-
-        private Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
+        private float m_VerticalPosition = 1f;
 
         public RectTransform content
         {
@@ -39,40 +33,26 @@ namespace UnityEngine.UI
             set => m_Viewport = value;
         }
 
-        public Scrollbar verticalScrollbar
-        {
-            get => m_VerticalScrollbar;
-            set => m_VerticalScrollbar = value;
-        }
-
         public ScrollbarVisibility verticalScrollbarVisibility { get; set; }
         public float verticalScrollbarSpacing { get; set; }
         public float horizontalScrollbarSpacing { get; set; }
 
-        public float scrollSensitivity
-        {
-            get => m_ScrollSensitivity;
-            set => m_ScrollSensitivity = value;
-        }
+        public float scrollSensitivity { get; set; } = 1f;
 
-        public ScrollRectEvent onValueChanged
-        {
-            get => m_OnValueChanged;
-            set => m_OnValueChanged = value;
-        }
+        public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 
         /// <summary>1 is the top, 0 the bottom.</summary>
         public float verticalNormalizedPosition
         {
-            get => m_NormalizedPosition.y;
+            get => m_VerticalPosition;
             set
             {
-                if (m_NormalizedPosition.y == value)
+                if (m_VerticalPosition == value)
                 {
                     return;
                 }
-                m_NormalizedPosition = new Vector2(m_NormalizedPosition.x, value);
-                m_OnValueChanged.Invoke(m_NormalizedPosition);
+                m_VerticalPosition = value;
+                onValueChanged.Invoke(new Vector2(0f, value));
             }
         }
     }

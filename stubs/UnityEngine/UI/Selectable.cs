@@ -10,33 +10,16 @@ namespace UnityEngine.UI
         public enum Transition
         {
             None,
-            ColorTint,
-            SpriteSwap,
-            Animation
+            ColorTint
         }
 
-        private bool m_Interactable = true;
-        private Transition m_Transition = Transition.ColorTint;
-        private ColorBlock m_Colors = ColorBlock.defaultColorBlock;
         [SerializeField] private Graphic m_TargetGraphic;
 
-        public bool interactable
-        {
-            get => m_Interactable;
-            set => m_Interactable = value;
-        }
+        public bool interactable { get; set; } = true;
 
-        public Transition transition
-        {
-            get => m_Transition;
-            set => m_Transition = value;
-        }
+        public Transition transition { get; set; } = Transition.ColorTint;
 
-        public ColorBlock colors
-        {
-            get => m_Colors;
-            set => m_Colors = value;
-        }
+        public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
 
         public Graphic targetGraphic
         {
@@ -51,7 +34,7 @@ namespace UnityEngine.UI
         }
 
         /// <summary>Also false while an enabled CanvasGroup above it is not interactable, as in Unity.</summary>
-        public virtual bool IsInteractable() => m_Interactable && GroupsAllowInteraction();
+        public virtual bool IsInteractable() => interactable && GroupsAllowInteraction();
 
         private bool GroupsAllowInteraction()
         {

@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Toggle : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ToggleEvent : UnityEvent<bool> { }
@@ -37,22 +37,12 @@ namespace UnityEngine.UI
             }
         }
 
-        private void InternalToggle()
+        public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (IsActive() && IsInteractable())
+            if (eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable())
             {
                 isOn = !isOn;
             }
         }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData.button == PointerEventData.InputButton.Left)
-            {
-                InternalToggle();
-            }
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData) => InternalToggle();
     }
 }

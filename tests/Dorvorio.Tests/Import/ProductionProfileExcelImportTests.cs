@@ -54,7 +54,7 @@ namespace Dorvorio.Tests.Import
             Assert.Equal("A", profile.Name);
             Assert.Equal("Profil_1", profile.SheetName);
             Assert.Equal("PUD 2024", profile.ReferenceContentName);
-            Assert.Equal(ResourceClass.Class4, profile.ResourceClass);
+            Assert.Equal(ResourceClass.Four, profile.ResourceClass);
             Assert.Equal(ProjectCategory.LinFuture, profile.ProjectCategory);
             Assert.Equal(CurrencyUnit.Millions, profile.CurrencyUnit);
             Assert.Equal(CurrencyCode.USD, profile.Currency);

@@ -15,7 +15,7 @@ namespace Dorvorio.Tests.Portfolio
         private static ProductionProfile Profile(params (int Year, double Oil)[] rows)
         {
             var profile = new ProductionProfile("NpdField", Guid.NewGuid(), "Field", "JOHAN SVERDRUP", "Dorvorio", "profiles.xlsx",
-                "Profil_1", "Phase 2", TimeUnit.Years, CurrencyCode.NOK, CurrencyUnit.Millions, ResourceClass.Class4,
+                "Profil_1", "Phase 2", TimeUnit.Years, CurrencyCode.NOK, CurrencyUnit.Millions, ResourceClass.Four,
                 ProjectCategory.LinFuture, null, Guid.NewGuid());
             foreach (var (year, oil) in rows) profile.AddProductionValues(year, oil, 0, 0, 0, oil);
             return profile;

@@ -6,10 +6,5 @@ namespace Dorvorio.Shared.Models.API.Content
     public class GetFilterDataForContentModel
     {
         public FilterDataDto[] result { get; set; }
-        public object targetUrl { get; set; }
-        public bool success { get; set; }
-        public object error { get; set; }
-        public bool unAuthorizedRequest { get; set; }
-        public bool __abp { get; set; }
     }
 }

@@ -8,10 +8,5 @@ namespace Dorvorio.Shared.Models.API.Content
     public class GetInfoPanelFromCosmosModel
     {
         public InfoPanelViewModelDto[] result { get; set; }
-        public object targetUrl { get; set; }
-        public bool success { get; set; }
-        public object error { get; set; }
-        public bool unAuthorizedRequest { get; set; }
-        public bool __abp { get; set; }
     }
 }

@@ -15,7 +15,6 @@ using Dorvorio.Shared.Models;
 using Dorvorio.Shared.Models.GeoJson;
 using Dorvorio.Shared.Models.GeoJson.Utils;
 using Dorvorio.Shared.Models.Internal.DataManagement;
-using Dorvorio.Shared.Models.NPD.Prospect;
 
 namespace Dorvorio.Shared.Models.NOD.Prospect
 {

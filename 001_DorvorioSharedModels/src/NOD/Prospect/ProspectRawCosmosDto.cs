@@ -4,7 +4,6 @@ using Dorvorio.Shared.Models.API.Content;
 using Dorvorio.Shared.Models.Internal;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using Newtonsoft.Json;
-using Dorvorio.Shared.Models.NPD.Prospect;
 
 namespace Dorvorio.Shared.Models.NOD.Prospect
 {
@@ -136,7 +135,7 @@ namespace Dorvorio.Shared.Models.NOD.Prospect
             else
             {
                 // The flat case string is parsed here into the hydrocarbon case type.
-                Case1 = new Case(NPD.Prospect.Case.ProspectCaseNumber.OneOfOne,
+                Case1 = new Case(Prospect.Case.ProspectCaseNumber.OneOfOne,
                     NpdProspectIoJsonNet.ParseHcCase(@case),
                     inPlaceResources,
                     recoverableResources,

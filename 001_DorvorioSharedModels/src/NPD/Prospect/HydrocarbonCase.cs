@@ -10,7 +10,6 @@ namespace Dorvorio.Shared.Models.NPD.Prospect
         OilAndGas,
         Other,
         NotSet,
-        Undefined = NotSet,
         C,
         LowCase
     }

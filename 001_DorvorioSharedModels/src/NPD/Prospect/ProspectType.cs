@@ -9,8 +9,6 @@ namespace Dorvorio.Shared.Models.NPD.Prospect
         Prospect,
         Lead, 
         NotSet,
-        Undefined = NotSet,
-        Unknown = NotSet,
         Other
     }
 }

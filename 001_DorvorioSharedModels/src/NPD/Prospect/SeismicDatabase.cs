@@ -6,11 +6,6 @@ namespace Dorvorio.Shared.Models.NPD.Prospect
     public enum SeismicDatabase
     {
         TwoDimensional,
-        ThreeDimensional,
-        TwoD = TwoDimensional,
-        ThreeD = ThreeDimensional,
-        Seismic2D = TwoDimensional,
-        Seismic3D = ThreeDimensional,
-        NotSet
+        ThreeDimensional
     }
 }

@@ -31,8 +31,6 @@ namespace Dorvorio.Core.DataLayer
         void AddDataToSubLayer(IEditableSublayer layer, IEnumerable<Guid> contentIds, bool newlyImported);
         void Rename(string newName);
         void LoadAndDrawData(IEnumerable<IEditableSublayer> layers);
-        void UnloadData(IEnumerable<IEditableSublayer> layers);
         void UnloadAllData();
-        IEnumerable<string> GetSources();
     }
 }

@@ -1,5 +1,3 @@
-using Dorvorio.Pres.Layers;
-
 namespace Dorvorio.Core.Filters
 {
     /// <summary>
@@ -7,7 +5,5 @@ namespace Dorvorio.Core.Filters
     /// </summary>
     public interface IBoolReference
     {
-        Id Id { get; }
-        bool Value { get; }
     }
 }

@@ -11,7 +11,6 @@ namespace Dorvorio.Core.Filters
     public interface IFilterBase
     {
         FilterVersion Version { get; }
-        FilterType Type { get; }
         Guid ContentId { get; }
         string Name { get; }
         string Description { get; }

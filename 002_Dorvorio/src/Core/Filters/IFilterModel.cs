@@ -25,8 +25,6 @@ namespace Dorvorio.Core.Filters
         BoolWatchable IsLoading { get; }
         BoolWatchable CanReset { get; }
 
-        Action OnValueChanged { get; set; }
-        bool IsDeleting { get; }
         Action OnDeleting { get; set; }
 
         void ResetFilter();

@@ -1,10 +1,9 @@
 namespace Dorvorio.Core.Filters
 {
     /// <summary>
-    /// A saved filter state; IsActive tells whether the filter was switched on.
+    /// A saved filter state.
     /// </summary>
     public interface IFilterSetting
     {
-        bool IsActive { get; }
     }
 }

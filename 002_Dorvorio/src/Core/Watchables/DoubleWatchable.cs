@@ -8,9 +8,5 @@ namespace Dorvorio.Core.Watchables
         public DoubleWatchable()
         {
         }
-
-        public DoubleWatchable(double initialValue) : base(initialValue)
-        {
-        }
     }
 }

@@ -8,9 +8,5 @@ namespace Dorvorio.Core.Watchables
         public StringWatchable()
         {
         }
-
-        public StringWatchable(string initialValue) : base(initialValue)
-        {
-        }
     }
 }

@@ -120,7 +120,6 @@ namespace Dorvorio.IO.API
             string documentSource,
             OnRequestFinishedDelegate callback);
         void Upload(Guid id, string filePath, OnRequestFinishedDelegate callback);
-        void Upload(Guid id, string filePath, string fileName, OnRequestFinishedDelegate callback);
         void Upload(Guid id, byte[] fileAsBytes, string fileName, OnRequestFinishedDelegate callback);
         void GetDownloadUrl(Guid id, string fileName, OnRequestFinishedDelegate callback);
         void GetDownloadUrl(Guid id, string fileName, int minutes, OnRequestFinishedDelegate callback);

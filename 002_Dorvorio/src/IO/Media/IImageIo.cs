@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using UnityEngine;
-
 namespace Dorvorio.IO.Media
 {
     /// <summary>
@@ -8,6 +5,5 @@ namespace Dorvorio.IO.Media
     /// </summary>
     public interface IImageIo
     {
-        IList<Texture2D> Load(string source);
     }
 }

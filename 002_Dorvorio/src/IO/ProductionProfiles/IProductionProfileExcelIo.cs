@@ -9,8 +9,6 @@ namespace Dorvorio.IO.ProductionProfiles
     /// </summary>
     public interface IProductionProfileExcelIo
     {
-        List<string> GetWorksheets(string filePath);
-
         /// <summary>
         /// The profiles read and the errors met on the way; the profiles are null when the
         /// workbook cannot be opened.

@@ -153,7 +153,7 @@ namespace Dorvorio.IO.ProductionProfiles
             {
                 errors.Add(new ImportError(sheet.Name, "I7", 
                     "Error reading cell [I7] in [" + sheet.Name + "]"));
-                resourceClass = ResourceClass.NotSet;
+                resourceClass = ResourceClass.Unknown;
             }
 
             /* (J7) Project status, i.e. Approved/Fixed ('A') or Forecast ('F') */
@@ -299,20 +299,20 @@ namespace Dorvorio.IO.ProductionProfiles
 
             switch (input.Split(' ')[0])
             {
-                case "0": return ResourceClass.HighConfidence;
-                case "0+1": return ResourceClass.MainConfidence;
-                case "0-3": return ResourceClass.LowConfidence;
-                case "1": return ResourceClass.OverNine;
-                case "2": return ResourceClass.Class2;
-                case "3": return ResourceClass.Class3;
-                case "4": return ResourceClass.Class4;
-                case "4-5": return ResourceClass.Class45;
-                case "5": return ResourceClass.Class5;
-                case "6": return ResourceClass.Class6;
-                case "7": return ResourceClass.Class7;
-                case "8": return ResourceClass.Class8;
-                case "9": return ResourceClass.Class9;
-                default: return ResourceClass.NotSet;
+                case "0": return ResourceClass.Zero;
+                case "0+1": return ResourceClass.ZeroPlusOne;
+                case "0-3": return ResourceClass.ZeroToThree;
+                case "1": return ResourceClass.One;
+                case "2": return ResourceClass.Two;
+                case "3": return ResourceClass.Three;
+                case "4": return ResourceClass.Four;
+                case "4-5": return ResourceClass.FourToFive;
+                case "5": return ResourceClass.Five;
+                case "6": return ResourceClass.Six;
+                case "7": return ResourceClass.Seven;
+                case "8": return ResourceClass.Eight;
+                case "9": return ResourceClass.Nine;
+                default: return ResourceClass.Unknown;
             }
         }
 

@@ -1,11 +1,9 @@
 namespace Dorvorio.IO.Serialization
 {
     /// <summary>
-    /// A stored value read with Value() and replaced with ChangeTo.
+    /// A reference to a stored value.
     /// </summary>
     public interface IReferenceTo<T>
     {
-        T Value();
-        void ChangeTo(T value);
     }
 }

@@ -3,11 +3,10 @@ using Dorvorio.Models.Wellpath;
 namespace Dorvorio.IO.Wellpath
 {
     /// <summary>
-    /// Reads one wellpath, from a file path or from the file's text.
+    /// Reads one wellpath from a file path.
     /// </summary>
     public interface IWellpathIo
     {
         IWellpathRaw LoadFromFile(string path);
-        IWellpathRaw LoadFromStream(string text);
     }
 }

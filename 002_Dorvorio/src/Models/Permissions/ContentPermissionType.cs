@@ -7,8 +7,6 @@ namespace Dorvorio.Models.Permissions
     {
         Public,
         Tenant,
-        User,
-        OrganizationUnit,
-        Role
+        User
     }
 }

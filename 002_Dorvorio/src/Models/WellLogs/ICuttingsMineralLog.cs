@@ -5,6 +5,5 @@ namespace Dorvorio.Models.WellLogs
     /// </summary>
     public interface ICuttingsMineralLog
     {
-        string WellboreName { get; }
     }
 }

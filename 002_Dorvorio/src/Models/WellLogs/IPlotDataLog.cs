@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.Plotting;
-
 namespace Dorvorio.Models.WellLogs
 {
     /// <summary>
@@ -8,7 +5,5 @@ namespace Dorvorio.Models.WellLogs
     /// </summary>
     public interface IPlotDataLog
     {
-        PlotInputType[] InputTypes { get; }
-        Dictionary<string, IEnumerable<IPlotItem>> GetAvailableData(PlotItemType plotItemType);
     }
 }

@@ -12,7 +12,6 @@ namespace Dorvorio.Models.WellLogs
         GrainSizeByLithotype,
         LithotypeByCutNumber,
         LithotypeByCutSize,
-        LithotypeByCutSizePercentage,
-        GammaByLithotype
+        LithotypeByCutSizePercentage
     }
 }

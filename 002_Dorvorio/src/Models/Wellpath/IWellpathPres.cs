@@ -5,6 +5,5 @@ namespace Dorvorio.Models.Wellpath
     /// </summary>
     public interface IWellpathPres
     {
-        IWellpathRaw Data { get; set; }
     }
 }

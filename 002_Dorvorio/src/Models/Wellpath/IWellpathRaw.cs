@@ -8,12 +8,10 @@ namespace Dorvorio.Models.Wellpath
     {
         string Wellbore { get; set; }
         double KellyBushing { get; set; }
-        bool HasTrajectoryData { get; }
         double[] Md { get; }
         double[] X { get; }
         double[] Y { get; }
         double[] Z { get; }
-        double[] TvdRkb { get; }
         double TD { get; }
         string GeodeticDatum { get; }
         int UtmZone { get; }

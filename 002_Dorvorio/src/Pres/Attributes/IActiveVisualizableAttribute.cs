@@ -8,6 +8,5 @@ namespace Dorvorio.Pres.Attributes
     public interface IActiveVisualizableAttribute<in TOwner> : IVisualizableAttribute<TOwner>
     {
         event Action<string, string[]> Changed;
-        void Refresh();
     }
 }

@@ -5,7 +5,6 @@ namespace Dorvorio.Pres.Attributes
     /// </summary>
     public interface IAttributes<TOwner>
     {
-        string[] Names { get; }
         IVisualizableAttribute<TOwner>[] All { get; }
         IActiveVisualizableAttribute<TOwner> Active { get; }
         void Activate(string attributeName, string[] attributeParams);

@@ -12,7 +12,6 @@ using Dorvorio.Pres.Utils.Collections;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using Newtonsoft.Json;
 using Size = Dorvorio.Core.Util.Size;
-using IWatchable = Dorvorio.Core.Watchables.IWatchable;
 
 namespace Dorvorio.Pres.Layers
 {

@@ -13,7 +13,6 @@ using Dorvorio.Shared.Models.GeoJson;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using UnityEngine;
 using UnityEngine.UI;
-using IWatchable = Dorvorio.Core.Watchables.IWatchable;
 
 namespace Dorvorio.Pres.Layers
 {

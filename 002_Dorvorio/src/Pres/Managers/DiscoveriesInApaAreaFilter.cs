@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BestHTTP;
 using Dorvorio.Core;
-using Dorvorio.Core.Managers.AppManagers;
-using Dorvorio.Core.Watchables;
 using Dorvorio.Pres.Content;
 using Dorvorio.Pres.MonoBehaviours.Map.Content;
 using Dorvorio.Shared.Models.API.Content;

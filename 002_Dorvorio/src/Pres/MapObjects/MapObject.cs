@@ -51,8 +51,6 @@ using Mapbox.Utils;
 using Mapbox.Unity.Utilities;
 using Newtonsoft.Json;
 using UnityEngine;
-using IWatchable = Dorvorio.Core.Watchables.IWatchable;
-using IPermissionObject = Dorvorio.Core.PermissionHandling.IPermissionObject;
 
 namespace Dorvorio.Pres.MapObjects
 {

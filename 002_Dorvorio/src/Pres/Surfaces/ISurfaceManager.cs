@@ -1,9 +1,3 @@
-using System;
-using System.Collections.Generic;
-using Dorvorio.Pres.MapObjects;
-using Dorvorio.Shared.Models.Surfaces;
-using Dorvorio.Surfaces;
-
 namespace Dorvorio.Pres.Surfaces
 {
     /// <summary>
@@ -11,12 +5,5 @@ namespace Dorvorio.Pres.Surfaces
     /// </summary>
     public interface ISurfaceManager
     {
-        Action<Guid[]> OnSurfaceUpdated { get; set; }
-        void AddSurface(ISurface newSurface2D, SurfaceManager.OnSaveToCloudFinishedDelegate callback);
-        void UpdateSurface(Guid idToReplace, ISurface newSurface2D, SurfaceManager.OnSaveToCloudFinishedDelegate callback);
-        ISurface GetSurfaceById(Guid id);
-        IList<ISurface> GetAllSurface2Ds();
-        SurfaceObject2D GetSurface(Guid surfaceContentId);
-        void DeleteSurface(MapObject mapObject);
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using Dorvorio.Shared.Models.Internal.Utils;
 
 namespace Dorvorio.Pres.Utils
 {
@@ -18,11 +19,6 @@ namespace Dorvorio.Pres.Utils
         public static string FormatComma(this double value, int decimals = 2)
         {
             return value.ToString("N" + decimals, CultureInfo.InvariantCulture);
-        }
-
-        public static string FormatComma(this float value, int decimals = 2)
-        {
-            return ((double)value).FormatComma(decimals);
         }
 
         /// <summary>
@@ -52,11 +48,6 @@ namespace Dorvorio.Pres.Utils
             return !float.IsNaN(value) && !float.IsInfinity(value);
         }
 
-        public static bool IsValidValue(this double value)
-        {
-            return !double.IsNaN(value) && !double.IsInfinity(value);
-        }
-
         /// <summary>
         /// Decimals in the shortest text of the value, e.g. 0.25 gives 2.
         /// </summary>
@@ -66,11 +57,11 @@ namespace Dorvorio.Pres.Utils
         }
 
         /// <summary>
-        /// Rounds to the given number of decimals before narrowing.
+        /// Rounds to the given number of decimals before narrowing (Conversions.DoubleToFloat).
         /// </summary>
         public static float DoubleToFloat(this double value, int decimals)
         {
-            return (float)Math.Round(value, decimals);
+            return Conversions.DoubleToFloat(value, decimals);
         }
 
         public static string ToStringInvariant(this int value)

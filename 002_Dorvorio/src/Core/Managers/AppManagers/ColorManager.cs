@@ -133,8 +133,6 @@ namespace Dorvorio.Core.Managers.AppManagers
 
         public RGB GetLicenceeColor(string company) => GetColor(CompaniesSection, company);
 
-        public Color GetCompanyColor(string company) => GetLicenceeColor(company).ToUnityColor();
-
         public RGB GetHcTypeColor(string hcType) => GetColor(HydrocarbonTypeSection, hcType);
 
         /// <summary>

@@ -26,6 +26,7 @@ using Dorvorio.Shared.Models.Internal.DataManagement;
 using Newtonsoft.Json;
 using UnityEngine;
 using DataProvider = Dorvorio.Models.DataSourceLayer.DataProvider;
+using ISubLayer = Dorvorio.Models.DataSourceLayer.ISubLayer;
 
 namespace Dorvorio.Core.Managers.AppManagers {
     /// <summary>

@@ -9,6 +9,5 @@ namespace Dorvorio.Core.Managers.ContentManagers
     public interface IDeleteManager
     {
         void DeleteMultiple(List<Guid> ids, Action<bool, string> onFinished);
-        void DeleteSingle(Guid id, Action<bool, string> onFinished);
     }
 }

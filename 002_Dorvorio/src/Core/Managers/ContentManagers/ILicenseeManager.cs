@@ -2,7 +2,6 @@ using System;
 using Dorvorio.Pres.MapObjects;
 using UnityEngine; 
 using Dorvorio.Shared.Models.Generic.LicensedAssets;
-using Dorvorio.Shared.Models.Generic.Assets;
 using AssetLicensees = Dorvorio.Shared.Models.Generic.Assets.AssetLicensees;
 
 namespace Dorvorio.Core.Managers.ContentManagers

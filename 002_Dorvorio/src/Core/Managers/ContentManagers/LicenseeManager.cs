@@ -9,7 +9,6 @@ using Dorvorio.Shared.Models.Generic.LicensedAssets;
 using Dorvorio.Shared.Models.Internal;
 using Newtonsoft.Json;
 using UnityEngine;
-using Dorvorio.Shared.Models.Generic.Assets;
 using AssetLicensees = Dorvorio.Shared.Models.Generic.Assets.AssetLicensees;
 
 namespace Dorvorio.Core.Managers.ContentManagers

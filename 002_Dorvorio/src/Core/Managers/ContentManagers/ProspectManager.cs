@@ -324,7 +324,7 @@ namespace Dorvorio.Core.Managers.ContentManagers
             get
             {
                 var keyList = new List<string>();
-                var o = new NpdProspect("", Guid.Empty, ProspectType.Unknown, HydrocarbonCase.LowCase, "Not Set");
+                var o = new NpdProspect("", Guid.Empty, ProspectType.NotSet, HydrocarbonCase.LowCase, "Not Set");
                 var f = new Feature(new Point(new Position(0, 0)), o);
                 foreach (var key in f.Properties.Keys)
                 {

@@ -354,7 +354,7 @@ namespace Dorvorio.Dorrevia.GT_API_Client.Scripts
         /// <summary>
         /// Appendix API endpoint 
         /// </summary>
-        void CreateOrUpdateApplicationArea(Dorvorio.Shared.Models.NPD.Applications.IApplicationArea area, string tag, string source, string fileName, OnRequestFinishedDelegate callback);
+        void CreateOrUpdateApplicationArea(Dorvorio.Models.NPD.Applications.IApplicationArea area, string tag, string source, string fileName, OnRequestFinishedDelegate callback);
         #endregion
 
         #endregion

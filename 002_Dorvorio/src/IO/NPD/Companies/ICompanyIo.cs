@@ -1,7 +1,3 @@
-using System.Collections.Generic;
-using System.IO;
-using Dorvorio.Models.NPD.Companies;
-
 namespace Dorvorio.IO.NPD.Companies
 {
     /// <summary>
@@ -9,7 +5,5 @@ namespace Dorvorio.IO.NPD.Companies
     /// </summary>
     public interface ICompanyIo
     {
-        IList<ICompany> Load(TextReader reader);
-        void Save(string destination, IList<ICompany> companies);
     }
 }

@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using Dorvorio.Models.NPD.Companies;
-
 namespace Dorvorio.IO.NPD.Companies
 {
     /// <summary>
@@ -8,7 +5,5 @@ namespace Dorvorio.IO.NPD.Companies
     /// </summary>
     public interface ICompanyReservesIo
     {
-        IList<ICompanyReserve> Load(string source);
-        void Save(string destination, IList<ICompanyReserve> companyReserves);
     }
 }

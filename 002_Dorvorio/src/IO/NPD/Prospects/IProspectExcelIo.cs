@@ -5,16 +5,10 @@ using Dorvorio.Shared.Models.NPD.Prospect;
 namespace Dorvorio.IO.NPD.Prospects
 {
     /// <summary>
-    /// Reads a prospect from, or writes prospects to, the NPD prospect form in Excel. An
-    /// implementation may support one direction only and throw NotSupportedException for the
-    /// other.
+    /// Writes prospects to the NPD prospect form in Excel.
     /// </summary>
     public interface IProspectExcelIo
     {
-        INpdProspect ImportProspect(string filePath);
-        INpdProspect ImportProspect(byte[] source);
-        void ExportAsExcelFile(string path, IEnumerable<INpdProspect> prospects);
-
         /// <summary>
         /// Fills a copy of the template with each prospect and writes it to the output path.
         /// </summary>

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -9,26 +8,10 @@ namespace Dorvorio.IO.NPD.Prospects
 {
     /// <summary>
     /// Writes prospects into the NPD prospect form through ClosedXML, on the same fixed cells of
-    /// the form's second worksheet as the IronXL exporter. Importing is done by the FlexReader
-    /// and is not supported here.
+    /// the form's second worksheet as the IronXL exporter.
     /// </summary>
     public class ProspectExcelIoClosedXml : IProspectExcelIo
     {
-        public INpdProspect ImportProspect(string filePath)
-        {
-            throw new NotSupportedException("Importing a prospect from a file is not supported.");
-        }
-
-        public INpdProspect ImportProspect(byte[] source)
-        {
-            throw new NotSupportedException("Importing a prospect from a byte array is not supported.");
-        }
-
-        public void ExportAsExcelFile(string path, IEnumerable<INpdProspect> prospects)
-        {
-            throw new NotSupportedException("Exporting needs the form template; use ExportAsExcelFileStream.");
-        }
-
         /// <summary>
         /// Each prospect gets its own copy of the template. A single prospect is written to the
         /// output path; several go beside it, one file each named after the prospect.
@@ -66,7 +49,7 @@ namespace Dorvorio.IO.NPD.Prospects
             Set("E5", prospect.StructuralElement);
             Set("G5", prospect.TypeOfTrap);
             Set("I5", prospect.WaterDepthMeterMsl);
-            Set("K5", prospect.SeismicDatabase == SeismicDatabase.Seismic2D ? "2D" : "3D");
+            Set("K5", prospect.SeismicDatabase == SeismicDatabase.TwoDimensional ? "2D" : "3D");
 
             // B and C: main phase in D to G, associated phase in H to K, each low P90, base mode,
             // base mean, high P10

@@ -106,7 +106,7 @@ namespace Dorvorio.IO.NPD.Prospects
             var seismicDatabaseString = FlexReaderUtils.TryParseString(sheet["K5"]);
             // Any value other than exactly "2D" (case-sensitive) becomes ThreeD, so an empty cell,
             // "2d" or "3D" all map to ThreeD.
-            c.SeismicDatabase = seismicDatabaseString.Equals("2D") ? SeismicDatabase.TwoD : SeismicDatabase.ThreeD;
+            c.SeismicDatabase = seismicDatabaseString.Equals("2D") ? SeismicDatabase.TwoDimensional : SeismicDatabase.ThreeDimensional;
 
             // In-place volumes use rows 8 (oil) and 9 (gas). Columns D to G hold the main phase as
             // P90, mode, mean and P10; columns H to K hold the associated phase in the same order.
@@ -254,7 +254,7 @@ namespace Dorvorio.IO.NPD.Prospects
         {
             // The null check comes first so that an empty cell gives Undefined before any type
             // test is made.
-            if (cell.Value == null) return HydrocarbonCase.Undefined;
+            if (cell.Value == null) return HydrocarbonCase.NotSet;
 
             // A numeric cell is cast straight to the enum with no range check, so a number that
             // matches no member gives an unnamed HydrocarbonCase value rather than Undefined.
@@ -266,7 +266,7 @@ namespace Dorvorio.IO.NPD.Prospects
 
             if (cell.IsString)
             {
-                if (cell.Value.Equals(string.Empty)) return HydrocarbonCase.Undefined;
+                if (cell.Value.Equals(string.Empty)) return HydrocarbonCase.NotSet;
                 // Two shorthand spellings are accepted in addition to the enum names; the
                 // comparison lowercases the cell, so case does not matter.
                 if (cell.String.ToLower() == "o&g" || cell.String.ToLower() == "oil&gas")
@@ -275,7 +275,7 @@ namespace Dorvorio.IO.NPD.Prospects
 
             // Parsing does not throw on unrecognised text; it logs and falls back to Undefined.
             Debug.LogError($"Failed parsing call '{cell}' as HydrocarbonCase");
-            return HydrocarbonCase.Undefined;
+            return HydrocarbonCase.NotSet;
         }
 
         private static ProspectType TryParseProspectType(Cell cell)
@@ -283,10 +283,10 @@ namespace Dorvorio.IO.NPD.Prospects
             // Unlike TryParseHcCase, a numeric cell is not cast; any non-string cell gives
             // Undefined.
             if (cell.Value == null || !cell.IsString)
-                return ProspectType.Undefined;
+                return ProspectType.NotSet;
 
             if (cell.Value.Equals(string.Empty))
-                return ProspectType.Undefined;
+                return ProspectType.NotSet;
 
             // Enum.Parse is case-sensitive and throws on an unknown name. Through the byte
             // overload this ends as a logged null result; through the path overload it reaches the

@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using Dorvorio.Models.NPD.Wells;
-
 namespace Dorvorio.IO.NPD.Wells
 {
     /// <summary>
@@ -8,6 +5,5 @@ namespace Dorvorio.IO.NPD.Wells
     /// </summary>
     public interface IWellboreCoreIo
     {
-        List<IWellboreCore> Load(string source);
     }
 }

@@ -6,9 +6,6 @@ namespace Dorvorio.Models.API.Auth
     public class ExternalAuthResponse
     {
         public Results Result;
-        public string TargetUrl;
-        public bool Success;
-        public object Error;
         public bool UnAuthorizedRequest;
 
         /// <summary>
@@ -17,9 +14,6 @@ namespace Dorvorio.Models.API.Auth
         public class Results
         {
             public string accessToken;
-            public string encryptedAccessToken;
-            public int expireInSeconds;
-            public bool waitingForActivation;
         }
     }
 }

@@ -6,9 +6,6 @@ namespace Dorvorio.Models.API.Auth
     public class GetExternalAuthProvidersResponseModel
     {
         public AuthProvider[] Result;
-        public string TargetUrl;
-        public bool Success;
-        public object Error;
         public bool UnAuthorizedRequest;
 
         /// <summary>

@@ -9,10 +9,6 @@ namespace Dorvorio.Models.API.Content
         /// Null when the call fails; check success first.
         /// </summary>
         public object result { get; set; }
-        public object targetUrl { get; set; }
         public bool success { get; set; }
-        public object error { get; set; }
-        public bool unAuthorizedRequest { get; set; }
-        public bool __abp { get; set; }
     }
 }

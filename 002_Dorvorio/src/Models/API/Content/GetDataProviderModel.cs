@@ -6,14 +6,9 @@ namespace Dorvorio.Models.API.Content
     public class GetDataProviderModel
     {
         /// <summary>
-        /// Null when the call fails; check success first.
+        /// Null when the call fails.
         /// </summary>
         public DataProviderResult[] result { get; set; }
-        public object targetUrl { get; set; }
-        public bool success { get; set; }
-        public object error { get; set; }
-        public bool unAuthorizedRequest { get; set; }
-        public bool __abp { get; set; }
 
         /// <summary>
         /// One data provider as stored.

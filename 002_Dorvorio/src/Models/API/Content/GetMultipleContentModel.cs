@@ -6,13 +6,8 @@ namespace Dorvorio.Models.API.Content
     public class GetMultipleContentModel
     {
         /// <summary>
-        /// Null when the call fails; check success first.
+        /// Null when the call fails.
         /// </summary>
         public Result[] result { get; set; }
-        public object targetUrl { get; set; }
-        public bool success { get; set; }
-        public object error { get; set; }
-        public bool unAuthorizedRequest { get; set; }
-        public bool __abp { get; set; }
     }
 }

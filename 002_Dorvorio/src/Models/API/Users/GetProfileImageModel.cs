@@ -6,14 +6,9 @@ namespace Dorvorio.Models.API.Users
     public class GetProfileImageModel
     {
         /// <summary>
-        /// Null when the call fails; check success first.
+        /// Null when the call fails.
         /// </summary>
         public ProfilePicture result { get; set; }
-        public object targetUrl { get; set; }
-        public bool success { get; set; }
-        public object error { get; set; }
-        public bool unAuthorizedRequest { get; set; }
-        public bool __abp { get; set; }
 
         /// <summary>
         /// The picture as a Base64 string; empty when the user has none.

@@ -5,12 +5,12 @@ using Dorvorio.Models.ApplicationSettings.Layout;
 using Dorvorio.Models.WellLogs;
 using Dorvorio.Pres.MapObjects;
 using Dorvorio.Pres.MapObjects.Tags;
+using Dorvorio.Pres.MonoBehaviours.UI.Panels.Taskbars.MapObjectTaskbar.Wellpath;
 using Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView;
 using Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.Graphs;
 using Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.Widgets;
 using Dorvorio.Pres.Utils;
 using UnityEngine;
-using Dorvorio.Pres.MonoBehaviours.UI.Panels.Taskbars.MapObjectTaskbar.Wellpath;
 using ColoringType = Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.Widgets.ColoringType;
 
 namespace Dorvorio.Models.ApplicationSettings.WellView

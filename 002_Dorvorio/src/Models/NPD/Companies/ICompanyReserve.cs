@@ -1,5 +1,3 @@
-using System;
-
 namespace Dorvorio.Models.NPD.Companies
 {
     /// <summary>
@@ -7,17 +5,11 @@ namespace Dorvorio.Models.NPD.Companies
     /// </summary>
     public interface ICompanyReserve
     {
-        string CompanyLongName { get; }
         string FieldName { get; }
-        double RemainingOil { get; }
         double RemainingGas { get; }
         double RemainingNgl { get; }
-        double RemainingCondensate { get; }
-        double RemainingOilEquivalents { get; }
-        DateTime OfficialEstimationDate { get; }
         double CompanyShare { get; }
         int NpdIdField { get; }
         int NpdIdCompany { get; }
-        DateTime DateSync { get; }
     }
 }

@@ -1,5 +1,3 @@
-using Newtonsoft.Json.Linq;
-
 namespace Dorvorio.Models.NPD.Wells
 {
     /// <summary>
@@ -8,8 +6,5 @@ namespace Dorvorio.Models.NPD.Wells
     /// </summary>
     public interface IWellMetadata
     {
-        string Type { get; }
-        string Source { get; }
-        JToken Values { get; }
     }
 }

@@ -5,7 +5,5 @@ namespace Dorvorio.Models.NPD.Wells
     /// </summary>
     public interface IWellboreCasingAndLot
     {
-        string WellboreName { get; }
-        string CasingType { get; }
     }
 }

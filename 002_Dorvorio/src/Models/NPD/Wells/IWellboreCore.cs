@@ -5,10 +5,6 @@ namespace Dorvorio.Models.NPD.Wells
     /// </summary>
     public interface IWellboreCore
     {
-        string WellboreName { get; }
         int CoreNumber { get; }
-        double CoreIntervalTop { get; }
-        double CoreIntervalBottom { get; }
-        string CoreIntervalUnitOfMeasurement { get; }
     }
 }

@@ -5,9 +5,5 @@ namespace Dorvorio.Models.NPD.Wells
     /// </summary>
     public interface IWellboreCorePhoto
     {
-        string WellboreName { get; }
-        int CoreNumber { get; }
-        string CorePhotoTitle { get; }
-        string ImageUrl { get; }
     }
 }

@@ -7,10 +7,6 @@ namespace Dorvorio.Models.NPD.Wells
     /// </summary>
     public class MetaData
     {
-        public Guid ContentId { get; set; }
-        public string ContentType { get; set; }
-        public string Source { get; set; }
-        public string Type { get; set; }
         public Guid ReferenceContentId { get; set; }
         public object Values { get; set; }
     }

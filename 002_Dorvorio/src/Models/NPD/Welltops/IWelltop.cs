@@ -12,7 +12,6 @@ namespace Dorvorio.Models.NPD.Welltops
         string Level { get; }
         double Top { get; }
         double TvdTop { get; }
-        double Base { get; }
         double MdThickness { get; }
     }
 }

@@ -13,7 +13,6 @@ namespace Dorvorio.Pres.MapObjects.Geometry
     {
         public enum CapMode
         {
-            None,
             Begin,
             End,
             Both

@@ -1,7 +1,5 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dorvorio.Core.Managers;
 using Dorvorio.Core.Watchables;
 using Dorvorio.Models.WellLogs;
 
@@ -13,26 +11,11 @@ namespace Dorvorio.Pres.MapObjects.WellboreData
     /// </summary>
     public class LogInfoCollection
     {
-        public Guid WellId { get; }
         public List<ILogInfo> Logs { get; } = new List<ILogInfo>();
 
         public IEnumerable<PlotSource> PlotSources =>
             Logs.SelectMany(log => log.PlotTypes.SelectMany(itemType => log.InputTypes.Select(inputType =>
                 new PlotSource(new FileData(log.Type, log.Name, log.Source), itemType, inputType))));
-
-        public LogInfoCollection(Guid wellId)
-        {
-            WellId = wellId;
-        }
-
-        /// <summary>
-        /// Lists the wellbore's log files; onLoaded runs when the list is in, onFailed when the
-        /// request fails.
-        /// </summary>
-        public void Load(Action onLoaded, Action onFailed)
-        {
-            DataManagerFactory.GetWellLogManager().GetAvailableLogs(WellId, Logs, onLoaded, onFailed);
-        }
 
         public ILogInfo Find(PlotSource source) => Logs.FirstOrDefault(l =>
             l.Type == source.FileData.Type && l.Name == source.FileData.FileName && l.Source == source.FileData.Source);

@@ -16,7 +16,6 @@ namespace Dorvorio.Pres.MapObjects.WellboreData
         private readonly Wellbore _wellbore;
         private Vector3[] _points = System.Array.Empty<Vector3>();
 
-        public IWellpathRaw Raw { get; private set; } = WellpathRaw.NoneExisting;
         public IEnumerable<Vector3> Points => _points;
         public float DepthTop => _points.Length > 0 ? _points[0].z : 0f;
         public float DepthBottom => _points.Length > 0 ? _points[_points.Length - 1].z : 0f;
@@ -39,7 +38,6 @@ namespace Dorvorio.Pres.MapObjects.WellboreData
                 return;
 
             DataManagerFactory.GetWellpathManager().OnWellpathLoaded -= OnWellpathLoaded;
-            Raw = raw;
             _points = raw.X.Select((x, i) => new Vector3((float) x, (float) raw.Y[i], (float) raw.Z[i])).ToArray();
             _wellbore.OnPropertiesUpdated?.Invoke();
         }

@@ -44,21 +44,5 @@ namespace Dorvorio.Pres.Utils.Collections
 				(float) values.Min(),
 				(float) values.Max()
 			);
-
-		/// <summary>
-		/// The first count items as an array sized once; count is the number of items the caller
-		/// already knows the sequence holds.
-		/// </summary>
-		public static T[] ToArray<T>(this IEnumerable<T> source, int count)
-		{
-			var array = new T[count];
-			var i = 0;
-			foreach (var item in source)
-			{
-				if (i == count) break;
-				array[i++] = item;
-			}
-			return array;
-		}
 	}
 }

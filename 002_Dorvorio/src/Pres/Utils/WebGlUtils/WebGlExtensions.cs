@@ -1,4 +1,3 @@
-using Dorvorio.Core.Managers.AppManagers;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

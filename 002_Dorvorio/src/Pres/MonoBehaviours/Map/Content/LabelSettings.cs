@@ -87,7 +87,7 @@ namespace Dorvorio.Pres.MonoBehaviours.Map.Content
             PivotAlignment = pivotAlignment;
             Offset = offset;
 
-            foreach (var watchable in new Core.Watchables.IWatchable[]
+            foreach (var watchable in new IWatchable[]
             {
                 _wIsEnabled, _wZoomRange, _wSize, _wPivotAlignment, _wOffset
             })

@@ -34,7 +34,6 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Canvases
     /// Root canvas. Owns the docked, free and closed panel roots and keeps the taskbar in front of
     /// or behind open modals.
     /// </summary>
-    [RequireComponent(typeof(RectTransform), typeof(CanvasScaler))]
     public class MainCanvas : MonoBehaviour
     {
         [Header("Root objects")]

@@ -11,7 +11,6 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Canvases
     /// Updater overlay. It is destroyed, not hidden, when closed, so Init applies to one instance
     /// only.
     /// </summary>
-    [RequireComponent(typeof(RectTransform), typeof(CanvasGroup))]
     public class UpdaterCanvas : MonoBehaviour
     {
         public Button CloseCanvasButton = null;

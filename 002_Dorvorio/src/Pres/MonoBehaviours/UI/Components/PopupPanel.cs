@@ -219,8 +219,6 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components
 
         #region Visibility
 
-        public void Show() => SetVisible(true);
-
         public void Hide() => SetVisibleForced(false);
 
         public void HideImmediate() => SetVisibleForced(false, true);

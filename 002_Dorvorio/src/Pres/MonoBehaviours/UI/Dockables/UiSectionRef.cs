@@ -29,7 +29,5 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Dockables
             Size = size;
             Children = children ?? new UiSectionRef[0];
         }
-
-        public bool HasChildren => Children != null && Children.Length > 0;
     }
 }

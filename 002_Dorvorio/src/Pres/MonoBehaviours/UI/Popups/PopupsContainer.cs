@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using static Dorvorio.Core.Util.EnumerableExtensions;
 using Dorvorio.Pres.MonoBehaviours.Map.Content;
 using Dorvorio.Pres.MonoBehaviours.UI.Components;
 using Dorvorio.Pres.Theme;

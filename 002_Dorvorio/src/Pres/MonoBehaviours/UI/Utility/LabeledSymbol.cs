@@ -18,7 +18,6 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Utility
     {
         public enum FitWidthSetting
         {
-            None,
             FitParent
         }
 
@@ -43,12 +42,9 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Utility
         {
             _pool = pool;
             _activeItems = activeItems;
-            if (fitWidth == FitWidthSetting.FitParent)
-            {
-                RectTr.anchorMin = new Vector2(0f, RectTr.anchorMin.y);
-                RectTr.anchorMax = new Vector2(1f, RectTr.anchorMax.y);
-                RectTr.sizeDelta = new Vector2(0f, RectTr.sizeDelta.y);
-            }
+            RectTr.anchorMin = new Vector2(0f, RectTr.anchorMin.y);
+            RectTr.anchorMax = new Vector2(1f, RectTr.anchorMax.y);
+            RectTr.sizeDelta = new Vector2(0f, RectTr.sizeDelta.y);
             return this;
         }
 

@@ -5,7 +5,6 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets
     /// </summary>
     public enum WidgetType
     {
-        Windows,
         Widgets
     }
 }

@@ -17,15 +17,14 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.MapObjectList
     /// <summary>
     /// A list of map objects (or stored items standing for them), one row each, kept in step with
     /// the watchable list it shows. An optional search field narrows the rows to names containing
-    /// its text. Depending on its settings a click selects one row or toggles rows.
+    /// its text. Depending on its settings a click selects one row, or rows cannot be selected.
     /// </summary>
     public class MapObjectList : MonoBehaviour
     {
         public enum Type
         {
             NoSelection,
-            SingleSelection,
-            MultiSelection
+            SingleSelection
         }
 
         /// <summary>
@@ -135,7 +134,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.MapObjectList
             if (selected == _selected.Contains(item)) return;
             if (selected)
             {
-                if (_settings.SelectionType == Type.SingleSelection) _selected.Clear();
+                _selected.Clear();
                 _selected.Add(item);
             }
             else
@@ -144,7 +143,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.MapObjectList
             }
 
             OnSelectionChanged?.Invoke();
-            if (_settings.SelectionType == Type.SingleSelection) TryRefresh();
+            TryRefresh();
         }
     }
 }

@@ -6,6 +6,7 @@ using DG.Tweening;
 using E2C;
 using E2C.ChartBuilder;
 using Dorvorio.Pres.Input;
+using Dorvorio.Pres.MonoBehaviours.UI.Panels.GraphPanel.D3;
 using Dorvorio.Pres.Theme;
 using Dorvorio.Pres.Utils;
 using Dorvorio.Shared.Models.Generic.Plotting;

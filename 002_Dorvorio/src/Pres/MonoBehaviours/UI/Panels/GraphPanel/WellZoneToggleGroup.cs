@@ -1,8 +1,4 @@
-using Dorvorio.Pres.Theme;
-using Dorvorio.Pres.Utils;
-using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.GraphPanel
 {
@@ -11,14 +7,5 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.GraphPanel
     /// </summary>
     public class WellZoneToggleGroup : MonoBehaviour
     {
-        [SerializeField] private RectTransform _layout;
-
-        public void SetTheme(IUiStyle style)
-        {
-            foreach (var text in _layout.GetComponentsInChildren<TMP_Text>(true))
-                text.StyleText(TextType.Menu);
-            foreach (var toggle in _layout.GetComponentsInChildren<Toggle>(true))
-                toggle.StyleToggle(style);
-        }
     }
 }

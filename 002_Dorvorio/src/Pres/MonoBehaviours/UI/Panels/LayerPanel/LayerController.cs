@@ -9,11 +9,5 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.LayerPanel
     public class LayerController : MonoBehaviour
     {
         public SubLayer SubLayer { get; private set; }
-
-        public LayerController Init(SubLayer subLayer)
-        {
-            SubLayer = subLayer;
-            return this;
-        }
     }
 }

@@ -1,5 +1,3 @@
-using System;
-
 namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.NewsItemsData
 {
     /// <summary>
@@ -8,9 +6,5 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.NewsItemsData
     /// </summary>
     public class NewsItemData
     {
-        public string Title { get; set; }
-        public string Source { get; set; }
-        public string Provider { get; set; }
-        public DateTime Date { get; set; }
     }
 }

@@ -20,10 +20,6 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Utility.Graphs
             {
                 Position = position;
             }
-
-            public Point(float x, float y) : this(new Vector2(x, y))
-            {
-            }
         }
 
         public class SeriesModel

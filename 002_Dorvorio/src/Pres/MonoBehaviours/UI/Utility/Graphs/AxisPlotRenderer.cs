@@ -16,21 +16,6 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Utility.Graphs
     /// </summary>
     public class AxisPlotRenderer : MonoBehaviour
     {
-        /// <summary>
-        /// Models drawn in one column per tick, under a shared name.
-        /// </summary>
-        public class TickStack
-        {
-            public string Name { get; }
-            public AxisGraphModel[] SubStacks { get; }
-
-            public TickStack(string name, AxisGraphModel[] subStacks)
-            {
-                Name = name;
-                SubStacks = subStacks;
-            }
-        }
-
         public class DrawSettings
         {
             public float HighlightGridXValue;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Dorvorio.Models.WellLogs;
-using Dorvorio.Pres.MapObjects;
 using Dorvorio.Pres.MapObjects.WellboreData;
 using UnityEngine;
 
@@ -19,29 +18,9 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView
             public string Name;
             public string Value;
             public Color Color;
-
-            public TooltipData(string name, string value, Color color)
-            {
-                Name = name;
-                Value = value;
-                Color = color;
-            }
         }
 
-        public Wellbore Wellbore { get; private set; }
         public LogInfoCollection LanmedexData { get; private set; }
         public IEnumerable<PlotSource> LanmedexPlotSources => LanmedexData.PlotSources;
-
-        /// <summary>
-        /// Shows the wellbore and starts listing its log files.
-        /// </summary>
-        public WellpathViewer Init(Wellbore wellbore)
-        {
-            Wellbore = wellbore;
-            name = wellbore.Name.Value;
-            LanmedexData = new LogInfoCollection(wellbore.ContentId);
-            LanmedexData.Load(null, () => Debug.LogError($"Could not list the logs of {wellbore.Name.Value}"));
-            return this;
-        }
     }
 }

@@ -93,11 +93,11 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.HoverInfoWidget
                 {
                     if (domainOptions.Contains(surfaceObject2D.SurfaceClient.Domain.ToString()))
                     {
-                        if (surfaceObject2D.SurfaceClient.Domain == Domain.Depth)
+                        if (surfaceObject2D.SurfaceClient.Domain == Domain.Meter)
                         {
                             unit = " m";
                         }
-                        else if (surfaceObject2D.SurfaceClient.Domain == Domain.Time)
+                        else if (surfaceObject2D.SurfaceClient.Domain == Domain.Millisecond)
                         {
                             unit = " ms";
                         }

@@ -4,18 +4,20 @@ using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Dorvorio.Core.Managers.AppManagers;
-using Dorvorio.Pres.Utils.Collections;
+using Dorvorio.Core.Utils;
+using Dorvorio.Core.Utils.Collections;
 using Dorvorio.Core.Watchables;
 using Dorvorio.Pres.MonoBehaviours.UI.Dockables.PanelComponents.SearchableList;
 using Dorvorio.Pres.MonoBehaviours.UI.Utility;
+using Dorvorio.Pres.Shared;
 using Dorvorio.Pres.Theme;
+using Dorvorio.Pres.UiStates;
 using Dorvorio.Pres.Utils;
 using Dorvorio.Shared.Models.NOD.Applications;
 using Dorvorio.Startup;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Dorvorio.Core.Util;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ApplicationAreas;
 

@@ -11,8 +11,6 @@ using Dorvorio.Startup;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using AppManagers = Dorvorio.Core.Managers.AppManagers;
-using ListSelectionInput = Dorvorio.Pres.MonoBehaviours.UI.Components.ListSelectionInput;
 using static Dorvorio.Pres.MonoBehaviours.UI.Components.FadeableElement;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ApplicationAreas

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dorvorio.Core.Managers.AppManagers;
-using Dorvorio.Pres.Utils.Collections;
+using Dorvorio.Core.Utils.Collections;
 using Dorvorio.Pres.MonoBehaviours.UI.Utility.Graphs;
 using Dorvorio.Pres.Utils;
 using Dorvorio.Shared.Models.Internal.InfoPanels;

@@ -177,7 +177,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Import.ShapeImport
         
         public void LoadSuccessfulData()
         {
-            // Draws only while the sublayer is still in state None.
+            // Draws only while the sublayer is still not loaded.
             if (TargetLayer != null && TargetLayer.State.Value == LoadingState.NotLoaded)
                 TargetDataSource.LoadAndDrawData(new[] { TargetLayer });
         }

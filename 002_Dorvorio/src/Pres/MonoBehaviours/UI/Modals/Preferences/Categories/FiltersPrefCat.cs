@@ -19,8 +19,6 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Preferences.Categories
         [SerializeField]
         private Toggle _highlightFadeToggle;
 
-        public RectTransform RectTransform => GetComponent<RectTransform>();
-
         public void Init()
         {
             // The listener is added after the saved value is shown, so showing it saves nothing.

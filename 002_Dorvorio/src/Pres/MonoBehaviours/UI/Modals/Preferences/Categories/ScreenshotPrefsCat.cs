@@ -25,8 +25,6 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Preferences.Categories
         [SerializeField]
         private TMP_Text[] _labels;
 
-        public RectTransform RectTransform => GetComponent<RectTransform>();
-
         public void Init()
         {
             var preferences = ApplicationSettings.UserPreferences;

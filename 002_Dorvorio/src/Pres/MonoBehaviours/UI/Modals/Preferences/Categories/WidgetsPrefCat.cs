@@ -21,8 +21,6 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Preferences.Categories
         [SerializeField]
         private TMP_Dropdown _rulerUnitDropdown;
 
-        public RectTransform RectTransform => GetComponent<RectTransform>();
-
         public void Init()
         {
             // Option order is the Units enum's, as the dropdown index is stored as the unit.

@@ -1,6 +1,4 @@
 using Dorvorio.Core.Comments;
-using Dorvorio.Pres.Theme;
-using Dorvorio.Pres.Utils;
 using TMPro;
 using UnityEngine;
 
@@ -19,13 +17,6 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel.Attachments
             _authorText.text = $"{comment.AuditInfo.Author}, {comment.AuditInfo.DateCreated:g}";
             _commentText.text = comment.CommentText;
             return this;
-        }
-
-        public void SetTheme(IUiStyle style)
-        {
-            _authorText.StyleText();
-            _authorText.SetAlpha(0.6f);
-            _commentText.StyleText();
         }
     }
 }

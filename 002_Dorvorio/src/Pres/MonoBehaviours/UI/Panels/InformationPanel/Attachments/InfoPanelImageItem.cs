@@ -1,7 +1,6 @@
 using System;
 using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Pres.MonoBehaviours.UI.Modals;
-using Dorvorio.Pres.Theme;
 using Dorvorio.Pres.Utils;
 using TMPro;
 using UnityEngine;
@@ -64,12 +63,6 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel.Attachments
                 if (res.IsNonNullAndSuccess()) OnDeletedImage?.Invoke();
                 else Debug.LogError($"Failed deleting image {FileName}. {res.FormatMessage()}");
             });
-        }
-
-        public void SetTheme(IUiStyle style)
-        {
-            _nameText.StyleText();
-            _deleteButton.SetSelectableColors(SelectableStyle.Icon);
         }
 
         /// <summary>

@@ -5,13 +5,5 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.Search.Search
     /// </summary>
     public class SearchableTag
     {
-        public string Label { get; }
-        public TagGrouping Grouping { get; }
-
-        public SearchableTag(string label, TagGrouping grouping)
-        {
-            Label = label;
-            Grouping = grouping;
-        }
     }
 }

@@ -1,6 +1,3 @@
-using Dorvorio.Models.WellLogs;
-using Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.Plotting;
-
 namespace Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.Graphs
 {
     /// <summary>
@@ -8,13 +5,5 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.Graphs
     /// </summary>
     public class PlotModelData
     {
-        public PlotSource Source { get; }
-        public IPlotItem[] Selection { get; }
-
-        public PlotModelData(PlotSource source, IPlotItem[] selection)
-        {
-            Source = source;
-            Selection = selection;
-        }
     }
 }

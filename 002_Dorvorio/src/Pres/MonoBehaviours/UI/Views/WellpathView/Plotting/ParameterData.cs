@@ -15,11 +15,5 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.Plotting
         private ParameterData()
         {
         }
-
-        public ParameterData(FloatRange range)
-        {
-            HasRange = true;
-            Range = range;
-        }
     }
 }
