@@ -3,11 +3,13 @@ using System.Collections.Generic;
 using Dorvorio.Shared.Models.NPD.Applications;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using ApplicationAreaIoJsonNet = Dorvorio.IO.NPD.Applications.ApplicationAreaIoJsonNet;
 
 namespace Dorvorio.Tests.SharedModels
 {
     /// <summary>
-    /// An application-area GeoJSON Feature read by the shared ApplicationAreaIoJsonNet.
+    /// An application-area GeoJSON Feature read by the ApplicationAreaIoJsonNet that the import and the
+    /// application manager use.
     /// </summary>
     public class ApplicationAreaIoTests
     {

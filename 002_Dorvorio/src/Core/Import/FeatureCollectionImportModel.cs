@@ -421,7 +421,7 @@ namespace Dorvorio.Core.Import
                     return new Feature(npdProspect.GetPolygon(), npdProspect);
 
                 case DataType.NPD_applications:
-                    Shared.Models.NPD.Applications.IApplicationAreaIo vic2 = new Shared.Models.NPD.Applications.ApplicationAreaIoJsonNet();
+                    Shared.Models.NPD.Applications.IApplicationAreaIo vic2 = new IO.NPD.Applications.ApplicationAreaIoJsonNet();
                     var dataObject2 = new Shared.Models.NPD.Applications.ApplicationArea(dataName, Guid.NewGuid());
                     var poly2 = geo.ToMultiPolygon();
                     var applicationArea = vic2.LoadFromText(GetJson(poly2, dataObject2));

@@ -13,6 +13,7 @@ using GeoJSON.Net.Geometry;
 using Newtonsoft.Json;
 using Feature = GeoJSON.Net.Feature.Feature;
 using Dorvorio.Shared.Models.GeoJson.Utils;
+using ApplicationAreaIoJsonNet = Dorvorio.IO.NPD.Applications.ApplicationAreaIoJsonNet;
 
 namespace Dorvorio.Core.Managers.AppManagers
 {

@@ -17,6 +17,7 @@ using Dorvorio.Core.Watchables;
 using GeoJSON.Net.Feature;
 using Newtonsoft.Json;
 using UnityEngine;
+using ApplicationAreaIoJsonNet = Dorvorio.IO.NPD.Applications.ApplicationAreaIoJsonNet;
 
 namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Import.ShapeImport
 {
