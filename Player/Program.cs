@@ -123,15 +123,21 @@ namespace Dorvorio.Player
         /// <summary>An active object by path from a scene root.</summary>
         public static GameObject Find(string path)
         {
-            var slash = path.IndexOf('/');
-            var rootName = slash < 0 ? path : path.Substring(0, slash);
-            foreach (var root in Roots().Where(r => r.name == rootName))
-            {
-                var found = slash < 0 ? root : root.Find(path.Substring(slash + 1));
-                if (found != null && found.gameObject.activeInHierarchy)
-                    return found.gameObject;
-            }
-            throw new ArgumentException("no active object at " + path);
+            // Among objects of one name, the path goes through the active one.
+            var found = Roots().Select(r => Find(r, path.Split('/'), 0)).FirstOrDefault(t => t != null);
+            return found != null ? found.gameObject : throw new ArgumentException("no active object at " + path);
+        }
+
+        private static Transform Find(Transform t, string[] names, int i)
+        {
+            if (t.name != names[i] || !t.gameObject.activeInHierarchy)
+                return null;
+            if (i == names.Length - 1)
+                return t;
+            for (var c = 0; c < t.childCount; c++)
+                if (Find(t.GetChild(c), names, i + 1) is Transform found)
+                    return found;
+            return null;
         }
 
         /// <summary>Pointer enter, down, up and click on the object, as a mouse click on it gives.</summary>
