@@ -1,9 +1,12 @@
 // The start: the Unity player's part (PLAN.md "The start"). Loads a scene, runs the frame loop in real
 // time and carries out the user's commands from standard input, one a line:
-//   frames N | click PATH | type PATH TEXT | key KEYCODE | file PATH | dump [PATH] | quit
-// PATH is a GameObject path from a scene root, as Transform.Find takes it (first segment: the root's name).
+//   frames N | click PATH | type PATH TEXT | select PATH INDEX | key KEYCODE | down KEY | up KEY | pointer X Y
+//   | scroll DELTA | file PATH [PATH ...] | dump [PATH] | quit
+// PATH is a GameObject path from a scene root, as Transform.Find takes it (first segment: the root's name),
+// in quotes if it holds a space; KEY is a KeyCode (Mouse0 the left button).
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -81,25 +84,45 @@ namespace Dorvorio.Player
                             Frame();
                         break;
                     case "click":
-                        Click(Find(arg));
+                        Click(Find(First(arg, out _)));
                         break;
                     case "type":
-                        var space = arg.IndexOf(' ');
-                        Type(Find(space < 0 ? arg : arg.Substring(0, space)), space < 0 ? "" : arg.Substring(space + 1));
+                        Type(Find(First(arg, out var text)), text);
+                        break;
+                    case "select":
+                        Select(Find(First(arg, out var index)), int.Parse(index));
                         break;
                     case "key":
-                        UnityEngine.Input.TapKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+                        UnityEngine.Input.TapKey(Key(arg));
+                        break;
+                    case "down":
+                        UnityEngine.Input.PressKey(Key(arg));
+                        break;
+                    case "up":
+                        UnityEngine.Input.ReleaseKey(Key(arg));
+                        break;
+                    case "pointer":
+                        // The pointer leaves the UI for the screen point (the map, as nothing of the UI is laid out).
+                        Hover(null, new PointerEventData(EventSystem.current));
+                        UnityEngine.Input.mousePosition = new Vector3(float.Parse(First(arg, out var y)), float.Parse(y), 0f);
+                        break;
+                    case "scroll":
+                        UnityEngine.Input.Scroll(float.Parse(arg));
                         break;
                     case "file":
-                        FileBrowser.SetNextAnswer(arg);
+                        var paths = new List<string>();
+                        while (arg != "")
+                            paths.Add(First(arg, out arg));
+                        FileBrowser.SetNextAnswer(paths.ToArray());
                         break;
                     case "dump":
-                        Console.Write(Dump(arg == "" ? null : Find(arg)));
+                        Console.Write(Dump(arg == "" ? null : Find(First(arg, out _))));
                         break;
                     case "quit":
                         return false;
                     default:
-                        Console.WriteLine("Commands: frames N | click PATH | type PATH TEXT | key KEYCODE | file PATH | dump [PATH] | quit");
+                        Console.WriteLine("Commands: frames N | click PATH | type PATH TEXT | select PATH INDEX | key KEYCODE | down KEY | up KEY"
+                            + " | pointer X Y | scroll DELTA | file PATH [PATH ...] | dump [PATH] | quit");
                         break;
                 }
             }
@@ -109,6 +132,19 @@ namespace Dorvorio.Player
             }
             return true;
         }
+
+        /// <summary>The first word of the argument, or the first "quoted" words, and the rest after it.</summary>
+        private static string First(string arg, out string rest)
+        {
+            var quoted = arg.StartsWith("\"");
+            var end = quoted ? arg.IndexOf('"', 1) + 1 : arg.IndexOf(' ');
+            if (end <= 0)
+                end = arg.Length;
+            rest = end < arg.Length ? arg.Substring(end + 1) : "";
+            return quoted ? arg.Substring(1, end - 2) : arg.Substring(0, end);
+        }
+
+        private static KeyCode Key(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
 
         /// <summary>One frame, then the rest of the frame time waited, so network replies come in as in real time.</summary>
         public static void Frame()
@@ -145,11 +181,7 @@ namespace Dorvorio.Player
         {
             var es = EventSystem.current;
             var d = new PointerEventData(es) { button = PointerEventData.InputButton.Left, clickCount = 1, pointerEnter = go };
-            if (_hovered != null && _hovered != go)
-                for (var t = _hovered.transform; t != null; t = t.parent)
-                    ExecuteEvents.Execute(t.gameObject, d, ExecuteEvents.pointerExitHandler);
-            _hovered = go;
-            es.hoveredGameObject = go;
+            Hover(go, d);
             for (var t = go.transform; t != null; t = t.parent)
                 ExecuteEvents.Execute(t.gameObject, d, ExecuteEvents.pointerEnterHandler);
             if (ExecuteEvents.GetEventHandler<ISelectHandler>(go) != es.currentSelectedGameObject)
@@ -159,6 +191,27 @@ namespace Dorvorio.Player
             ExecuteEvents.Execute(press, d, ExecuteEvents.pointerUpHandler);
             if (press != null && press == ExecuteEvents.GetEventHandler<IPointerClickHandler>(go))
                 ExecuteEvents.Execute(press, d, ExecuteEvents.pointerClickHandler);
+        }
+
+        /// <summary>The pointer over the object (or over none): pointer exit on the one it leaves.</summary>
+        private static void Hover(GameObject go, PointerEventData d)
+        {
+            if (_hovered != null && _hovered != go)
+                for (var t = _hovered.transform; t != null; t = t.parent)
+                    ExecuteEvents.Execute(t.gameObject, d, ExecuteEvents.pointerExitHandler);
+            _hovered = go;
+            EventSystem.current.hoveredGameObject = go;
+        }
+
+        /// <summary>Picks the dropdown's option as a user's pick does: the value set, onValueChanged fired.</summary>
+        public static void Select(GameObject go, int index)
+        {
+            if (go.GetComponent<TMP_Dropdown>() is TMP_Dropdown tmp)
+                tmp.value = index;
+            else if (go.GetComponent<Dropdown>() is Dropdown dropdown)
+                dropdown.value = index;
+            else
+                throw new ArgumentException(go.name + " has no dropdown");
         }
 
         /// <summary>Selects the input field, gives it the text and ends the edit.</summary>
@@ -205,6 +258,10 @@ namespace Dorvorio.Player
                 case TMP_InputField tmpField:
                     return tmpField.contentType == TMP_InputField.ContentType.Password && tmpField.text != "" ? $"{name} \"***\"" : $"{name} \"{tmpField.text}\"";
                 case InputField field: return $"{name} \"{field.text}\"";
+                // What hides or disables an active object.
+                case CanvasGroup group: return $"{name} a={group.alpha}" + (group.interactable ? "" : " !interactable");
+                case Toggle toggle: return name + (toggle.isOn ? " on" : " off") + (toggle.interactable ? "" : " !interactable");
+                case Selectable selectable: return name + (selectable.interactable ? "" : " !interactable");
                 default: return name;
             }
         }

@@ -3,6 +3,7 @@
 //   Input.PressKey(KeyCode.R) / Input.ReleaseKey(KeyCode.R)   held until released
 //   Input.TapKey(KeyCode.Return)                               down for one frame, up the next
 //   Input.mousePosition = ...
+//   Input.Scroll(0.1f)                                         the scroll wheel's axis for one frame
 // GetKeyDown/GetMouseButtonDown hold for the frame after the press, GetKeyUp/GetMouseButtonUp for the frame after
 // the release; FrameLoop calls EndFrame after each frame.
 using System.Collections.Generic;
@@ -16,6 +17,7 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> Down = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> Up = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> Taps = new HashSet<KeyCode>();
+        private static float _scroll;
 
         public static Vector3 mousePosition { get; set; }
 
@@ -39,8 +41,10 @@ namespace UnityEngine
 
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 
-        /// <summary>No axis (scroll wheel included) moves.</summary>
-        public static float GetAxis(string axisName) => 0f;
+        /// <summary>Only the scroll wheel ("Mouse ScrollWheel") moves, by what the host scrolls.</summary>
+        public static float GetAxis(string axisName) => axisName == "Mouse ScrollWheel" ? _scroll : 0f;
+
+        public static void Scroll(float delta) => _scroll = delta;
 
         public static void PressKey(KeyCode key)
         {
@@ -64,6 +68,7 @@ namespace UnityEngine
             Up.Clear();
             foreach (var key in Taps.ToList()) ReleaseKey(key);
             Taps.Clear();
+            _scroll = 0f;
         }
 
         internal static void Reset()
@@ -72,6 +77,7 @@ namespace UnityEngine
             Down.Clear();
             Up.Clear();
             Taps.Clear();
+            _scroll = 0f;
             mousePosition = Vector3.zero;
         }
     }
