@@ -1,4 +1,6 @@
 using Dorvorio.Core.Managers.AppManagers;
+using Dorvorio.Player;
+using Dorvorio.Pres.MonoBehaviours.UI.Modals.Attributions;
 using Dorvorio.Pres.MonoBehaviours.UI.Modals;
 using Dorvorio.Startup;
 using Dorvorio.Tests.TestSupport;
@@ -15,12 +17,17 @@ namespace Dorvorio.Tests.Start
     public class StartTests
     {
         [Fact]
-        public void SigningInRunsTheStartupAndOpensTheLayersModal()
+        public void SigningInRunsTheStartupAndOpensTheLayersModalAndAMenuRowOpensItsModal()
         {
             MainScene.SignIn();
 
             Assert.True(FrameLoop.RunUntil(() => SceneInitBase.InitializationFinished, 5000));
-            Assert.IsType<LayersModal>(UiManager.Instance.Canvases.MainCanvas.ModalsContainer.CurrentOpenModal.Value);
+            var modals = UiManager.Instance.Canvases.MainCanvas.ModalsContainer;
+            Assert.IsType<LayersModal>(modals.CurrentOpenModal.Value);
+
+            Commands.Click(Commands.Find("MainCanvasPrefab(Clone)/MainTaskbar/MenuBar/Help/_clickHandler"));
+            Commands.Click(Commands.Find("MainCanvasPrefab(Clone)/PopupsContainer/_popupPrefabs_OptionsPopup(Clone)/Attributions/_buttonRow/_button"));
+            Assert.IsType<AttributionsModal>(modals.CurrentOpenModal.Value);
         }
     }
 }
