@@ -1,10 +1,13 @@
 // Plain stand-in for the Unity engine: the scene-loading fill that stands in for scene and prefab assets
 // (PLAN.md "The Unity stand-in", last paragraph). On the objects placed in a scene load and on every prefab
 // they reach, serialized fields still empty get what a scene would assign:
-// - a component, GameObject or Transform field: a child GameObject named after the field carrying that component
-//   (a control, i.e. a graphic or selectable, of a UI object sits in a row of its own, "<field>Row", as editor layouts
-//   place it);
-// - the same where the field's name says Prefab or a ...Container class outside a UI holds it: a blank prefab
+// - a component, GameObject or Transform field: a child GameObject named after the field carrying that component and
+//   the program's components the code gets from it (GetComponent on the field, or a component on its own object, in a
+//   method that does not add it; read from the IL, CodeUse.cs); a control (graphic or selectable) of a UI object, and
+//   an object whose parent the code shows or hides (….parent.gameObject), sits in a row of its own, "<field>Row", as
+//   editor layouts place it;
+// - the same where the field's name says Prefab (unless the code only calls members on it, never instantiating or
+//   returning it: then it is a part of the scene) or a ...Container class outside a UI holds it: a blank prefab
 //   (outside the scene);
 // - an array or list of components: one element per concrete type it can hold (at least two), by the same rule;
 // - sprites, textures, materials, fonts and ScriptableObjects: blank instances (an array of them: one);
@@ -12,8 +15,9 @@
 // A scriptable object set by hand has its own empty fields filled. A type already on the path is not filled
 // again. One scene load makes one blank prefab (and one scriptable object) per type, shared by the fields that
 // ask for it, as a scene shares its prefab assets. Objects the fill makes are blank: they have the children the
-// code asks for by index and the engine components it looks for (GameObject._blank). Objects made at run time get
-// nothing.
+// code asks for by index and the engine components it looks for (GameObject._blank); those for the stand-ins' inner
+// fields (a toggle's graphic…) stand for a control's unnamed children and carry whatever is asked of them. Objects
+// made at run time get nothing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -66,10 +70,8 @@ namespace UnityEngine
                 var type = f.FieldType;
                 var current = f.GetValue(target);
                 var prefab = owner == null || container || registry && f.DeclaringType.Name.EndsWith("Container")
-                             || f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+                             || f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 && !CodeUse.InPlace(f);
                 var element = Serialized.ElementType(type);
-                // The project's own fields are laid out as in the editor (see Row); the stand-ins' inner ones are not.
-                var own = f.DeclaringType.Assembly != Serialized.Engine;
                 if (typeof(Object).IsAssignableFrom(type))
                 {
                     if (!Object.IsNull(current as Object))
@@ -77,7 +79,7 @@ namespace UnityEngine
                         Complete(current, path);
                         continue;
                     }
-                    var value = Make(type, null, f.Name, owner, prefab, path, own);
+                    var value = Make(type, null, f.Name, owner, prefab, path, f);
                     if (value != null) f.SetValue(target, value);
                 }
                 else if (element != null)
@@ -96,19 +98,19 @@ namespace UnityEngine
                         foreach (var t in types)
                         {
                             var name = types.Length == 1 ? f.Name : f.Name + "_" + t.Name;
-                            var item = Make(element, t, name, owner, prefab, path, own);
+                            var item = Make(element, t, name, owner, prefab, path, f);
                             if (item != null) items.Add(item);
                         }
                         // An array in a prefab holds several objects (one would be a plain field): a second one.
                         if (types.Length == 1 && items.Count == 1)
                         {
-                            var item = Make(element, types[0], f.Name + "_1", owner, prefab, path, own);
+                            var item = Make(element, types[0], f.Name + "_1", owner, prefab, path, f);
                             if (item != null) items.Add(item);
                         }
                     }
                     else if (typeof(Object).IsAssignableFrom(element))
                     {
-                        var item = Make(element, null, f.Name, owner, prefab, path, own);
+                        var item = Make(element, null, f.Name, owner, prefab, path, f);
                         if (item != null) items.Add(item);
                     }
                     if (current == null || items.Count > 0) f.SetValue(target, ToCollection(type, element, items));
@@ -156,12 +158,12 @@ namespace UnityEngine
         }
 
         /// <summary>The value for one engine-object field; concrete is the component type to use (null: pick one).</summary>
-        private static Object Make(Type type, Type concrete, string name, GameObject owner, bool prefab, List<Type> path, bool own)
+        private static Object Make(Type type, Type concrete, string name, GameObject owner, bool prefab, List<Type> path, FieldInfo field)
         {
-            if (type == typeof(GameObject)) return Holder(name, owner, prefab, null, false);
+            if (type == typeof(GameObject)) return Holder(name, owner, prefab, null, field, path);
             if (typeof(Transform).IsAssignableFrom(type))
             {
-                var go = Holder(name, owner, prefab, null, false);
+                var go = Holder(name, owner, prefab, null, field, path);
                 if (type == typeof(RectTransform)) go.MakeRectTransform();
                 return go.transform;
             }
@@ -176,8 +178,8 @@ namespace UnityEngine
                     var existing = (owner.transform.Find(name) ?? owner.transform.Find(name + "Row/" + name))?._gameObject.GetComponent(concrete);
                     if (existing != null) return existing;
                 }
-                var holder = Holder(name, owner, prefab, concrete, own);
-                var component = holder.AddComponent(concrete);
+                var holder = Holder(name, owner, prefab, concrete, field, path);
+                var component = holder.GetComponent(concrete);
                 if (prefab) Assets[concrete] = component;
                 FillComponents(holder, path);
                 return component;
@@ -208,22 +210,36 @@ namespace UnityEngine
             return obj;
         }
 
-        /// <summary>A child of the owner named after the field, or a blank prefab outside the scene.</summary>
-        private static GameObject Holder(string name, GameObject owner, bool prefab, Type component, bool own)
+        /// <summary>A child of the owner named after the field, or a blank prefab outside the scene, carrying the
+        /// component (if any) and the parts the code gets from it (CodeUse.Parts).</summary>
+        private static GameObject Holder(string name, GameObject owner, bool prefab, Type component, FieldInfo field, List<Type> path)
         {
+            // The project's own fields are laid out as in the editor (see Row); the stand-ins' inner ones stand for a
+            // control's unnamed parts (background, checkmark, label…), which carry what is asked of them.
+            var own = field.DeclaringType.Assembly != Serialized.Engine;
             var rect = (owner != null && owner.transform is RectTransform) || component == typeof(RectTransform) || HoldsUi(component);
-            var go = new GameObject(name, rect) { _blank = true };
+            var go = new GameObject(name, rect) { _blank = true, _anonymous = !own };
             if (prefab) go._asset = true;
-            else go.transform.SetParent((own ? Row(name, owner, component) : owner).transform, false);
+            else go.transform.SetParent((own ? Row(name, owner, component, field) : owner).transform, false);
+            if (component != null) go.AddComponent(component);
+            var parts = CodeUse.Parts(field).Concat(Bases(component).SelectMany(CodeUse.Parts)).Where(t => !path.Contains(t)).ToList();
+            foreach (var part in parts.Where(t => !go._components.Any(t.IsInstanceOfType))) go.AddComponent(part);
+            if (component == null && parts.Count > 0) FillComponents(go, path);
             return go;
         }
 
-        /// <summary>A control (graphic or selectable) of a UI object sits in a row of its own, as editor layouts
-        /// place controls; other holders sit right under their owner.</summary>
-        private static GameObject Row(string name, GameObject owner, Type component)
+        private static IEnumerable<Type> Bases(Type type)
         {
-            if (!(owner.transform is RectTransform) || component == null
-                || !(typeof(UI.Graphic).IsAssignableFrom(component) || typeof(UI.Selectable).IsAssignableFrom(component))) return owner;
+            for (var t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType) yield return t;
+        }
+
+        /// <summary>A control (graphic or selectable) of a UI object sits in a row of its own, as editor layouts
+        /// place controls, and so does a part whose parent the code shows or hides (CodeUse.Contained); other
+        /// holders sit right under their owner.</summary>
+        private static GameObject Row(string name, GameObject owner, Type component, FieldInfo field)
+        {
+            var control = component != null && (typeof(UI.Graphic).IsAssignableFrom(component) || typeof(UI.Selectable).IsAssignableFrom(component));
+            if (!(owner.transform is RectTransform) || !control && !CodeUse.Contained(field) && !Bases(component).Any(CodeUse.Contained)) return owner;
             var row = new GameObject(name + "Row", true) { _blank = true };
             row.transform.SetParent(owner.transform, false);
             return row;
@@ -283,7 +299,7 @@ namespace UnityEngine
             }
         }
 
-        private static IEnumerable<Type> Types(Assembly a)
+        internal static IEnumerable<Type> Types(Assembly a)
         {
             try
             {

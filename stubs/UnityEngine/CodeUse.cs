@@ -1,0 +1,142 @@
+// Plain stand-in for the Unity engine: what the program's code asks of the objects in its serialized fields, read
+// once from its IL; the scene-loading fill gives editor-made objects these parts (the rules at the top of SceneFill.cs).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
+
+namespace UnityEngine
+{
+    internal static class CodeUse
+    {
+        private static readonly Dictionary<short, OpCode> Codes = typeof(OpCodes).GetFields(BindingFlags.Public | BindingFlags.Static)
+            .Select(f => (OpCode)f.GetValue(null)).ToDictionary(o => o.Value);
+
+        private static Dictionary<MemberInfo, HashSet<Type>> _parts;
+        private static HashSet<MemberInfo> _contained;
+        private static HashSet<FieldInfo> _used;
+        private static HashSet<FieldInfo> _instantiated;
+
+        /// <summary>The program's components the code gets (GetComponent, not added in that method) from the object of a
+        /// field, or from its own object (key: the component type).</summary>
+        internal static IEnumerable<Type> Parts(MemberInfo subject)
+        {
+            Scan();
+            return _parts.TryGetValue(subject, out var parts) ? parts : Enumerable.Empty<Type>();
+        }
+
+        /// <summary>The code shows or hides the parent of the field's object, or of its own object (….parent.gameObject).</summary>
+        internal static bool Contained(MemberInfo subject)
+        {
+            Scan();
+            return _contained.Contains(subject);
+        }
+
+        /// <summary>The code calls members on the field's object and no method reading the field instantiates or returns it.</summary>
+        internal static bool InPlace(FieldInfo field)
+        {
+            Scan();
+            return _used.Contains(field) && !_instantiated.Contains(field);
+        }
+
+        private static void Scan()
+        {
+            lock (Codes)
+            {
+                if (_parts == null) Read();
+            }
+        }
+
+        private static void Read()
+        {
+            _parts = new Dictionary<MemberInfo, HashSet<Type>>();
+            _contained = new HashSet<MemberInfo>();
+            _used = new HashSet<FieldInfo>();
+            _instantiated = new HashSet<FieldInfo>();
+            const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            var program = AppDomain.CurrentDomain.GetAssemblies()
+                .Where(a => a != Serialized.Engine && a.GetReferencedAssemblies().Any(r => r.Name == Serialized.Engine.GetName().Name));
+            foreach (var type in program.SelectMany(SceneFill.Types))
+            {
+                foreach (var m in type.GetMethods(all).Cast<MethodBase>().Concat(type.GetConstructors(all)))
+                {
+                    var code = Instructions(m);
+                    var adds = code.Any(c => (c.Member as MethodInfo)?.Name == "AddComponent");
+                    var instantiates = code.Any(c => (c.Member as MethodInfo)?.Name == "Instantiate");
+                    for (var i = 0; i < code.Count; i++)
+                    {
+                        var subject = code[i].Member as FieldInfo ?? (code[i].Op == OpCodes.Ldarg_0 && !m.IsStatic ? (MemberInfo)type : null);
+                        if (subject == null) continue;
+                        var j = i + 1;
+                        while (j < code.Count && code[j].Member is MethodInfo g && g.Name != "get_parent" && IsObjectGetter(g)) j++;
+                        if (j == code.Count) continue;
+                        var next = code[j].Member as MethodInfo;
+                        if (next != null && next.Name == "GetComponent" && next.IsGenericMethod && !adds)
+                        {
+                            var part = next.GetGenericArguments()[0];
+                            if (!part.IsAbstract && typeof(Component).IsAssignableFrom(part) && part.Assembly != Serialized.Engine)
+                            {
+                                if (!_parts.TryGetValue(subject, out var set)) _parts[subject] = set = new HashSet<Type>();
+                                set.Add(part);
+                            }
+                        }
+                        if (next?.Name == "get_parent" && j + 1 < code.Count && (code[j + 1].Member as MethodInfo)?.Name == "get_gameObject") _contained.Add(subject);
+                        if (!(subject is FieldInfo field)) continue;
+                        if (instantiates || code[j].Op == OpCodes.Ret) _instantiated.Add(field);
+                        else if (next != null && !next.IsStatic && next.DeclaringType.IsAssignableFrom(field.FieldType)) _used.Add(field);
+                    }
+                }
+            }
+        }
+
+        /// <summary>A getter of an object's transform, game object or rect transform (transform, gameObject, RectTr…).</summary>
+        private static bool IsObjectGetter(MethodInfo m) =>
+            m.Name.StartsWith("get_") && !m.IsStatic && m.GetParameters().Length == 0
+            && (typeof(Transform).IsAssignableFrom(m.ReturnType) || m.ReturnType == typeof(GameObject));
+
+        private static List<(OpCode Op, MemberInfo Member)> Instructions(MethodBase m)
+        {
+            var list = new List<(OpCode, MemberInfo)>();
+            byte[] il;
+            try
+            {
+                il = m.GetMethodBody()?.GetILAsByteArray();
+            }
+            catch (Exception e) when (e is BadImageFormatException || e is InvalidOperationException)
+            {
+                il = null;
+            }
+            if (il == null) return list;
+            var typeArgs = m.DeclaringType.IsGenericType ? m.DeclaringType.GetGenericArguments() : null;
+            var methodArgs = m.IsGenericMethod ? m.GetGenericArguments() : null;
+            for (var i = 0; i < il.Length;)
+            {
+                var op = il[i] == 0xFE ? Codes[(short)(0xFE00 | il[i + 1])] : Codes[il[i]];
+                i += op.Size;
+                MemberInfo member = null;
+                if (op.OperandType == OperandType.InlineMethod || op.OperandType == OperandType.InlineField)
+                {
+                    try
+                    {
+                        member = m.Module.ResolveMember(BitConverter.ToInt32(il, i), typeArgs, methodArgs);
+                    }
+                    catch (Exception e) when (e is ArgumentException || e is TypeLoadException || e is MissingMemberException || e is BadImageFormatException)
+                    {
+                    }
+                }
+                list.Add((op, member));
+                i += op.OperandType switch
+                {
+                    OperandType.InlineNone => 0,
+                    OperandType.ShortInlineBrTarget or OperandType.ShortInlineI or OperandType.ShortInlineVar => 1,
+                    OperandType.InlineVar => 2,
+                    OperandType.InlineI8 or OperandType.InlineR => 8,
+                    OperandType.InlineSwitch => 4 + 4 * BitConverter.ToInt32(il, i),
+                    _ => 4
+                };
+            }
+            return list;
+        }
+    }
+}
