@@ -1,5 +1,5 @@
 // Plain stand-in for Unity UI's Toggle: isOn as a value, onValueChanged when it really changes, a click
-// flips it.
+// flips it. A toggle starts on, as Unity's does.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -11,7 +11,7 @@ namespace UnityEngine.UI
         [Serializable]
         public class ToggleEvent : UnityEvent<bool> { }
 
-        private bool m_IsOn;
+        private bool m_IsOn = true;
 
         public Graphic graphic;
         public ToggleEvent onValueChanged = new ToggleEvent();
