@@ -27,14 +27,12 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Nothing is drawn, so a capture is a blank texture of the screen's size and no file is written.</summary>
+    /// <summary>Nothing is drawn, so a capture is a blank texture of the screen's size (a PNG file when saved).</summary>
     public static class ScreenCapture
     {
         public static Texture2D CaptureScreenshotAsTexture() => new Texture2D(Screen.width, Screen.height);
 
-        public static void CaptureScreenshot(string filename)
-        {
-        }
+        public static void CaptureScreenshot(string filename) => System.IO.File.WriteAllBytes(filename, CaptureScreenshotAsTexture().EncodeToPNG());
     }
 
     public struct Resolution

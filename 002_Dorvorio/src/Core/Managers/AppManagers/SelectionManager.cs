@@ -335,11 +335,14 @@ namespace Dorvorio.Core.Managers.AppManagers
 			{
 				case ViewType.Map:
 					// When several objects lie under the point, the one whose layer has the lowest
-					// OrderIndex is picked.
+					// OrderIndex is picked; a point with none clears the selection.
 					var selected = SelectablesInArea(screenPosition.CreateFrom())
 					              .OrderBy(m => m.Layer.Settings.OrderIndex)
-					              .First();
-					SelectMapObject(selected, toolSelection);
+					              .FirstOrDefault();
+					if (selected == null)
+						ClearSelection();
+					else
+						SelectMapObject(selected, toolSelection);
 					break;
 
 				case ViewType.Utm:

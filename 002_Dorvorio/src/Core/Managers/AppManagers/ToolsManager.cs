@@ -55,6 +55,12 @@ namespace Dorvorio.Core.Managers.AppManagers
         protected override void Init()
         {
             InputHandler.Instance.OnCancel += CancelTool;
+            // With no tool active, a click on the map selects what lies under the pointer.
+            InputHandler.OnMapClick += () =>
+            {
+                if (_activeTool == null)
+                    SelectionManager.Instance.PointSelection(InputHandler.MousePosition, false);
+            };
         }
 
         #region Tools

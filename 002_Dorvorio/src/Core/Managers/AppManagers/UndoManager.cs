@@ -25,8 +25,16 @@ namespace Dorvorio.Core.Managers.AppManagers
             _redoStack = new Stack<IRevertableState>();
         }
 
+        /// <summary>Ctrl+Z undoes, Ctrl+Y redoes.</summary>
         public void Update()
         {
+            if (_input == null || !(_input.CtrlLeft.IsPressed || _input.CtrlRight.IsPressed))
+                return;
+
+            if (_input.Z.IsJustPressed)
+                Undo();
+            else if (_input.Y.IsJustPressed)
+                Redo();
         }
 
         private void Undo()

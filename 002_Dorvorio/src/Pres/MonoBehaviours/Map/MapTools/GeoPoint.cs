@@ -75,7 +75,7 @@ namespace Dorvorio.Pres.MonoBehaviours.Map.MapTools
 
         public IRevertableState GetState() => new GeoPointsState(new[] { this });
 
-        private bool IsHovered()
+        public bool IsHovered()
         {
             var cam = CameraManager.Instance.MapCamera.Camera;
             return Vector2.Distance(cam.WorldToScreenPoint(WorldPosition), InputHandler.MousePosition) < GrabDistance;

@@ -186,10 +186,14 @@ namespace Dorvorio.Pres.MonoBehaviours.Map.MapTools
         }
 
         /// <summary>
-        /// Inserts a point where the pointer presses on a segment and starts dragging it.
+        /// Inserts a point where the pointer presses on a segment and starts dragging it; a press
+        /// on a point is that point's own drag.
         /// </summary>
         private void TryInsertPointAtMouse()
         {
+            if (Points.Any(p => p.IsHovered()))
+                return;
+
             var cam = CameraManager.Instance.MapCamera.Camera;
             var points = Points.ToList();
             var segmentCount = LoopLine ? points.Count : points.Count - 1;

@@ -176,8 +176,9 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Views.PolygonEditView {
             // Deleting a point is allowed only while more than three remain, so the polygon keeps
             // at least three.
             foreach (var polygonPoint in _polygon.Points) {
-                // Enable/disable deletion based on the amount of points in the series
-                polygonPoint.GeoPositionInput.SetCanDelete(pointCount > 3);
+                // Enable/disable deletion based on the amount of points in the series (a point
+                // has no row until the coordinates table shows it)
+                polygonPoint.GeoPositionInput?.SetCanDelete(pointCount > 3);
             }
         }
 

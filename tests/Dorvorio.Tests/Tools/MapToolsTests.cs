@@ -1,0 +1,155 @@
+using System.IO;
+using System.Linq;
+using Dorvorio.Core.Managers.AppManagers;
+using Dorvorio.Pres.Input.Tools;
+using Dorvorio.Pres.MapObjects;
+using Dorvorio.Pres.MapObjects.Tags;
+using Dorvorio.Pres.MonoBehaviours.Map.MapTools;
+using Dorvorio.Pres.MonoBehaviours.Navigation;
+using Dorvorio.Startup;
+using Dorvorio.Tests.TestSupport;
+using UnityEngine;
+using Xunit;
+
+namespace Dorvorio.Tests.Tools
+{
+    /// <summary>
+    /// The map's selection and tools in the started program, driven by the pointer and keys on
+    /// the Input stand-in: two polygons drawn with the click draw tool, then selected, edited and
+    /// captured.
+    /// </summary>
+    [Collection("FrameLoop")]
+    public class MapToolsTests : IClassFixture<MapToolsTests.DrawnPolygons>
+    {
+        /// <summary>Two triangles drawn side by side with the click draw tool.</summary>
+        public sealed class DrawnPolygons
+        {
+            public readonly MapObject Left;
+            public readonly MapObject Right;
+
+            public DrawnPolygons()
+            {
+                _ = MainScene.Started;
+                UiManager.Instance.Canvases.MainCanvas.ModalsContainer.CloseModal();
+                ShowMap();
+                Left = Draw(700);
+                Right = Draw(1100);
+            }
+
+            private static MapObject Draw(float x)
+            {
+                ToolsManager.Instance.ActivateTool(new ClickDrawTool());
+                Click(new Vector2(x, 400));
+                Click(new Vector2(x + 200, 400));
+                Click(new Vector2(x + 100, 600), 0);
+                Click(new Vector2(x + 100, 600));
+                ToolsManager.Instance.CancelTool();
+                return ToolsManager.Instance.PolygonsLayer.MapObjects.Last();
+            }
+        }
+
+        private readonly DrawnPolygons _polygons;
+
+        public MapToolsTests(DrawnPolygons polygons) => _polygons = polygons;
+
+        /// <summary>
+        /// The map camera as the scene sets it up (orthographic, looking down) over the map's
+        /// centre, zoomed in to the custom polygons' zoom range.
+        /// </summary>
+        private static void ShowMap()
+        {
+            var map = CameraManager.Instance.MapCamera;
+            map.Camera.orthographic = true;
+            map.Camera.transform.localPosition = Vector3.up * 500;
+            map.Camera.transform.localEulerAngles = new Vector3(90, 0, 0);
+            map.RepositionCameraInstantly(Vector3.down);
+            map.Zoom(8 - map.CameraZoom);
+            FrameLoop.Run(2);
+        }
+
+        /// <summary>Press and release at one point; the pause after it keeps the next click from making a double click.</summary>
+        private static void Click(Vector2 position, int pause = 20) => Drag(position, position, pause);
+
+        private static void Drag(Vector2 from, Vector2 to, int pause = 20)
+        {
+            UnityEngine.Input.mousePosition = from;
+            FrameLoop.Run(1);
+            UnityEngine.Input.PressKey(KeyCode.Mouse0);
+            FrameLoop.Run(1);
+            UnityEngine.Input.mousePosition = to;
+            FrameLoop.Run(1);
+            UnityEngine.Input.ReleaseKey(KeyCode.Mouse0);
+            FrameLoop.Run(1 + pause);
+        }
+
+        private static void CtrlTap(KeyCode key)
+        {
+            UnityEngine.Input.PressKey(KeyCode.LeftControl);
+            FrameLoop.Run(1);
+            UnityEngine.Input.TapKey(key);
+            FrameLoop.Run(2);
+            UnityEngine.Input.ReleaseKey(KeyCode.LeftControl);
+            FrameLoop.Run(2);
+        }
+
+        [Fact]
+        public void AClickOnAnObjectSelectsItAndAClickOnEmptyMapClearsTheSelection()
+        {
+            Click(new Vector2(800, 450));
+            Assert.True(_polygons.Left.IsSelected);
+
+            Click(new Vector2(1000, 900));
+
+            Assert.Equal(0, SelectionManager.Instance.SelectionCount);
+            Assert.False(_polygons.Left.IsSelected);
+        }
+
+        [Fact]
+        public void ABoxSelectionSelectsTheObjectsInsideIt()
+        {
+            ToolsManager.Instance.ActivateTool(new BoxSelectionTool());
+
+            Drag(new Vector2(650, 350), new Vector2(950, 650));
+            ToolsManager.Instance.CancelTool();
+
+            Assert.Equal(new IMapObjectIdentifier[] { _polygons.Left }, SelectionManager.Instance.SelectedMapObjects);
+            SelectionManager.Instance.ClearSelection();
+        }
+
+        [Fact]
+        public void AMovedVertexIsUndoneAndRedoneOnCtrlZAndCtrlY()
+        {
+            Click(new Vector2(1200, 450), 0);
+            Click(new Vector2(1200, 450));
+            FrameLoop.Run(150);
+            ShowMap();
+            var vertex = ToolsManager.Instance.GetComponentsInChildren<PolygonToolObject>().Single().Points.First();
+            var before = vertex.GeoPosition;
+
+            Drag(new Vector2(1100, 400), new Vector2(1050, 350));
+            var moved = vertex.GeoPosition;
+            Assert.NotEqual(before, moved);
+
+            CtrlTap(KeyCode.Z);
+            Assert.Equal(before, vertex.GeoPosition);
+
+            CtrlTap(KeyCode.Y);
+            Assert.Equal(moved, vertex.GeoPosition);
+            ToolsManager.Instance.ExitMapObjectEdit(false);
+        }
+
+        [Fact]
+        public void AScreenshotIsSavedAsAPngOfTheScreensSize()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "dorvorio-screenshots-" + System.Guid.NewGuid().ToString("N"));
+            ApplicationSettings.UserPreferences.ScreenshotExportPath = folder;
+
+            UiManager.Instance.TakeScreenshot();
+
+            var png = File.ReadAllBytes(Directory.GetFiles(folder, "*.png").Single());
+            Assert.Equal(Screen.width, png[16] << 24 | png[17] << 16 | png[18] << 8 | png[19]);
+            Assert.Equal(Screen.height, png[20] << 24 | png[21] << 16 | png[22] << 8 | png[23]);
+            Directory.Delete(folder, true);
+        }
+    }
+}
