@@ -38,13 +38,14 @@ namespace Dorvorio.Tests.Tools
 
             private static MapObject Draw(float x)
             {
+                var drawn = ToolsManager.Instance.PolygonsLayer.MapObjects.ToList();
                 ToolsManager.Instance.ActivateTool(new ClickDrawTool());
                 Click(new Vector2(x, 400));
                 Click(new Vector2(x + 200, 400));
                 Click(new Vector2(x + 100, 600), 0);
                 Click(new Vector2(x + 100, 600));
                 ToolsManager.Instance.CancelTool();
-                return ToolsManager.Instance.PolygonsLayer.MapObjects.Last();
+                return ToolsManager.Instance.PolygonsLayer.MapObjects.Except(drawn).Single();
             }
         }
 
