@@ -83,7 +83,7 @@ namespace ApiServer
             app.Api(store, "GET", Abp.Prefix + "Profile/GetCurrentUserProfileForEdit", (ctx, me) =>
                 Task.FromResult(Abp.Ok(new
                 {
-                    name = me.Name, surname = "", userName = me.Email, emailAddress = me.Email, phoneNumber = "",
+                    name = me.Name, surname = me.Surname, userName = me.Email, emailAddress = me.Email, phoneNumber = "",
                     isPhoneNumberConfirmed = false, timezone = "UTC", qrCodeSetupImageUrl = (string)null, isGoogleAuthenticatorEnabled = false
                 })));
 
@@ -122,7 +122,7 @@ namespace ApiServer
 
         private static object UserDto(User u) => new
         {
-            id = u.Id, name = u.Name, surname = "", userName = u.Email, emailAddress = u.Email, isActive = true,
+            id = u.Id, name = u.Name, surname = u.Surname, userName = u.Email, emailAddress = u.Email, isActive = true,
             profilePictureId = (string)null, roles = new[] { new { roleId = 1, roleName = "Admin" } }
         };
     }

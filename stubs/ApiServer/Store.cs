@@ -19,7 +19,8 @@ namespace ApiServer
         public string Password;
         public int TenantId;
         public string TenantName;
-        public string Name => Email.Split('@')[0];
+        public string Name;
+        public string Surname;
     }
 
     /// <summary>A stored JSON document of a content item ("cosmos item"), keyed by content id and file name.</summary>
@@ -59,14 +60,17 @@ namespace ApiServer
         public Store(string folder, IEnumerable<string> users)
         {
             _folder = folder;
-            foreach (var spec in users)
+            foreach (var user in users)
             {
-                // email:password:tenant; the password may itself hold colons.
+                // email:password:tenant[:name:surname]; the password may itself hold colons.
+                var parts = user.Split(':');
+                var named = parts.Length >= 5;
+                var spec = named ? string.Join(":", parts.Take(parts.Length - 2)) : user;
                 var first = spec.IndexOf(':');
                 var last = spec.LastIndexOf(':');
                 if (first < 0 || last == first)
                 {
-                    throw new ArgumentException($"--user wants email:password:tenant, got '{spec}'");
+                    throw new ArgumentException($"--user wants email:password:tenant[:name:surname], got '{user}'");
                 }
 
                 var tenant = spec.Substring(last + 1);
@@ -75,7 +79,8 @@ namespace ApiServer
                 Users.Add(new User
                 {
                     Id = Users.Count + 1, Email = spec.Substring(0, first), Password = spec.Substring(first + 1, last - first - 1),
-                    TenantId = tenantId, TenantName = tenant
+                    TenantId = tenantId, TenantName = tenant,
+                    Name = named ? parts[^2] : spec.Substring(0, first).Split('@')[0], Surname = named ? parts[^1] : ""
                 });
             }
 

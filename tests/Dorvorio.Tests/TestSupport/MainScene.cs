@@ -28,7 +28,7 @@ namespace Dorvorio.Tests.TestSupport
         private MainScene()
         {
             _data = Path.Combine(Path.GetTempPath(), "dorvorio-start-" + Guid.NewGuid().ToString("N"));
-            Server = ApiServerApp.Start("http://127.0.0.1:0", Path.Combine(_data, "server"), Email + ":secret:Default");
+            Server = ApiServerApp.Start("http://127.0.0.1:0", Path.Combine(_data, "server"), Email + ":secret:Default:Dana:Demo");
             AppDomain.CurrentDomain.ProcessExit += (_, __) => Release();
             Scenes.Load(Scenes.Main, Path.Combine(_data, "player"), Server.BaseUrl);
             _init = UnityEngine.Object.FindObjectOfType<MainSceneInit>();
