@@ -1,7 +1,9 @@
 // The backend stand-in: a small program in place of the platform's ABP-style REST API (which is not
-// in this repository). It binds to --urls, keeps its data in memory and in the --data folder, and
-// signs in the users given with --user email:password:tenant. Replies use the ABP envelope the
-// client parses: {"result", "targetUrl", "success", "error", "unAuthorizedRequest", "__abp"}.
+// in this repository). It binds to --urls, keeps its data in memory and in the --data folder,
+// signs in the users given with --user email:password:tenant[:name:surname], gives each tenant the
+// settings of TenantSettings.json, loads the content items of --seed DIR and, with
+// --content-permissions, starts with the tenants' content permissions on. Replies use the ABP
+// envelope the client parses: {"result", "targetUrl", "success", "error", "unAuthorizedRequest", "__abp"}.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -46,7 +48,7 @@ namespace ApiServer
 
         public static int Main(string[] args)
         {
-            string url = "http://127.0.0.1:5080", data = null;
+            string url = "http://127.0.0.1:5080", data = null, seed = null;
             var users = new List<string>();
             for (var i = 0; i + 1 < args.Length; i++)
             {
@@ -55,10 +57,21 @@ namespace ApiServer
                     case "--urls": url = args[++i]; break;
                     case "--data": data = args[++i]; break;
                     case "--user": users.Add(args[++i]); break;
+                    case "--seed": seed = args[++i]; break;
                 }
             }
 
             using var server = Start(url, data, users.ToArray());
+            if (seed != null)
+            {
+                server.Seed(seed);
+            }
+
+            if (args.Contains("--content-permissions"))
+            {
+                server.Store.Users.Select(u => u.TenantId).Distinct().ToList().ForEach(t => server.Store.SetPermissionsEnabled(t, true));
+            }
+
             Console.WriteLine($"Backend stand-in listening on {server.BaseUrl} (data: {data ?? "memory only"}, users: {server.Store.Users.Count})");
             server._app.WaitForShutdown();
             return 0;
@@ -71,6 +84,7 @@ namespace ApiServer
         public static ApiServerApp Start(string url, string dataFolder, params string[] users)
         {
             var store = new Store(dataFolder, users ?? Array.Empty<string>());
+            LoadTenantSettings(store);
             var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
             builder.WebHost.UseUrls(url);
             builder.WebHost.ConfigureKestrel(k => k.Limits.MaxRequestBodySize = null);
@@ -101,6 +115,61 @@ namespace ApiServer
 
             app.StartAsync().GetAwaiter().GetResult();
             return new ApiServerApp(app, store);
+        }
+
+        /// <summary>
+        /// Gives each tenant that lacks them the settings items of TenantSettings.json (one
+        /// document per content type, seen by the whole tenant). The prospect properties carry the
+        /// prospect Excel template: a blank workbook with the two sheets the export fills.
+        /// </summary>
+        private static void LoadTenantSettings(Store store)
+        {
+            var settings = (JArray)Abp.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "TenantSettings.json")));
+            foreach (var owner in store.Users.GroupBy(u => u.TenantId).Select(t => t.First()))
+            {
+                foreach (JObject document in settings)
+                {
+                    var type = (string)document["ContentType"];
+                    if (store.Contents(owner, c => (string)c["contentType"] == type && (int)c["tenantId"] == owner.TenantId).Any())
+                    {
+                        continue;
+                    }
+
+                    var id = Guid.NewGuid();
+                    store.EnsureContent(id, type, owner);
+                    store.SavePermission(new JObject
+                    {
+                        ["contentId"] = id.ToString(), ["type"] = (int)PermissionType.Tenant, ["tenantId"] = owner.TenantId,
+                        ["ownerId"] = owner.TenantId, ["canWrite"] = false, ["isAdmin"] = false
+                    });
+                    store.PutCosmos(id, type + ".json", (JObject)document.DeepClone());
+                    if (type == "NpdProspectProperties")
+                    {
+                        using var workbook = new ClosedXML.Excel.XLWorkbook();
+                        workbook.AddWorksheet("Prospect");
+                        workbook.AddWorksheet("Case");
+                        using var xlsx = new MemoryStream();
+                        workbook.SaveAs(xlsx);
+                        store.PutFile(id, "ProspectTemplate.xlsx", xlsx.ToArray());
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Loads each *.json file of folder, a GeoJSON feature whose properties give its
+        /// ContentType, DataType and Name, through the create path of an upload (as the first
+        /// user's), so its derived items are made.
+        /// </summary>
+        public void Seed(string folder)
+        {
+            foreach (var file in Directory.GetFiles(folder, "*.json").OrderBy(f => f))
+            {
+                var feature = (JObject)Abp.Parse(File.ReadAllText(file));
+                var props = (JObject)feature["properties"];
+                SurfaceEndpoints.Derive(Store, Store.Users.First(), feature, (string)props["ContentType"], (string)props["DataType"],
+                    (string)props["DataType"], ("", "seed", ""), p => (JObject)p.DeepClone());
+            }
         }
 
         public void Dispose()

@@ -2,10 +2,10 @@
 // the derived data the client reads back (DrawingData.json, the FilterData, InfoPanelData and
 // "<type>Raw" items that refer to the content, RawData.json and, for surfaces,
 // SurfaceMetadataRaw.json), and the surface conversions.
-// The conversions that need GDAL get plain stand-in answers in the zip form the client reads:
-// hillshades are flat grey PNGs of the input's size, the Mercator step hands the height map back
-// unchanged, and contours are an empty contour shapefile (raw contours: none). Only the raw XYZ to
-// PNG step is done for real (a grey-scale height map of the grid and its extent).
+// The conversions that need GDAL's rendering get plain stand-in answers in the zip form the client
+// reads: hillshades are flat grey PNGs of the input's size and the Mercator step hands the height
+// map back unchanged. The raw XYZ to PNG step (a grey-scale height map of the grid and its extent)
+// and the contours (marching squares on the height map) are done for real.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -16,7 +16,9 @@ using System.Text;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
+using NetTopologySuite.Geometries;
 using NetTopologySuite.IO.Esri;
+using NetTopologySuite.Operation.Linemerge;
 using NetTopologySuite.IO.Esri.Dbf.Fields;
 using NetTopologySuite.IO.Esri.Shapefiles.Writers;
 using Newtonsoft.Json;
@@ -33,7 +35,7 @@ namespace ApiServer
             app.Api(store, "POST", C + "CreateOrUpdateProspect", async (ctx, me) =>
             {
                 var feature = await UploadedFeature(ctx, false);
-                return Abp.Ok(Derive(store, me, feature, "Prospect", "Prospect", ctx, props => new JObject
+                return Abp.Ok(Derive(store, me, feature, "Prospect", "Prospect", "NpdProspect", Origin(ctx), props => new JObject
                 {
                     ["Type"] = props["Type"] ?? props["ProspectType"], ["Play"] = props["Play"]
                 }));
@@ -44,7 +46,7 @@ namespace ApiServer
                 var feature = await UploadedFeature(ctx, false);
                 var props = (JObject)feature["properties"];
                 props["Operator"] ??= props["OperatorApplicantName"] ?? props["OperatorName"];
-                return Abp.Ok(Derive(store, me, feature, "ApplicationArea", "ApplicationArea", ctx, p => new JObject
+                return Abp.Ok(Derive(store, me, feature, "ApplicationArea", "ApplicationArea", "NpdApplication", Origin(ctx), p => new JObject
                 {
                     ["ApplicationYear"] = p["ApplicationYear"], ["Operator"] = p["Operator"]
                 }));
@@ -55,7 +57,7 @@ namespace ApiServer
             app.Api(store, "POST", C + "CreateOrUpdateSurface", async (ctx, me) =>
             {
                 var feature = await UploadedFeature(ctx, true);
-                var drawing = Derive(store, me, feature, "Surface", "Surface", ctx, props => (JObject)props.DeepClone());
+                var drawing = Derive(store, me, feature, "Surface", "Surface", "Surface", Origin(ctx), props => (JObject)props.DeepClone());
                 var props = (JObject)feature["properties"];
                 var png = (string)props["OriginalImagePng"];
                 var size = png == null ? (1, 1) : PngSize(Convert.FromBase64String(png));
@@ -93,8 +95,28 @@ namespace ApiServer
                 });
             }
 
-            app.Api(store, "POST", C + "ConvertSurfacePngToContoursZip", (ctx, me) => Task.FromResult(Abp.Ok(Convert.ToBase64String(EmptyContours()))));
-            app.Api(store, "POST", C + "ConvertSurfaceRawToContoursZip", (ctx, me) => Task.FromResult(Abp.Ok(null)));
+            app.Api(store, "POST", C + "ConvertSurfacePngToContoursZip", async (ctx, me) =>
+            {
+                var bounds = JsonConvert.DeserializeObject<double[]>(Abp.Query(ctx, "surfaceBoundary"));
+                var png = await UploadedPng(ctx, true);
+                return Abp.Ok(Convert.ToBase64String(Contours(png, bounds, double.Parse(Abp.Query(ctx, "minDepth"), CultureInfo.InvariantCulture),
+                    double.Parse(Abp.Query(ctx, "maxDepth"), CultureInfo.InvariantCulture), double.Parse(Abp.Query(ctx, "interval"), CultureInfo.InvariantCulture))));
+            });
+
+            // From the stored surface (its height map and extent); null, which sends the client to
+            // the PNG route, when it has none.
+            app.Api(store, "POST", C + "ConvertSurfaceRawToContoursZip", (ctx, me) =>
+            {
+                var id = Abp.QueryGuid(ctx, "guid");
+                var record = store.GetContent(id);
+                var raw = record != null && store.Visible(record, me) ? store.GetFile(id, "RawData.json") : null;
+                var props = raw == null ? null : Abp.Parse(Encoding.UTF8.GetString(raw))["properties"];
+                var png = (string)props?["OriginalImagePng"];
+                var utilities = props?["SurfaceCoordinateUtilities"] is JValue { Type: JTokenType.String } text ? Abp.Parse((string)text) : props?["SurfaceCoordinateUtilities"];
+                var bounds = utilities?["SurfaceBoundaries"]?.ToObject<double[]>();
+                return Task.FromResult(png == null || bounds == null ? Abp.Ok(null) : Abp.Ok(Convert.ToBase64String(Contours(Convert.FromBase64String(png), bounds,
+                    (double)utilities["MinValueDepth"], (double)utilities["MaxValueDepth"], double.Parse(Abp.Query(ctx, "interval"), CultureInfo.InvariantCulture)))));
+            });
         }
 
         // ---- create or update ----
@@ -112,19 +134,24 @@ namespace ApiServer
             return feature;
         }
 
+        /// <summary>The tag, source and country code an upload names in its query.</summary>
+        private static (string tag, string source, string countryCode) Origin(HttpContext ctx) =>
+            (Abp.Query(ctx, "tag"), Abp.Query(ctx, "source"), Abp.Query(ctx, "countryCode"));
+
         /// <summary>
         /// Stores the feature as the content's RawData.json, makes its DrawingData.json (base
-        /// properties plus extra(properties), with a bbox) and the FilterData, InfoPanelData and
-        /// "&lt;type&gt;Raw" items that refer to it (reused on update). Returns the drawing data.
+        /// properties plus extra(properties), with a bbox; its DataType is drawingType, the name
+        /// the program builds map objects of) and the FilterData (with the geometry), InfoPanelData
+        /// and "&lt;type&gt;Raw" items that refer to it under dataType (reused on update), then the
+        /// FilterAttributes and TableAttributes of the content type. Returns the drawing data.
         /// </summary>
-        private static JObject Derive(Store store, User me, JObject feature, string contentType, string dataType, HttpContext ctx,
-            Func<JObject, JObject> extra)
+        public static JObject Derive(Store store, User me, JObject feature, string contentType, string dataType, string drawingType,
+            (string tag, string source, string countryCode) origin, Func<JObject, JObject> extra)
         {
             var props = (JObject)feature["properties"];
             var id = Guid.TryParse((string)props["ContentId"], out var g) && g != Guid.Empty ? g : Guid.NewGuid();
             var name = (string)props["Name"] ?? "";
-            var tag = Abp.Query(ctx, "tag");
-            var source = Abp.Query(ctx, "source");
+            var (tag, source, countryCode) = origin;
             props["ContentId"] = id.ToString();
             props["ContentType"] ??= contentType;
             var record = store.GetContent(id);
@@ -136,9 +163,9 @@ namespace ApiServer
             store.EnsureContent(id, contentType, me);
             store.PutFile(id, "RawData.json", Encoding.UTF8.GetBytes(feature.ToString(Formatting.None)));
 
-            var drawingProps = new JObject { ["ContentType"] = contentType, ["ContentId"] = id.ToString(), ["Name"] = name, ["DataType"] = dataType };
+            var drawingProps = new JObject { ["ContentType"] = contentType, ["ContentId"] = id.ToString(), ["Name"] = name };
             drawingProps.Merge(extra(props));
-            drawingProps["DataType"] = dataType;
+            drawingProps["DataType"] = drawingType;
             var drawing = new JObject { ["type"] = "Feature", ["geometry"] = feature["geometry"], ["properties"] = drawingProps, ["bbox"] = Bbox(feature["geometry"]) };
             store.PutCosmos(id, "DrawingData.json", drawing);
 
@@ -149,6 +176,7 @@ namespace ApiServer
             };
             var filter = (JObject)reference.DeepClone();
             filter["FilterValues"] = Plain(props);
+            filter["geometry"] = feature["geometry"];
             PutDerived(store, me, id, "FilterData", "FilterData.json", filter);
 
             var info = (JObject)reference.DeepClone();
@@ -158,15 +186,59 @@ namespace ApiServer
             var raw = (JObject)props.DeepClone();
             raw.Merge(reference);
             raw["Geometry"] = feature["geometry"];
-            raw["CountryCode"] = Abp.Query(ctx, "countryCode");
+            raw["CountryCode"] = countryCode;
             PutDerived(store, me, id, contentType + "Raw", "RawData.json", raw);
+            DeriveAttributes(store, me, contentType, dataType);
             return drawing;
         }
 
-        private static void PutDerived(Store store, User me, Guid referenceId, string contentType, string fileName, JObject document)
+        /// <summary>
+        /// The FilterAttributes and TableAttributes items of a content and data type, from the
+        /// filter values of all its FilterData: a string attribute lists the values met, a number
+        /// has their range ("FilterValues.&lt;key&gt;", as the filter queries name them); the
+        /// table's columns are the keys, Name first.
+        /// </summary>
+        private static void DeriveAttributes(Store store, User me, string contentType, string dataType)
         {
-            var existing = store.CosmosItems(me, c => c.ContentType == contentType && (string)c.Document["ReferenceContentId"] == referenceId.ToString())
-                .FirstOrDefault();
+            var values = store.CosmosItems(me, c => c.ContentType == "FilterData" && (string)c.Document["ReferenceContentType"] == contentType
+                                                    && (string)c.Document["ReferenceDataType"] == dataType)
+                .SelectMany(c => ((JObject)c.Document["FilterValues"]).Properties())
+                .Where(p => p.Name != "ContentId" && p.Name != "ContentType" && (p.Value is JValue { Type: not JTokenType.Null } || p.Value is JArray))
+                .GroupBy(p => p.Name).ToList();
+            var attributes = new JArray();
+            foreach (var key in values)
+            {
+                var all = key.SelectMany(p => p.Value is JArray a ? a.Children() : new[] { p.Value }.AsEnumerable()).OfType<JValue>().ToList();
+                var type = all.All(v => v.Type == JTokenType.Boolean) ? "BOOLEAN"
+                    : all.All(v => v.Type == JTokenType.Integer) ? "LONG"
+                    : all.All(v => v.Type == JTokenType.Integer || v.Type == JTokenType.Float) ? "DECIMAL" : "STRING";
+                var numbers = type == "LONG" || type == "DECIMAL" ? all.Select(v => (double)v).ToList() : null;
+                attributes.Add(new JObject
+                {
+                    ["Name"] = "FilterValues." + key.Key, ["ValueType"] = type, ["Operation"] = "PRIMITIVE",
+                    ["Value"] = type == "STRING" ? new JArray(all.Select(v => v.ToString()).Distinct().OrderBy(v => v)) : null,
+                    ["Range"] = numbers == null ? null : new JObject { ["Min"] = numbers.Min(), ["Max"] = numbers.Max() }
+                });
+            }
+
+            PutDerived(store, me, "FilterAttributes", "FilterAttributes.json", c => (string)c["FilterContentType"] == contentType && (string)c["FilterDataType"] == dataType,
+                new JObject { ["FilterContentType"] = contentType, ["FilterDataType"] = dataType, ["Source"] = me.TenantName, ["Attributes"] = attributes });
+            var columns = new JArray(new[] { "Name" }.Concat(values.Select(k => k.Key).Where(k => k != "Name")));
+            PutDerived(store, me, "TableAttributes", "TableAttributes.json", c => (string)c["TableContentType"] == contentType && (string)c["TableDataType"] == dataType,
+                new JObject
+                {
+                    ["TableContentType"] = contentType, ["TableDataType"] = dataType,
+                    ["Attributes"] = new JArray(new JObject { ["Name"] = contentType, ["Type"] = "COLUMN", ["Columns"] = columns })
+                });
+        }
+
+        private static void PutDerived(Store store, User me, Guid referenceId, string contentType, string fileName, JObject document) =>
+            PutDerived(store, me, contentType, fileName, d => (string)d["ReferenceContentId"] == referenceId.ToString(), document);
+
+        /// <summary>Stores the document as the item of the content type that matches, or as a new one.</summary>
+        private static void PutDerived(Store store, User me, string contentType, string fileName, Func<JObject, bool> matches, JObject document)
+        {
+            var existing = store.CosmosItems(me, c => c.ContentType == contentType && matches(c.Document)).FirstOrDefault();
             var id = existing?.ContentId ?? Guid.NewGuid();
             store.EnsureContent(id, contentType, me);
             document["id"] = id.ToString();
@@ -300,13 +372,67 @@ namespace ApiServer
 
         private static bool TryNumber(string s, out double value) => double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
 
-        /// <summary>A contour shapefile with its ELEV field and no contours.</summary>
-        private static byte[] EmptyContours()
+        /// <summary>
+        /// The contour lines of a height map (white = max, alpha 0 or, without alpha, grey 0 = no
+        /// value; row 0 north) spread over bounds [minX, minY, maxX, maxY], every interval from
+        /// min to max: marching squares on the grid, joined into lines, as a zipped shapefile of
+        /// polylines with their ELEV.
+        /// </summary>
+        public static byte[] Contours(byte[] png, double[] bounds, double min, double max, double interval)
         {
+            var (w, h, grey, alpha) = ReadPng(png);
+            double Z(int r, int c)
+            {
+                var i = r * w + c;
+                if (alpha != null ? alpha[i] == 0 : grey[i] == 0) return double.NaN;
+                return min + (alpha != null ? grey[i] / 255.0 : (grey[i] - 1) / 254.0) * (max - min);
+            }
+
+            var factory = new GeometryFactory();
+            Coordinate At(double r, double c) => new Coordinate(bounds[0] + c * (bounds[2] - bounds[0]) / Math.Max(w - 1, 1),
+                bounds[3] - r * (bounds[3] - bounds[1]) / Math.Max(h - 1, 1));
             var streams = new[] { new MemoryStream(), new MemoryStream(), new MemoryStream(), new MemoryStream() };
-            using (Shapefile.OpenWrite(streams[0], streams[1], streams[2], streams[3],
+            using (var writer = Shapefile.OpenWrite(streams[0], streams[1], streams[2], streams[3],
                        new ShapefileWriterOptions(ShapeType.PolyLine, DbfField.Create("ELEV", typeof(double)))))
             {
+                for (var level = Math.Ceiling(min / interval) * interval; interval > 0 && level <= max; level += interval)
+                {
+                    // The crossing on the edge between two grid points, computed the same from both cells.
+                    Coordinate Cross((int r, int c) p, (int r, int c) q)
+                    {
+                        if (p.CompareTo(q) > 0) (p, q) = (q, p);
+                        var t = (level - Z(p.r, p.c)) / (Z(q.r, q.c) - Z(p.r, p.c));
+                        return At(p.r + t * (q.r - p.r), p.c + t * (q.c - p.c));
+                    }
+
+                    var merger = new LineMerger();
+                    for (var r = 0; r + 1 < h; r++)
+                    for (var c = 0; c + 1 < w; c++)
+                    {
+                        var corners = new[] { (r, c), (r, c + 1), (r + 1, c + 1), (r + 1, c) };
+                        if (corners.Any(p => double.IsNaN(Z(p.Item1, p.Item2)))) continue;
+                        // Crossings on the top, right, bottom and left edges, in that order.
+                        var crossings = Enumerable.Range(0, 4).Where(e => Z(corners[e].Item1, corners[e].Item2) >= level != Z(corners[(e + 1) % 4].Item1, corners[(e + 1) % 4].Item2) >= level)
+                            .Select(e => Cross(corners[e], corners[(e + 1) % 4])).ToList();
+                        if (crossings.Count == 4 && corners.Average(p => Z(p.Item1, p.Item2)) >= level != Z(r, c) >= level)
+                        {
+                            crossings.Add(crossings[0]);
+                            crossings.RemoveAt(0);
+                        }
+
+                        for (var i = 0; i + 1 < crossings.Count; i += 2)
+                        {
+                            merger.Add(factory.CreateLineString(new[] { crossings[i], crossings[i + 1] }));
+                        }
+                    }
+
+                    foreach (Geometry line in merger.GetMergedLineStrings())
+                    {
+                        writer.Geometry = factory.CreateMultiLineString(new[] { (LineString)line });
+                        writer.Fields["ELEV"].Value = level;
+                        writer.Write();
+                    }
+                }
             }
 
             using var zip = new MemoryStream();
@@ -321,6 +447,44 @@ namespace ApiServer
             }
 
             return zip.ToArray();
+        }
+
+        /// <summary>An 8-bit PNG's size, first channel and alpha (null without one), rows unfiltered.</summary>
+        private static (int w, int h, byte[] grey, byte[] alpha) ReadPng(byte[] png)
+        {
+            var (w, h) = PngSize(png);
+            var channels = png[25] switch { 0 => 1, 2 => 3, 4 => 2, 6 => 4, _ => throw new InvalidDataException("Only 8-bit grey or colour PNGs are read.") };
+            if (png[24] != 8) throw new InvalidDataException("Only 8-bit grey or colour PNGs are read.");
+            var packed = new MemoryStream();
+            for (var at = 8; at + 8 <= png.Length;)
+            {
+                var length = png[at] << 24 | png[at + 1] << 16 | png[at + 2] << 8 | png[at + 3];
+                if (Encoding.ASCII.GetString(png, at + 4, 4) == "IDAT") packed.Write(png, at + 8, length);
+                at += 12 + length;
+            }
+
+            packed.Position = 0;
+            var data = new MemoryStream();
+            using (var z = new ZLibStream(packed, CompressionMode.Decompress)) z.CopyTo(data);
+            var bytes = data.ToArray();
+            int stride = w * channels, s = channels;
+            var pixels = new byte[h * stride];
+            for (var y = 0; y < h; y++)
+            {
+                var filter = bytes[y * (stride + 1)];
+                for (var x = 0; x < stride; x++)
+                {
+                    int a = x >= s ? pixels[y * stride + x - s] : 0, b = y > 0 ? pixels[(y - 1) * stride + x] : 0;
+                    int c = x >= s && y > 0 ? pixels[(y - 1) * stride + x - s] : 0, p = a + b - c;
+                    var paeth = Math.Abs(p - a) <= Math.Abs(p - b) && Math.Abs(p - a) <= Math.Abs(p - c) ? a : Math.Abs(p - b) <= Math.Abs(p - c) ? b : c;
+                    var raw = bytes[y * (stride + 1) + 1 + x];
+                    pixels[y * stride + x] = (byte)(raw + filter switch { 1 => a, 2 => b, 3 => (a + b) / 2, 4 => paeth, _ => 0 });
+                }
+            }
+
+            var grey = Enumerable.Range(0, w * h).Select(i => pixels[i * channels]).ToArray();
+            var alpha = channels % 2 == 0 ? Enumerable.Range(0, w * h).Select(i => pixels[i * channels + channels - 1]).ToArray() : null;
+            return (w, h, grey, alpha);
         }
 
         // ---- zip and PNG ----

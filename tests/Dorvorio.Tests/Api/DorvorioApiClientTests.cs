@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
 using System.Text;
 using ApiServer;
 using BestHTTP;
@@ -9,7 +11,12 @@ using Dorvorio.Models.API.Filter;
 using Dorvorio.Shared.Models.API.Content;
 using Dorvorio.Shared.Models.Generic.Countries;
 using Dorvorio.Shared.Models.Internal;
+using Dorvorio.Shared.Models.Internal.Filters;
 using Dorvorio.Shared.Models.NPD.Prospect;
+using Dorvorio.Shared.Models.Internal.DataManagement;
+using Dorvorio.Shared.Models.Surfaces;
+using Dorvorio.Surfaces;
+using EGIS.ShapeFileLib;
 using GeoJSON.Net.Feature;
 using GeoJSON.Net.Geometry;
 using Newtonsoft.Json;
@@ -103,10 +110,10 @@ namespace Dorvorio.Tests.Api
         {
             LogIn(_client, "ann@example.com", "secret", "Acme", "1");
             var id = Guid.NewGuid();
-            var wellbore = "{\"type\":\"Feature\",\"geometry\":{\"type\":\"Point\",\"coordinates\":[2.3,56.9]},"
-                           + $"\"properties\":{{\"ContentId\":\"{id}\",\"Name\":\"7/11-1\"}}}}";
-            Assert.True(Wait(cb => _client.CreateAndAddToCosmos(id, "NpdWellbore", Encoding.UTF8.GetBytes(wellbore),
-                FileNameConstants.DrawingDataFileName, cb)).IsSuccess);
+            var seed = Directory.CreateTempSubdirectory("dorvorio-seed").FullName;
+            System.IO.File.WriteAllText(Path.Combine(seed, "7_11-1.json"), "{\"type\":\"Feature\",\"geometry\":{\"type\":\"Point\",\"coordinates\":[2.3,56.9]},"
+                + $"\"properties\":{{\"ContentId\":\"{id}\",\"ContentType\":\"NpdWellbore\",\"DataType\":\"NpdWellbore\",\"Name\":\"7/11-1\"}}}}");
+            _server.Seed(seed);
 
             // The query Data Manager Studio sends to find a wellbore by name.
             Feature[] Find(string name)
@@ -120,6 +127,15 @@ namespace Dorvorio.Tests.Api
 
             Assert.Equal(id.ToString(), Assert.Single(Find("7/11-1")).Properties["ContentId"].ToString());
             Assert.Empty(Find("7/11-2"));
+
+            // Its filter data carries the geometry a spatial filter tests.
+            Guid[] Within(double west) => JsonConvert.DeserializeObject<GetFilterResultModel>(Wait(cb => _client.Filter(new[]
+            {
+                new QueryParameterDto("AND", "ContentType", "=", "FilterData"),
+                new QueryParameterDto("AND", "geometry", "ST_WITHIN", $"{{\"type\":\"Polygon\",\"coordinates\":[[[{west},56],[3,56],[3,57],[{west},57],[{west},56]]]}}")
+            }, cb)).DataAsText).result;
+            Assert.Equal(id, Assert.Single(Within(2)));
+            Assert.Empty(Within(2.5));
         }
 
         [Fact]
@@ -147,6 +163,43 @@ namespace Dorvorio.Tests.Api
             Assert.DoesNotContain(null, panel.Tabs);
             var raw = JsonConvert.DeserializeObject<GetRawDataModel>(Wait(cb => _client.GetRawDataForContent("Prospect", id, cb)).DataAsText);
             Assert.Equal("Paleocene", Assert.Single(raw.result)["Play"].ToString());
+
+            // Drawn under the data type the program builds map objects of; its attributes are those of the upload.
+            var drawing = JsonConvert.DeserializeObject<GetCosmosItemsAsStringModel>(Wait(cb => _client.GetListCosmosItems(new System.Collections.Generic.List<Guid> { id }, cb)).DataAsText);
+            Assert.Equal("NpdProspect", (string)Newtonsoft.Json.Linq.JArray.Parse(drawing.result.ToString())[0]["properties"]["DataType"]);
+            var attributes = JsonConvert.DeserializeObject<GetCosmosItemsAsStringModel>(Wait(cb => _client.GetAllCosmosItemsOfType("FilterAttributes", cb)).DataAsText);
+            var attribute = Assert.Single(Assert.Single(JsonConvert.DeserializeObject<FilterAttributes[]>(attributes.result.ToString())).Attributes,
+                a => a.Name == "FilterValues.Play");
+            Assert.Equal(new[] { "Paleocene" }, ((Newtonsoft.Json.Linq.JArray)attribute.Value).ToObject<string[]>());
+        }
+
+        [Fact]
+        public void ContoursOfAHeightMapComeBackAsLinesAtEachIntervalCrossed()
+        {
+            LogIn(_client, "ann@example.com", "secret", "Acme", "1");
+            // Three columns of heights 0, 100 and 200 (0..255 over the grey range) from (0, 0) to (2, 2).
+            var heightMap = new Texture2D(3, 3);
+            for (var x = 0; x < 3; x++)
+            for (var y = 0; y < 3; y++)
+                heightMap.SetPixel(x, y, new Color(x * 100 / 255f, x * 100 / 255f, x * 100 / 255f, 1));
+            var ring = new LineString(new[] { new Position(0, 0), new Position(0, 2), new Position(2, 2), new Position(0, 0) });
+            var surface = new SurfaceClient(new Surface("Top Brent", Guid.NewGuid(), "Surface", DataType.Surface, 31, "WGS84",
+                new MultiPolygon(new[] { new Polygon(new[] { ring }) }))
+            {
+                SurfaceCoordinateUtilities = new SurfaceCoordinateUtilities { MinValueDepth = 0, MaxValueDepth = 255, SurfaceBoundaries = new double[] { 0, 0, 2, 2 } }
+            });
+
+            var res = Wait(cb => _client.ConvertSurfacePngContoursZip(heightMap.EncodeToPNG(), surface, 50, "WGS84", cb));
+
+            var folder = Directory.CreateTempSubdirectory("dorvorio-contours").FullName;
+            using (var zip = new ZipArchive(new MemoryStream(Convert.FromBase64String(JsonConvert.DeserializeObject<GetDownloadUrlModel>(res.DataAsText).result))))
+                zip.ExtractToDirectory(folder);
+            using var shapes = new ShapeFile(Path.Combine(folder, "contours.shp"));
+            var elev = Array.IndexOf(shapes.GetAttributeFieldNames(), "ELEV");
+            Assert.Equal(new[] { "50", "100", "150", "200" }, Enumerable.Range(0, shapes.RecordCount).Select(i => shapes.GetAttributeFieldValues(i)[elev].Trim()));
+            var fifty = shapes.GetShapeData(0)[0];
+            Assert.Equal(3, fifty.Length);
+            Assert.All(fifty, p => Assert.Equal(0.5, p.X, 6));
         }
 
         [Fact]
