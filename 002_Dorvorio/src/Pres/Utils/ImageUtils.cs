@@ -37,11 +37,13 @@ namespace Dorvorio.Pres.Utils
         }
 
         /// <summary>
-        /// Writes the texture as "{fileName}.png" in the folder, creating the folder if needed.
+        /// Writes the texture as "{fileName}.png" in the folder, creating the folder if needed; characters
+        /// a file name cannot hold (the slashes of a date) become "_".
         /// </summary>
         public static void SaveToDisk(Texture2D texture, string folder, string fileName)
         {
             Directory.CreateDirectory(folder);
+            fileName = string.Join("_", fileName.Split(Path.GetInvalidFileNameChars()));
             File.WriteAllBytes(Path.Combine(folder, fileName + ".png"), texture.EncodeToPNG());
         }
 

@@ -498,6 +498,9 @@ namespace Dorvorio.Core.Managers.ContentManagers {
 				Slide slide = presentation.SlideCollection[i];
 				int index = i;
 
+				// An imported slide may have no thumbnail, so there is no image of it to save.
+				if (slide.Thumbnail == null) continue;
+
 				// Hack: first frame it takes is sometimes not loaded in, so give it some extra time
 				yield return new WaitForSeconds(2.5f);
 
