@@ -301,7 +301,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals
     public void OpenDataModal(MapObject mapObject, bool allowEdit)
     {
       // Only these two data types open a modal; any other type does nothing.
-      if (mapObject.DataType == DataType.ProspectData)
+      if (mapObject.DataType == DataType.Prospect)
       {
         GetModal<ProspectDataModal>().OpenAndSetCurrent(mapObject, allowEdit);
       }
