@@ -82,6 +82,7 @@ namespace Dorvorio.IO.API
         void GetUsers(OnRequestFinishedDelegate callback);
         void GetTenantInfo(int tenantId, DorvorioApiClient.OnGetTenantInfoRequestFinishedDelegate callback);
         string GetTenantLogoUrl(int tenantId, DorvorioApiClient.LogoTheme logoColor);
+        void GetUserNotifications(int maxResultCount, OnRequestFinishedDelegate callback);
 
         #endregion
 
