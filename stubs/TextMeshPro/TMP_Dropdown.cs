@@ -1,5 +1,5 @@
 // Plain stand-in for TextMeshPro (TMPro): TMP_Dropdown holds its options and the chosen index;
-// onValueChanged fires when the index really changes.
+// onValueChanged fires when the index really changes. With a placeholder, -1 stands for no option chosen.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -25,6 +25,7 @@ namespace TMPro
         private int m_Value;
         private List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] private TMP_Text m_CaptionText;
+        [SerializeField] private Graphic m_Placeholder;
 
         public List<OptionData> options
         {
@@ -48,7 +49,7 @@ namespace TMPro
 
         private void Set(int input, bool sendCallback)
         {
-            input = Math.Clamp(input, 0, Math.Max(0, m_Options.Count - 1));
+            input = Math.Clamp(input, m_Placeholder != null ? -1 : 0, Math.Max(m_Placeholder != null ? -1 : 0, m_Options.Count - 1));
             if (m_Value == input)
             {
                 return;
@@ -65,7 +66,7 @@ namespace TMPro
         {
             if (m_CaptionText != null)
             {
-                m_CaptionText.text = m_Value < m_Options.Count ? m_Options[m_Value].text : "";
+                m_CaptionText.text = m_Value >= 0 && m_Value < m_Options.Count ? m_Options[m_Value].text : "";
             }
         }
 

@@ -70,14 +70,10 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.Taskbars
             var presMan = PresentationManager.Instance;
             _listedPresentations = presMan.GetAll();
             var active = presMan.CurrentActive;
-            // With none active, a blank first entry stands for no selection (a dropdown always has
-            // one entry chosen), so picking the first presentation changes the value.
-            if (active == null)
-                _listedPresentations = _listedPresentations.Prepend(null).ToArray();
-            else if (!_listedPresentations.Contains(active))
+            if (active != null && !_listedPresentations.Contains(active))
                 _listedPresentations = _listedPresentations.Append(active).ToArray();
 
-            _presentationDropdown.SetOptions(_listedPresentations.Select(p => p?.Name ?? ""));
+            _presentationDropdown.SetOptions(_listedPresentations.Select(p => p.Name));
             _presentationDropdown.SetValueWithoutNotify(System.Array.IndexOf(_listedPresentations, active));
         }
 
