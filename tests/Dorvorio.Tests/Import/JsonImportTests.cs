@@ -8,7 +8,8 @@ using Xunit;
 namespace Dorvorio.Tests.Import
 {
     /// <summary>
-    /// GeoJSON (.geojson) and Esri JSON (.json) import: the check before import, then the features.
+    /// Esri JSON (.json) import: the check before import, then the features (GeoJSON goes through
+    /// the import modal: Ui/ImportModalTests).
     /// </summary>
     public class JsonImportTests
     {
@@ -17,24 +18,6 @@ namespace Dorvorio.Tests.Import
             var path = Path.Combine(Directory.CreateTempSubdirectory("dorvorio-json").FullName, name);
             File.WriteAllText(path, text);
             return path;
-        }
-
-        [Fact]
-        public void GeoJsonPolygonCollectionIsValidAndReadsBothFeatures()
-        {
-            var path = Write("areas.geojson", @"{""type"":""FeatureCollection"",""features"":[
-                {""type"":""Feature"",""properties"":{""Name"":""North""},""geometry"":{""type"":""Polygon"",""coordinates"":[[[2.0,60.0],[3.0,60.0],[3.0,61.0],[2.0,60.0]]]}},
-                {""type"":""Feature"",""properties"":{""Name"":""South""},""geometry"":{""type"":""Polygon"",""coordinates"":[[[2.0,58.0],[3.0,58.0],[3.0,59.0],[2.0,58.0]]]}}]}");
-
-            var validity = GeoJsonParser.CheckValidity(path);
-
-            Assert.True(validity.IsValid);
-            Assert.Equal(2, validity.NumberOfEntries);
-            Assert.Equal(ShapeType.Polygon, validity.GeometryType);
-            Assert.False(validity.IsUtmCoordinates);
-            var features = GeoJsonParser.ParseFile(path, "ED50", 31).Features;
-            Assert.Equal(new[] { "North", "South" }, features.Select(f => f.Properties["Name"].ToString()));
-            Assert.Equal(61.0, ((Polygon)features[0].Geometry).Coordinates[0].Coordinates[2].Latitude);
         }
 
         [Fact]

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Reflection;
 using ApiServer;
+using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Player;
 using Dorvorio.Startup;
 using UnityEngine;
@@ -30,6 +32,9 @@ namespace Dorvorio.Tests.TestSupport
             _data = Path.Combine(Path.GetTempPath(), "dorvorio-start-" + Guid.NewGuid().ToString("N"));
             Server = ApiServerApp.Start("http://127.0.0.1:0", Path.Combine(_data, "server"), Email + ":secret:Default");
             AppDomain.CurrentDomain.ProcessExit += (_, __) => Release();
+            // The permission manager keeps the web client of its first session; one built by an
+            // earlier test would ask that test's stopped backend.
+            typeof(Singleton<PermissionManager>).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Scenes.Load(Scenes.Main, Path.Combine(_data, "player"), Server.BaseUrl);
             _init = UnityEngine.Object.FindObjectOfType<MainSceneInit>();
             FrameLoop.Run(2);

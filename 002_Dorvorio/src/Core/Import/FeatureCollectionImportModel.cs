@@ -82,14 +82,14 @@ namespace Dorvorio.Core.Import
             
             switch (dataType)
             {
-                case DataType.Prospects:
+                case DataType.Prospect:
                     // NoMapString comes first so it is the first choice in the list. Union also
                     // removes duplicates, and the protected keys ContentType and ContentId are
                     // filtered out.
                     DataTypeKeys = new string[] { NoMapString }.Union(DataManagerFactory.GetProspectManager().GetProspectKeys).Where(x => !IsProtectedKey(x)).ToArray();
                     break;
 
-                case DataType.NPD_applications:
+                case DataType.ApplicationArea:
                     DataTypeKeys = new string[] { NoMapString }.Union(DataManagerFactory.GetApplicationManager().GetApplicationAreaKeys).Where(x => !IsProtectedKey(x)).ToArray();
                     break;
 
@@ -159,7 +159,7 @@ namespace Dorvorio.Core.Import
                 // properties have already been cleared.
                 switch (DataType)
                 {
-                    case DataType.Prospects:
+                    case DataType.Prospect:
                         // Prospects default to ProspectType.Other and case C, stored as the enum's
                         // integer value in string form.
                         feature.Properties["ProspectType"] = ((int)ProspectType.Other).ToString();
@@ -167,7 +167,7 @@ namespace Dorvorio.Core.Import
                         break;
                     default:
                         throw new NotSupportedException();
-                    case DataType.NPD_applications:
+                    case DataType.ApplicationArea:
                         break;
                     case DataType.Surface:
                         break;
@@ -256,12 +256,12 @@ namespace Dorvorio.Core.Import
         public void SetUsedMepToKeys(string[] keys)
         {
             // For prospects, ProspectType and Case fall back to their defaults on every feature
-            // when the user has not mapped them. Any type other than Prospects or NPD_applications
+            // when the user has not mapped them. Any type other than Prospect or ApplicationArea
             // throws.
             if (keys == null) throw new ArgumentNullException(nameof(keys));
             switch (DataType)
             {
-                case DataType.Prospects:
+                case DataType.Prospect:
                     if(!keys.Contains("ProspectType"))
                     {
                         SetProperty("ProspectType", ((int)ProspectType.Other).ToString());
@@ -272,7 +272,7 @@ namespace Dorvorio.Core.Import
                         SetProperty("Case", ((int)HydrocarbonCase.C).ToString());
                     }
                     break;
-                case DataType.NPD_applications:
+                case DataType.ApplicationArea:
                     break;
                 default:
                     throw new NotSupportedException();
@@ -413,14 +413,14 @@ namespace Dorvorio.Core.Import
             
             switch (DataType)
             {
-                case DataType.Prospects:
+                case DataType.Prospect:
                     INpdProspectIo victim = new NpdProspectIoJsonNet();
                     var dataObject = new NpdProspect(dataName, Guid.NewGuid(), ProspectType.Other, HydrocarbonCase.C, "Not Set");
                     var poly = geo.ToPolygon();
                     var npdProspect = victim.LoadFromText(GetJson(poly, dataObject));
                     return new Feature(npdProspect.GetPolygon(), npdProspect);
 
-                case DataType.NPD_applications:
+                case DataType.ApplicationArea:
                     Shared.Models.NPD.Applications.IApplicationAreaIo vic2 = new IO.NPD.Applications.ApplicationAreaIoJsonNet();
                     var dataObject2 = new Shared.Models.NPD.Applications.ApplicationArea(dataName, Guid.NewGuid());
                     var poly2 = geo.ToMultiPolygon();

@@ -47,12 +47,13 @@ namespace Dorvorio.IO.DataSources
         }
 
         /// <summary>
-        /// Layers already loading or loaded are skipped. The source is Loaded once every batch has
+        /// Layers already loading or loaded are skipped, and so are empty ones, which stay NotLoaded
+        /// (SubLayer.CanLoad) until an import loads them. The source is Loaded once every batch has
         /// answered, failed ones included.
         /// </summary>
         public void LoadData(IEnumerable<IEditableSublayer> layers)
         {
-            var toLoad = layers.Where(l => l.State.Value <= LoadingState.NotLoaded && !_loadedLayers.Contains(l)).ToList();
+            var toLoad = layers.Where(l => l.State.Value <= LoadingState.NotLoaded && !_loadedLayers.Contains(l) && l.LayerContent.Count > 0).ToList();
             if (toLoad.Count == 0)
             {
                 if (_pendingRequests == 0) Loading.Value = ContentLoadingState.Loaded;
@@ -67,14 +68,7 @@ namespace Dorvorio.IO.DataSources
                 _onLayerDataAdded[layer] = onDataAdded;
                 layer.OnDataAdded += onDataAdded;
                 layer.State.Value = LoadingState.Loading;
-                var ids = layer.LayerContent.ToList();
-                if (ids.Count == 0)
-                {
-                    layer.State.Value = LoadingState.Loaded;
-                    continue;
-                }
-
-                LoadIds(layer, ids);
+                LoadIds(layer, layer.LayerContent.ToList());
             }
 
             if (_pendingRequests == 0) Loading.Value = ContentLoadingState.Loaded;

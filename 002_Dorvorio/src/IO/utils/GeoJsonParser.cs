@@ -22,6 +22,7 @@ namespace Dorvorio.IO.utils
         {
             var validity = new FileImportValidity();
             var jsonText = File.ReadAllText(path);
+            validity.FilePath.Add(path);
             try
             {
                 var geoJson = TryParseToFeatureCollection(jsonText);
@@ -32,7 +33,6 @@ namespace Dorvorio.IO.utils
                     geoJson = TryParseSingleToFeatureCollection(jsonText);
                 }
                 validity.NumberOfEntries = geoJson.Features.Count;
-                validity.FilePath.Add(path);
                 // A feature with a null geometry throws here and marks the file invalid.
                 var featureTypes = geoJson.Features.Select(x => x.Geometry.Type).Distinct().ToList();
                 // An empty collection makes First() throw, so the file is marked invalid. Mixed

@@ -197,7 +197,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Import
             _importModalContent.PanelLine.color = style.UiDark;
 
             _importModalContent.ImportFileButton.StyleSelectable(style, DropdownStyle.Regular);
-            _importModalContent.ImportFileButton.GetComponentInChildren<TextMeshProUGUI>().StyleText(TextType.Menu);
+            _importModalContent.ImportFileButton.GetComponentInChildren<TextMeshProUGUI>(true).StyleText(TextType.Menu);
 
             _importModalContent.FileValidIndicator.color = style.UiGreen;
             _importModalContent.FilePathText.StyleText(TextType.Regular);
@@ -210,7 +210,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Import
             _importModalContent.GeometryTypeText.StyleText(TextType.Regular);
 
             _importModalContent.ApplyUtmInputToggle.StyleIconToggle(style);
-            _importModalContent.ApplyUtmInputToggle.GetComponentInChildren<TMP_Text>().StyleText(TextType.Regular);
+            _importModalContent.ApplyUtmInputToggle.GetComponentInChildren<TMP_Text>(true).StyleText(TextType.Regular);
 
 
             _importModalContent.ImportDataType.SetTheme(style);
@@ -359,7 +359,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Import
         {
             Button b = Tabs.Keys.ToArray()[tabIndex];
             b.interactable = interactive;
-            var text = b.GetComponentInChildren<TMP_Text>();
+            var text = b.GetComponentInChildren<TMP_Text>(true);
             text.color = text.color.Alpha(interactive ? 1f : 0.5f);
             var image = b.GetComponentInChildren<Image>();
             if (image)
@@ -498,7 +498,9 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Import
                     // Every coordinate-bearing file starts from zone 32 with the ED50 datum so the
                     // import object can be built before the user enters a zone.
                     UtmZoneData = new UtmZoneData(32, "ED50");
-                    InitImportObject();
+                    // A file that could not be read has no data to build the import object from.
+                    if (validity.IsValid)
+                        InitImportObject();
                     break;
                 case ImportFileType.Attachment:
                 case ImportFileType.ProductionProfile:
@@ -590,7 +592,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Import
             _importModalContent.ApplyUtmInputToggle.onValueChanged.AddListener(SetUtmCoordinatesApplied);
             _importModalContent.DatumInput.Dropdown.value = 0;
             _importModalContent.DepthUnitDropdown.Dropdown.value = 0;
-            _importModalContent.ApplyUtmInputToggle.GetComponentInChildren<TextMeshProUGUI>().text = "Apply";
+            _importModalContent.ApplyUtmInputToggle.GetComponentInChildren<TextMeshProUGUI>(true).text = "Apply";
             _importModalContent.ApplyUtmInputToggle.interactable = true;
             _importModalContent.ApplyUtmInputToggle.gameObject.SetActive(false);
             _importModalContent.UtmInputFader.Show();
@@ -762,9 +764,9 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Import
                     // An Empty state clears everything, including the import source.
                     ClearAndReset();
                     break;
-                // For a Wells-only screen a valid import goes straight to data type handling,
+                // An import of one data type (surfaces) goes straight to data type handling,
                 // because the data type is fixed and needs no dropdown choice.
-                case State.ImportDataValid when AvailableDataTypes.Contains(DataType.Wells):
+                case State.ImportDataValid when AvailableDataTypes.Length == 1:
                 case State.AssetValid:
                     OnInputDataTypeChanged();
                     break;
@@ -789,10 +791,10 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Import
                 return;
             }
 
-            // When Wells is available it always overrides the dropdown choice.
-            if (AvailableDataTypes.Contains(DataType.Wells))
+            // An import of one data type takes it without a dropdown choice.
+            if (AvailableDataTypes.Length == 1)
             {
-                _targetDataType = DataType.Wells;
+                _targetDataType = AvailableDataTypes[0];
             }
             else
             {

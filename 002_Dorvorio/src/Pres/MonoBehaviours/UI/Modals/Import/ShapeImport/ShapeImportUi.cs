@@ -89,7 +89,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Import.ShapeImport
         private bool AttributesTabAvailable => FileImportValid;
         private bool ImportUploadReady => LayerValid;
         private bool ImportAndUploadSuccessful => ImportState.Value == State.UploadSuccessful;
-        public override DataType[] AvailableDataTypes => new[] { DataType.Point, DataType.Polygon };
+        public override DataType[] AvailableDataTypes => new[] { DataType.Prospect, DataType.ApplicationArea };
 
         public void Init()
         {

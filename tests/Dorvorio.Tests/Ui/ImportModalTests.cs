@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Dorvorio.Core.Managers.AppManagers;
+using Dorvorio.Models.DataSourceLayer;
+using Dorvorio.Player;
+using Dorvorio.Pres.MonoBehaviours.UI.Modals.Import;
+using Dorvorio.Pres.MonoBehaviours.UI.Modals.Import.ShapeImport;
+using Dorvorio.Shared.Models.Internal.DataManagement;
+using Dorvorio.Tests.TestSupport;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Dorvorio.Tests.Ui
+{
+    /// <summary>
+    /// File > Import in the started program: a file picked in an import panel is read and
+    /// previewed, then uploaded into a layer of the user's.
+    /// </summary>
+    [Collection("FrameLoop")]
+    public class ImportModalTests
+    {
+        private const string Modal = "MainCanvasPrefab(Clone)/ModalsContainer/_modalsContainer/_prefabs_ImportModal(Clone)/";
+
+        /// <summary>A data source of the user's with one layer of the data type, loaded with its permissions as the program loads one.</summary>
+        private static string NewLayer(DataType dataType)
+        {
+            var store = MainScene.Started.Server.Store;
+            var me = store.FindUser(MainScene.Email);
+            var source = Guid.NewGuid();
+            var name = "Imported " + dataType + " " + source.ToString("N").Substring(0, 6);
+            var layer = new SubLayerDto(Guid.NewGuid(), name, "", new DataTypeInfoDto(dataType.ToString(), "MapObject", dataType.ToString()), null, new List<Guid>());
+            store.EnsureContent(source, "DataSource", me);
+            store.PutCosmos(source, "DataSource.json", JObject.FromObject(new DataSourceDto(source, name, "", DateTime.UtcNow, new List<SubLayerDto> { layer })));
+            Singleton<DataManager>.Instance.LoadDataSourceFromId(source);
+            Assert.True(FrameLoop.RunUntil(() => Singleton<DataManager>.Instance.DataSources.Any(s => s.Name == name && s.PermissionLoader.HasPermissionsLoaded), 500));
+            return name;
+        }
+
+        /// <summary>File > Import, the import kind's button, then the file answered to its import button.</summary>
+        private static ImportModalContent OpenAndPick(string kindButton, string panel, string file)
+        {
+            Commands.Click(Commands.Find("MainCanvasPrefab(Clone)/MainTaskbar/MenuBar/File/_clickHandler"));
+            FrameLoop.Run(2);
+            Commands.Click(Commands.Find("MainCanvasPrefab(Clone)/PopupsContainer/_popupPrefabs_OptionsPopup(Clone)/Import/_buttonRow/_button"));
+            FrameLoop.Run(2);
+            Commands.Click(Commands.Find(Modal + kindButton + "/_buttonRow/_button"));
+            FrameLoop.Run(2);
+            FileBrowser.SetNextAnswer(file);
+            Commands.Click(Commands.Find(Modal + panel + "/_importModalContent/ImportFileButtonRow/ImportFileButton"));
+            FrameLoop.Run(5);
+            return Commands.Find(Modal + panel + "/_importModalContent").GetComponent<ImportModalContent>();
+        }
+
+        private static string Write(string name, string text)
+        {
+            var path = Path.Combine(Directory.CreateTempSubdirectory("dorvorio-import").FullName, name);
+            File.WriteAllText(path, text);
+            return path;
+        }
+
+        [Fact]
+        public void ABrokenGeoJsonIsInvalidAndTwoPolygonsArePreviewedAndUploadedAsApplicationAreas()
+        {
+            var layerName = NewLayer(DataType.ApplicationArea);
+            var path = Write("areas.geojson", @"{""type"":""FeatureCollection"",""features"":[
+                {""type"":""Feature"",""properties"":{""Name"":""North"",""Operator"":""Equinor""},""geometry"":{""type"":""Polygon"",""coordinates"":[[[2.0,60.0],[3.0,60.0],[3.0,61.0],[2.0,60.0]]]}},
+                {""type"":""Feature"",""properties"":{""Name"":""South"",""Operator"":""Aker BP""},""geometry"":{""type"":""Polygon"",""coordinates"":[[[2.0,58.0],[3.0,58.0],[3.0,59.0],[2.0,58.0]]]}}]}");
+
+            var content = OpenAndPick("_shapeImportButton", "_shapeImport", Write("broken.geojson", @"{""type"":""FeatureCollection"",""features"":[{"));
+            Assert.False(content.FileValidIndicator.gameObject.activeSelf);
+            Assert.Empty(content.FeaturePreviewLayout.GetComponentsInChildren<FeaturePreviewUi>());
+            FileBrowser.SetNextAnswer(path);
+            Commands.Click(content.ImportFileButton.gameObject);
+            FrameLoop.Run(5);
+
+            Assert.Equal("2 entries", content.NumberOfEntriesText.text);
+            Assert.Equal("Geometry: Polygon", content.GeometryTypeText.text);
+            Assert.Equal(2, content.FeaturePreviewLayout.GetComponentsInChildren<FeaturePreviewUi>().Length);
+
+            var dataType = content.ImportDataType.DropdownTmp;
+            dataType.value = dataType.options.FindIndex(o => o.text == "application");
+            FrameLoop.Run(2);
+            Commands.Click(content.NextButton.gameObject);
+            FrameLoop.Run(2);
+            Commands.Click(content.NextButton.gameObject);
+            FrameLoop.Run(2);
+            var layer = content.LayerInput.LayoutItems.Single(l => l.Layer.Name == layerName);
+            content.LayerInput.SetSelected(new[] { layer }, true);
+            FrameLoop.Run(2);
+            Commands.Click(content.CreateButton.gameObject);
+
+            // Drawn once the backend stand-in derives the drawing items under "NpdApplication".
+            Assert.True(FrameLoop.RunUntil(() => layer.Layer.LayerContent.Count == 2, 1000));
+            Assert.Equal(2, layer.Layer.LayerContent.Count(id => MainScene.Started.Server.Store.GetContent(id) != null));
+        }
+    }
+}
