@@ -18,8 +18,8 @@ namespace UnityEngine
         private static HashSet<FieldInfo> _used;
         private static HashSet<FieldInfo> _instantiated;
 
-        /// <summary>The program's components the code gets (GetComponent, not added in that method) from the object of a
-        /// field, or from its own object (key: the component type).</summary>
+        /// <summary>The program's components and the controls the code gets (GetComponent, not added in that method) from
+        /// the object of a field, or from its own object (key: the component type).</summary>
         internal static IEnumerable<Type> Parts(MemberInfo subject)
         {
             Scan();
@@ -75,7 +75,8 @@ namespace UnityEngine
                         if (next != null && next.Name == "GetComponent" && next.IsGenericMethod && !adds)
                         {
                             var part = next.GetGenericArguments()[0];
-                            if (!part.IsAbstract && typeof(Component).IsAssignableFrom(part) && part.Assembly != Serialized.Engine)
+                            if (!part.IsAbstract && typeof(Component).IsAssignableFrom(part)
+                                && (part.Assembly != Serialized.Engine || typeof(UI.Selectable).IsAssignableFrom(part)))
                             {
                                 if (!_parts.TryGetValue(subject, out var set)) _parts[subject] = set = new HashSet<Type>();
                                 set.Add(part);
