@@ -39,7 +39,7 @@ namespace Dorvorio.Tests.Import
             Set(sheet, "H7", "A");
             Set(sheet, "I7", "RC 4");
             Set(sheet, "J7", "F");
-            Set(sheet, "AT35", "MILLIONS USD");
+            Set(sheet, "AT35", "Million USD");
             Set(sheet, "H39", 2025);
             Set(sheet, "O39", 1);
             Set(sheet, "H40", 2026);

@@ -172,9 +172,9 @@ namespace Dorvorio.IO.ProductionProfiles
 
             /* (AT35) --- CUSTOM INPUTS --- Cost info */
             var moneyData = FlexReaderUtils.TryParseString(sheet["AT35"]).Split();
-            // Title-casing lets "MILLION" or "million" match the enum name; anything unknown falls
-            // back to Dollar.
-            if (!Enum.TryParse(CultureInfo.CurrentCulture.TextInfo.ToTitleCase(moneyData[0].ToLower()), 
+            // Title-casing and a closing "s" let "MILLION", "Million" or "millions" match the enum
+            // name; anything unknown falls back to Dollar.
+            if (!Enum.TryParse(CultureInfo.CurrentCulture.TextInfo.ToTitleCase(moneyData[0].ToLower().TrimEnd('s') + "s"), 
                     out Dorvorio.Shared.Models.Generic.Currency.CurrencyUnit
                         currencyUnit))
                 currencyUnit = Dorvorio.Shared.Models.Generic.Currency.CurrencyUnit.Dollar;
