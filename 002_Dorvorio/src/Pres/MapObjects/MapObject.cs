@@ -871,12 +871,13 @@ namespace Dorvorio.Pres.MapObjects
 
                     var isSample = DataType == DataType.Sample;
                     var isPortfolioDoc = DataType == DataType.PortfolioDoc || DataType == DataType.Prospect;
+                    var hasDataModal = isPortfolioDoc || DataType == DataType.ApplicationArea;
                     if (permission.CanWrite)
                     {
                         if(permission.IsAdmin)
                             _permissionDependentOptions.Add(new SubMenu("Change layer", icons.ChangeLayer, UiManager.Instance.Canvases.MainCanvas.PopupsContainer.GetPopup<ChangeObjectLayerPopup>,
                                 popup => (popup as ChangeObjectLayerPopup).InitSingle(this)));
-                        if(isPortfolioDoc)
+                        if(hasDataModal)
                             _permissionDependentOptions.Add(new LabeledAction("View and edit data", icons.TableNpd, () => UiManager.Instance.Modals.OpenDataModal(this, true)));
                         // Delete is offered only to admins, and only for samples and
                         // portfolio-type objects.
@@ -885,7 +886,7 @@ namespace Dorvorio.Pres.MapObjects
                     }
                     else
                     {
-                        if(isPortfolioDoc)
+                        if(hasDataModal)
                             _permissionDependentOptions.Add(new LabeledAction("View data", icons.TableNpd, () => UiManager.Instance.Modals.OpenDataModal(this, false)));
                     }
 
