@@ -85,7 +85,7 @@ namespace Dorvorio.DataManagerStudio
             // each later create upload the collection more than once.
             OnCreated += Upload;
             Guid id = Guid.NewGuid();
-            DataManagerStudio.Instance.WebClient.CreateContent(id, "ProprietaryProspects", OnCreateComplete);
+            DataManagerStudio.Instance.WebClient.CreateContent(id, ContentType, OnCreateComplete);
         }
         void OnCreateComplete(HTTPRequest req, HTTPResponse res)
         {
