@@ -33,7 +33,8 @@ namespace Dorvorio.Scripts.Pres.Temp
 
         private void DeleteFiles()
         {
-            // This throws if the output folder does not exist yet.
+            // The output folder is made on first use; the rows are written into it.
+            Directory.CreateDirectory(outputPath + "/output/");
             var files = Directory.GetFiles(outputPath + "/output/");
 
             if (files.Any())
