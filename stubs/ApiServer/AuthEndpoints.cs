@@ -47,6 +47,20 @@ namespace ApiServer
                     : Abp.Ok(new { tenantId = user.TenantId, tenancyName = user.TenantName });
             });
 
+            // A user of the tenant who cannot sign in asks for a reset link; no mail is sent here,
+            // the log says whom it would reach.
+            app.MapPost(Abp.Prefix + "Account/SendPasswordResetCode", async (HttpContext ctx) =>
+            {
+                var user = store.FindUser((string)Abp.Get(await Abp.BodyJson(ctx), "emailAddress"));
+                if (user == null || ctx.Request.Headers["Abp.TenantId"].ToString() != user.TenantId.ToString())
+                {
+                    return Abp.Error(500, "Invalid email address!");
+                }
+
+                Console.WriteLine($"Password reset link for {user.Email}");
+                return Abp.Ok(null);
+            });
+
             app.Api(store, "POST", Abp.Prefix + "User/GetUsers", async (ctx, me) =>
             {
                 var body = await Abp.BodyJson(ctx);

@@ -147,6 +147,22 @@ namespace Dorvorio.IO.API
             request.Send();
         }
 
+        /// <summary>
+        /// Asks the server to mail the user of the email in the tenant a link to set a new
+        /// password. Sent without authorization, since that user cannot sign in.
+        /// </summary>
+        public void SendPasswordResetCode(string email, int tenantId, OnRequestFinishedDelegate callback)
+        {
+            var request = new HTTPRequest(
+                new Uri(_baseUrl + "/api/services/app/Account/SendPasswordResetCode"),
+                HTTPMethods.Post,
+                NetworkHandler.Register(callback));
+            request.AddHeader("content-type", "application/json");
+            request.AddHeader("Abp.TenantId", tenantId.ToString());
+            request.RawData = new UTF8Encoding().GetBytes(JsonConvert.SerializeObject(new { emailAddress = email }));
+            request.Send();
+        }
+
         public delegate void OnGetExternalAuthProvidersRequestFinishedDelegate(GetExternalAuthProvidersResponseModel.AuthProvider[] authProviders);
 
         /// <summary>

@@ -60,6 +60,7 @@ namespace Dorvorio.IO.API
         /// Looks up the tenant for an email before the user signs in.
         /// </summary>
         void GetUserTenantId(string email, OnRequestFinishedDelegate callback);
+        void SendPasswordResetCode(string email, int tenantId, OnRequestFinishedDelegate callback);
         void GetExternalAuthenticationProviders(int tenantId, DorvorioApiClient.OnGetExternalAuthProvidersRequestFinishedDelegate callback);
         void ExternalAuthenticate(string authProvider, string providerKey, string providerAccessCode, string returnUrl, bool singleSignIn);
 

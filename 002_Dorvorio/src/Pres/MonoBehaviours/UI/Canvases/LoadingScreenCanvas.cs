@@ -125,6 +125,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Canvases
 
             if (tween)
             {
+                // A fade does not activate a page that SetActiveImmediate turned off.
+                (loginVisible ? fd1 : fd2).gameObject.SetActive(true);
                 fd1.SetVisible(loginVisible);
                 fd2.SetVisible(passwordVisible);
             }
