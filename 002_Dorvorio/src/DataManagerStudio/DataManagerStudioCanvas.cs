@@ -97,7 +97,7 @@ namespace Dorvorio.DataManagerStudio
             Cuttings.Init("Cuttings", DataManagerStudio.Instance.CuttingsTools);
             
             Plays = Instantiate(ContentPagePrefab, ContentPageRoot);
-            Plays.Init("PublishedPlays", DataManagerStudio.Instance.PublishedPlaysTools);
+            Plays.Init("NpdPublishedPlaysRaw", DataManagerStudio.Instance.PublishedPlaysTools);
             
             Cpi = Instantiate(ContentPagePrefab, ContentPageRoot);
             Cpi.Init("Cpi", DataManagerStudio.Instance.CpiLogTools);

@@ -17,7 +17,7 @@ namespace Dorvorio.DataManagerStudio
     /// </summary>
     public class NpdPublishedPlaysDataManagerStudioTools : BaseContentDataManagerTool
     {
-        private FeatureCollection _publishedPlays;
+        private FeatureCollection _publishedPlays = new FeatureCollection();
 
         public event Action<Guid> OnCreated;
         
@@ -50,17 +50,17 @@ namespace Dorvorio.DataManagerStudio
                 {
                     if (file.EndsWith(".shp"))
                     {
-                        // Checks the validity of the whole selected set before parsing the
-                        // shapefile.
-                        var validObject = ReadFromBytes(files);
+                        // Checks the validity of this shapefile before parsing it.
+                        var validObject = ReadFromFile(file);
                         
                         if (!validObject.IsValid) continue;
 
-                        // Each .shp overwrites _publishedPlays, so only the last file parsed gets
+                        // Each .shp adds its plays to _publishedPlays, so every file parsed gets
                         // uploaded.
-                        _publishedPlays = ShapeParser.ParseFile(file, "ED50", 32);
+                        var plays = ShapeParser.ParseFile(file, "ED50", 32);
+                        _publishedPlays.Features.AddRange(plays.Features);
                         
-                        foreach (var feature in _publishedPlays.Features)
+                        foreach (var feature in plays.Features)
                         {
                             // Throws when a feature has no plyPlayNam property, and the catch then
                             // logs the error and rethrows.
