@@ -8,11 +8,14 @@ using Dorvorio.Models.DataSourceLayer;
 using Dorvorio.Player;
 using Dorvorio.Pres.Content;
 using Dorvorio.Pres.MapObjects;
+using Dorvorio.Pres.MonoBehaviours.UI.Dockables.PanelComponents.SearchableList;
+using Dorvorio.Pres.MonoBehaviours.UI.Modals.FilterEditor;
 using Dorvorio.Pres.MonoBehaviours.UI.Panels;
 using Dorvorio.Pres.MonoBehaviours.UI.Panels.CustomFilterPanel;
 using Dorvorio.Shared.Models.API.Content;
 using Dorvorio.Shared.Models.Internal;
 using Dorvorio.Shared.Models.Internal.DataManagement;
+using Dorvorio.Shared.Models.Internal.Filters;
 using Dorvorio.Tests.TestSupport;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -31,21 +34,25 @@ namespace Dorvorio.Tests.Ui
         private static readonly BooleanToggle HasNot = new BooleanToggle(false, true);
 
         /// <summary>
-        /// A large and a small prospect of a data source on the backend, with their filter data,
+        /// Three prospects of a data source on the backend, a shallow, a middle and a deep one, with
+        /// their filter data (Depth, Operator) and the attributes the filter editor lists for them,
         /// loaded as the program loads a data source.
         /// </summary>
         public sealed class LoadedProspects
         {
-            public readonly MapObject Large;
-            public readonly MapObject Small;
+            public readonly MapObject Shallow;
+            public readonly MapObject Middle;
+            public readonly MapObject Deep;
 
             public LoadedProspects()
             {
                 var store = MainScene.Started.Server.Store;
                 var me = store.FindUser(MainScene.Email);
-                Guid large = Guid.NewGuid(), small = Guid.NewGuid(), source = Guid.NewGuid();
-                foreach (var (id, name, recoverable) in new[] { (large, "Alpha", 25), (small, "Beta", 3) })
+                var ids = new List<Guid>();
+                foreach (var (name, depth, op) in new[] { ("Alpha", 1200, "Aker"), ("Beta", 2500, "Equinor"), ("Gamma", 3800, "Aker") })
                 {
+                    var id = Guid.NewGuid();
+                    ids.Add(id);
                     store.EnsureContent(id, "Prospect", me);
                     store.PutCosmos(id, "DrawingData.json", JObject.FromObject(new
                     {
@@ -58,21 +65,31 @@ namespace Dorvorio.Tests.Ui
                     store.PutCosmos(filterData, FileNameConstants.FilterDataFileName, JObject.FromObject(new
                     {
                         ReferenceDataType = "Prospect", ReferenceContentType = "Prospect", ReferenceContentId = id,
-                        FilterValues = new { RecoverableOe = recoverable }
+                        FilterValues = new { Depth = depth, Operator = op }
                     }));
                 }
 
-                var layer = new SubLayerDto(Guid.NewGuid(), "Prospects", "", new DataTypeInfoDto("Prospect", "MapObject", "Prospect"), null,
-                    new List<Guid> { large, small });
+                var attributes = Guid.NewGuid();
+                store.EnsureContent(attributes, "FilterAttributes", me);
+                store.PutCosmos(attributes, "FilterAttributes.json", JObject.FromObject(new FilterAttributes
+                {
+                    FilterContentType = "Prospect", FilterDataType = "Prospect", Source = "Seed", Attributes =
+                    {
+                        new FilterAttribute("FilterValues.Depth", "LONG", "PRIMITIVE", null, new Dorvorio.Shared.Models.Internal.Filters.Range(1200, 3800)),
+                        new FilterAttribute("FilterValues.Operator", "STRING", "PRIMITIVE", new[] { "Aker", "Equinor" })
+                    }
+                }));
+
+                var source = Guid.NewGuid();
+                var layer = new SubLayerDto(Guid.NewGuid(), "Prospects", "", new DataTypeInfoDto("Prospect", "MapObject", "Prospect"), null, ids);
                 store.EnsureContent(source, "DataSource", me);
                 store.PutCosmos(source, "DataSource.json", JObject.FromObject(new DataSourceDto(source, "Prospects", "", DateTime.UtcNow, new List<SubLayerDto> { layer })));
 
                 Singleton<DataManager>.Instance.LoadDataSourceFromId(source);
                 DataTypeContent content = null;
-                if (!FrameLoop.RunUntil(() => ContentManager.Instance.TryGetDataTypeContent(DataType.Prospect, out content) && content.MapObjects.Count() == 2, 500))
+                if (!FrameLoop.RunUntil(() => ContentManager.Instance.TryGetDataTypeContent(DataType.Prospect, out content) && content.MapObjects.Count() == 3, 500))
                     throw new TimeoutException("The prospects did not load.");
-                Large = content.FindById(large);
-                Small = content.FindById(small);
+                (Shallow, Middle, Deep) = (content.FindById(ids[0]), content.FindById(ids[1]), content.FindById(ids[2]));
             }
         }
 
@@ -84,8 +101,8 @@ namespace Dorvorio.Tests.Ui
         public void ASavedFilterSwitchedOnInTheFiltersPanelHidesTheProspectsItLeavesOut()
         {
             MainPanels.OpenPanel<CustomFilterPanel>();
-            var spec = new FilterSpecs("Prospect", Guid.NewGuid(), "Large prospects", "", DataType.Prospect, null, null);
-            spec.FilterQueries.Add(new FilterQuery("AND", "FilterValues.RecoverableOe", ">", 10));
+            var spec = new FilterSpecs("Prospect", Guid.NewGuid(), "Deep prospects", "", DataType.Prospect, null, null);
+            spec.FilterQueries.Add(new FilterQuery("AND", "FilterValues.Depth", ">", 2000));
             FilterManager.Instance.SaveAndAddFilter(spec);
             CustomFilterPrefab row = null;
             Assert.True(FrameLoop.RunUntil(() => (row = MainPanels.GetPanel<CustomFilterPanel>().GetComponentsInChildren<CustomFilterPrefab>()
@@ -93,16 +110,60 @@ namespace Dorvorio.Tests.Ui
             var toggle = row.transform.Find("_filterToggleRow/_filterToggle").gameObject;
 
             Commands.Click(toggle);
-            Assert.True(FrameLoop.RunUntil(() => !_prospects.Small.IsActive, 500));
-            Assert.True(_prospects.Large.IsActive);
+            Assert.True(FrameLoop.RunUntil(() => !_prospects.Shallow.IsActive, 500));
+            Assert.True(_prospects.Middle.IsActive && _prospects.Deep.IsActive);
 
             Commands.Click(toggle);
-            Assert.True(FrameLoop.RunUntil(() => _prospects.Small.IsActive, 500));
-            Assert.True(_prospects.Large.IsActive);
+            Assert.True(FrameLoop.RunUntil(() => _prospects.Shallow.IsActive, 500));
 
             Commands.Click(row.transform.Find("_removeFilterBtnRow/_removeFilterBtn").gameObject);
             FrameLoop.Run(2);
             Assert.True(row == null);
+        }
+
+        [Fact]
+        public void TheFilterEditorListsTheAttributesAndSavesANumericFilterThatHidesTheProspectsItLeavesOut()
+        {
+            Commands.Click(Commands.Find("MainCanvasPrefab(Clone)/MainTaskbar/MenuBar/Edit/_clickHandler"));
+            Commands.Click(Commands.Find("MainCanvasPrefab(Clone)/PopupsContainer/_popupPrefabs_OptionsPopup(Clone)/Filter editor/_buttonRow/_button"));
+            var content = Assert.IsType<AdvancedFilterModal>(UiManager.Instance.Canvases.MainCanvas.ModalsContainer.CurrentOpenModal.Value).AdvanceFilterContent;
+            var types = content._dataTypeDropdown.SearchableDropdown;
+            Assert.True(FrameLoop.RunUntil(() => types.Options.Contains("Prospect"), 200));
+            // What a click on the type's item in the open list does (the list's items are blank).
+            types.SetValue(Array.IndexOf(types.Options, "Prospect"));
+            var group = content.AttributeItemScrollRect.content.GetComponentInChildren<AttributeGroupPrefab>();
+            Commands.Click(group.transform.Find("_openScrollRectRow/_openScrollRect").gameObject);
+            var items = group.GetComponentsInChildren<AttributeListItem>().Where(i => i.Attribute != null).ToArray();
+            Assert.Equal(new[] { "FilterValues.Depth", "FilterValues.Operator" }, items.Select(i => i.Attribute.Attribute.Name));
+
+            Commands.Click(items[0].transform.Find("_filterAttributeToggleRow/_filterAttributeToggle").gameObject);
+            var row = content._filterContent.GetComponentInChildren<FilterRowPrefab>().transform;
+            var value = row.Find("_singleSliderInputFieldRow/_singleSliderInputField").gameObject;
+            var comparison = row.GetComponentsInChildren<SearchableDropdown>().First(d => d.name == "_comparisionOperator");
+            comparison.SetValue(Array.IndexOf(comparison.Options, "equals to"));
+            Commands.Type(value, "2000");
+            Assert.True(FrameLoop.RunUntil(() => content._filterValidationText.text.StartsWith("Filter is valid, but finds zero"), 200));
+
+            comparison.SetValue(Array.IndexOf(comparison.Options, "greater & equals"));
+            Commands.Type(value, "2500");
+            Assert.True(FrameLoop.RunUntil(() => content._filterValidationText.text.Contains("match of 2"), 200));
+            Commands.Type(value, "");
+            FrameLoop.Run(20);
+            Assert.Contains("match of 2", content._filterValidationText.text);
+            Assert.True(content._createButton.interactable);
+
+            Commands.Type(content._nameInput.InputFieldTmp.gameObject, "Deep prospects");
+            Commands.Click(content._createButton.gameObject);
+            MainPanels.OpenPanel<CustomFilterPanel>();
+            CustomFilterPrefab saved = null;
+            Assert.True(FrameLoop.RunUntil(() => (saved = MainPanels.GetPanel<CustomFilterPanel>().GetComponentsInChildren<CustomFilterPrefab>()
+                .FirstOrDefault(r => r.Model.Name == "Deep prospects")) != null, 200));
+            var toggle = saved.transform.Find("_filterToggleRow/_filterToggle").gameObject;
+            Commands.Click(toggle);
+            Assert.True(FrameLoop.RunUntil(() => !_prospects.Shallow.IsActive, 500));
+            Assert.True(_prospects.Middle.IsActive && _prospects.Deep.IsActive);
+            Commands.Click(toggle);
+            Assert.True(FrameLoop.RunUntil(() => _prospects.Shallow.IsActive, 500));
         }
 
         [Fact]
