@@ -48,6 +48,7 @@ namespace ApiServer
         {
             string url = "http://127.0.0.1:5080", data = null;
             var users = new List<string>();
+            var providers = new List<string>();
             for (var i = 0; i + 1 < args.Length; i++)
             {
                 switch (args[i])
@@ -55,10 +56,12 @@ namespace ApiServer
                     case "--urls": url = args[++i]; break;
                     case "--data": data = args[++i]; break;
                     case "--user": users.Add(args[++i]); break;
+                    case "--auth-provider": providers.Add(args[++i]); break;
                 }
             }
 
             using var server = Start(url, data, users.ToArray());
+            server.Store.AuthProviders.AddRange(providers);
             Console.WriteLine($"Backend stand-in listening on {server.BaseUrl} (data: {data ?? "memory only"}, users: {server.Store.Users.Count})");
             server._app.WaitForShutdown();
             return 0;

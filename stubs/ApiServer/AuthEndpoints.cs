@@ -34,8 +34,10 @@ namespace ApiServer
                 });
             });
 
-            // No external providers are configured here, so external sign-in is always refused.
-            app.MapGet("/api/TokenAuth/GetExternalAuthenticationProviders", () => Abp.Ok(Array.Empty<object>()));
+            // The providers given at the start; no provider's token can be checked here, so external
+            // sign-in is always refused.
+            app.MapGet("/api/TokenAuth/GetExternalAuthenticationProviders", () => Abp.Ok(store.AuthProviders.Select(p => p.Split(':', 3))
+                .Select(p => new { name = p[0], clientId = p[1], additionalParams = new { Authority = p[2] } })));
             app.MapPost("/api/TokenAuth/ExternalAuthenticate", () => Abp.Error(500, "Login failed!", "Unknown external login provider"));
 
             // Asked before signing in, so it needs no token.

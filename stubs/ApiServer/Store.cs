@@ -56,6 +56,9 @@ namespace ApiServer
 
         public List<User> Users { get; } = new List<User>();
 
+        /// <summary>External sign-in providers as name:clientId:authority (--auth-provider); none by default.</summary>
+        public List<string> AuthProviders { get; } = new List<string>();
+
         public Store(string folder, IEnumerable<string> users)
         {
             _folder = folder;

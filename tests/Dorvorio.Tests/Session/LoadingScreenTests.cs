@@ -53,5 +53,21 @@ namespace Dorvorio.Tests.Session
             Commands.Click(Commands.Find(Screen + "SendPwRequestPanel/_backButtonRow/_backButton"));
             Assert.Equal(LoadingScreenCanvas.LoginPage.Login, _canvas.CurrentLoginPage);
         }
+
+        [Fact]
+        public void TenantsExternalSignInIsOfferedOnlyWhenTheBackendHasAProvider()
+        {
+            var azure = _canvas.LogInPanel.transform.Find("_azureSignInButtonRow/_azureSignInButton").gameObject;
+            Commands.Type(Commands.Find(Screen + "LogInPanel/_emailInputRow/_emailInput"), "ann@example.com");
+            Commands.Type(Commands.Find(Screen + "LogInPanel/_passwordInputRow/_passwordInput"), "wrong");
+            Commands.Click(Commands.Find(Screen + "LogInPanel/_signInButtonRow/_signInButton"));
+            Assert.True(FrameLoop.RunUntil(() => Text("LogInPanel/_errorTextRow/_errorText") != "", 5000));
+            FrameLoop.Run(20);
+            Assert.False(azure.activeSelf);
+
+            _server.Store.AuthProviders.Add("OpenIdConnect:0d4f7a52-3c1e-4b8a-9f6e-2a5b7c9d1e30:https://login.microsoftonline.com/5b1a8c2e-7d4f-4e9a-b3c6-1f2e3d4c5b6a/v2.0");
+            Commands.Click(Commands.Find(Screen + "LogInPanel/_signInButtonRow/_signInButton"));
+            Assert.True(FrameLoop.RunUntil(() => azure.activeSelf, 5000));
+        }
     }
 }

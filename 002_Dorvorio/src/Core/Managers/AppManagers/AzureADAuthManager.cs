@@ -36,6 +36,8 @@ namespace Dorvorio.Core.Managers.AppManagers
         private IDorvorioApiClient _apiClient;
         // Called when the tenant has AD Auth
         public Action OnHasAuthProvider;
+        // Called with the message when the provider's sign-in fails
+        public Action<string> OnAuthFailed;
         /// <summary>
         /// Tenant captured when the provider request was sent; a callback for any other tenant is
         /// ignored so a stale reply cannot overwrite the current setup.
@@ -135,6 +137,7 @@ namespace Dorvorio.Core.Managers.AppManagers
             {
                 // Handle authentication errors
                 Debug.LogError("Authentication error: " + ex.Message);
+                OnAuthFailed?.Invoke("Authentication error: " + ex.Message);
             }
         }
         

@@ -27,6 +27,11 @@ namespace Dorvorio.Core.Managers.AppManagers
         public IDorvorioApiClient WebClient { get; private set; }
 
         /// <summary>
+        /// The tenant's external sign-in, asked for its providers once SignIn knows the tenant.
+        /// </summary>
+        public AzureADAuthManager AzureAD { get; private set; }
+
+        /// <summary>
         /// Null until the signed-in user's profile has arrived.
         /// </summary>
         public DorvorioUserInfo CurrentUserInfo { get; private set; }
@@ -67,6 +72,7 @@ namespace Dorvorio.Core.Managers.AppManagers
             WebClient.OnLoginError += message => OnSignInFailed?.Invoke(message);
             WebClient.OnGotUserInfo += SetCurrentUserInfo;
             WebClient.OnUserImageDownloaded += bytes => CurrentUserInfo?.SetProfileImage(bytes);
+            AzureAD = new AzureADAuthManager();
         }
 
         private static string GetBaseUrl(SceneInitBase.BuildType buildType)
@@ -99,6 +105,7 @@ namespace Dorvorio.Core.Managers.AppManagers
                 var tenant = JObject.Parse(response.DataAsText)["result"];
                 CurrentUserTenantId = (int)tenant["tenantId"];
                 CurrentUserTenantName = (string)tenant["tenancyName"];
+                AzureAD.GetAuthProviders();
                 WebClient.Login(email, password, CurrentUserTenantName, CurrentUserTenantId.ToString());
             });
         }

@@ -9,8 +9,9 @@ using UnityEngine.UI;
 namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.LoadingScreen
 {
     /// <summary>
-    /// Sign-in page: email, password and the sign-in button. A refused sign-in shows its message
-    /// and leaves the page up for another try.
+    /// Sign-in page: email, password and the sign-in button, and the tenant's external sign-in
+    /// once the tenant is known to have one. A refused sign-in shows its message and leaves the
+    /// page up for another try.
     /// </summary>
     public class LogInPanelUi : MonoBehaviour
     {
@@ -18,6 +19,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.LoadingScreen
         [SerializeField] private TMP_InputField _passwordInput;
         [SerializeField] private Button _signInButton;
         [SerializeField] private Button _forgotPasswordButton;
+        [SerializeField] private Button _azureSignInButton;
         [SerializeField] private TMP_Text _errorText;
         [SerializeField] private TMP_Text[] _texts;
 
@@ -30,12 +32,19 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.LoadingScreen
             _forgotPasswordButton.onClick.AddListener(() => canvas.SetLoginPage(LoadingScreenCanvas.LoginPage.ResetPassword));
 
             SessionManager.Instance.OnSignInFailed += ShowError;
+
+            var azureAd = SessionManager.Instance.AzureAD;
+            _azureSignInButton.gameObject.SetActive(false);
+            _azureSignInButton.onClick.AddListener(azureAd.LoginWithAzureAD);
+            azureAd.OnHasAuthProvider += () => _azureSignInButton.gameObject.SetActive(true);
+            azureAd.OnAuthFailed += ShowError;
         }
 
         public void SetTheme(IUiStyle style)
         {
             _signInButton.StyleSelectable(style, DropdownStyle.Regular);
             _forgotPasswordButton.SetSelectableColors(SelectableStyle.Icon);
+            _azureSignInButton.StyleSelectable(style, DropdownStyle.Regular);
             _errorText.StyleText(TextType.Regular);
             _errorText.color = style.UiRed;
             foreach (var t in _texts)
