@@ -1,3 +1,4 @@
+using System.Net;
 using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Pres.MonoBehaviours.UI.Modals;
 using Dorvorio.Startup;
@@ -17,9 +18,12 @@ namespace Dorvorio.Tests.Start
         [Fact]
         public void SigningInRunsTheStartupAndOpensTheLayersModal()
         {
+            ServicePointManager.ServerCertificateValidationCallback = null;
             MainScene.SignIn();
 
             Assert.True(FrameLoop.RunUntil(() => SceneInitBase.InitializationFinished, 5000));
+            // The scene's CertificateUpdater has read the shipped CA bundle.
+            Assert.NotNull(ServicePointManager.ServerCertificateValidationCallback);
             Assert.IsType<LayersModal>(UiManager.Instance.Canvases.MainCanvas.ModalsContainer.CurrentOpenModal.Value);
         }
     }
