@@ -50,6 +50,7 @@ namespace ApiServer
         {
             string url = "http://127.0.0.1:5080", data = null, seed = null;
             var users = new List<string>();
+            var providers = new List<string>();
             for (var i = 0; i + 1 < args.Length; i++)
             {
                 switch (args[i])
@@ -58,6 +59,7 @@ namespace ApiServer
                     case "--data": data = args[++i]; break;
                     case "--user": users.Add(args[++i]); break;
                     case "--seed": seed = args[++i]; break;
+                    case "--auth-provider": providers.Add(args[++i]); break;
                 }
             }
 
@@ -72,6 +74,7 @@ namespace ApiServer
                 server.Store.Users.Select(u => u.TenantId).Distinct().ToList().ForEach(t => server.Store.SetPermissionsEnabled(t, true));
             }
 
+            server.Store.AuthProviders.AddRange(providers);
             Console.WriteLine($"Backend stand-in listening on {server.BaseUrl} (data: {data ?? "memory only"}, users: {server.Store.Users.Count})");
             server._app.WaitForShutdown();
             return 0;

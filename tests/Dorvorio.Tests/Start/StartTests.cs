@@ -1,3 +1,4 @@
+using System.Net;
 using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Player;
 using Dorvorio.Pres.MonoBehaviours.UI.Modals.Attributions;
@@ -19,9 +20,12 @@ namespace Dorvorio.Tests.Start
         [Fact]
         public void SigningInRunsTheStartupAndOpensTheLayersModalAndAMenuRowOpensItsModal()
         {
+            ServicePointManager.ServerCertificateValidationCallback = null;
             MainScene.SignIn();
 
             Assert.True(FrameLoop.RunUntil(() => SceneInitBase.InitializationFinished, 5000));
+            // The scene's CertificateUpdater has read the shipped CA bundle.
+            Assert.NotNull(ServicePointManager.ServerCertificateValidationCallback);
             var modals = UiManager.Instance.Canvases.MainCanvas.ModalsContainer;
             Assert.IsType<LayersModal>(modals.CurrentOpenModal.Value);
 
