@@ -255,10 +255,14 @@ namespace SLS.Widgets.Table
         }
     }
 
-    /// <summary>Passes pointer clicks and hovers on a cell to its table.</summary>
-    public class TableCellEvents : MonoBehaviour, IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler
+    /// <summary>Passes pointer clicks and hovers on a cell to its table; a press on a cell is the cell's, not the panel's around it.</summary>
+    public class TableCellEvents : MonoBehaviour, IPointerDownHandler, IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler
     {
         public Cell Cell;
+
+        public void OnPointerDown(PointerEventData eventData)
+        {
+        }
 
         public void OnPointerClick(PointerEventData eventData) => Cell.Table.CellClicked(Cell, eventData);
 
