@@ -5,6 +5,7 @@ using System.Linq;
 using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Models.DataSourceLayer;
 using Dorvorio.Player;
+using Dorvorio.Pres.MapObjects;
 using Dorvorio.Pres.MonoBehaviours.UI.Modals.Import;
 using Dorvorio.Pres.MonoBehaviours.UI.Modals.Import.ShapeImport;
 using Dorvorio.Shared.Models.Internal.DataManagement;
@@ -85,6 +86,30 @@ namespace Dorvorio.Tests.Ui
             FrameLoop.Run(2);
             Commands.Click(content.NextButton.gameObject);
             FrameLoop.Run(2);
+            var drawn = Upload(content, layerName, 2);
+            Assert.Equal(new[] { "North", "South" }, drawn.Select(m => m.Name.Value).OrderBy(n => n));
+        }
+
+        [Fact]
+        public void AZmapGridIsPreviewedAndUploadedAsASurfaceThatIsDrawn()
+        {
+            var layerName = NewLayer(DataType.Surface);
+            var grid = Write("grid.zmap", "@GRID HEADER, GRID, 4\n15, 0.1000000E+31, , 7, 1\n4, 5, 450000.0, 454000.0, 6700000.0, 6703000.0\n0.0, 0.0, 0.0\n@\n" +
+                string.Concat(Enumerable.Range(0, 5).Select(c => string.Concat(Enumerable.Range(0, 4).Select(r => $" {2000 + 10 * c + 5 * r}.0")) + "\n")));
+
+            var content = OpenAndPick("_surfaceImportButton", "_surfaceImport", grid);
+            Commands.Type(content.UtmZoneInput.InputField.gameObject, "31");
+            Commands.Select(content.DepthUnitDropdown.Dropdown.gameObject, 2);
+            Commands.Click(content.ApplyUtmInputToggle.gameObject);
+            Assert.True(FrameLoop.RunUntil(() => content.FeaturePreviewLayout.GetComponentsInChildren<FeaturePreviewUi>().Length == 1, 500));
+
+            var drawn = Upload(content, layerName, 1);
+            Assert.Equal("grid", Assert.IsType<GeologicalSurface>(drawn.Single()).SurfaceName);
+        }
+
+        /// <summary>Next to the layer tab, the layer picked, Create; the map objects drawn from the uploaded ones.</summary>
+        private static MapObject[] Upload(ImportModalContent content, string layerName, int count)
+        {
             Commands.Click(content.NextButton.gameObject);
             FrameLoop.Run(2);
             var layer = content.LayerInput.LayoutItems.Single(l => l.Layer.Name == layerName);
@@ -92,9 +117,10 @@ namespace Dorvorio.Tests.Ui
             FrameLoop.Run(2);
             Commands.Click(content.CreateButton.gameObject);
 
-            // Drawn once the backend stand-in derives the drawing items under "NpdApplication".
-            Assert.True(FrameLoop.RunUntil(() => layer.Layer.LayerContent.Count == 2, 1000));
-            Assert.Equal(2, layer.Layer.LayerContent.Count(id => MainScene.Started.Server.Store.GetContent(id) != null));
+            MapObject[] drawn = null;
+            Assert.True(FrameLoop.RunUntil(() => (drawn = layer.Layer.LayerContent.Select(Singleton<ContentManager>.Instance.FindMapObject)
+                .Where(m => m != null).ToArray()).Length == count, 1000));
+            return drawn;
         }
     }
 }
