@@ -17,6 +17,8 @@ namespace UnityEngine
         private static HashSet<MemberInfo> _contained;
         private static HashSet<FieldInfo> _used;
         private static HashSet<FieldInfo> _instantiated;
+        private static HashSet<Assembly> _program;
+        private static Dictionary<FieldInfo, List<(MethodBase, int)>> _loads;
 
         /// <summary>The program's components and the controls the code gets (GetComponent, not added in that method) from
         /// the object of a field, or from its own object (key: the component type).</summary>
@@ -40,6 +42,55 @@ namespace UnityEngine
             return _used.Contains(field) && !_instantiated.Contains(field);
         }
 
+        /// <summary>The names the code tells the elements of a list field apart by: the string constants it compares an
+        /// element's name with, following the element and its name through locals, captured variables and calls.</summary>
+        internal static List<string> Names(FieldInfo field)
+        {
+            Scan();
+            var names = new List<string>();
+            var seen = new HashSet<(MethodBase, int)>();
+            foreach (var (m, i) in _loads.TryGetValue(field, out var sites) ? sites : new List<(MethodBase, int)>()) Follow(m, Instructions(m), i, false, names, seen);
+            return names;
+        }
+
+        /// <summary>Follows the value pushed at i (named: it is an object's name) to where it is compared with a constant.</summary>
+        private static void Follow(MethodBase m, List<(OpCode Op, MemberInfo Member, object Arg)> code, int i, bool named, List<string> names, HashSet<(MethodBase, int)> seen)
+        {
+            var j = i + 1;
+            while (j < code.Count && code[j].Op == OpCodes.Nop) j++;
+            if (j == code.Count || !seen.Add((m, i))) return;
+            var (op, member, arg) = code[j];
+            var called = member as MethodInfo;
+            if (op == OpCodes.Ldstr && named && j + 1 < code.Count && code[j + 1].Member is MethodInfo { Name: "op_Equality" or "Equals" } eq && eq.DeclaringType == typeof(string))
+            {
+                if (!names.Contains((string)arg)) names.Add((string)arg);
+            }
+            else if (op.Name.StartsWith("stloc"))
+            {
+                for (var k = 0; k < code.Count; k++)
+                    if (code[k].Op.Name.StartsWith("ldloc") && Var(code[k]) == Var(code[j])) Follow(m, code, k, named, names, seen);
+            }
+            else if (op == OpCodes.Stfld && _loads.TryGetValue((FieldInfo)member, out var sites))
+            {
+                foreach (var (n, k) in sites) Follow(n, Instructions(n), k, named, names, seen);
+            }
+            else if (called != null && called.GetParameters().Length == 0 && !called.IsStatic && called.ReturnType != typeof(void))
+            {
+                Follow(m, code, j, named || called.Name == "get_name" && called.DeclaringType == typeof(Object), names, seen);
+            }
+            else if (called != null && called.GetParameters().Length > 0 && _program.Contains(called.DeclaringType.Assembly))
+            {
+                var inner = Instructions(called);
+                var index = called.GetParameters().Length - (called.IsStatic ? 1 : 0);
+                for (var k = 0; k < inner.Count; k++)
+                    if (inner[k].Op.Name.StartsWith("ldarg") && Var(inner[k]) == index) Follow(called, inner, k, named, names, seen);
+            }
+        }
+
+        /// <summary>The index of a local or argument an ldloc/stloc/ldarg instruction names.</summary>
+        private static int Var((OpCode Op, MemberInfo Member, object Arg) c) =>
+            char.IsDigit(c.Op.Name[c.Op.Name.Length - 1]) ? c.Op.Name[c.Op.Name.Length - 1] - '0' : Convert.ToInt32(c.Arg);
+
         private static void Scan()
         {
             lock (Codes)
@@ -54,10 +105,12 @@ namespace UnityEngine
             _contained = new HashSet<MemberInfo>();
             _used = new HashSet<FieldInfo>();
             _instantiated = new HashSet<FieldInfo>();
+            _loads = new Dictionary<FieldInfo, List<(MethodBase, int)>>();
             const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             var program = AppDomain.CurrentDomain.GetAssemblies()
                 .Where(a => a != Serialized.Engine && a.GetReferencedAssemblies().Any(r => r.Name == Serialized.Engine.GetName().Name));
-            foreach (var type in program.SelectMany(SceneFill.Types))
+            _program = new HashSet<Assembly>(program);
+            foreach (var type in _program.SelectMany(SceneFill.Types))
             {
                 foreach (var m in type.GetMethods(all).Cast<MethodBase>().Concat(type.GetConstructors(all)))
                 {
@@ -66,6 +119,11 @@ namespace UnityEngine
                     var instantiates = code.Any(c => (c.Member as MethodInfo)?.Name == "Instantiate");
                     for (var i = 0; i < code.Count; i++)
                     {
+                        if (code[i].Op == OpCodes.Ldfld && code[i].Member is FieldInfo loaded)
+                        {
+                            if (!_loads.TryGetValue(loaded, out var sites)) _loads[loaded] = sites = new List<(MethodBase, int)>();
+                            sites.Add((m, i));
+                        }
                         var subject = code[i].Member as FieldInfo ?? (code[i].Op == OpCodes.Ldarg_0 && !m.IsStatic ? (MemberInfo)type : null);
                         if (subject == null) continue;
                         var j = i + 1;
@@ -96,9 +154,9 @@ namespace UnityEngine
             m.Name.StartsWith("get_") && !m.IsStatic && m.GetParameters().Length == 0
             && (typeof(Transform).IsAssignableFrom(m.ReturnType) || m.ReturnType == typeof(GameObject));
 
-        private static List<(OpCode Op, MemberInfo Member)> Instructions(MethodBase m)
+        private static List<(OpCode Op, MemberInfo Member, object Arg)> Instructions(MethodBase m)
         {
-            var list = new List<(OpCode, MemberInfo)>();
+            var list = new List<(OpCode, MemberInfo, object)>();
             byte[] il;
             try
             {
@@ -116,6 +174,13 @@ namespace UnityEngine
                 var op = il[i] == 0xFE ? Codes[(short)(0xFE00 | il[i + 1])] : Codes[il[i]];
                 i += op.Size;
                 MemberInfo member = null;
+                object arg = op.OperandType switch
+                {
+                    OperandType.InlineString => m.Module.ResolveString(BitConverter.ToInt32(il, i)),
+                    OperandType.ShortInlineVar => il[i],
+                    OperandType.InlineVar => BitConverter.ToUInt16(il, i),
+                    _ => null
+                };
                 if (op.OperandType == OperandType.InlineMethod || op.OperandType == OperandType.InlineField)
                 {
                     try
@@ -126,7 +191,7 @@ namespace UnityEngine
                     {
                     }
                 }
-                list.Add((op, member));
+                list.Add((op, member, arg));
                 i += op.OperandType switch
                 {
                     OperandType.InlineNone => 0,

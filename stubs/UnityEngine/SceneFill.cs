@@ -9,7 +9,8 @@
 // - the same where the field's name says Prefab (unless the code only calls members on it, never instantiating or
 //   returning it: then it is a part of the scene) or a ...Container class outside a UI holds it: a blank prefab
 //   (outside the scene);
-// - an array or list of components: one element per concrete type it can hold (at least two), by the same rule;
+// - an array or list of components: one element per concrete type it can hold (at least two), by the same rule; one
+//   whose elements the code tells apart by name (compares an element's name with string constants): one per name;
 // - sprites, textures, materials, fonts and ScriptableObjects: blank instances (an array of them: one);
 // - plain [Serializable] classes: a new instance (its fields filled the same way); strings ""; other arrays and lists empty.
 // A scriptable object set by hand has its own empty fields filled. A type already on the path is not filled
@@ -95,14 +96,15 @@ namespace UnityEngine
                         var types = element == typeof(GameObject) || typeof(Transform).IsAssignableFrom(element)
                             ? new[] { element }
                             : ConcreteTypes(element).Where(t => !path.Contains(t)).ToArray();
-                        foreach (var t in types)
+                        // Elements the code tells apart by name (CodeUse.Names) carry those names, one each.
+                        var names = types.Length == 1 ? CodeUse.Names(f) : new List<string>();
+                        foreach (var (t, name) in names.Count > 0 ? names.Select(n => (types[0], n)) : types.Select(t => (t, types.Length == 1 ? f.Name : f.Name + "_" + t.Name)))
                         {
-                            var name = types.Length == 1 ? f.Name : f.Name + "_" + t.Name;
                             var item = Make(element, t, name, owner, prefab, path, f);
                             if (item != null) items.Add(item);
                         }
                         // An array in a prefab holds several objects (one would be a plain field): a second one.
-                        if (types.Length == 1 && items.Count == 1)
+                        if (types.Length == 1 && items.Count == 1 && names.Count == 0)
                         {
                             var item = Make(element, types[0], f.Name + "_1", owner, prefab, path, f);
                             if (item != null) items.Add(item);
