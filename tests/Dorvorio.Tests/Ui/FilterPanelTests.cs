@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dorvorio.Core.Filters;
+using Dorvorio.Core.Managers;
 using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Core.Managers.ContentManagers;
 using Dorvorio.Models.DataSourceLayer;
@@ -12,10 +13,12 @@ using Dorvorio.Pres.MonoBehaviours.UI.Dockables.PanelComponents.SearchableList;
 using Dorvorio.Pres.MonoBehaviours.UI.Modals.FilterEditor;
 using Dorvorio.Pres.MonoBehaviours.UI.Panels;
 using Dorvorio.Pres.MonoBehaviours.UI.Panels.CustomFilterPanel;
-using Dorvorio.Shared.Models.API.Content;
 using Dorvorio.Shared.Models.Internal;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using Dorvorio.Shared.Models.Internal.Filters;
+using Dorvorio.Shared.Models.API.Content;
+using Dorvorio.Shared.Models.NPD.Prospect;
+using GeoJSON.Net.Geometry;
 using Dorvorio.Tests.TestSupport;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -34,8 +37,8 @@ namespace Dorvorio.Tests.Ui
         private static readonly BooleanToggle HasNot = new BooleanToggle(false, true);
 
         /// <summary>
-        /// Three prospects of a data source on the backend, a shallow, a middle and a deep one, with
-        /// their filter data (Depth, Operator) and the attributes the filter editor lists for them,
+        /// Three prospects created through the program (the backend stand-in derives their drawing,
+        /// filter and attribute items), an early, a middle and a late one, in a data source's layer
         /// loaded as the program loads a data source.
         /// </summary>
         public sealed class LoadedProspects
@@ -49,36 +52,16 @@ namespace Dorvorio.Tests.Ui
                 var store = MainScene.Started.Server.Store;
                 var me = store.FindUser(MainScene.Email);
                 var ids = new List<Guid>();
-                foreach (var (name, depth, op) in new[] { ("Alpha", 1200, "Aker"), ("Beta", 2500, "Equinor"), ("Gamma", 3800, "Aker") })
+                var saved = 0;
+                foreach (var (name, year, company, lon) in new[] { ("Alpha", 1995, "Aker", 2.0), ("Beta", 2005, "Equinor", 2.5), ("Gamma", 2015, "Aker", 3.0) })
                 {
-                    var id = Guid.NewGuid();
-                    ids.Add(id);
-                    store.EnsureContent(id, "Prospect", me);
-                    store.PutCosmos(id, "DrawingData.json", JObject.FromObject(new
-                    {
-                        type = "Feature",
-                        geometry = new { type = "Polygon", coordinates = new[] { new[] { new[] { 2.0, 58.0 }, new[] { 2.1, 58.0 }, new[] { 2.1, 58.1 }, new[] { 2.0, 58.0 } } } },
-                        properties = new { ContentId = id, Name = name, ContentType = "Prospect", DataType = "NpdProspect", Type = "Prospect", Play = "" }
-                    }));
-                    var filterData = Guid.NewGuid();
-                    store.EnsureContent(filterData, ContentTypeConstants.FilterData, me);
-                    store.PutCosmos(filterData, FileNameConstants.FilterDataFileName, JObject.FromObject(new
-                    {
-                        ReferenceDataType = "Prospect", ReferenceContentType = "Prospect", ReferenceContentId = id,
-                        FilterValues = new { Depth = depth, Operator = op }
-                    }));
+                    ids.Add(Guid.NewGuid());
+                    var outline = new Polygon(new[] { new LineString(new[] { new Position(58, lon), new Position(58, lon + 0.4), new Position(58.4, lon + 0.4), new Position(58, lon) }) });
+                    DataManagerFactory.GetProspectManager().AddProspect(new NpdProspect(name, ids.Last(), ProspectType.Prospect, HydrocarbonCase.Oil, "", outline)
+                        { AssessmentYear = year, ReportedByCompany = company }, (f, ok) => saved += ok ? 1 : 0);
                 }
-
-                var attributes = Guid.NewGuid();
-                store.EnsureContent(attributes, "FilterAttributes", me);
-                store.PutCosmos(attributes, "FilterAttributes.json", JObject.FromObject(new FilterAttributes
-                {
-                    FilterContentType = "Prospect", FilterDataType = "Prospect", Source = "Seed", Attributes =
-                    {
-                        new FilterAttribute("FilterValues.Depth", "LONG", "PRIMITIVE", null, new Dorvorio.Shared.Models.Internal.Filters.Range(1200, 3800)),
-                        new FilterAttribute("FilterValues.Operator", "STRING", "PRIMITIVE", new[] { "Aker", "Equinor" })
-                    }
-                }));
+                if (!FrameLoop.RunUntil(() => saved == 3, 500))
+                    throw new TimeoutException("The prospects were not saved.");
 
                 var source = Guid.NewGuid();
                 var layer = new SubLayerDto(Guid.NewGuid(), "Prospects", "", new DataTypeInfoDto("Prospect", "MapObject", "Prospect"), null, ids);
@@ -101,8 +84,8 @@ namespace Dorvorio.Tests.Ui
         public void ASavedFilterSwitchedOnInTheFiltersPanelHidesTheProspectsItLeavesOut()
         {
             MainPanels.OpenPanel<CustomFilterPanel>();
-            var spec = new FilterSpecs("Prospect", Guid.NewGuid(), "Deep prospects", "", DataType.Prospect, null, null);
-            spec.FilterQueries.Add(new FilterQuery("AND", "FilterValues.Depth", ">", 2000));
+            var spec = new FilterSpecs("Prospect", Guid.NewGuid(), "Late prospects", "", DataType.Prospect, null, null);
+            spec.FilterQueries.Add(new FilterQuery("AND", "FilterValues.AssessmentYear", ">", 2000));
             FilterManager.Instance.SaveAndAddFilter(spec);
             CustomFilterPrefab row = null;
             Assert.True(FrameLoop.RunUntil(() => (row = MainPanels.GetPanel<CustomFilterPanel>().GetComponentsInChildren<CustomFilterPrefab>()
@@ -134,9 +117,9 @@ namespace Dorvorio.Tests.Ui
             var group = content.AttributeItemScrollRect.content.GetComponentInChildren<AttributeGroupPrefab>();
             Commands.Click(group.transform.Find("_openScrollRectRow/_openScrollRect").gameObject);
             var items = group.GetComponentsInChildren<AttributeListItem>().Where(i => i.Attribute != null).ToArray();
-            Assert.Equal(new[] { "FilterValues.Depth", "FilterValues.Operator" }, items.Select(i => i.Attribute.Attribute.Name));
+            Assert.Contains(items, i => i.Attribute.Attribute.Name == "FilterValues.ReportedByCompany");
 
-            Commands.Click(items[0].transform.Find("_filterAttributeToggleRow/_filterAttributeToggle").gameObject);
+            Commands.Click(items.Single(i => i.Attribute.Attribute.Name == "FilterValues.AssessmentYear").transform.Find("_filterAttributeToggleRow/_filterAttributeToggle").gameObject);
             var row = content._filterContent.GetComponentInChildren<FilterRowPrefab>().transform;
             var value = row.Find("_singleSliderInputFieldRow/_singleSliderInputField").gameObject;
             var comparison = row.GetComponentsInChildren<SearchableDropdown>().First(d => d.name == "_comparisionOperator");
@@ -145,19 +128,19 @@ namespace Dorvorio.Tests.Ui
             Assert.True(FrameLoop.RunUntil(() => content._filterValidationText.text.StartsWith("Filter is valid, but finds zero"), 200));
 
             comparison.SetValue(Array.IndexOf(comparison.Options, "greater & equals"));
-            Commands.Type(value, "2500");
+            Commands.Type(value, "2005");
             Assert.True(FrameLoop.RunUntil(() => content._filterValidationText.text.Contains("match of 2"), 200));
             Commands.Type(value, "");
             FrameLoop.Run(20);
             Assert.Contains("match of 2", content._filterValidationText.text);
             Assert.True(content._createButton.interactable);
 
-            Commands.Type(content._nameInput.InputFieldTmp.gameObject, "Deep prospects");
+            Commands.Type(content._nameInput.InputFieldTmp.gameObject, "Late prospects");
             Commands.Click(content._createButton.gameObject);
             MainPanels.OpenPanel<CustomFilterPanel>();
             CustomFilterPrefab saved = null;
             Assert.True(FrameLoop.RunUntil(() => (saved = MainPanels.GetPanel<CustomFilterPanel>().GetComponentsInChildren<CustomFilterPrefab>()
-                .FirstOrDefault(r => r.Model.Name == "Deep prospects")) != null, 200));
+                .FirstOrDefault(r => r.Model.Name == "Late prospects")) != null, 200));
             var toggle = saved.transform.Find("_filterToggleRow/_filterToggle").gameObject;
             Commands.Click(toggle);
             Assert.True(FrameLoop.RunUntil(() => !_prospects.Shallow.IsActive, 500));
