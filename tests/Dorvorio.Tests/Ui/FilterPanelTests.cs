@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Dorvorio.Core.Filters;
 using Dorvorio.Core.Managers;
@@ -147,6 +148,31 @@ namespace Dorvorio.Tests.Ui
             Assert.True(_prospects.Middle.IsActive && _prospects.Deep.IsActive);
             Commands.Click(toggle);
             Assert.True(FrameLoop.RunUntil(() => _prospects.Shallow.IsActive, 500));
+        }
+
+        [Fact]
+        public void TheIsWithinProspectFilterKeepsTheWellboresInsideTheProspect()
+        {
+            var seed = Directory.CreateTempSubdirectory("dorvorio-wells").FullName;
+            var wells = new[] { (Guid.NewGuid(), "2/1-1", 2.3), (Guid.NewGuid(), "2/9-9", 5.0) };
+            foreach (var (id, name, lon) in wells)
+                File.WriteAllText(Path.Combine(seed, id + ".json"), $"{{\"type\":\"Feature\",\"geometry\":{{\"type\":\"Point\",\"coordinates\":[{lon},58.1]}}," +
+                    $"\"properties\":{{\"ContentType\":\"NpdWellbore\",\"DataType\":\"NpdWellbore\",\"Name\":\"{name}\",\"Type\":\"EXPLORATION\",\"TD\":3000,\"PlotSymbol\":1,\"ContentId\":\"{id}\"}}}}");
+            MainScene.Started.Server.Seed(seed);
+            var store = MainScene.Started.Server.Store;
+            var source = Guid.NewGuid();
+            var layer = new SubLayerDto(Guid.NewGuid(), "Wells", "", new DataTypeInfoDto("Wellbore", "MapObject", "NpdWellbore"), null, wells.Select(w => w.Item1).ToList());
+            store.EnsureContent(source, "DataSource", store.FindUser(MainScene.Email));
+            store.PutCosmos(source, "DataSource.json", JObject.FromObject(new DataSourceDto(source, "Wells", "", DateTime.UtcNow, new List<SubLayerDto> { layer })));
+            Singleton<DataManager>.Instance.LoadDataSourceFromId(source);
+            DataTypeContent content = null;
+            Assert.True(FrameLoop.RunUntil(() => ContentManager.Instance.TryGetDataTypeContent(DataType.Wellbore, out content) && content.MapObjects.Count() == 2, 500));
+
+            var filter = content.Filters.AllLegacy.OfType<SpatialFilterModel>().Single();
+            Assert.True(FrameLoop.RunUntil(() => filter.IsInitialized.Value, 200));
+            filter.SetValue(filter.OptionRange.Single(o => o.Name == "Alpha"), true);
+            Assert.True(FrameLoop.RunUntil(() => !content.FindById(wells[1].Item1).IsActive, 500));
+            Assert.True(content.FindById(wells[0].Item1).IsActive);
         }
 
         [Fact]

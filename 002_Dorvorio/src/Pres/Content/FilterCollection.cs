@@ -133,6 +133,10 @@ namespace Dorvorio.Pres.Content
                     var wellHasDocsFilter = LegacyFilterFactory.HasDocumentsFilter(nameof(DataType.NpdWellbore), DataType.Wellbore);
                     AddBooleanFilter(wellHasDocsFilter, (h, v) => CosmosFilterRunner(wellHasDocsFilter, h, v));
 
+                    var withinProspectFilter = LegacyFilterFactory.IsWithinProspectFilter();
+                    var _ = new SpatialFilterModel(withinProspectFilter, new CloudFilterHandler<NameGeoValue>(DataType, withinProspectFilter.ContentId,
+                        (h, v) => FilterManager.Instance.RunCosmosSpatialFilter(h, v, withinProspectFilter.FilterQuery)), Content);
+
                     break;
                 case DataType.Prospect:
                     var prospHasDocsFilter =

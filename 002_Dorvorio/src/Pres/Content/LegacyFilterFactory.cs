@@ -173,7 +173,7 @@ namespace Dorvorio.Pres.Content
             var filter = new LegacyFilter(
                 GetId("isWithinProspect"),
                 "Is within Prospect",
-                DataType.Wellbores, Guid.Parse("c263870d-699f-494d-b8fb-c02b8650439b"), factorQuery, filterQuery, FilterType.Spatial
+                DataType.Wellbore, Guid.Parse("c263870d-699f-494d-b8fb-c02b8650439b"), factorQuery, filterQuery, FilterType.Spatial
             );
 
             // The options are labelled from each prospect's properties.Name. Choosing "All
