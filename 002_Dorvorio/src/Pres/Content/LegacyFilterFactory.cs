@@ -196,7 +196,7 @@ namespace Dorvorio.Pres.Content
             var filter = new LegacyFilter(
                 GetId("CompositeLogs"),
                 "Composite log",
-                DataType.Wellbores, Guid.Parse("9a816dd6-4d87-46eb-a250-3fe9ae3148b3"), filterQuery, FilterType.Boolean
+                DataType.Wellbore, Guid.Parse("9a816dd6-4d87-46eb-a250-3fe9ae3148b3"), filterQuery, FilterType.Boolean
             );
 
             filter.AddSetting("TrueLabel", "has");
@@ -217,7 +217,7 @@ namespace Dorvorio.Pres.Content
             var filter = new LegacyFilter(
                 GetId("cuttings_analysis"),
                 "Report",
-                DataType.Wellbores, Guid.Parse("92c43882-ff27-463e-abf2-9896b1d82f99"), filterQuery, FilterType.Boolean
+                DataType.Wellbore, Guid.Parse("92c43882-ff27-463e-abf2-9896b1d82f99"), filterQuery, FilterType.Boolean
             );
             
             filter.AddSetting("TrueLabel", "has");
@@ -238,7 +238,7 @@ namespace Dorvorio.Pres.Content
             var filter = new LegacyFilter(
                 GetId("cuttings_xrf"),
                 "XRF",
-                DataType.Wellbores, Guid.Parse("92c43882-ff27-463e-abf2-9896b1d82f99"), filterQuery, FilterType.Boolean
+                DataType.Wellbore, Guid.Parse("92c43882-ff27-463e-abf2-9896b1d82f99"), filterQuery, FilterType.Boolean
             );
             
             filter.AddSetting("TrueLabel", "has");
@@ -259,7 +259,7 @@ namespace Dorvorio.Pres.Content
             var filter = new LegacyFilter(
                 GetId("cuttings_speccam"),
                 "Speccam",
-                DataType.Wellbores, Guid.Parse("92c43882-ff27-463e-abf2-9896b1d82f99"), filterQuery, FilterType.Boolean
+                DataType.Wellbore, Guid.Parse("92c43882-ff27-463e-abf2-9896b1d82f99"), filterQuery, FilterType.Boolean
             );
 
             filter.AddSetting("TrueLabel", "has");
@@ -280,7 +280,7 @@ namespace Dorvorio.Pres.Content
             var filter = new LegacyFilter(
                 GetId("cuttings_qemscan"),
                 "Qemscan",
-                DataType.Wellbores, Guid.Parse("92c43882-ff27-463e-abf2-9896b1d82f99"), filterQuery, FilterType.Boolean
+                DataType.Wellbore, Guid.Parse("92c43882-ff27-463e-abf2-9896b1d82f99"), filterQuery, FilterType.Boolean
             );
 
             filter.AddSetting("TrueLabel", "has");
@@ -301,7 +301,7 @@ namespace Dorvorio.Pres.Content
             var filter = new LegacyFilter(
                 GetId("cuttings_xrd"),
                 "XRD",
-                DataType.Wellbores, Guid.Parse("92c43882-ff27-463e-abf2-9896b1d82f99"), filterQuery, FilterType.Boolean
+                DataType.Wellbore, Guid.Parse("92c43882-ff27-463e-abf2-9896b1d82f99"), filterQuery, FilterType.Boolean
             );
 
             filter.AddSetting("TrueLabel", "has");
@@ -322,7 +322,7 @@ namespace Dorvorio.Pres.Content
             var filter = new LegacyFilter(
                 GetId("cuttings_toc"),
                 "TOC",
-                DataType.Wellbores, Guid.Parse("92c43882-ff27-463e-abf2-9896b1d82f99"), filterQuery, FilterType.Boolean
+                DataType.Wellbore, Guid.Parse("92c43882-ff27-463e-abf2-9896b1d82f99"), filterQuery, FilterType.Boolean
             );
 
             filter.AddSetting("TrueLabel", "has");
@@ -346,7 +346,7 @@ namespace Dorvorio.Pres.Content
             var filter = new LegacyFilter(
                 GetId("cuttings_image"),
                 "Image",
-                DataType.Wellbores, Guid.Parse("92c43882-ff27-463e-abf2-9896b1d82f99"), filterQuery, FilterType.Boolean
+                DataType.Wellbore, Guid.Parse("92c43882-ff27-463e-abf2-9896b1d82f99"), filterQuery, FilterType.Boolean
             );
 
             filter.AddSetting("TrueLabel", "has");
@@ -381,7 +381,7 @@ namespace Dorvorio.Pres.Content
             var filter = new LegacyFilter(
                 GetId("cuttingsElement" + elementCode),
                 "Cuttings Element (" + elementCode +")",
-                DataType.Wellbores, Guid.Parse("92c43882-ff27-463e-abf2-9896b1d82f99"), 
+                DataType.Wellbore, Guid.Parse("92c43882-ff27-463e-abf2-9896b1d82f99"), 
                 filterValue, filterQuery, FilterType.Range
             );
 
@@ -404,7 +404,7 @@ namespace Dorvorio.Pres.Content
             var filter = new LegacyFilter(
                 GetId("PorosityPermeability"),
                 "Diskos: Por Perm",
-                DataType.Wellbores, Guid.Parse("9a816dd6-4d87-46eb-a250-3fe9ae3148b3"), filterQuery, FilterType.Boolean
+                DataType.Wellbore, Guid.Parse("9a816dd6-4d87-46eb-a250-3fe9ae3148b3"), filterQuery, FilterType.Boolean
             );
 
             filter.AddSetting("TrueLabel", "has");
@@ -425,7 +425,7 @@ namespace Dorvorio.Pres.Content
             var filter = new LegacyFilter(
                 GetId("belneza"),
                 "Facies Map Browser",
-                DataType.Wellbores, Guid.Parse("265f3932-8067-4b6e-bec8-b323f850f816"), filterQuery, FilterType.Boolean
+                DataType.Wellbore, Guid.Parse("265f3932-8067-4b6e-bec8-b323f850f816"), filterQuery, FilterType.Boolean
             );
 
             filter.AddSetting("TrueLabel", "has");
