@@ -31,7 +31,7 @@ namespace Dorvorio.Pres.MonoBehaviours.Map.Content.Clusters
 
         public static bool ClustersOn { get; } = true;
 
-        /// <summary>A cluster was scattered or gathered again.</summary>
+        /// <summary>The clusters were regrouped: a cluster scattered or gathered again, or the points moved between them.</summary>
         public static Action OnScatterChanges;
 
         [SerializeField] private ClusterVisualizer _visualizerPrefab;
@@ -115,6 +115,9 @@ namespace Dorvorio.Pres.MonoBehaviours.Map.Content.Clusters
                 _visibilities.Add(point, visibility);
                 point.SetClusterVisibility(visibility);
             }
+
+            // The point layers draw the points that a regrouping freed or gathered.
+            OnScatterChanges?.Invoke();
         }
 
         private void AddCluster(string key, MapObject[] members)
@@ -144,7 +147,6 @@ namespace Dorvorio.Pres.MonoBehaviours.Map.Content.Clusters
                 _scatteredClusters.Add(key);
 
             isScattered.Value = _scatteredClusters.Contains(key);
-            OnScatterChanges?.Invoke();
             DirtyClusters();
         }
 

@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ApiServer;
+using Dorvorio.Core.Managers.AppManagers;
+using Dorvorio.Models.DataSourceLayer;
+using Dorvorio.Pres.MapObjects;
+using Dorvorio.Pres.MapObjects.GeoJson.Visualizers;
+using Dorvorio.Pres.MonoBehaviours.Navigation;
+using Dorvorio.Shared.Models.Internal.DataManagement;
+using Dorvorio.Tests.TestSupport;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Dorvorio.Tests.Ui
+{
+    /// <summary>
+    /// Map content in the started program: wellbores of a layer drawn with their names as labels,
+    /// gathered into a cluster while they lie close on screen and split apart when zoomed in.
+    /// </summary>
+    [Collection("FrameLoop")]
+    public class MapContentTests
+    {
+        [Fact]
+        public void CloseWellboresClusterAndSplitWhenZoomedInWithTheirNamesAsLabels()
+        {
+            var server = MainScene.Started.Server;
+            var me = server.Store.FindUser(MainScene.Email);
+            var names = new[] { "7/11-1", "7/11-2", "7/11-3" };
+            var ids = names.Select((name, i) => Guid.Parse((string)SurfaceEndpoints.Derive(server.Store, me, (JObject)JToken.Parse(
+                    "{'type':'Feature','geometry':{'type':'Point','coordinates':[" + (2.3 + i * 0.002) + ",56.9]},'properties':{'Name':'" + name + "','Type':'EXPLORATION','TD':3000,'PlotSymbol':1}}"),
+                "NpdWellbore", "NpdWellbore", "NpdWellbore", ("", "test", ""), p => p)["properties"]["ContentId"])).ToList();
+            var source = Guid.NewGuid();
+            var layer = new SubLayerDto(Guid.NewGuid(), "Wells", "", new DataTypeInfoDto("Wellbore", "MapObject", "Wellbore"), null, ids);
+            server.Store.EnsureContent(source, "DataSource", me);
+            server.Store.PutCosmos(source, "DataSource.json", JObject.FromObject(new DataSourceDto(source, "Wells", "", DateTime.UtcNow, new List<SubLayerDto> { layer })));
+            Singleton<DataManager>.Instance.LoadDataSourceFromId(source);
+            Assert.True(FrameLoop.RunUntil(() => ids.All(id => ContentManager.Instance.ContentFactory.FindMapObject(id) != null), 1000));
+            var wells = ids.Select(id => ContentManager.Instance.ContentFactory.FindMapObject(id)).ToArray();
+
+            var map = CameraManager.Instance.MapCamera;
+            map.RepositionCameraInstantly(wells[1].BoundingBox.CenterWorld);
+            map.Zoom(9 - map.CameraZoom);
+            FrameLoop.Run(40);
+            Assert.All(wells, w => Assert.False(w.CanGetVisualizerByClusters));
+
+            map.Zoom(17 - map.CameraZoom);
+            FrameLoop.Run(40);
+            Assert.All(wells, w => Assert.True(w.CanGetVisualizer));
+            string[] Labels() => UnityEngine.Object.FindObjectsOfType<MapObjectVisualizer>().Where(v => wells.Contains(v.MapObject))
+                .Select(v => v.GetComponentInChildren<TMPro.TMP_Text>().text).OrderBy(n => n).ToArray();
+            Assert.True(FrameLoop.RunUntil(() => Labels().Length == 3, 200));
+            Assert.Equal(names, Labels());
+        }
+    }
+}
