@@ -144,14 +144,14 @@ namespace UnityEngine
             for (var i = 0; i < frames; i++) Step();
         }
 
-        /// <summary>Steps until the condition holds (true) or maxFrames pass (false); sleeps ~1 ms between frames.</summary>
+        /// <summary>Steps until the condition holds (true) or maxFrames pass (false); sleeps ~5 ms between frames, so replies from other threads come in.</summary>
         public static bool RunUntil(Func<bool> condition, int maxFrames)
         {
             for (var i = 0; i < maxFrames; i++)
             {
                 if (condition()) return true;
                 Step();
-                Thread.Sleep(1);
+                Thread.Sleep(5);
             }
             return condition();
         }

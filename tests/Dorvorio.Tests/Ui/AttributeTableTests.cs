@@ -52,7 +52,7 @@ namespace Dorvorio.Tests.Ui
             MapObjectSubLayer layer = null;
             Assert.True(FrameLoop.RunUntil(() => (layer = Singleton<LayerManager>.Instance.SubLayers.OfType<MapObjectSubLayer>().FirstOrDefault(l => l.ContentId == layerDto.ContentId)) != null && layer.MapObjects.Count() == 3, 1000));
             // What the start loads from the TableAttributes items (ContentManager.GotTableAttributes).
-            var attributes = store.CosmosItems(me, c => c.ContentType == "TableAttributes").Single(c => (string)c.Document["TableContentType"] == "Prospect").Document.ToObject<TableAttributesContent>();
+            var attributes = store.CosmosItems(me, c => c.ContentType == "TableAttributes").Single(c => (string)c.Document["TableContentType"] == "Prospect" && (string)c.Document["TableDataType"] == "Prospect").Document.ToObject<TableAttributesContent>();
             attributes.TableContentType = "NpdProspect";
             ContentManager.Instance.TableAttributes.Add(attributes);
             SelectionManager.Instance.AddSelection(layer.MapObjects);

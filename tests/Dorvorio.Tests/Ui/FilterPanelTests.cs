@@ -166,7 +166,7 @@ namespace Dorvorio.Tests.Ui
             store.PutCosmos(source, "DataSource.json", JObject.FromObject(new DataSourceDto(source, "Wells", "", DateTime.UtcNow, new List<SubLayerDto> { layer })));
             Singleton<DataManager>.Instance.LoadDataSourceFromId(source);
             DataTypeContent content = null;
-            Assert.True(FrameLoop.RunUntil(() => ContentManager.Instance.TryGetDataTypeContent(DataType.Wellbore, out content) && content.MapObjects.Count() == 2, 500));
+            Assert.True(FrameLoop.RunUntil(() => ContentManager.Instance.TryGetDataTypeContent(DataType.Wellbore, out content) && wells.All(w => content.FindById(w.Item1) != null), 500));
 
             var filter = content.Filters.AllLegacy.OfType<SpatialFilterModel>().Single();
             Assert.True(FrameLoop.RunUntil(() => filter.IsInitialized.Value, 200));
