@@ -34,7 +34,9 @@ namespace Dorvorio.IO.NPD.Prospects
 
         private static void SetCaseSheet(IXLWorksheet sheet, INpdProspect prospect)
         {
-            void Set(string address, object value) => sheet.Cell(address).Value = XLCellValue.FromObject(value);
+            // A NaN, a value not given, leaves the cell blank; ClosedXML takes no NaN.
+            void Put(IXLCell cell, object value) => cell.Value = XLCellValue.FromObject(value is double.NaN ? null : value);
+            void Set(string address, object value) => Put(sheet.Cell(address), value);
 
             Set("E2", prospect.Name);
             Set("G2", prospect.ProspectType.ToString());
@@ -57,7 +59,7 @@ namespace Dorvorio.IO.NPD.Prospects
             {
                 var values = new[] { main.LowP90, main.BaseMode, main.BaseMean, main.HighP10, associated.LowP90, associated.BaseMode, associated.BaseMean, associated.HighP10 };
                 for (var i = 0; i < values.Length; i++)
-                    sheet.Cell(row, 4 + i).Value = values[i];
+                    Put(sheet.Cell(row, 4 + i), values[i]);
             }
 
             SetResources(8, prospect.InPlaceResources.OilMainPhase, prospect.InPlaceResources.OilAssociatedPhase);
@@ -99,9 +101,9 @@ namespace Dorvorio.IO.NPD.Prospects
             };
             for (var i = 0; i < parameters.Length; i++)
             {
-                sheet.Cell(18 + i, 3).Value = parameters[i].Low;
-                sheet.Cell(18 + i, 4).Value = parameters[i].Base;
-                sheet.Cell(18 + i, 5).Value = parameters[i].High;
+                Put(sheet.Cell(18 + i, 3), parameters[i].Low);
+                Put(sheet.Cell(18 + i, 4), parameters[i].Base);
+                Put(sheet.Cell(18 + i, 5), parameters[i].High);
             }
 
             Set("C35", prospect.TemperatureTopRes);

@@ -75,6 +75,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ProspectData
         Polygon _currentProspectGeo;
         
         Prospect _currentProspect;
+        INpdProspect _inputProspect;
 
         private string _contactMail;
         private string _websiteUrl;
@@ -289,29 +290,30 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ProspectData
         }
 
         /// <summary>
-        /// Builds the model only from case 1; cases 2 and 3 do not feed into save or export.
+        /// Builds the model only from case 1; cases 2 and 3 do not feed into save or export. What
+        /// the case input does not show is kept from the prospect last set into the inputs.
         /// </summary>
         public INpdProspect GetCurrent()
         {
             var sharedCase = Case1;
 
-            var model = new NpdProspect(ProspectName, _currentProspectId, sharedCase.ProspectType, sharedCase.HcCase,
-                sharedCase.Play, _currentProspectGeo)
+            var model = new NpdProspect(ProspectName, _currentProspectId, _inputProspect.ProspectType, sharedCase.HcCase,
+                _inputProspect.Play, _currentProspectGeo)
             {
-                Block = sharedCase.Block,
-                ReportedByCompany = sharedCase.ReportedByCompany,
-                ReferenceDocument = sharedCase.ReferenceDocument,
-                AssessmentYear = sharedCase.AssessmentYear,
+                Block = _inputProspect.Block,
+                ReportedByCompany = _inputProspect.ReportedByCompany,
+                ReferenceDocument = _inputProspect.ReferenceDocument,
+                AssessmentYear = _inputProspect.AssessmentYear,
                 CaseNumber = sharedCase.CaseNumber,
-                StructuralElement = sharedCase.StructuralElement,
-                TypeOfTrap = sharedCase.TypeOfTrap,
-                WaterDepthMeterMsl = sharedCase.WaterDepthMeterMsl,
-                SeismicDatabase = sharedCase.SeismicDatabase,
+                StructuralElement = _inputProspect.StructuralElement,
+                TypeOfTrap = _inputProspect.TypeOfTrap,
+                WaterDepthMeterMsl = _inputProspect.WaterDepthMeterMsl,
+                SeismicDatabase = _inputProspect.SeismicDatabase,
 
                 InPlaceResources = sharedCase.InPlaceResources,
                 RecoverableResources = sharedCase.RecoverableResources,
-                Reservoir = sharedCase.Reservoir,
-                Probability = sharedCase.Probability,
+                Reservoir = _inputProspect.Reservoir,
+                Probability = _inputProspect.Probability,
                 Parameters = sharedCase.Parameters,
                 TemperatureTopRes = sharedCase.TemperatureTopRes,
                 PressureTopRes = sharedCase.PressureTopRes,
@@ -322,11 +324,11 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ProspectData
 
             // Comments are appended through AppendComment, not assigned.
             model.AppendComment(sharedCase.Comments);
-            model.Source = sharedCase.Source;
-            model.Evaluation = sharedCase.Evaluation;
-            model.Result = sharedCase.Result;
-            model.MainRisk = sharedCase.MainRisk;
-            model.BelongsToLicence = sharedCase.BelongsToLicence;
+            model.Source = _inputProspect.Source;
+            model.Evaluation = _inputProspect.Evaluation;
+            model.Result = _inputProspect.Result;
+            model.MainRisk = _inputProspect.MainRisk;
+            model.BelongsToLicence = _inputProspect.BelongsToLicence;
 
             return model;
         }
@@ -557,6 +559,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ProspectData
 
         void SetInput(INpdProspect prospect)
         {
+            _inputProspect = prospect;
             _nameInput.InputFieldTmp.text = prospect.Name;
             _case1Input.SetInput(new Case(prospect), _inputCanvasGroup.interactable);
             // Passes true so the deferred callback clears the pause; it runs after the same-frame
