@@ -69,7 +69,7 @@ namespace Dorvorio.Tests.Ui
 
                 Singleton<DataManager>.Instance.LoadDataSourceFromId(source);
                 DataTypeContent content = null;
-                if (!FrameLoop.RunUntil(() => ContentManager.Instance.TryGetDataTypeContent(DataType.Prospect, out content) && content.MapObjects.Count() == 2, 500))
+                if (!FrameLoop.RunUntil(() => ContentManager.Instance.TryGetDataTypeContent(DataType.Prospect, out content) && content.FindById(large) != null && content.FindById(small) != null, 500))
                     throw new TimeoutException("The prospects did not load.");
                 Large = content.FindById(large);
                 Small = content.FindById(small);
