@@ -71,7 +71,7 @@ namespace Dorvorio.Tests.Ui
 
                 Singleton<DataManager>.Instance.LoadDataSourceFromId(source);
                 DataTypeContent content = null;
-                if (!FrameLoop.RunUntil(() => ContentManager.Instance.TryGetDataTypeContent(DataType.Prospect, out content) && content.MapObjects.Count() == 3, 500))
+                if (!FrameLoop.RunUntil(() => ContentManager.Instance.TryGetDataTypeContent(DataType.Prospect, out content) && ids.All(id => content.FindById(id) != null), 500))
                     throw new TimeoutException("The prospects did not load.");
                 (Shallow, Middle, Deep) = (content.FindById(ids[0]), content.FindById(ids[1]), content.FindById(ids[2]));
             }
