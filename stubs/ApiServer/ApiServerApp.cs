@@ -157,15 +157,24 @@ namespace ApiServer
         }
 
         /// <summary>
-        /// Loads each *.json file of folder, a GeoJSON feature whose properties give its
-        /// ContentType, DataType and Name, through the create path of an upload (as the first
-        /// user's), so its derived items are made.
+        /// Loads each *.json file of folder, as the first user's: a GeoJSON feature whose
+        /// properties give its ContentType, DataType and Name, through the create path of an upload,
+        /// so its derived items are made; or a cosmos item in the form the store keeps it
+        /// (ContentId, FileName, ContentType, Document), made as CreateAndAddToCosmos makes it.
         /// </summary>
         public void Seed(string folder)
         {
             foreach (var file in Directory.GetFiles(folder, "*.json").OrderBy(f => f))
             {
                 var feature = (JObject)Abp.Parse(File.ReadAllText(file));
+                if (feature["Document"] is JObject document)
+                {
+                    var id = Guid.TryParse((string)feature["ContentId"], out var g) ? g : Guid.NewGuid();
+                    Store.EnsureContent(id, (string)feature["ContentType"], Store.Users.First());
+                    Store.PutCosmos(id, (string)feature["FileName"], document);
+                    continue;
+                }
+
                 var props = (JObject)feature["properties"];
                 SurfaceEndpoints.Derive(Store, Store.Users.First(), feature, (string)props["ContentType"], (string)props["DataType"],
                     (string)props["DataType"], ("", "seed", ""), p => (JObject)p.DeepClone());
