@@ -897,7 +897,8 @@ namespace Dorvorio.Core.Managers.ContentManagers
                         // Excel has a limit at 31 chars
                         if (trimmedSheetName.Length > 31) trimmedSheetName = trimmedSheetName.Remove(31);
 
-                        // Only the first active share entry is used for the asset.
+                        // Only the first active share entry is used for the asset; an asset
+                        // without licensees has none, and its values count at 100%.
                         var activeLicensees =
                             assetData.Shares.FirstOrDefault(x => x.IsActive);
                         // SheetIndex doubles as the row on the Information sheet. Row 0 holds the
@@ -1133,7 +1134,7 @@ namespace Dorvorio.Core.Managers.ContentManagers
                 // This is the sum of the active shares in percent. When licensees exist but none
                 // are active, the result is 0 and every value for the profile becomes 0.
                 var companyPercent = 0f;
-                if (scenarioSheet.Licensees.Licensees.Any())
+                if (scenarioSheet.Licensees?.Licensees.Any() == true)
                 {
                     companyPercent = scenarioSheet.Licensees.Licensees
                             .Where(x => x.IsActive.Value)
@@ -1293,7 +1294,7 @@ namespace Dorvorio.Core.Managers.ContentManagers
             var companyPercent = 0f;
             // The summary sheet adds up the same active shares. A sheet and its share of the
             // summary stay consistent.
-            if (licensees.Licensees.Any())
+            if (licensees?.Licensees.Any() == true)
             {
                 companyPercent = activeLicenseesCount
                     .Select(x => x.CompanyShare).Aggregate(0f, (current, value) => current + value);
@@ -1673,7 +1674,7 @@ namespace Dorvorio.Core.Managers.ContentManagers
         {
             var licenseesString = "";
             var activeLicensees = new List<LicenseeShareState>();
-            if (licensees.Licensees.Any())
+            if (licensees?.Licensees.Any() == true)
             {
                 activeLicensees = licensees.Licensees
                     .Where(x => x.IsActive.Value)
@@ -1713,7 +1714,7 @@ namespace Dorvorio.Core.Managers.ContentManagers
         private List<LicenseeShareState> GetActiveLicensees(LicenseesState licensees)
         {
             var activeLicensees = new List<LicenseeShareState>();
-            if (licensees.Licensees.Any())
+            if (licensees?.Licensees.Any() == true)
             {
                 activeLicensees = licensees.Licensees
                     .Where(x => x.IsActive.Value)

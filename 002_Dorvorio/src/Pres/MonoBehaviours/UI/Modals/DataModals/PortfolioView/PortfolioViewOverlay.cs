@@ -223,6 +223,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
 
         public void ShowAndLoadScenarios()
         {
+            gameObject.SetActive(true);
             _saveScenarioContainer.gameObject.SetActive(false);
             _loadScenarioContainer.gameObject.SetActive(true);
             
@@ -310,6 +311,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
         
         public void ShowSaveScenario()
         {
+            gameObject.SetActive(true);
             _loadScenarioContainer.gameObject.SetActive(false);
             _saveScenarioContainer.gameObject.SetActive(true);
             
