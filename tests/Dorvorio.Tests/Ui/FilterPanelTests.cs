@@ -170,7 +170,9 @@ namespace Dorvorio.Tests.Ui
 
             var filter = content.Filters.AllLegacy.OfType<SpatialFilterModel>().Single();
             Assert.True(FrameLoop.RunUntil(() => filter.IsInitialized.Value, 200));
-            filter.SetValue(filter.OptionRange.Single(o => o.Name == "Alpha"), true);
+            // The option Alpha gives (the options are read once, when the shared scene's wellbores first load).
+            var alpha = new Polygon(new[] { new LineString(new[] { new Position(58, 2.0), new Position(58, 2.4), new Position(58.4, 2.4), new Position(58, 2.0) }) });
+            filter.SetValue(new NameGeoValue("Alpha", Newtonsoft.Json.JsonConvert.SerializeObject(alpha)), true);
             Assert.True(FrameLoop.RunUntil(() => !content.FindById(wells[1].Item1).IsActive, 500));
             Assert.True(content.FindById(wells[0].Item1).IsActive);
         }
