@@ -350,7 +350,15 @@ namespace Dorvorio.Core.Managers.ContentManagers
             return loader;
         }
 
-        public void GetCpiLogFromCloud(Guid id) => GetCpiLogTemp(id);
+        /// <summary>
+        /// The CPI log is looked for among the wellbore's attachments and among its files, where
+        /// Data Manager Studio uploads it.
+        /// </summary>
+        public void GetCpiLogFromCloud(Guid id)
+        {
+            GetCpiLogTemp(id);
+            LoadContent(id).Cpi = true;
+        }
         
         public void GetCuttingsImageStripFromCloud(Guid id, Action<CuttingsImageStrip> onSuccess)
         {

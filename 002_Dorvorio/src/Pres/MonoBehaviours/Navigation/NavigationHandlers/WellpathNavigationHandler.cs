@@ -7,6 +7,7 @@ using Dorvorio.Models.ApplicationSettings.WellView;
 using Dorvorio.Pres.Input;
 using Dorvorio.Pres.MapObjects;
 using Dorvorio.Pres.MapObjects.Tags;
+using Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView;
 using Dorvorio.Pres.Utils;
 using JetBrains.Annotations;
 using Mapbox.Utils;
@@ -37,6 +38,8 @@ using Mapbox.Unity.Utilities;
         private const float ZoomDistance = 20f;
 
         private readonly List<Wellbore> _activeWellbores = new List<Wellbore>();
+        private readonly Dictionary<Wellbore, WellpathViewer> _viewers = new Dictionary<Wellbore, WellpathViewer>();
+        private Transform _viewersRoot;
         private WellViewPreferences _preferences = WellViewPreferences.Default;
 
         protected override float MouseZoomSpeed => 1;
@@ -55,6 +58,7 @@ using Mapbox.Unity.Utilities;
             InitNavigationHandlerBase();
             CameraZoom = MapDefaultZoom;
             TargetAnimatedZoom = CameraZoom;
+            _viewersRoot = new GameObject("WellView").transform;
             return this;
         }
 
@@ -63,6 +67,7 @@ using Mapbox.Unity.Utilities;
             if (wellbore == null || _activeWellbores.Contains(wellbore))
                 return;
             _activeWellbores.Add(wellbore);
+            UpdateViewers();
             OnWellboresChanged?.Invoke();
         }
 
@@ -70,7 +75,27 @@ using Mapbox.Unity.Utilities;
         {
             _activeWellbores.Clear();
             _activeWellbores.AddRange(wellBores.Where(w => w != null).Distinct());
+            UpdateViewers();
             OnWellboresChanged?.Invoke();
+        }
+
+        /// <summary>
+        /// A viewer for each wellbore shown; those of wellbores no longer shown are destroyed.
+        /// </summary>
+        private void UpdateViewers()
+        {
+            foreach (var wellbore in _viewers.Keys.Except(_activeWellbores).ToArray())
+            {
+                Destroy(_viewers[wellbore].gameObject);
+                _viewers.Remove(wellbore);
+            }
+
+            foreach (var wellbore in _activeWellbores.Where(w => !_viewers.ContainsKey(w)))
+            {
+                var viewer = new GameObject().AddComponent<WellpathViewer>();
+                viewer.transform.SetParent(_viewersRoot);
+                _viewers[wellbore] = viewer.Init(wellbore);
+            }
         }
 
         /// <summary>
