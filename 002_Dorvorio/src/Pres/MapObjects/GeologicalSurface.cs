@@ -29,7 +29,7 @@ namespace Dorvorio.Pres.MapObjects
         public string GeodeticDatum { get; set; }
         public SurfaceCoordinateUtilities SurfaceCoordinateUtilities { get; set; }
         public SurfaceObject2D SurfaceObject2D => DataManagerFactory.GetSurfaceManager().GetSurface(ContentId);
-        public override Shared.Models.Internal.DataManagement.DataType DataType { get; } = Shared.Models.Internal.DataManagement.DataType.GeologicalSurface;
+        public override Shared.Models.Internal.DataManagement.DataType DataType { get; } = Shared.Models.Internal.DataManagement.DataType.Surface;
         /// <summary>
         /// The surface must already be registered with the surface manager under this ContentId.
         /// SurfaceObject2D looks it up on every access and is dereferenced straight away.
