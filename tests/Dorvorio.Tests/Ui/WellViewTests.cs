@@ -52,7 +52,7 @@ namespace Dorvorio.Tests.Ui
 
             Singleton<DataManager>.Instance.LoadDataSourceFromId(source);
             DataTypeContent content = null;
-            Assert.True(FrameLoop.RunUntil(() => ContentManager.Instance.TryGetDataTypeContent(DataType.Wellbore, out content) && content.MapObjects.Count() == 2, 500));
+            Assert.True(FrameLoop.RunUntil(() => ContentManager.Instance.TryGetDataTypeContent(DataType.Wellbore, out content) && ids.All(id => content.FindById(id) != null), 500));
             SelectionManager.Instance.AddSelection(ids.Select(content.FindById));
             var open = "MainCanvasPrefab(Clone)/MainTaskbar/SelectionTaskbar/_selectionActionDrawersContainer/DataTypeOptionsDrawerPrefab(Clone)/_drawer/_options/Open in Well view/_buttonRow/_button";
             Commands.Click(Commands.Find(open));
@@ -69,8 +69,10 @@ namespace Dorvorio.Tests.Ui
             Commands.Click(Commands.Find(open));
             FrameLoop.Run(2);
             Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<WellpathViewer>().Length);
+            Assert.True(FrameLoop.RunUntil(() => !CameraManager.Instance.InCameraSwitchTransition, 200));
             CameraManager.Instance.ForceEnterMapView();
             SelectionManager.Instance.ClearSelection();
+            Assert.True(FrameLoop.RunUntil(() => CameraManager.Instance.CurrentViewType == ViewType.Map, 200));
         }
     }
 }

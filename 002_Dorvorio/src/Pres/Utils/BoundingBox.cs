@@ -28,8 +28,7 @@ namespace Dorvorio.Pres.Utils
 			var nw = new Vector2d(f.BoundingBoxes[0], f.BoundingBoxes[1]);
 			var se = new Vector2d(f.BoundingBoxes[2], f.BoundingBoxes[3]);
 			LatLonBounds = new Vector2dBounds(nw, se);
-			// The bounds' x and y are passed in swapped order to LatLonCoordinate.
-			LatLonCoordinate = new LatLonCoordinate(LatLonBounds.Center.y, LatLonBounds.Center.x);
+			LatLonCoordinate = new LatLonCoordinate(LatLonBounds.Center.x, LatLonBounds.Center.y);
 			var vectorDown = AppManagers.MapManager.Instance.GeoToWorldPosition(LatLonBounds.SouthWest).ToVector2xz();
 			var vectorUp = AppManagers.MapManager.Instance.GeoToWorldPosition(LatLonBounds.NorthEast).ToVector2xz();
 			// Built from both corners so the rect stays valid whichever corner has the smaller

@@ -201,7 +201,7 @@ namespace Dorvorio.Assets.Pres.MonoBehaviours.Map.Minimap
 						{
 							// Reversed before conversion, so the stored coordinate is in the
 							// opposite axis order to what GeoToWorldPosition takes.
-							var wellPosWorld = _map.GeoToWorldPosition(wellpathView.BoundingBox.LatLonCoordinate.ToVector2D().Reverse()).SetY(0);
+							var wellPosWorld = _map.GeoToWorldPosition(wellpathView.BoundingBox.LatLonCoordinate.ToVector2D()).SetY(0);
 							var x = MathHelper.RemapValue(xRange, FloatRange.One, wellPosWorld.x);
 							var y = MathHelper.RemapValue(yRange, FloatRange.One, wellPosWorld.z);
 							_uiPosCache.Add(new Vector2(x, y));
