@@ -7,6 +7,7 @@ using Dorvorio.Models.DataSourceLayer;
 using Dorvorio.Pres.MapObjects;
 using Dorvorio.Pres.MapObjects.GeoJson.Visualizers;
 using Dorvorio.Pres.MonoBehaviours.Navigation;
+using Dorvorio.Pres.MonoBehaviours.UI.Panels.Inspector;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using Dorvorio.Tests.TestSupport;
 using Newtonsoft.Json.Linq;
@@ -25,19 +26,8 @@ namespace Dorvorio.Tests.Ui
         [Fact]
         public void CloseWellboresClusterAndSplitWhenZoomedInWithTheirNamesAsLabels()
         {
-            var server = MainScene.Started.Server;
-            var me = server.Store.FindUser(MainScene.Email);
             var names = new[] { "7/11-1", "7/11-2", "7/11-3" };
-            var ids = names.Select((name, i) => Guid.Parse((string)SurfaceEndpoints.Derive(server.Store, me, (JObject)JToken.Parse(
-                    "{'type':'Feature','geometry':{'type':'Point','coordinates':[" + (2.3 + i * 0.002) + ",56.9]},'properties':{'Name':'" + name + "','Type':'EXPLORATION','TD':3000,'PlotSymbol':1}}"),
-                "NpdWellbore", "NpdWellbore", "NpdWellbore", ("", "test", ""), p => p)["properties"]["ContentId"])).ToList();
-            var source = Guid.NewGuid();
-            var layer = new SubLayerDto(Guid.NewGuid(), "Wells", "", new DataTypeInfoDto("Wellbore", "MapObject", "Wellbore"), null, ids);
-            server.Store.EnsureContent(source, "DataSource", me);
-            server.Store.PutCosmos(source, "DataSource.json", JObject.FromObject(new DataSourceDto(source, "Wells", "", DateTime.UtcNow, new List<SubLayerDto> { layer })));
-            Singleton<DataManager>.Instance.LoadDataSourceFromId(source);
-            Assert.True(FrameLoop.RunUntil(() => ids.All(id => ContentManager.Instance.ContentFactory.FindMapObject(id) != null), 1000));
-            var wells = ids.Select(id => ContentManager.Instance.ContentFactory.FindMapObject(id)).ToArray();
+            var wells = LoadWellbores(names, 0.002);
 
             var map = CameraManager.Instance.MapCamera;
             map.RepositionCameraInstantly(wells[1].BoundingBox.CenterWorld);
@@ -52,6 +42,35 @@ namespace Dorvorio.Tests.Ui
                 .Select(v => v.GetComponentInChildren<TMPro.TMP_Text>().text).OrderBy(n => n).ToArray();
             Assert.True(FrameLoop.RunUntil(() => Labels().Length == 3, 200));
             Assert.Equal(names, Labels());
+        }
+
+        [Fact]
+        public void SelectedWellboresGetTheirDataTypesDrawerInTheSelectionTaskbar()
+        {
+            var wells = LoadWellbores(new[] { "8/1-1", "8/1-2" }, 0.1);
+
+            SelectionManager.Instance.AddSelection(wells);
+
+            var drawer = UiManager.Instance.Canvases.MainCanvas.MainTaskbar.SelectionTaskbar.GetComponentInChildren<DataTypeOptionsDrawer>();
+            Assert.Equal("Wellbores (2)", drawer.GetComponentInChildren<TMPro.TMP_Text>().text);
+            SelectionManager.Instance.ClearSelection();
+        }
+
+        /// <summary>Wellbores seeded in the backend, in a data source's layer loaded as the layers modal loads it.</summary>
+        private static MapObject[] LoadWellbores(string[] names, double step)
+        {
+            var server = MainScene.Started.Server;
+            var me = server.Store.FindUser(MainScene.Email);
+            var ids = names.Select((name, i) => Guid.Parse((string)SurfaceEndpoints.Derive(server.Store, me, (JObject)JToken.Parse(
+                    "{'type':'Feature','geometry':{'type':'Point','coordinates':[" + (2.3 + i * step) + ",56.9]},'properties':{'Name':'" + name + "','Type':'EXPLORATION','TD':3000,'PlotSymbol':1}}"),
+                "NpdWellbore", "NpdWellbore", "NpdWellbore", ("", "test", ""), p => p)["properties"]["ContentId"])).ToList();
+            var source = Guid.NewGuid();
+            var layer = new SubLayerDto(Guid.NewGuid(), "Wells", "", new DataTypeInfoDto("Wellbore", "MapObject", "Wellbore"), null, ids);
+            server.Store.EnsureContent(source, "DataSource", me);
+            server.Store.PutCosmos(source, "DataSource.json", JObject.FromObject(new DataSourceDto(source, "Wells", "", DateTime.UtcNow, new List<SubLayerDto> { layer })));
+            Singleton<DataManager>.Instance.LoadDataSourceFromId(source);
+            Assert.True(FrameLoop.RunUntil(() => ids.All(id => ContentManager.Instance.ContentFactory.FindMapObject(id) != null), 1000));
+            return ids.Select(id => ContentManager.Instance.ContentFactory.FindMapObject(id)).ToArray();
         }
     }
 }

@@ -49,7 +49,7 @@ namespace Dorvorio.Pres.MapObjects
 		private WellboreStatus _statusCache;
 		private bool _isStatusCacheSet;
 		
-		public override DataType DataType { get; } = DataType.WellBore;
+		public override DataType DataType { get; } = DataType.Wellbore;
 		public override Action OnPropertiesUpdated { get; set; }
 
 		public Wellbore(Feature wellbore, SubLayer layer) : base(wellbore, layer)
