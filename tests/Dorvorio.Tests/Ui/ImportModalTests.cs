@@ -8,10 +8,16 @@ using Dorvorio.Player;
 using Dorvorio.Pres.MapObjects;
 using Dorvorio.Pres.MonoBehaviours.UI.Modals.Import;
 using Dorvorio.Pres.MonoBehaviours.UI.Modals.Import.ShapeImport;
+using Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel;
+using Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel.Attachments;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using Dorvorio.Tests.TestSupport;
 using Newtonsoft.Json.Linq;
+using NPOI.SS.Util;
+using NPOI.XSSF.UserModel;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Dorvorio.Tests.Ui
@@ -26,18 +32,54 @@ namespace Dorvorio.Tests.Ui
         private const string Modal = "MainCanvasPrefab(Clone)/ModalsContainer/_modalsContainer/_prefabs_ImportModal(Clone)/";
 
         /// <summary>A data source of the user's with one layer of the data type, loaded with its permissions as the program loads one.</summary>
-        private static string NewLayer(DataType dataType)
+        private static string NewLayer(DataType dataType, params Guid[] content)
         {
             var store = MainScene.Started.Server.Store;
             var me = store.FindUser(MainScene.Email);
             var source = Guid.NewGuid();
             var name = "Imported " + dataType + " " + source.ToString("N").Substring(0, 6);
-            var layer = new SubLayerDto(Guid.NewGuid(), name, "", new DataTypeInfoDto(dataType.ToString(), "MapObject", dataType.ToString()), null, new List<Guid>());
+            var layer = new SubLayerDto(Guid.NewGuid(), name, "", new DataTypeInfoDto(dataType.ToString(), "MapObject", dataType.ToString()), null, content.ToList());
             store.EnsureContent(source, "DataSource", me);
             store.PutCosmos(source, "DataSource.json", JObject.FromObject(new DataSourceDto(source, name, "", DateTime.UtcNow, new List<SubLayerDto> { layer })));
             Singleton<DataManager>.Instance.LoadDataSourceFromId(source);
             Assert.True(FrameLoop.RunUntil(() => Singleton<DataManager>.Instance.DataSources.Any(s => s.Name == name && s.PermissionLoader.HasPermissionsLoaded), 500));
             return name;
+        }
+
+        /// <summary>A field seeded as the backend's reference data (README "Start"), in a layer of the user's, drawn.</summary>
+        private static void SeededField(string name)
+        {
+            var id = Guid.NewGuid();
+            var seed = Directory.CreateTempSubdirectory("dorvorio-fields").FullName;
+            File.WriteAllText(Path.Combine(seed, "field.json"), $@"{{""type"":""Feature"",""geometry"":{{""type"":""Polygon"",""coordinates"":[[[2,60],[3,60],[3,61],[2,60]]]}},
+                ""properties"":{{""ContentType"":""NpdField"",""DataType"":""NpdField"",""Name"":""{name}"",""ContentId"":""{id}""}}}}");
+            MainScene.Started.Server.Seed(seed);
+            var layerName = NewLayer(DataType.Field, id);
+            var source = Singleton<DataManager>.Instance.DataSources.Single(s => s.Name == layerName);
+            source.LoadAndDrawData(source.SubLayers);
+            Assert.True(FrameLoop.RunUntil(() => Singleton<ContentManager>.Instance.FindMapObject(id) != null, 1000));
+        }
+
+        /// <summary>Next to the object list, the object searched by name and picked from it.</summary>
+        private static void PickObject(ImportModalContent content, string name)
+        {
+            Commands.Click(content.NextButton.gameObject);
+            FrameLoop.Run(2);
+            Commands.Type(content.ItemInputFieldSearch.gameObject, name);
+            Assert.True(FrameLoop.RunUntil(() => content.MapObjectList.transform.Find("_content/" + name) != null, 500));
+            Commands.Click(Commands.Find(Modal + content.transform.parent.name + "/_importModalContent/MapObjectList/_content/" + name + "/_buttonRow/_button"));
+            FrameLoop.Run(2);
+        }
+
+        /// <summary>The object's info panel opened from the import's summary, on its Attachments tab: the texts it shows.</summary>
+        private static string[] AttachmentTexts(ImportModalContent content, string name)
+        {
+            Commands.Click(Commands.Find(Modal + content.transform.parent.name + "/_importModalContent/MapObjectActionLayout/_openInfoPanelButtonRow/_openInfoPanelButton"));
+            FrameLoop.Run(5);
+            var panel = UnityEngine.Object.FindObjectsOfType<InfoPanelContent>().Single(p => p.GetComponentsInChildren<TMP_Text>().Any(t => t.text == name));
+            Commands.Click(panel.GetComponentsInChildren<Button>().Single(b => b.GetComponentInChildren<TMP_Text>()?.text == "Attachments").gameObject);
+            FrameLoop.Run(30);
+            return panel.GetComponentInChildren<MapObjectAttachmentsUi>().GetComponentsInChildren<TMP_Text>().Select(t => t.text).ToArray();
         }
 
         /// <summary>File > Import, the import kind's button, then the file answered to its import button.</summary>
@@ -105,6 +147,58 @@ namespace Dorvorio.Tests.Ui
 
             var drawn = Upload(content, layerName, 1);
             Assert.Equal("grid", Assert.IsType<GeologicalSurface>(drawn.Single()).SurfaceName);
+        }
+
+        [Fact]
+        public void ADocumentIsUploadedOntoAFieldPickedFromTheObjectListAndListedInItsAttachments()
+        {
+            SeededField("Gudrun");
+            var content = OpenAndPick("_documentImportButton", "_documentImport", Write("gudrun-report.txt", "Gudrun: well report"));
+            Assert.Equal("1 entries", content.NumberOfEntriesText.text);
+
+            PickObject(content, "Gudrun");
+            Commands.Click(content.CreateButton.gameObject);
+            Assert.True(FrameLoop.RunUntil(() => content.SuccessCountText.text == "Successfully uploaded all the documents.", 1000));
+            Assert.Contains("gudrun-report.txt", AttachmentTexts(content, "Gudrun"));
+        }
+
+        [Fact]
+        public void AProductionProfileIsUploadedOntoTheFieldItNamesIntoANewProfileSetAndListedInItsAttachments()
+        {
+            SeededField("Snorre");
+            var workbook = new XSSFWorkbook();
+            foreach (var (sheetName, address, value) in new (string, string, object)[] { ("Generell info og kommentarer", "D7", "Snorre"), ("Profil_1", "H7", "Snorre base"),
+                         ("Profil_1", "I7", "RC 4"), ("Profil_1", "J7", "F"), ("Profil_1", "AT35", "Million USD"), ("Profil_1", "H39", 2025), ("Profil_1", "O39", 1.5) })
+            {
+                var sheet = workbook.GetSheet(sheetName) ?? workbook.CreateSheet(sheetName);
+                var at = new CellReference(address);
+                var cell = (sheet.GetRow(at.Row) ?? sheet.CreateRow(at.Row)).CreateCell(at.Col);
+                if (value is string text) cell.SetCellValue(text);
+                else cell.SetCellValue(Convert.ToDouble(value));
+            }
+            var path = Write("snorre.xlsx", "");
+            using (var file = File.Create(path)) workbook.Write(file);
+
+            var content = OpenAndPick("_productionProfileImportButton", "_productionProfileImport", path);
+            // The profile names its field, which the import searches for and lists.
+            Assert.True(FrameLoop.RunUntil(() => content.MapObjectList.transform.Find("_content/Snorre") != null, 1000));
+            PickObject(content, "Snorre");
+            Commands.Click(content.NextButton.gameObject);
+            FrameLoop.Run(2);
+            // A new profile set, then picked in the list of the field's sets.
+            var panel = Modal + "_productionProfileImport/_importModalContent/";
+            Commands.Type(Commands.Find(panel + "ProfileDrawer/_labeledNameInput/_inputFieldTmpRow/_inputFieldTmp"), "Snorre plan");
+            Commands.Click(Commands.Find(panel + "ProfileDrawer/_createButtonRow/_createButton"));
+            // Its menu shows once the set's permissions are loaded, which a pick needs.
+            InfoPanelProfileSetItem set = null;
+            Assert.True(FrameLoop.RunUntil(() => (set = content.ProfileLayout.GetComponentsInChildren<InfoPanelProfileSetItem>()
+                .FirstOrDefault(i => i.ProfileSetName == "Snorre plan" && i.transform.Find("_menuTrigger").gameObject.activeSelf)) != null, 500));
+            Commands.Click(set.transform.Find("_profileSetButtonRow/_profileSetButton").gameObject);
+            FrameLoop.Run(2);
+            Assert.True(content.CreateButton.gameObject.activeInHierarchy);
+            Commands.Click(content.CreateButton.gameObject);
+            Assert.True(FrameLoop.RunUntil(() => content.SuccessCountText.text == "Successfully uploaded all production profiles.", 1000));
+            Assert.Contains("Snorre base", AttachmentTexts(content, "Snorre"));
         }
 
         /// <summary>Next to the layer tab, the layer picked, Create; the map objects drawn from the uploaded ones.</summary>

@@ -97,7 +97,7 @@ namespace Dorvorio.Core.Import
                     DataTypeKeys = new string[] { "Name", "ContentType", "ContentId", "DataType", "UtmPosition", "GeodeticDatum", "Domain", "SurfaceCoordinateUtilities" };
                     break;
                 
-                case DataType.OEF_import:
+                case DataType.Documents:
                     DataTypeKeys = new string[] { "Name", "ContentType", "ContentId", "DataType", "Path" };
                     break;
                 
@@ -116,7 +116,7 @@ namespace Dorvorio.Core.Import
                 feature.Properties.Clear();
                 
                 // This compares by reference, so it is true only when the default branch left the
-                // shared Array.Empty instance. Surface and OEF_import assign new arrays and take
+                // shared Array.Empty instance. Surface and Documents assign new arrays and take
                 // the else branch.
                 if(DataTypeKeys == Array.Empty<string>())
                 {
@@ -171,7 +171,8 @@ namespace Dorvorio.Core.Import
                         break;
                     case DataType.Surface:
                         break;
-                    case DataType.OEF_import:
+                    case DataType.Documents:
+                    case DataType.ProductionProfile:
                         break;
                 }
 

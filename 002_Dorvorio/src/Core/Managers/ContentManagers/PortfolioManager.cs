@@ -123,6 +123,13 @@ namespace Dorvorio.Core.Managers.ContentManagers
                 {
                     int totalRequests = profileSetDtos.Length;
                     int completedRequests = 0;
+                    // With no sets no per-set callback ends the load, so it ends here.
+                    if (totalRequests == 0)
+                    {
+                        SyncProfileAndSets(profileAndSet, profileSetList);
+                        IsLoadingProfilesSets.Value = false;
+                    }
+
                     foreach (var profileSet in profileSetDtos)
                     {
                         // Each set is seeded with an empty array so it stays in the result with no

@@ -75,6 +75,8 @@ namespace Dorvorio.Pres.MonoBehaviours.Map.MapLayers
             DataType.DeepSeaMineral => "deep sea minerals",
             DataType.Baa => "BAA",
             DataType.Coral => "coral",
+            DataType.Documents => "document",
+            DataType.ProductionProfile => "production profile",
             DataType.NotSet => "not set",
             _ => throw new NotImplementedException(dataType.ToString())
         };
@@ -112,6 +114,8 @@ namespace Dorvorio.Pres.MonoBehaviours.Map.MapLayers
             DataType.Baa => "BAA",
             DataType.NotSet => "not set",
             DataType.Coral => "corals",
+            DataType.Documents => "documents",
+            DataType.ProductionProfile => "production profiles",
             _ => throw new NotImplementedException(dataType.ToString())
         };
         

@@ -10,6 +10,7 @@ using Dorvorio.Core.Managers.ContentManagers;
 using Dorvorio.Core.Util;
 using Dorvorio.IO.utils;
 using Dorvorio.Models.API.Content;
+using Dorvorio.Pres.MonoBehaviours.Map.MapLayers;
 using Dorvorio.Pres.MonoBehaviours.UI.Panels;
 using Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel.Attachments;
 using Dorvorio.Pres.Theme;
@@ -38,7 +39,11 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Import.DocumentImport
         public bool ImportWithPredifinedAsset = false;
         private Pres.MapObjects.MapObject _mapObjectFromInfoPanel;
 
-        public static readonly DataType[] SupportedDataTypes = { DataType.Table, DataType.Choropleth, DataType.Globes };
+        /// <summary>
+        /// The data types that carry production profiles, as <see cref="Pres.MapObjects.MapObject.HasProductionProfile"/> names them;
+        /// a searched item is matched by the best fit of its type's name (the backend's NpdField is a Field).
+        /// </summary>
+        public static readonly DataType[] SupportedDataTypes = { DataType.PortfolioDoc, DataType.Field, DataType.Discovery };
         public static List<ProductionProfile> SelectedProductionProfiles = new List<ProductionProfile>();
         protected override float _featurePreviewSmallSize { get; } = 200f;
         protected override float _featurePreviewEditableSize { get; } = 200f;
@@ -83,7 +88,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Import.DocumentImport
             _importModalContent.CreateButton.onClick.AddListener(SaveAndDrawContent);
 
             _importModalContent.ItemInputFieldSearch.onEndEdit.AddListener((text) => SearchForAsset(text, true,
-                item => SupportedDataTypes.Contains(item.DataType)));
+                item => SupportedDataTypes.Contains(DataTypeExtensions.TryParseBestFit(item.ReferenceDataType))));
 
             _importModalContent.ClearSearchButton.onClick.AddListener(ClearSearchForAsset);
 
@@ -256,7 +261,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Import.DocumentImport
                 // being skipped.
                 LatestSearch = "";
                 SearchForAsset(ProductionProfiles[0].ReferenceContentName, true,
-                    item => SupportedDataTypes.Contains(item.DataType));
+                    item => SupportedDataTypes.Contains(DataTypeExtensions.TryParseBestFit(item.ReferenceDataType)));
             }
 
             ValidateTabs();
