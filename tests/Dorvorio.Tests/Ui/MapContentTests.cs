@@ -32,12 +32,11 @@ namespace Dorvorio.Tests.Ui
             var map = CameraManager.Instance.MapCamera;
             map.RepositionCameraInstantly(wells[1].BoundingBox.CenterWorld);
             map.Zoom(9 - map.CameraZoom);
-            FrameLoop.Run(40);
-            Assert.All(wells, w => Assert.False(w.CanGetVisualizerByClusters));
+            // The camera's light change event, which refreshes the clusters, comes at most once a second.
+            Assert.True(FrameLoop.RunUntil(() => wells.All(w => !w.CanGetVisualizerByClusters), 200));
 
             map.Zoom(17 - map.CameraZoom);
-            FrameLoop.Run(40);
-            Assert.All(wells, w => Assert.True(w.CanGetVisualizer));
+            Assert.True(FrameLoop.RunUntil(() => wells.All(w => w.CanGetVisualizer), 200));
             string[] Labels() => UnityEngine.Object.FindObjectsOfType<MapObjectVisualizer>().Where(v => wells.Contains(v.MapObject))
                 .Select(v => v.GetComponentInChildren<TMPro.TMP_Text>().text).OrderBy(n => n).ToArray();
             Assert.True(FrameLoop.RunUntil(() => Labels().Length == 3, 200));
