@@ -308,7 +308,8 @@ namespace ApiServer
             }
 
             Walk(geometry?["coordinates"]);
-            return xs.Count == 0 ? null : new JArray(xs.Min(), ys.Min(), xs.Max(), ys.Max());
+            // Latitude first, as the program writes and reads a feature's bounding box.
+            return xs.Count == 0 ? null : new JArray(ys.Min(), xs.Min(), ys.Max(), xs.Max());
         }
 
         // ---- surface conversions ----
