@@ -87,7 +87,7 @@ namespace Dorvorio.Tests.Ui
 
                 Singleton<DataManager>.Instance.LoadDataSourceFromId(source);
                 DataTypeContent content = null;
-                if (!FrameLoop.RunUntil(() => ContentManager.Instance.TryGetDataTypeContent(DataType.Prospect, out content) && content.MapObjects.Count() == 3, 500))
+                if (!FrameLoop.RunUntil(() => ContentManager.Instance.TryGetDataTypeContent(DataType.Prospect, out content) && ids.All(i => content.FindById(i) != null), 500))
                     throw new TimeoutException("The prospects did not load.");
                 (Shallow, Middle, Deep) = (content.FindById(ids[0]), content.FindById(ids[1]), content.FindById(ids[2]));
             }
@@ -134,9 +134,10 @@ namespace Dorvorio.Tests.Ui
             var group = content.AttributeItemScrollRect.content.GetComponentInChildren<AttributeGroupPrefab>();
             Commands.Click(group.transform.Find("_openScrollRectRow/_openScrollRect").gameObject);
             var items = group.GetComponentsInChildren<AttributeListItem>().Where(i => i.Attribute != null).ToArray();
-            Assert.Equal(new[] { "FilterValues.Depth", "FilterValues.Operator" }, items.Select(i => i.Attribute.Attribute.Name));
+            // Prospects other tests derive add their attributes.
+            Assert.Subset(items.Select(i => i.Attribute.Attribute.Name).ToHashSet(), new HashSet<string> { "FilterValues.Depth", "FilterValues.Operator" });
 
-            Commands.Click(items[0].transform.Find("_filterAttributeToggleRow/_filterAttributeToggle").gameObject);
+            Commands.Click(items.Single(i => i.Attribute.Attribute.Name == "FilterValues.Depth").transform.Find("_filterAttributeToggleRow/_filterAttributeToggle").gameObject);
             var row = content._filterContent.GetComponentInChildren<FilterRowPrefab>().transform;
             var value = row.Find("_singleSliderInputFieldRow/_singleSliderInputField").gameObject;
             var comparison = row.GetComponentsInChildren<SearchableDropdown>().First(d => d.name == "_comparisionOperator");

@@ -105,7 +105,7 @@ namespace Dorvorio.Tests.Ui
         [Fact]
         public void AClickedProspectsInfoPanelListsItsAttributesAndItsCommentsDocumentsAndImages()
         {
-            var (_, layer) = LoadProspects("Info source", 10.0);
+            var (source, layer) = LoadProspects("Info source", 10.0);
             var birch = layer.MapObjects.Single(m => m.Name == "Birch");
             var panel = DoubleClick(birch);
             Assert.Contains(panel.GetComponentsInChildren<TMP_Text>(), t => t.text == "<b>ReportedByCompany:</b> Aker BP");
@@ -147,6 +147,9 @@ namespace Dorvorio.Tests.Ui
             Assert.True(FrameLoop.RunUntil(() => image.sprite != null, 3000));
             Assert.Equal(new Vector2(8, 6), image.sprite.rect.size);
             UiManager.Instance.Canvases.MainCanvas.ModalsContainer.CloseModal();
+            SelectionManager.Instance.ClearSelection();
+            source.UnloadAllData();
+            FrameLoop.Run(100);
         }
 
         [Fact]
@@ -165,6 +168,7 @@ namespace Dorvorio.Tests.Ui
                 using var dbf = new StreamReader(zip.GetEntry("Alder.dbf").Open());
                 Assert.Contains(alder.ContentId.ToString(), dbf.ReadToEnd());
             }
+            SelectionManager.Instance.ClearSelection();
 
             UiManager.Instance.Canvases.MainCanvas.ModalsContainer.Open<LayersModal>();
             FrameLoop.Run(10);
@@ -190,6 +194,9 @@ namespace Dorvorio.Tests.Ui
             var me = store.FindUser(MainScene.Email);
             JArray Stored() => (JArray)store.CosmosItems(me, c => c.ContentId == source.ContentId && c.FileName == "DataSource.json").Single().Document["SubLayers"];
             Assert.True(FrameLoop.RunUntil(() => !Stored().Any() && store.GetContent(alder.ContentId) == null, 3000));
+            // The deleted layer's prospects stay loaded in this session until the source is unloaded.
+            source.UnloadAllData();
+            FrameLoop.Run(100);
             UiManager.Instance.Canvases.MainCanvas.ModalsContainer.CloseModal();
         }
     }
