@@ -3,7 +3,7 @@
 //   frames N | click PATH | type PATH TEXT | select PATH INDEX | key KEYCODE | down KEY | up KEY | pointer X Y
 //   | scroll DELTA | file PATH [PATH ...] | dump [PATH] | quit
 // PATH is a GameObject path from a scene root, as Transform.Find takes it (first segment: the root's name),
-// in quotes if it holds a space; KEY is a KeyCode (Mouse0 the left button).
+// NAME[N] the N-th active child of that name, in quotes if it holds a space; KEY is a KeyCode (Mouse0 the left button).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -166,14 +166,26 @@ namespace Dorvorio.Player
 
         private static Transform Find(Transform t, string[] names, int i)
         {
-            if (t.name != names[i] || !t.gameObject.activeInHierarchy)
+            if (t.name != Name(names[i], out _) || !t.gameObject.activeInHierarchy)
                 return null;
             if (i == names.Length - 1)
                 return t;
-            for (var c = 0; c < t.childCount; c++)
-                if (Find(t.GetChild(c), names, i + 1) is Transform found)
+            var name = Name(names[i + 1], out var nth);
+            var children = Enumerable.Range(0, t.childCount).Select(t.GetChild).Where(c => c.name == name && c.gameObject.activeInHierarchy);
+            foreach (var child in nth < 0 ? children : children.Skip(nth).Take(1))
+                if (Find(child, names, i + 1) is Transform found)
                     return found;
             return null;
+        }
+
+        /// <summary>A path segment's name; "NAME[N]" takes the N-th (from 0) active object of that name.</summary>
+        private static string Name(string segment, out int nth)
+        {
+            var open = segment.LastIndexOf('[');
+            if (open > 0 && segment.EndsWith("]") && int.TryParse(segment.Substring(open + 1, segment.Length - open - 2), out nth))
+                return segment.Substring(0, open);
+            nth = -1;
+            return segment;
         }
 
         /// <summary>Pointer enter, down, up and click on the object, as a mouse click on it gives.</summary>

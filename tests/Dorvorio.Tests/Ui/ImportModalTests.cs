@@ -71,15 +71,14 @@ namespace Dorvorio.Tests.Ui
             FrameLoop.Run(2);
         }
 
-        /// <summary>The object's info panel opened from the import's summary, on its Attachments tab: the texts it shows.</summary>
-        private static string[] AttachmentTexts(ImportModalContent content, string name)
+        /// <summary>The object's info panel opened from the import's summary, on its Attachments tab: whether it lists the text.</summary>
+        private static bool ListsAttachment(ImportModalContent content, string name, string listed)
         {
             Commands.Click(Commands.Find(Modal + content.transform.parent.name + "/_importModalContent/MapObjectActionLayout/_openInfoPanelButtonRow/_openInfoPanelButton"));
             FrameLoop.Run(5);
             var panel = UnityEngine.Object.FindObjectsOfType<InfoPanelContent>().Single(p => p.GetComponentsInChildren<TMP_Text>().Any(t => t.text == name));
             Commands.Click(panel.GetComponentsInChildren<Button>().Single(b => b.GetComponentInChildren<TMP_Text>()?.text == "Attachments").gameObject);
-            FrameLoop.Run(30);
-            return panel.GetComponentInChildren<MapObjectAttachmentsUi>().GetComponentsInChildren<TMP_Text>().Select(t => t.text).ToArray();
+            return FrameLoop.RunUntil(() => panel.GetComponentInChildren<MapObjectAttachmentsUi>().GetComponentsInChildren<TMP_Text>().Any(t => t.text == listed), 500);
         }
 
         /// <summary>File > Import, the import kind's button, then the file answered to its import button.</summary>
@@ -159,7 +158,7 @@ namespace Dorvorio.Tests.Ui
             PickObject(content, "Gudrun");
             Commands.Click(content.CreateButton.gameObject);
             Assert.True(FrameLoop.RunUntil(() => content.SuccessCountText.text == "Successfully uploaded all the documents.", 1000));
-            Assert.Contains("gudrun-report.txt", AttachmentTexts(content, "Gudrun"));
+            Assert.True(ListsAttachment(content, "Gudrun", "gudrun-report.txt"));
         }
 
         [Fact]
@@ -198,7 +197,7 @@ namespace Dorvorio.Tests.Ui
             Assert.True(content.CreateButton.gameObject.activeInHierarchy);
             Commands.Click(content.CreateButton.gameObject);
             Assert.True(FrameLoop.RunUntil(() => content.SuccessCountText.text == "Successfully uploaded all production profiles.", 1000));
-            Assert.Contains("Snorre base", AttachmentTexts(content, "Snorre"));
+            Assert.True(ListsAttachment(content, "Snorre", "Snorre base"));
         }
 
         /// <summary>Next to the layer tab, the layer picked, Create; the map objects drawn from the uploaded ones.</summary>

@@ -110,7 +110,8 @@ namespace Dorvorio.Tests.Ui
             var panel = DoubleClick(birch);
             Assert.Contains(panel.GetComponentsInChildren<TMP_Text>(), t => t.text == "<b>ReportedByCompany:</b> Aker BP");
 
-            Commands.Click(panel.transform.Find("InfoPanelContentPrefab(Clone)/_tabButtonsContainer/Attachments").gameObject);
+            Commands.Click(panel.transform.Find("InfoPanelContentPrefab(Clone)/_tabButtonsContainer").GetComponentsInChildren<Button>()
+                .Single(b => b.GetComponentInChildren<TMP_Text>().text == "Attachments").gameObject);
             var attachments = panel.transform.Find("InfoPanelContentPrefab(Clone)/_attachments");
             Transform Part(string path) => attachments.Find(path);
             string[] Listed(string drawer) => Part(drawer + "/_content").GetComponentsInChildren<TMP_Text>().Select(t => t.text).ToArray();

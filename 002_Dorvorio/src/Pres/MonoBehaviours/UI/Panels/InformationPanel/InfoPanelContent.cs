@@ -88,7 +88,6 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel
         private void AddTab(string tabName, RectTransform content)
         {
             var button = Instantiate(_tabButtonPrefab, _tabButtonsContainer);
-            button.name = tabName;
             button.GetComponentInChildren<TMP_Text>().text = tabName;
             button.onClick.AddListener(() => ShowTab(_tabs.FindIndex(t => t.Button == button)));
             _tabs.Add((button, content));
