@@ -57,7 +57,7 @@ namespace ApiServer
             app.Api(store, "POST", C + "CreateOrUpdateSurface", async (ctx, me) =>
             {
                 var feature = await UploadedFeature(ctx, true);
-                var drawing = Derive(store, me, feature, "Surface", "Surface", "Surface", Origin(ctx), props => (JObject)props.DeepClone());
+                var drawing = Derive(store, me, feature, "Surface", "Surface", "NpdGeologicalSurface", Origin(ctx), props => (JObject)props.DeepClone());
                 var props = (JObject)feature["properties"];
                 var png = (string)props["OriginalImagePng"];
                 var size = png == null ? (1, 1) : PngSize(Convert.FromBase64String(png));

@@ -178,7 +178,6 @@ namespace Dorvorio.Pres.Content
                     return new PublishedPlayOutline(feature, subLayer);
                 case DataType.NpdProspect:
                     return new Prospect(feature, subLayer);
-                case DataType.Surface:
                 case DataType.NpdGeologicalSurface:
                     return new GeologicalSurface(feature, subLayer);
                 case DataType.NpdLicence:

@@ -25,10 +25,10 @@ namespace Dorvorio.Pres.Factories
             switch (type)
             {
                 case GeoType.Polygon:
-                    // SurfaceMap polygons use the surface pool and all other polygons use the
+                    // Surface polygons use the surface pool and all other polygons use the
                     // polygon pool. ReturnVisualizer applies the same rule, so an object goes back
                     // to the pool it came from.
-                    if (mapObject.DataType == Shared.Models.Internal.DataManagement.DataType.SurfaceMap) return VisualizerFactory.GetSurfaceVisualizer(parent);
+                    if (mapObject.DataType == Shared.Models.Internal.DataManagement.DataType.Surface) return VisualizerFactory.GetSurfaceVisualizer(parent);
                     return VisualizerFactory.GetPolygonVisualizer(parent);
                 case GeoType.Line:
                     return VisualizerFactory.GetLineVisualizer(parent);
@@ -46,7 +46,7 @@ namespace Dorvorio.Pres.Factories
             switch (vis.MapObject.GeoType)
             {
                 case GeoType.Polygon:
-                    if (vis.MapObject.DataType == Shared.Models.Internal.DataManagement.DataType.SurfaceMap) VisualizerFactory.ReturnSurfaceVisualizer(vis as SurfaceVisualizer);
+                    if (vis.MapObject.DataType == Shared.Models.Internal.DataManagement.DataType.Surface) VisualizerFactory.ReturnSurfaceVisualizer(vis as SurfaceVisualizer);
                     else VisualizerFactory.ReturnPolygonVisualizer(vis as PolygonVisualizer);
                     break;
                 case GeoType.Line:
