@@ -2,15 +2,22 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Dorvorio.Core.Managers;
 using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Models.DataSourceLayer;
 using Dorvorio.Player;
 using Dorvorio.Pres.MapObjects;
+using Dorvorio.Pres.MapObjects.GeoJson.Visualizers;
+using Dorvorio.Pres.MonoBehaviours.Navigation;
 using Dorvorio.Pres.MonoBehaviours.UI.Modals.Import;
 using Dorvorio.Pres.MonoBehaviours.UI.Modals.Import.ShapeImport;
+using Dorvorio.Pres.MonoBehaviours.UI.Popups.Surfaces;
+using Dorvorio.Pres.MonoBehaviours.UI.Widgets.HoverInfoWidget;
+using Dorvorio.Pres.Utils;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using Dorvorio.Tests.TestSupport;
 using Newtonsoft.Json.Linq;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -91,7 +98,7 @@ namespace Dorvorio.Tests.Ui
         }
 
         [Fact]
-        public void AZmapGridIsPreviewedAndUploadedAsASurfaceThatIsDrawn()
+        public void AZmapGridIsUploadedAsASurfaceDrawnAfterARestartWithContoursAtItsValuesAndItsRangeInTheLegend()
         {
             var layerName = NewLayer(DataType.Surface);
             var grid = Write("grid.zmap", "@GRID HEADER, GRID, 4\n15, 0.1000000E+31, , 7, 1\n4, 5, 450000.0, 454000.0, 6700000.0, 6703000.0\n0.0, 0.0, 0.0\n@\n" +
@@ -103,8 +110,38 @@ namespace Dorvorio.Tests.Ui
             Commands.Click(content.ApplyUtmInputToggle.gameObject);
             Assert.True(FrameLoop.RunUntil(() => content.FeaturePreviewLayout.GetComponentsInChildren<FeaturePreviewUi>().Length == 1, 500));
 
-            var drawn = Upload(content, layerName, 1);
-            Assert.Equal("grid", Assert.IsType<GeologicalSurface>(drawn.Single()).SurfaceName);
+            var id = Upload(content, layerName, 1).Single().ContentId;
+
+            // As after a restart: the source unloaded, the surface manager empty, the source loaded as the start loads it.
+            var source = Singleton<DataManager>.Instance.DataSources.Single(s => s.Name == layerName);
+            Singleton<ContentManager>.Instance.RemoveData(source.ContentId);
+            var surfaces = DataManagerFactory.GetSurfaceManager();
+            surfaces._surfaces.Clear();
+            surfaces.SurfaceObjectCollection.Clear();
+            surfaces.SurfaceTexturesFromCloud.Clear();
+            Singleton<ContentManager>.Instance.LoadAndDrawData(source, source.SubLayers);
+            GeologicalSurface surface = null;
+            Assert.True(FrameLoop.RunUntil(() => (surface = Singleton<ContentManager>.Instance.FindMapObject(id) as GeologicalSurface) != null, 1000));
+            Assert.Equal("grid", surface.SurfaceName);
+
+            var map = CameraManager.Instance.MapCamera;
+            map.RepositionCameraInstantly(surface.BoundingBox.CenterWorld);
+            map.Zoom(12 - map.CameraZoom);
+            // The surface's "Surface settings" option, shown as its menu shows it.
+            var settings = surface.Options.OfType<SubMenu>().Single(o => o.Label == "Surface settings");
+            var popup = settings.GetSubMenuPopupPanel();
+            settings.OnShowSubMenu(popup);
+            popup.SetVisibleForced(true, true);
+            Commands.Type(popup.transform.Find("_contourIntervalInputRow/_contourIntervalInput").gameObject, "10");
+            Commands.Click(popup.transform.Find("_contoursToggleRow/_contoursToggle").gameObject);
+            SurfaceVisualizer drawn = null;
+            LineRenderer[] contours = null;
+            Assert.True(FrameLoop.RunUntil(() => (contours = (drawn = UnityEngine.Object.FindObjectsOfType<SurfaceVisualizer>().SingleOrDefault(v => v.MapObject == surface))
+                ?.GetComponentsInChildren<LineRenderer>().Where(l => l.name.StartsWith("Contour")).ToArray() ?? new LineRenderer[0]).Length > 0, 1000));
+            Assert.Equal(new[] { "Contour 2010", "Contour 2020", "Contour 2030", "Contour 2040", "Contour 2050" }, contours.Select(l => l.name).Distinct().OrderBy(n => n));
+
+            var legend = UnityEngine.Object.FindObjectOfType<SurfaceLegendWidget>().GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text).Where(t => t.EndsWith(" m")).ToList();
+            Assert.Equal(("1998 m", "2058 m"), (legend.Min(), legend.Max()));
         }
 
         /// <summary>Next to the layer tab, the layer picked, Create; the map objects drawn from the uploaded ones.</summary>

@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dorvorio.Core.DataLayer;
+using Dorvorio.Core.Managers;
 using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Core.Watchables;
 using Dorvorio.Models.API.Content;
+using Dorvorio.Shared.Models.Internal.DataManagement;
 using GeoJSON.Net.Feature;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -79,17 +81,24 @@ namespace Dorvorio.IO.DataSources
             if (!_loadedLayers.Contains(layer)) return;
 
             var idList = ids.ToList();
+            // A surface is fetched one at a time through the surface manager, which registers it
+            // with its images before its map object is built from the same answer.
+            var surfaces = layer.DataTypeInfo.Type == DataType.Surface;
+            var batchSize = surfaces ? 1 : BatchSize;
             Loading.Value = ContentLoadingState.Loading;
             _totalCount += idList.Count;
-            for (var i = 0; i < idList.Count; i += BatchSize)
+            for (var i = 0; i < idList.Count; i += batchSize)
             {
-                var batch = idList.Skip(i).Take(BatchSize).ToList();
+                var batch = idList.Skip(i).Take(batchSize).ToList();
                 _pendingRequests++;
                 var generation = _generation;
-                SessionManager.Instance.WebClient.GetListCosmosItems(batch, (req, res) =>
+                void OnBatch(BestHTTP.HTTPRequest req, BestHTTP.HTTPResponse res)
                 {
                     if (generation == _generation) OnGotBatch(layer, batch.Count, res);
-                });
+                }
+
+                if (surfaces) DataManagerFactory.GetSurfaceManager().GetSurfaceRawFromCloud(batch[0], OnBatch);
+                else SessionManager.Instance.WebClient.GetListCosmosItems(batch, OnBatch);
             }
         }
 
