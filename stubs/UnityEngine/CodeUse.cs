@@ -19,13 +19,25 @@ namespace UnityEngine
         private static HashSet<FieldInfo> _instantiated;
         private static HashSet<Assembly> _program;
         private static Dictionary<FieldInfo, List<(MethodBase, int)>> _loads;
+        private static Dictionary<MemberInfo, int> _reach;
 
-        /// <summary>The program's components and the controls the code gets (GetComponent, not added in that method) from
+        /// <summary>The program's components and the controls and graphics the code gets (GetComponent, not added in that method) from
         /// the object of a field, or from its own object (key: the component type).</summary>
         internal static IEnumerable<Type> Parts(MemberInfo subject)
         {
             Scan();
             return _parts.TryGetValue(subject, out var parts) ? parts : Enumerable.Empty<Type>();
+        }
+
+        /// <summary>How many elements the code reads from an array or list field by a constant index (field[2]: 3),
+        /// directly or through a getter returning it.</summary>
+        internal static int Reach(FieldInfo field)
+        {
+            Scan();
+            const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            return field.DeclaringType.GetProperties(all).Select(p => p.GetMethod)
+                .Where(g => g != null && g.ReturnType == field.FieldType && Instructions(g).Any(c => c.Member == field))
+                .Append<MemberInfo>(field).Select(m => _reach.TryGetValue(m, out var n) ? n : 0).Max();
         }
 
         /// <summary>The code shows or hides the parent of the field's object, or of its own object (….parent.gameObject).</summary>
@@ -87,9 +99,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The index of a local or argument an ldloc/stloc/ldarg instruction names.</summary>
+        /// <summary>The index of a local or argument an ldloc/stloc/ldarg instruction names, or the ldc.i4 constant.</summary>
         private static int Var((OpCode Op, MemberInfo Member, object Arg) c) =>
-            char.IsDigit(c.Op.Name[c.Op.Name.Length - 1]) ? c.Op.Name[c.Op.Name.Length - 1] - '0' : Convert.ToInt32(c.Arg);
+            c.Arg != null ? Convert.ToInt32(c.Arg) : c.Op.Name[c.Op.Name.Length - 1] - '0';
 
         private static void Scan()
         {
@@ -106,6 +118,7 @@ namespace UnityEngine
             _used = new HashSet<FieldInfo>();
             _instantiated = new HashSet<FieldInfo>();
             _loads = new Dictionary<FieldInfo, List<(MethodBase, int)>>();
+            _reach = new Dictionary<MemberInfo, int>();
             const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             var program = AppDomain.CurrentDomain.GetAssemblies()
                 .Where(a => a != Serialized.Engine && a.GetReferencedAssemblies().Any(r => r.Name == Serialized.Engine.GetName().Name));
@@ -124,17 +137,29 @@ namespace UnityEngine
                             if (!_loads.TryGetValue(loaded, out var sites)) _loads[loaded] = sites = new List<(MethodBase, int)>();
                             sites.Add((m, i));
                         }
+                        if (code[i].Member != null && i + 2 < code.Count && code[i + 1].Op.Name.StartsWith("ldc.i4")
+                            && (code[i + 2].Op.Name.StartsWith("ldelem") || (code[i + 2].Member as MethodInfo)?.Name == "get_Item"))
+                        {
+                            _reach[code[i].Member] = Math.Max(_reach.TryGetValue(code[i].Member, out var n) ? n : 0, Var(code[i + 1]) + 1);
+                        }
                         var subject = code[i].Member as FieldInfo ?? (code[i].Op == OpCodes.Ldarg_0 && !m.IsStatic ? (MemberInfo)type : null);
                         if (subject == null) continue;
-                        var j = i + 1;
-                        while (j < code.Count && code[j].Member is MethodInfo g && g.Name != "get_parent" && IsObjectGetter(g)) j++;
+                        var j = After(code, i);
                         if (j == code.Count) continue;
                         var next = code[j].Member as MethodInfo;
-                        if (next != null && next.Name == "GetComponent" && next.IsGenericMethod && !adds)
+                        // A field's object taken into a local is asked through it too (var b = _tabs[i].Button; b.GetComponent<…>()).
+                        var gets = code[j].Op.Name.StartsWith("stloc") && subject is FieldInfo
+                            ? Enumerable.Range(0, code.Count).Where(k => code[k].Op.Name.StartsWith("ldloc") && Var(code[k]) == Var(code[j])).Select(k => After(code, k))
+                            : new[] { j };
+                        foreach (var get in gets.Where(k => k < code.Count && !adds))
                         {
-                            var part = next.GetGenericArguments()[0];
+                            if (!(code[get].Member is MethodInfo { Name: "GetComponent", IsGenericMethod: true } call)) continue;
+                            var part = call.GetGenericArguments()[0];
+                            // A graphic asked for by an abstract type (TMP_Text, Graphic) is its first concrete stand-in.
+                            var graphic = typeof(UI.Graphic).IsAssignableFrom(part);
+                            if (graphic && part.IsAbstract) part = SceneFill.ConcreteTypes(part).First();
                             if (!part.IsAbstract && typeof(Component).IsAssignableFrom(part)
-                                && (part.Assembly != Serialized.Engine || typeof(UI.Selectable).IsAssignableFrom(part)))
+                                && (part.Assembly != Serialized.Engine || graphic || typeof(UI.Selectable).IsAssignableFrom(part)))
                             {
                                 if (!_parts.TryGetValue(subject, out var set)) _parts[subject] = set = new HashSet<Type>();
                                 set.Add(part);
@@ -147,6 +172,14 @@ namespace UnityEngine
                     }
                 }
             }
+        }
+
+        /// <summary>The instruction after i, past getters of the object's transform or game object.</summary>
+        private static int After(List<(OpCode Op, MemberInfo Member, object Arg)> code, int i)
+        {
+            var j = i + 1;
+            while (j < code.Count && code[j].Member is MethodInfo g && g.Name != "get_parent" && IsObjectGetter(g)) j++;
+            return j;
         }
 
         /// <summary>A getter of an object's transform, game object or rect transform (transform, gameObject, RectTr…).</summary>
@@ -178,6 +211,8 @@ namespace UnityEngine
                 {
                     OperandType.InlineString => m.Module.ResolveString(BitConverter.ToInt32(il, i)),
                     OperandType.ShortInlineVar => il[i],
+                    OperandType.ShortInlineI => (sbyte)il[i],
+                    OperandType.InlineI => BitConverter.ToInt32(il, i),
                     OperandType.InlineVar => BitConverter.ToUInt16(il, i),
                     _ => null
                 };

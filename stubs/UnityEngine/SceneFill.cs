@@ -2,17 +2,19 @@
 // (PLAN.md "The Unity stand-in", last paragraph). On the objects placed in a scene load and on every prefab
 // they reach, serialized fields still empty get what a scene would assign:
 // - a component, GameObject or Transform field: a child GameObject named after the field carrying that component and
-//   the program's components the code gets from it (GetComponent on the field, or a component on its own object, in a
-//   method that does not add it; read from the IL, CodeUse.cs); a control (graphic or selectable) of a UI object, and
-//   an object whose parent the code shows or hides (….parent.gameObject), sits in a row of its own, "<field>Row", as
-//   editor layouts place it;
+//   the program's components, graphics and selectables the code gets from it (GetComponent on the field, or a component
+//   on its own object, in a method that does not add it; read from the IL, CodeUse.cs); a control (graphic or
+//   selectable) of a UI object, and an object whose parent the code shows or hides (….parent.gameObject), sits in a
+//   row of its own, "<field>Row", as editor layouts place it;
 // - the same where the field's name says Prefab (unless the code only calls members on it, never instantiating or
 //   returning it: then it is a part of the scene) or a ...Container class outside a UI holds it: a blank prefab
 //   (outside the scene);
 // - an array or list of components: one element per concrete type it can hold (at least two), by the same rule; one
 //   whose elements the code tells apart by name (compares an element's name with string constants): one per name;
 // - sprites, textures, materials, fonts and ScriptableObjects: blank instances (an array of them: one);
-// - plain [Serializable] classes: a new instance (its fields filled the same way); strings ""; other arrays and lists empty.
+// - the program's plain [Serializable] classes and structs: a new instance (its fields filled the same way); an array or
+//   list of them: as many as the code reads by a constant index (tabs[2]: three, CodeUse.Reach), each one's objects
+//   under a child "<field>_<i>"; strings ""; other arrays and lists empty.
 // A scriptable object set by hand has its own empty fields filled. A type already on the path is not filled
 // again. One scene load makes one blank prefab (and one scriptable object) per type, shared by the fields that
 // ask for it, as a scene shares its prefab assets. Objects the fill makes are blank: they have the children the
@@ -115,22 +117,33 @@ namespace UnityEngine
                         var item = Make(element, null, f.Name, owner, prefab, path, f);
                         if (item != null) items.Add(item);
                     }
+                    else if (Serialized.IsPlain(element) && !path.Contains(element))
+                    {
+                        // As many as the code reads by a constant index (CodeUse.Reach), each one's objects under a child of its own.
+                        path.Add(element);
+                        for (var i = 0; i < CodeUse.Reach(f); i++)
+                        {
+                            var under = owner == null ? null : new GameObject(f.Name + "_" + i, owner.transform is RectTransform) { _blank = true };
+                            under?.transform.SetParent(owner.transform, false);
+                            items.Add(Serialized.New(element));
+                            FillFields(items[i], under, path);
+                        }
+                        path.RemoveAt(path.Count - 1);
+                    }
                     if (current == null || items.Count > 0) f.SetValue(target, ToCollection(type, element, items));
                 }
                 else if (type == typeof(string))
                 {
                     if (current == null) f.SetValue(target, "");
                 }
-                else if (Serialized.IsPlainClass(type) && !path.Contains(type))
+                else if (Serialized.IsPlain(type) && !path.Contains(type))
                 {
-                    if (current == null)
-                    {
-                        current = Serialized.New(type);
-                        f.SetValue(target, current);
-                    }
+                    current = current ?? Serialized.New(type);
                     path.Add(type);
                     FillFields(current, owner, path);
                     path.RemoveAt(path.Count - 1);
+                    // A struct is filled as a boxed copy: set it back.
+                    f.SetValue(target, current);
                 }
             }
         }

@@ -61,8 +61,8 @@ namespace UnityEngine
             return t.IsDefined(typeof(SerializableAttribute), false) && !IsFramework(t.Assembly);
         }
 
-        /// <summary>Plain [Serializable] class (not an engine object, not a collection).</summary>
-        internal static bool IsPlainClass(Type t) => t.IsClass && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && ElementType(t) == null && IsSerializable(t);
+        /// <summary>Plain [Serializable] class, or struct of the program (not an engine object, not a collection).</summary>
+        internal static bool IsPlain(Type t) => (t.IsClass || !t.IsPrimitive && !t.IsEnum && t.Assembly != Engine) && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && ElementType(t) == null && IsSerializable(t);
 
         internal static object New(Type t) =>
             t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null

@@ -3,9 +3,11 @@ using System.IO;
 using System.Linq;
 using Dorvorio.Core.Managers;
 using Dorvorio.Core.Managers.AppManagers;
+using Dorvorio.Player;
+using Dorvorio.Pres.MonoBehaviours.UI.Utility.Graphs;
 using Dorvorio.Pres.Utils;
-using Dorvorio.Shared.Models.Internal.DataManagement;
 using Dorvorio.Tests.TestSupport;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -13,14 +15,15 @@ namespace Dorvorio.Tests.Ui
 {
     /// <summary>
     /// Two seeded licences with their BD Book licence data, loaded from a seeded data source: each
-    /// offers "JALLATOR BD Book", whose licence data (what the item opens the modal with) holds its
-    /// licensees.
+    /// one's "JALLATOR BD Book" opens the licence data modal with its name and its licensees' shares.
     /// </summary>
     [Collection("FrameLoop")]
     public class LicenceDataModalTests
     {
+        private const string Modal = "MainCanvasPrefab(Clone)/ModalsContainer/_modalsContainer/_prefabs_QuanorennLicenceDataModal(Clone)/";
+
         [Fact]
-        public void EachLicenceOffersItsBdBookWithItsLicensees()
+        public void EachLicencesBdBookOpensTheModalWithItsLicensees()
         {
             var main = MainScene.Started;
             var seed = Directory.CreateTempSubdirectory("dorvorio-licences").FullName;
@@ -28,8 +31,6 @@ namespace Dorvorio.Tests.Ui
             var licences = new[] { ("PL901", Guid.NewGuid(), new[] { "Equinor", "Petoro" }, new[] { 60, 40 }), ("PL902", Guid.NewGuid(), new[] { "OKEA" }, new[] { 100 }) };
             foreach (var (name, id, owners, shares) in licences)
             {
-                var mm = ((System.Collections.IEnumerable)UiManager.Instance.Canvases.MainCanvas.ModalsContainer.GetType().GetField("_prefabs", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(UiManager.Instance.Canvases.MainCanvas.ModalsContainer)).OfType<Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.QuanorenData.Licence.QuanorennLicenceDataModal>();
-                foreach (var m in mm) { var b = (UnityEngine.UI.Button)m.GetType().GetField("_sourceButton", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(m); Console.WriteLine("DIAG " + m.name + " " + (b == null ? "null" : string.Join(",", b.GetComponents<Component>().Select(c => c.GetType().Name)))); }
                 File.WriteAllText(Path.Combine(seed, name + ".json"), $@"{{""type"":""Feature"",""geometry"":{{""type"":""Polygon"",""coordinates"":[[[2,60],[3,60],[3,61],[2,60]]]}},
                     ""properties"":{{""ContentType"":""NpdLicence"",""DataType"":""NpdLicence"",""Name"":""{name}"",""ContentId"":""{id}""}}}}");
                 var ownership = string.Join(",", owners.Select((o, i) => $@"{{""NpdName"":""{o} AS"",""QuanorenName"":""{o}"",""CompanyShare"":{shares[i]}}}"));
@@ -43,13 +44,16 @@ namespace Dorvorio.Tests.Ui
             DataManagerFactory.GetJallatorLicenceManager().LoadLicenceData();
             Singleton<DataManager>.Instance.LoadDataSourceFromId(source);
 
-            var bdBook = DataManagerFactory.GetJallatorLicenceManager();
             foreach (var (name, id, owners, shares) in licences)
             {
-                Assert.True(FrameLoop.RunUntil(() => Singleton<ContentManager>.Instance.FindMapObject(id)?.Options.OfType<LabeledAction>().Any(o => o.Label == "JALLATOR BD Book") == true, 1000));
-                var model = bdBook.GetLicenceData(DataType.Licence, name, id);
-                Assert.Equal(owners, model.CompanyOwnership.Select(o => o.QuanorenName));
-                Assert.Equal(shares.Select(s => (double)s), model.CompanyOwnership.Select(o => o.CompanyShare));
+                LabeledAction bdBook = null;
+                Assert.True(FrameLoop.RunUntil(() => (bdBook = Singleton<ContentManager>.Instance.FindMapObject(id)?.Options.OfType<LabeledAction>().FirstOrDefault(o => o.Label == "JALLATOR BD Book")) != null, 1000));
+                bdBook.CallAction();
+                FrameLoop.Run(5);
+                Assert.Equal(name, Commands.Find(Modal + "_nameLabelRow/_nameLabel").GetComponent<TMP_Text>().text);
+                var pie = Commands.Find(Modal + "_JallatorOwnershipGraph").GetComponent<WMG_GraphRenderer>().PieModel;
+                Assert.Equal(owners.Zip(shares.Select(s => (float)s)), pie.Items.Select(i => (i.Name, i.Value)));
+                UiManager.Instance.Canvases.MainCanvas.ModalsContainer.CloseModal();
             }
         }
     }

@@ -17,7 +17,7 @@ namespace Dorvorio.Tests.Ui
     /// <summary>
     /// Production profiles read from an Excel file onto a seeded field and discovery (a profile set
     /// each), opened in the portfolio view, saved as a scenario, loaded back through Views &gt;
-    /// Portfolio view and exported to Excel.
+    /// Portfolio view, its plot drawn from the profiles, and exported to Excel.
     /// </summary>
     [Collection("FrameLoop")]
     public class PortfolioViewTests
@@ -93,6 +93,8 @@ namespace Dorvorio.Tests.Ui
             Commands.Click(card.transform.Find("_loadScenarioButtonRow/_loadScenarioButton").gameObject);
             FrameLoop.Run(100);
             Assert.Equal("ALPHA, BETA", modal.ModalHeader);
+            // The production plot stacks the year's 7 million Sm³ o.e. (oil 2 + 3, gas 1 + 1), in thousand barrels a day.
+            Assert.InRange(Commands.Find(Modal + "_mainPlotRenderer/_graph").GetComponent<WMG_Axis_Graph>().yAxis.AxisMaxValue, 120f, 121f);
 
             FileBrowser.SetNextAnswer(seed);
             modal.Options.OfType<LabeledAction>().Single(o => o.Label == "Export to Excel").CallAction();
