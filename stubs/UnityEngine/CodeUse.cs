@@ -21,8 +21,8 @@ namespace UnityEngine
         private static Dictionary<FieldInfo, List<(MethodBase, int)>> _loads;
         private static Dictionary<MemberInfo, int> _reach;
 
-        /// <summary>The program's components and the controls and graphics the code gets (GetComponent, not added in that method) from
-        /// the object of a field, or from its own object (key: the component type).</summary>
+        /// <summary>The program's components and the controls and graphics the code gets (GetComponent, not added in that
+        /// method) from the object of a field, or from its own object (key: the component type).</summary>
         internal static IEnumerable<Type> Parts(MemberInfo subject)
         {
             Scan();
