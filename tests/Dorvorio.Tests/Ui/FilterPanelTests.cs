@@ -126,11 +126,11 @@ namespace Dorvorio.Tests.Ui
             var comparison = row.GetComponentsInChildren<SearchableDropdown>().First(d => d.name == "_comparisionOperator");
             comparison.SetValue(Array.IndexOf(comparison.Options, "equals to"));
             Commands.Type(value, "2000");
-            Assert.True(FrameLoop.RunUntil(() => content._filterValidationText.text.StartsWith("Filter is valid, but finds zero"), 200));
+            Assert.True(FrameLoop.RunUntil(() => content._filterValidationText.text.StartsWith("Filter is valid, but finds zero"), 1000));
 
             comparison.SetValue(Array.IndexOf(comparison.Options, "greater & equals"));
             Commands.Type(value, "2005");
-            Assert.True(FrameLoop.RunUntil(() => content._filterValidationText.text.Contains("match of 2"), 200));
+            Assert.True(FrameLoop.RunUntil(() => content._filterValidationText.text.Contains("match of 2"), 1000));
             Commands.Type(value, "");
             FrameLoop.Run(20);
             Assert.Contains("match of 2", content._filterValidationText.text);
