@@ -55,6 +55,17 @@ namespace Dorvorio.Tests.Ui
             SelectionManager.Instance.ClearSelection();
         }
 
+        [Fact]
+        public void HidingALayerHidesItsObjects()
+        {
+            var wells = LoadWellbores(new[] { "9/1-1" }, 0.1);
+
+            wells[0].Layer.Settings.IsEnabled = false;
+
+            Assert.True(FrameLoop.RunUntil(() => !wells[0].IsActive && !wells[0].CanGetVisualizer, 200));
+            wells[0].Layer.Settings.IsEnabled = true;
+        }
+
         /// <summary>Wellbores seeded in the backend, in a data source's layer loaded as the layers modal loads it.</summary>
         private static MapObject[] LoadWellbores(string[] names, double step)
         {
