@@ -1,13 +1,16 @@
 using System.IO;
 using System.Linq;
 using Dorvorio.Core.Managers.AppManagers;
+using Dorvorio.Player;
 using Dorvorio.Pres.Input.Tools;
 using Dorvorio.Pres.MapObjects;
 using Dorvorio.Pres.MapObjects.Tags;
 using Dorvorio.Pres.MonoBehaviours.Map.MapTools;
 using Dorvorio.Pres.MonoBehaviours.Navigation;
+using Dorvorio.Pres.MonoBehaviours.UI.Panels.TagsPanel;
 using Dorvorio.Startup;
 using Dorvorio.Tests.TestSupport;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -137,6 +140,23 @@ namespace Dorvorio.Tests.Tools
             CtrlTap(KeyCode.Y);
             Assert.Equal(moved, vertex.GeoPosition);
             ToolsManager.Instance.ExitMapObjectEdit(false);
+        }
+
+        [Fact]
+        public void AnObjectTaggedWithTheToolsWidgetsTagIsCountedInTheTagsPanel()
+        {
+            Commands.Click(Commands.Find("MainCanvasPrefab(Clone)/WidgetContainer/ToolsWidget/_tagButtonRow/_tagButton"));
+            UnityEngine.EventSystems.EventSystem.current.hoveredGameObject = null;
+            Click(new Vector2(800, 450));
+            ToolsManager.Instance.CancelTool();
+            var tag = TagsManager.Instance.Tags.Single(t => t.ReferencedTaggedMapObjects.Contains(_polygons.Left));
+
+            Commands.Click(Commands.Find("MainCanvasPrefab(Clone)/MainTaskbar/MenuBar/Windows/_clickHandler"));
+            Commands.Click(Commands.Find("MainCanvasPrefab(Clone)/PopupsContainer/_popupPrefabs_OptionsPopup(Clone)/Tags (beta)/_buttonRow/_button"));
+            UnityEngine.EventSystems.EventSystem.current.hoveredGameObject = null;
+
+            var labels = Object.FindObjectOfType<TagsPanelContent>().TagsInput.GetComponentsInChildren<TMP_Text>().Select(t => t.text);
+            Assert.Contains($"{tag.Name} ({tag.ReferencedTaggedMapObjects.Count()})", labels);
         }
 
         [Fact]

@@ -13,8 +13,8 @@ using UnityEngine;
 namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.TagsPanel
 {
     /// <summary>
-    /// Dockable panel to add, pick (as the active tag for tagging objects) and delete tags, and to
-    /// choose how tags affect what is shown on the map.
+    /// Dockable panel to add, pick (as the active tag for tagging objects) and delete tags, each listed
+    /// with the number of objects it tags, and to choose how tags affect what is shown on the map.
     /// </summary>
     public class TagsPanel : UiPanel
     {
@@ -34,8 +34,9 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.TagsPanel
             _content.TagsInput.SetSelectionType(SelectionType.SingleAndNone);
             _content.TagsInput.OnSelectionChanged += selection =>
             {
+                // No selection (as when the list is refreshed) keeps the active tag the tools widget shows.
                 var index = Array.IndexOf(_pairs, selection.FirstOrDefault());
-                manager.SetActiveTag(index >= 0 ? _tags[index] : null);
+                if (index >= 0) manager.SetActiveTag(_tags[index]);
             };
             _content.AddTagButton.onClick.AddListener(AddTag);
             _content.DeleteTagButton.onClick.AddListener(() =>
@@ -68,7 +69,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.TagsPanel
         private void RefreshTags()
         {
             _tags = TagsManager.Instance.Tags.ToArray();
-            _pairs = _tags.Select(t => new IconLabelPair(t.Name, t.GetSpriteFromId())).ToArray();
+            _pairs = _tags.Select(t => new IconLabelPair($"{t.Name} ({t.ReferencedTaggedMapObjects.Count()})", t.GetSpriteFromId())).ToArray();
             _content.TagsInput.SetLayout(_pairs);
         }
 
