@@ -110,7 +110,8 @@ namespace ApiServer
             return field != null && Compare(field, comparator, value);
         }
 
-        /// <summary>A dotted path ("FilterValues.Reserves.Oil", "properties.Name"); names match without regard to case.</summary>
+        /// <summary>A dotted path ("FilterValues.Reserves.Oil", "properties.Name"), or one not found on the item under its
+        /// FilterValues (an attribute's name, "Status"); names match without regard to case.</summary>
         public static JToken Select(JObject document, string path)
         {
             if (string.IsNullOrEmpty(path)) return null;
@@ -118,7 +119,7 @@ namespace ApiServer
             foreach (var part in path.Split('.'))
             {
                 token = (token as JObject)?.GetValue(part, StringComparison.OrdinalIgnoreCase);
-                if (token == null) return null;
+                if (token == null) return document["FilterValues"] is JObject values ? Select(values, path) : null;
             }
 
             return token.Type == JTokenType.Null ? null : token;

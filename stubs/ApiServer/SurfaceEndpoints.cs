@@ -195,7 +195,7 @@ namespace ApiServer
         /// <summary>
         /// The FilterAttributes and TableAttributes items of a content and data type, from the
         /// filter values of all its FilterData: a string attribute lists the values met, a number
-        /// has their range ("FilterValues.&lt;key&gt;", as the filter queries name them); the
+        /// has their range (named by the key, as the colour editor reads them back); the
         /// table's columns are the keys, Name first.
         /// </summary>
         private static void DeriveAttributes(Store store, User me, string contentType, string dataType)
@@ -215,7 +215,7 @@ namespace ApiServer
                 var numbers = type == "LONG" || type == "DECIMAL" ? all.Select(v => (double)v).ToList() : null;
                 attributes.Add(new JObject
                 {
-                    ["Name"] = "FilterValues." + key.Key, ["ValueType"] = type, ["Operation"] = "PRIMITIVE",
+                    ["Name"] = key.Key, ["ValueType"] = type, ["Operation"] = "PRIMITIVE",
                     ["Value"] = type == "STRING" ? new JArray(all.Select(v => v.ToString()).Distinct().OrderBy(v => v)) : null,
                     ["Range"] = numbers == null ? null : new JObject { ["Min"] = numbers.Min(), ["Max"] = numbers.Max() }
                 });

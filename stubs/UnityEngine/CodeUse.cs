@@ -17,6 +17,7 @@ namespace UnityEngine
         private static HashSet<MemberInfo> _contained;
         private static HashSet<FieldInfo> _used;
         private static HashSet<FieldInfo> _instantiated;
+        private static HashSet<FieldInfo> _added;
         private static HashSet<Assembly> _program;
         private static Dictionary<FieldInfo, List<(MethodBase, int)>> _loads;
         private static Dictionary<MemberInfo, int> _reach;
@@ -52,6 +53,13 @@ namespace UnityEngine
         {
             Scan();
             return _used.Contains(field) && !_instantiated.Contains(field);
+        }
+
+        /// <summary>The code adds to the list field itself (field.Add(…)): it fills it at run time.</summary>
+        internal static bool Added(FieldInfo field)
+        {
+            Scan();
+            return _added.Contains(field);
         }
 
         /// <summary>The names the code tells the elements of a list field apart by: the string constants it compares an
@@ -117,6 +125,7 @@ namespace UnityEngine
             _contained = new HashSet<MemberInfo>();
             _used = new HashSet<FieldInfo>();
             _instantiated = new HashSet<FieldInfo>();
+            _added = new HashSet<FieldInfo>();
             _loads = new Dictionary<FieldInfo, List<(MethodBase, int)>>();
             _reach = new Dictionary<MemberInfo, int>();
             const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
@@ -147,10 +156,14 @@ namespace UnityEngine
                         var j = After(code, i);
                         if (j == code.Count) continue;
                         var next = code[j].Member as MethodInfo;
-                        // A field's object taken into a local is asked through it too (var b = _tabs[i].Button; b.GetComponent<…>()).
-                        var gets = code[j].Op.Name.StartsWith("stloc") && subject is FieldInfo
-                            ? Enumerable.Range(0, code.Count).Where(k => code[k].Op.Name.StartsWith("ldloc") && Var(code[k]) == Var(code[j])).Select(k => After(code, k))
-                            : new[] { j };
+                        // A field's object, or a copy of it the code instantiates, taken into a local or a captured variable is
+                        // asked through it too (var b = _tabs[i].Button; b.GetComponent<…>(); var c = Instantiate(_prefab, …); c.…).
+                        var s = subject is FieldInfo ? Copy(code, i) : -1;
+                        s = s < 0 ? j : After(code, s);
+                        var gets = subject is FieldInfo && (code[s].Op.Name.StartsWith("stloc") || code[s].Op == OpCodes.Stfld)
+                            ? Enumerable.Range(0, code.Count).Where(k => code[s].Op == OpCodes.Stfld ? code[k].Op == OpCodes.Ldfld && code[k].Member == code[s].Member
+                                : code[k].Op.Name.StartsWith("ldloc") && Var(code[k]) == Var(code[s])).Select(k => After(code, k))
+                            : new[] { s };
                         foreach (var get in gets.Where(k => k < code.Count && !adds))
                         {
                             if (!(code[get].Member is MethodInfo { Name: "GetComponent", IsGenericMethod: true } call)) continue;
@@ -167,11 +180,25 @@ namespace UnityEngine
                         }
                         if (next?.Name == "get_parent" && j + 1 < code.Count && (code[j + 1].Member as MethodInfo)?.Name == "get_gameObject") _contained.Add(subject);
                         if (!(subject is FieldInfo field)) continue;
+                        if (code.Skip(i + 1).FirstOrDefault(c => c.Member is MethodBase).Member is MethodInfo { Name: "Add" } add && add.DeclaringType == field.FieldType) _added.Add(field);
                         if (instantiates || code[j].Op == OpCodes.Ret) _instantiated.Add(field);
                         else if (next != null && !next.IsStatic && next.DeclaringType.IsAssignableFrom(field.FieldType)) _used.Add(field);
                     }
                 }
             }
+        }
+
+        /// <summary>The Instantiate call that copies the object pushed at i (its first argument), or -1.</summary>
+        private static int Copy(List<(OpCode Op, MemberInfo Member, object Arg)> code, int i)
+        {
+            var pushed = 0;
+            for (var k = i + 1; k < code.Count; k++)
+            {
+                if (code[k].Member is MethodInfo m && (m.Name == "Instantiate" || m.IsStatic || m.GetParameters().Length > 0))
+                    return m.Name == "Instantiate" && m.GetParameters().Length == pushed + 1 ? k : -1;
+                if (new[] { "ldarg", "ldloc", "ldc", "ldnull", "ldstr", "ldsfld" }.Any(code[k].Op.Name.StartsWith)) pushed++;
+            }
+            return -1;
         }
 
         /// <summary>The instruction after i, past getters of the object's transform or game object.</summary>

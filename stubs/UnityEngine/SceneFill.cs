@@ -2,7 +2,7 @@
 // (PLAN.md "The Unity stand-in", last paragraph). On the objects placed in a scene load and on every prefab
 // they reach, serialized fields still empty get what a scene would assign:
 // - a component, GameObject or Transform field: a child GameObject named after the field carrying that component and
-//   the program's components, graphics and selectables the code gets from it (GetComponent on the field, or a component
+//   the program's components, graphics and selectables the code gets from it (GetComponent on the field or a copy of it, or a component
 //   on its own object, in a method that does not add it; read from the IL, CodeUse.cs); a control (graphic or
 //   selectable) of a UI object, and an object whose parent the code shows or hides (….parent.gameObject), sits in a
 //   row of its own, "<field>Row", as editor layouts place it;
@@ -14,7 +14,7 @@
 // - sprites, textures, materials, fonts and ScriptableObjects: blank instances (an array of them: one);
 // - the program's plain [Serializable] classes and structs: a new instance (its fields filled the same way); an array or
 //   list of them: as many as the code reads by a constant index (tabs[2]: three, CodeUse.Reach), each one's objects
-//   under a child "<field>_<i>"; strings ""; other arrays and lists empty.
+//   under a child "<field>_<i>"; strings ""; other arrays and lists, and lists the code adds to itself (field.Add), empty.
 // A scriptable object set by hand has its own empty fields filled. A type already on the path is not filled
 // again. One scene load makes one blank prefab (and one scriptable object) per type, shared by the fields that
 // ask for it, as a scene shares its prefab assets. Objects the fill makes are blank: they have the children the
@@ -90,6 +90,11 @@ namespace UnityEngine
                     if (current is IList list && list.Count > 0)
                     {
                         foreach (var item in list) Complete(item, path);
+                        continue;
+                    }
+                    if (CodeUse.Added(f))
+                    {
+                        if (current == null) f.SetValue(target, ToCollection(type, element, new List<object>()));
                         continue;
                     }
                     var items = new List<object>();
@@ -187,7 +192,9 @@ namespace UnityEngine
                 if (type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
                 concrete = concrete ?? ConcreteTypes(type).FirstOrDefault();
                 if (concrete == null || path.Contains(concrete)) return null;
-                if (prefab && Assets.TryGetValue(concrete, out var shared)) return shared;
+                // A prefab whose field the code asks parts of (CodeUse.Parts) is an asset of its own.
+                var own = prefab && CodeUse.Parts(field).Any();
+                if (prefab && !own && Assets.TryGetValue(concrete, out var shared)) return shared;
                 if (!prefab && owner != null)
                 {
                     var existing = (owner.transform.Find(name) ?? owner.transform.Find(name + "Row/" + name))?._gameObject.GetComponent(concrete);
@@ -195,7 +202,7 @@ namespace UnityEngine
                 }
                 var holder = Holder(name, owner, prefab, concrete, field, path);
                 var component = holder.GetComponent(concrete);
-                if (prefab) Assets[concrete] = component;
+                if (prefab && !own) Assets[concrete] = component;
                 FillComponents(holder, path);
                 return component;
             }

@@ -169,7 +169,7 @@ namespace Dorvorio.Tests.Api
             Assert.Equal("NpdProspect", (string)Newtonsoft.Json.Linq.JArray.Parse(drawing.result.ToString())[0]["properties"]["DataType"]);
             var attributes = JsonConvert.DeserializeObject<GetCosmosItemsAsStringModel>(Wait(cb => _client.GetAllCosmosItemsOfType("FilterAttributes", cb)).DataAsText);
             var attribute = Assert.Single(Assert.Single(JsonConvert.DeserializeObject<FilterAttributes[]>(attributes.result.ToString())).Attributes,
-                a => a.Name == "FilterValues.Play");
+                a => a.Name == "Play");
             Assert.Equal(new[] { "Paleocene" }, ((Newtonsoft.Json.Linq.JArray)attribute.Value).ToObject<string[]>());
         }
 

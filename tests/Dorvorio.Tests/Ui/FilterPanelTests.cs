@@ -118,9 +118,9 @@ namespace Dorvorio.Tests.Ui
             var group = content.AttributeItemScrollRect.content.GetComponentInChildren<AttributeGroupPrefab>();
             Commands.Click(group.transform.Find("_openScrollRectRow/_openScrollRect").gameObject);
             var items = group.GetComponentsInChildren<AttributeListItem>().Where(i => i.Attribute != null).ToArray();
-            Assert.Contains(items, i => i.Attribute.Attribute.Name == "FilterValues.ReportedByCompany");
+            Assert.Contains(items, i => i.Attribute.Attribute.Name == "ReportedByCompany");
 
-            Commands.Click(items.Single(i => i.Attribute.Attribute.Name == "FilterValues.AssessmentYear").transform.Find("_filterAttributeToggleRow/_filterAttributeToggle").gameObject);
+            Commands.Click(items.Single(i => i.Attribute.Attribute.Name == "AssessmentYear").transform.Find("_filterAttributeToggleRow/_filterAttributeToggle").gameObject);
             var row = content._filterContent.GetComponentInChildren<FilterRowPrefab>().transform;
             var value = row.Find("_singleSliderInputFieldRow/_singleSliderInputField").gameObject;
             var comparison = row.GetComponentsInChildren<SearchableDropdown>().First(d => d.name == "_comparisionOperator");
