@@ -21,6 +21,8 @@ namespace UnityEngine
         private static HashSet<Assembly> _program;
         private static Dictionary<FieldInfo, List<(MethodBase, int)>> _loads;
         private static Dictionary<MemberInfo, int> _reach;
+        private static Dictionary<MemberInfo, (int, Type)> _children;
+        private static Dictionary<MemberInfo, MemberInfo> _copies;
 
         /// <summary>The program's components and the controls and graphics the code gets (GetComponent, not added in that
         /// method) from the object of a field, or from its own object (key: the component type).</summary>
@@ -39,6 +41,14 @@ namespace UnityEngine
             return field.DeclaringType.GetProperties(all).Select(p => p.GetMethod)
                 .Where(g => g != null && g.ReturnType == field.FieldType && Instructions(g).Any(c => c.Member == field))
                 .Append<MemberInfo>(field).Select(m => _reach.TryGetValue(m, out var n) ? n : 0).Max();
+        }
+
+        /// <summary>The child the code gets a component of by index from the field's object, a copy of it, or its own
+        /// object (GetChild(1).GetComponent&lt;T&gt;(): (1, T)), or null.</summary>
+        internal static (int Index, Type Part)? Child(MemberInfo subject)
+        {
+            Scan();
+            return _children.TryGetValue(subject, out var child) ? child : ((int, Type)?)null;
         }
 
         /// <summary>The code shows or hides the parent of the field's object, or of its own object (….parent.gameObject).</summary>
@@ -128,6 +138,8 @@ namespace UnityEngine
             _added = new HashSet<FieldInfo>();
             _loads = new Dictionary<FieldInfo, List<(MethodBase, int)>>();
             _reach = new Dictionary<MemberInfo, int>();
+            _children = new Dictionary<MemberInfo, (int, Type)>();
+            _copies = new Dictionary<MemberInfo, MemberInfo>();
             const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             var program = AppDomain.CurrentDomain.GetAssemblies()
                 .Where(a => a != Serialized.Engine && a.GetReferencedAssemblies().Any(r => r.Name == Serialized.Engine.GetName().Name));
@@ -164,8 +176,14 @@ namespace UnityEngine
                             ? Enumerable.Range(0, code.Count).Where(k => code[s].Op == OpCodes.Stfld ? code[k].Op == OpCodes.Ldfld && code[k].Member == code[s].Member
                                 : code[k].Op.Name.StartsWith("ldloc") && Var(code[k]) == Var(code[s])).Select(k => After(code, k))
                             : new[] { s };
+                        if (subject is FieldInfo && code[s].Op == OpCodes.Stfld) _copies[code[s].Member] = subject;
                         foreach (var get in gets.Where(k => k < code.Count && !adds))
                         {
+                            if (code[get].Op.Name.StartsWith("ldc.i4") && get + 2 < code.Count && (code[get + 1].Member as MethodInfo)?.Name == "GetChild"
+                                && code[get + 2].Member is MethodInfo { Name: "GetComponent", IsGenericMethod: true } child)
+                            {
+                                _children[subject] = (Var(code[get]), child.GetGenericArguments()[0]);
+                            }
                             if (!(code[get].Member is MethodInfo { Name: "GetComponent", IsGenericMethod: true } call)) continue;
                             var part = call.GetGenericArguments()[0];
                             // A graphic asked for by an abstract type (TMP_Text, Graphic) is its first concrete stand-in.
@@ -186,6 +204,9 @@ namespace UnityEngine
                     }
                 }
             }
+            // A field holding a copy of another's object (or the same object) is asked for its children in its stead.
+            foreach (var (copy, source) in _copies)
+                if (_children.TryGetValue(copy, out var child)) _children[source] = child;
         }
 
         /// <summary>The Instantiate call that copies the object pushed at i (its first argument), or -1.</summary>

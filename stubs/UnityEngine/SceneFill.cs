@@ -5,7 +5,8 @@
 //   the program's components, graphics and selectables the code gets from it (GetComponent on the field or a copy of it, or a component
 //   on its own object, in a method that does not add it; read from the IL, CodeUse.cs); a control (graphic or
 //   selectable) of a UI object, and an object whose parent the code shows or hides (….parent.gameObject), sits in a
-//   row of its own, "<field>Row", as editor layouts place it;
+//   row of its own, "<field>Row", as editor layouts place it; but where the code gets a T from child N of the object
+//   (GetChild(N).GetComponent<T>() on the field, a copy of it or its own object), its first own part carrying a T is child N;
 // - the same where the field's name says Prefab (unless the code only calls members on it, never instantiating or
 //   returning it: then it is a part of the scene) or a ...Container class outside a UI holds it: a blank prefab
 //   (outside the scene);
@@ -33,6 +34,7 @@ namespace UnityEngine
     {
         private static readonly Dictionary<Type, Type[]> ConcreteCache = new Dictionary<Type, Type[]>();
         private static readonly Dictionary<Type, Object> Assets = new Dictionary<Type, Object>();
+        private static readonly Dictionary<GameObject, (int Index, Type Part)> Asked = new Dictionary<GameObject, (int, Type)>();
 
         internal static void Fill(IList<GameObject> placed)
         {
@@ -48,6 +50,7 @@ namespace UnityEngine
             finally
             {
                 Assets.Clear();
+                Asked.Clear();
             }
         }
 
@@ -242,7 +245,16 @@ namespace UnityEngine
             var rect = (owner != null && owner.transform is RectTransform) || component == typeof(RectTransform) || HoldsUi(component);
             var go = new GameObject(name, rect) { _blank = true, _anonymous = !own };
             if (prefab) go._asset = true;
+            // The first own part carrying what the code gets from the owner's child N (CodeUse.Child) is that child.
+            else if (own && component != null && Asked.TryGetValue(owner, out var asked) && asked.Part.IsAssignableFrom(component))
+            {
+                Asked.Remove(owner);
+                go.transform.SetParent(owner.transform, false);
+                go.transform.SetSiblingIndex(asked.Index);
+            }
             else go.transform.SetParent((own ? Row(name, owner, component, field) : owner).transform, false);
+            var child = CodeUse.Child(field) ?? Bases(component).Select(CodeUse.Child).FirstOrDefault(c => c != null);
+            if (child != null) Asked[go] = child.Value;
             if (component != null) go.AddComponent(component);
             var parts = CodeUse.Parts(field).Concat(Bases(component).SelectMany(CodeUse.Parts)).Where(t => !path.Contains(t)).ToList();
             foreach (var part in parts.Where(t => !go._components.Any(t.IsInstanceOfType))) go.AddComponent(part);
@@ -287,6 +299,7 @@ namespace UnityEngine
             finally
             {
                 Assets.Clear();
+                Asked.Clear();
                 FrameLoop.Suspend(false);
             }
             if (go.IsLive) Lifecycle.ActivateTree(go);
