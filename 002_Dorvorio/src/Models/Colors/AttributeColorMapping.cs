@@ -29,7 +29,7 @@ namespace Dorvorio.Models.Colors
         
        
         public Dictionary<string, IMappedColor> MappedValues { get; set; }
-        public PermissionLoader PermissionLoader { get; }
+        [Newtonsoft.Json.JsonIgnore] public PermissionLoader PermissionLoader { get; }
 
         /// <summary>
         /// This constructor leaves MappedValues and PermissionLoader null, so MappedValues must be

@@ -208,8 +208,8 @@ namespace Dorvorio.Pres.MapObjects.GeoJson.Visualizers
         private void ColorDataModalUpdated(string obj)
         {
             // Rebuilds only when the updated colour mapping belongs to the attribute this layer is
-            // currently colouring by.
-            if (string.Equals(Singleton<ColorManager>.Instance.ColorAttributeName(Layer.ColorableAttribute.ActiveAttribute.Value), obj))
+            // currently colouring by; a layer never loaded (the custom polygons') colours by none.
+            if (Layer.ColorableAttribute != null && string.Equals(Singleton<ColorManager>.Instance.ColorAttributeName(Layer.ColorableAttribute.ActiveAttribute.Value), obj))
             {
                 ForceUpdateMaterial();
             }
