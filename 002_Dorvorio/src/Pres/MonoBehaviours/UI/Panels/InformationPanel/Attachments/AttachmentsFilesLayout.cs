@@ -51,7 +51,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel.Attachments
                 if (i >= _files.Length) continue;
 
                 var file = _files[i];
-                item.GetComponentInChildren<TMP_Text>().text = file.Name;
+                item.GetComponentInChildren<TMP_Text>(true).text = file.Name;
                 item.onClick.AddListener(() => PlatformSpecificCodeSwitcher.OpenUrl(file.Url));
             }
 
@@ -64,7 +64,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel.Attachments
             foreach (var item in _items)
             {
                 item.StyleButton(style, SelectableStyle.Icon);
-                item.GetComponentInChildren<TMP_Text>().StyleText();
+                item.GetComponentInChildren<TMP_Text>(true).StyleText();
             }
         }
     }
