@@ -235,7 +235,13 @@ namespace UnityEngine
             m.Name.StartsWith("get_") && !m.IsStatic && m.GetParameters().Length == 0
             && (typeof(Transform).IsAssignableFrom(m.ReturnType) || m.ReturnType == typeof(GameObject));
 
-        private static List<(OpCode Op, MemberInfo Member, object Arg)> Instructions(MethodBase m)
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<MethodBase, List<(OpCode Op, MemberInfo Member, object Arg)>> Decoded =
+            new System.Collections.Concurrent.ConcurrentDictionary<MethodBase, List<(OpCode Op, MemberInfo Member, object Arg)>>();
+
+        /// <summary>A method's instructions, decoded once.</summary>
+        private static List<(OpCode Op, MemberInfo Member, object Arg)> Instructions(MethodBase m) => Decoded.GetOrAdd(m, Decode);
+
+        private static List<(OpCode Op, MemberInfo Member, object Arg)> Decode(MethodBase m)
         {
             var list = new List<(OpCode, MemberInfo, object)>();
             byte[] il;

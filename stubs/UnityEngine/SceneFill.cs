@@ -129,7 +129,7 @@ namespace UnityEngine
                     {
                         // As many as the code reads by a constant index (CodeUse.Reach), each one's objects under a child of its own.
                         path.Add(element);
-                        for (var i = 0; i < CodeUse.Reach(f); i++)
+                        for (int i = 0, reach = CodeUse.Reach(f); i < reach; i++)
                         {
                             var under = owner == null ? null : new GameObject(f.Name + "_" + i, owner.transform is RectTransform) { _blank = true };
                             under?.transform.SetParent(owner.transform, false);
