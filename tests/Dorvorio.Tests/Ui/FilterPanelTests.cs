@@ -124,11 +124,15 @@ namespace Dorvorio.Tests.Ui
             var row = content._filterContent.GetComponentInChildren<FilterRowPrefab>().transform;
             var value = row.Find("_singleSliderInputFieldRow/_singleSliderInputField").gameObject;
             var comparison = row.GetComponentsInChildren<SearchableDropdown>().First(d => d.name == "_comparisionOperator");
+            // Each change sends a check; the answers may come in any order, so each is awaited before the next.
+            bool Answered() => FrameLoop.RunUntil(() => !content._filterValidationText.text.StartsWith("Checking"), 1000);
             comparison.SetValue(Array.IndexOf(comparison.Options, "equals to"));
+            Answered();
             Commands.Type(value, "2000");
             Assert.True(FrameLoop.RunUntil(() => content._filterValidationText.text.StartsWith("Filter is valid, but finds zero"), 1000));
 
             comparison.SetValue(Array.IndexOf(comparison.Options, "greater & equals"));
+            Answered();
             Commands.Type(value, "2005");
             Assert.True(FrameLoop.RunUntil(() => content._filterValidationText.text.Contains("match of 2"), 1000));
             Commands.Type(value, "");
