@@ -22,6 +22,8 @@ namespace UnityEngine
         private static Dictionary<FieldInfo, List<(MethodBase, int)>> _loads;
         private static Dictionary<MemberInfo, int> _reach;
         private static Dictionary<MemberInfo, (int, Type)> _children;
+        private static Dictionary<MemberInfo, int> _childReach;
+        private static HashSet<MemberInfo> _shown;
         private static Dictionary<MemberInfo, MemberInfo> _copies;
 
         /// <summary>The program's components and the controls and graphics the code gets (GetComponent, not added in that
@@ -49,6 +51,20 @@ namespace UnityEngine
         {
             Scan();
             return _children.TryGetValue(subject, out var child) ? child : ((int, Type)?)null;
+        }
+
+        /// <summary>How many children the code reads by index from the field's object (GetChild(2): 3).</summary>
+        internal static int Children(MemberInfo subject)
+        {
+            Scan();
+            return _childReach.TryGetValue(subject, out var n) ? n : 0;
+        }
+
+        /// <summary>The code shows or hides the field's object (….gameObject.SetActive(…)).</summary>
+        internal static bool Shown(MemberInfo subject)
+        {
+            Scan();
+            return _shown.Contains(subject);
         }
 
         /// <summary>The code shows or hides the parent of the field's object, or of its own object (….parent.gameObject).</summary>
@@ -139,6 +155,8 @@ namespace UnityEngine
             _loads = new Dictionary<FieldInfo, List<(MethodBase, int)>>();
             _reach = new Dictionary<MemberInfo, int>();
             _children = new Dictionary<MemberInfo, (int, Type)>();
+            _childReach = new Dictionary<MemberInfo, int>();
+            _shown = new HashSet<MemberInfo>();
             _copies = new Dictionary<MemberInfo, MemberInfo>();
             const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             var program = AppDomain.CurrentDomain.GetAssemblies()
@@ -179,10 +197,11 @@ namespace UnityEngine
                         if (subject is FieldInfo && code[s].Op == OpCodes.Stfld) _copies[code[s].Member] = subject;
                         foreach (var get in gets.Where(k => k < code.Count && !adds))
                         {
-                            if (code[get].Op.Name.StartsWith("ldc.i4") && get + 2 < code.Count && (code[get + 1].Member as MethodInfo)?.Name == "GetChild"
-                                && code[get + 2].Member is MethodInfo { Name: "GetComponent", IsGenericMethod: true } child)
+                            if (code[get].Op.Name.StartsWith("ldc.i4") && get + 1 < code.Count && (code[get + 1].Member as MethodInfo)?.Name == "GetChild")
                             {
-                                _children[subject] = (Var(code[get]), child.GetGenericArguments()[0]);
+                                _childReach[subject] = Math.Max(_childReach.TryGetValue(subject, out var n) ? n : 0, Var(code[get]) + 1);
+                                if (get + 2 < code.Count && code[get + 2].Member is MethodInfo { Name: "GetComponent", IsGenericMethod: true } child)
+                                    _children[subject] = (Var(code[get]), child.GetGenericArguments()[0]);
                             }
                             if (!(code[get].Member is MethodInfo { Name: "GetComponent", IsGenericMethod: true } call)) continue;
                             var part = call.GetGenericArguments()[0];
@@ -196,6 +215,7 @@ namespace UnityEngine
                                 set.Add(part);
                             }
                         }
+                        if ((code[j - 1].Member as MethodInfo)?.Name == "get_gameObject" && (code.Skip(j).FirstOrDefault(c => c.Member is MethodBase).Member as MethodInfo)?.Name == "SetActive") _shown.Add(subject);
                         if (next?.Name == "get_parent" && j + 1 < code.Count && (code[j + 1].Member as MethodInfo)?.Name == "get_gameObject") _contained.Add(subject);
                         if (!(subject is FieldInfo field)) continue;
                         if (code.Skip(i + 1).FirstOrDefault(c => c.Member is MethodBase).Member is MethodInfo { Name: "Add" } add && add.DeclaringType == field.FieldType) _added.Add(field);

@@ -7,11 +7,14 @@
 //   selectable) of a UI object, and an object whose parent the code shows or hides (….parent.gameObject), sits in a
 //   row of its own, "<field>Row", as editor layouts place it; but where the code gets a T from child N of the object
 //   (GetChild(N).GetComponent<T>() on the field, a copy of it or its own object), its first own part carrying a T is child N;
+//   a part in a [Header] group headed by a …Container or …Content transform the code shows or hides (….gameObject.SetActive)
+//   and reads no child of by index sits in that transform's object;
 // - the same where the field's name says Prefab (unless the code only calls members on it, never instantiating or
 //   returning it: then it is a part of the scene) or a ...Container class outside a UI holds it: a blank prefab
 //   (outside the scene);
-// - an array or list of components: one element per concrete type it can hold (at least two), by the same rule; one
-//   whose elements the code tells apart by name (compares an element's name with string constants): one per name;
+// - an array or list of components: one element per concrete type it can hold (at least two, or as many as the children
+//   the code reads by index from its object: GetChild(2), three), by the same rule; one whose elements the code tells
+//   apart by name (compares an element's name with string constants): one per name;
 // - sprites, textures, materials, fonts and ScriptableObjects: blank instances (an array of them: one);
 // - the program's plain [Serializable] classes and structs: a new instance (its fields filled the same way); an array or
 //   list of them: as many as the code reads by a constant index (tabs[2]: three, CodeUse.Reach), each one's objects
@@ -35,6 +38,7 @@ namespace UnityEngine
         private static readonly Dictionary<Type, Type[]> ConcreteCache = new Dictionary<Type, Type[]>();
         private static readonly Dictionary<Type, Object> Assets = new Dictionary<Type, Object>();
         private static readonly Dictionary<GameObject, (int Index, Type Part)> Asked = new Dictionary<GameObject, (int, Type)>();
+        private static readonly Dictionary<GameObject, int> Reached = new Dictionary<GameObject, int>();
 
         internal static void Fill(IList<GameObject> placed)
         {
@@ -51,6 +55,7 @@ namespace UnityEngine
             {
                 Assets.Clear();
                 Asked.Clear();
+                Reached.Clear();
             }
         }
 
@@ -113,11 +118,14 @@ namespace UnityEngine
                             var item = Make(element, t, name, owner, prefab, path, f);
                             if (item != null) items.Add(item);
                         }
-                        // An array in a prefab holds several objects (one would be a plain field): a second one.
-                        if (types.Length == 1 && items.Count == 1 && names.Count == 0)
+                        // An array in a prefab holds several objects (one would be a plain field): a second one, or as
+                        // many as the children the code reads by index from its object (GetChild(2): three).
+                        var count = Math.Max(2, owner != null && Reached.TryGetValue(owner, out var reached) ? reached : 0);
+                        while (types.Length == 1 && items.Count > 0 && items.Count < count && names.Count == 0)
                         {
-                            var item = Make(element, types[0], f.Name + "_1", owner, prefab, path, f);
-                            if (item != null) items.Add(item);
+                            var item = Make(element, types[0], f.Name + "_" + items.Count, owner, prefab, path, f);
+                            if (item == null) break;
+                            items.Add(item);
                         }
                     }
                     else if (typeof(Object).IsAssignableFrom(element))
@@ -252,9 +260,10 @@ namespace UnityEngine
                 go.transform.SetParent(owner.transform, false);
                 go.transform.SetSiblingIndex(asked.Index);
             }
-            else go.transform.SetParent((own ? Row(name, owner, component, field) : owner).transform, false);
+            else go.transform.SetParent((own ? Row(name, Group(owner, component, field), component, field) : owner).transform, false);
             var child = CodeUse.Child(field) ?? Bases(component).Select(CodeUse.Child).FirstOrDefault(c => c != null);
             if (child != null) Asked[go] = child.Value;
+            if (CodeUse.Children(field) > 0) Reached[go] = CodeUse.Children(field);
             if (component != null) go.AddComponent(component);
             var parts = CodeUse.Parts(field).Concat(Bases(component).SelectMany(CodeUse.Parts)).Where(t => !path.Contains(t)).ToList();
             foreach (var part in parts.Where(t => !go._components.Any(t.IsInstanceOfType))) go.AddComponent(part);
@@ -265,6 +274,17 @@ namespace UnityEngine
         private static IEnumerable<Type> Bases(Type type)
         {
             for (var t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType) yield return t;
+        }
+
+        /// <summary>Where a part's field is in a [Header] group headed by a …Container or …Content transform the code
+        /// shows or hides (CodeUse.Shown) and reads no child of by index, that transform's object, which holds the group's parts as an editor layout does; else the owner.</summary>
+        private static GameObject Group(GameObject owner, Type component, FieldInfo field)
+        {
+            var fields = field.DeclaringType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).ToList();
+            var head = fields.Take(fields.IndexOf(field) + 1).LastOrDefault(f => f.IsDefined(typeof(HeaderAttribute), false));
+            if (component == null || head == null || head == field || !typeof(Transform).IsAssignableFrom(head.FieldType)
+                || !head.Name.EndsWith("Container") && !head.Name.EndsWith("Content") || !CodeUse.Shown(head) || CodeUse.Children(head) > 0) return owner;
+            return (owner.transform.Find(head.Name) ?? owner.transform.Find(head.Name + "Row/" + head.Name))?._gameObject ?? owner;
         }
 
         /// <summary>A control (graphic or selectable) of a UI object sits in a row of its own, as editor layouts
@@ -300,6 +320,7 @@ namespace UnityEngine
             {
                 Assets.Clear();
                 Asked.Clear();
+                Reached.Clear();
                 FrameLoop.Suspend(false);
             }
             if (go.IsLive) Lifecycle.ActivateTree(go);

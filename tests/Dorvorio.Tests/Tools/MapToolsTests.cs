@@ -121,6 +121,25 @@ namespace Dorvorio.Tests.Tools
         }
 
         [Fact]
+        public void ARadiusSelectionSelectsTheObjectWithAVertexInItWhichTheTaskbarHidesShowsAndClears()
+        {
+            const string Taskbar = "MainCanvasPrefab(Clone)/MainTaskbar/SelectionTaskbar/";
+            ToolsManager.Instance.ActivateTool(new RadiusSelectionTool());
+
+            Drag(new Vector2(1200, 500), new Vector2(1330, 500));
+            Assert.Equal(new IMapObjectIdentifier[] { _polygons.Right }, SelectionManager.Instance.SelectedMapObjects);
+
+            Commands.Click(Commands.Find(Taskbar + "_selectionContainer/_visibilityRadioButtons/_buttons_2Row/_buttons_2"));
+            Assert.True(FrameLoop.RunUntil(() => !_polygons.Right.IsActive && _polygons.Left.IsActive, 50));
+            Commands.Click(Commands.Find(Taskbar + "_customVisibilityContainer/_resetCustomVisibilityButtonRow/_resetCustomVisibilityButton"));
+            Assert.True(FrameLoop.RunUntil(() => _polygons.Right.IsActive, 50));
+
+            Commands.Click(Commands.Find(Taskbar + "_selectionContainer/_clearSelectionButtonRow/_clearSelectionButton"));
+            Assert.Equal(0, SelectionManager.Instance.SelectionCount);
+            Assert.Null(GameObject.Find(Taskbar + "_selectionContainer"));
+        }
+
+        [Fact]
         public void AMovedVertexIsUndoneAndRedoneOnCtrlZAndCtrlY()
         {
             Click(new Vector2(1200, 450), 0);

@@ -25,7 +25,7 @@ namespace Dorvorio.Tests.Ui
     [Collection("FrameLoop")]
     public class AttributeTableTests
     {
-        private const string TableButton = "MainCanvasPrefab(Clone)/MainTaskbar/SelectionTaskbar/_openAttributeTableButtonRow/_openAttributeTableButton";
+        private const string TableButton = "MainCanvasPrefab(Clone)/MainTaskbar/SelectionTaskbar/_selectionContainer/_openAttributeTableButtonRow/_openAttributeTableButton";
 
         [Fact]
         public void TheSelectionsTableButtonListsTheProspectsSortsThemAndExportsThem()

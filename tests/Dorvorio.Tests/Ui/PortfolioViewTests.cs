@@ -79,8 +79,8 @@ namespace Dorvorio.Tests.Ui
             FrameLoop.Run(100);
             var modal = UiManager.Instance.Canvases.MainCanvas.ModalsContainer.GetModal<PortfolioViewModal>();
             modal.Options.OfType<LabeledAction>().Single(o => o.Label == "Save scenario").CallAction();
-            Commands.Type(Commands.Find(Modal + "_overlay/_nameInput/_inputFieldTmpRow/_inputFieldTmp"), "Two assets");
-            Commands.Click(Commands.Find(Modal + "_overlay/_saveScenarioButtonRow/_saveScenarioButton"));
+            Commands.Type(Commands.Find(Modal + "_overlay/_saveScenarioContainer/_nameInput/_inputFieldTmpRow/_inputFieldTmp"), "Two assets");
+            Commands.Click(Commands.Find(Modal + "_overlay/_saveScenarioContainer/_saveScenarioButtonRow/_saveScenarioButton"));
             FrameLoop.Run(50);
             UiManager.Instance.Canvases.MainCanvas.ModalsContainer.CloseModal();
 
