@@ -43,8 +43,7 @@ namespace Dorvorio.Tests.Ui
             Commands.Click(content.dataModelColorPickerPopup.GetComponentsInChildren<Button>().First(b => b.transform.parent.name == "_swatchContainer").gameObject);
             Commands.Click(content._createColorSectionButton.gameObject);
 
-            var layer = (MapObjectSubLayer)Singleton<LayerManager>.Instance.SubLayers.First(l => l.DataType == DataType.Prospect);
-            Color Colour(Dorvorio.Pres.MapObjects.MapObject m) => layer.ColorableAttribute.GetMaterialProperties(m).Colors[0];
+            Color Colour(Dorvorio.Pres.MapObjects.MapObject m) => ((MapObjectSubLayer)m.Layer).ColorableAttribute.GetMaterialProperties(m).Colors[0];
             Assert.True(FrameLoop.RunUntil(() => Colour(_prospects.Shallow) != Colour(_prospects.Middle), 200));
             Assert.Equal(Colour(_prospects.Shallow), Colour(_prospects.Deep));
 
@@ -54,6 +53,16 @@ namespace Dorvorio.Tests.Ui
             Assert.True(FrameLoop.RunUntil(() => loaded != null, 200));
             Assert.Contains(ColorDataModalServices.Instance.CustomColorMappings, m => m.DataAttributeName == "ReportedByCompany" && m.MappedValues.ContainsKey("aker"));
             modal.Close();
+
+            // Loaded again, as at a restart, the layer asks for its prospects' values itself.
+            var source = Singleton<DataManager>.Instance.DataSources.First(s => s.SubLayers.Any(l => l.ContentId == _prospects.Shallow.Layer.ContentId));
+            source.UnloadAllData();
+            FrameLoop.Run(5);
+            source.LoadAndDrawData(source.SubLayers);
+            Dorvorio.Pres.MapObjects.MapObject Reloaded(Dorvorio.Pres.MapObjects.MapObject m) =>
+                Singleton<LayerManager>.Instance.SubLayers.OfType<MapObjectSubLayer>().Select(l => l.FindById(m.ContentId)).FirstOrDefault(o => o != null && o != m && o.ColorableAttributeDict.Count > 0);
+            Assert.True(FrameLoop.RunUntil(() => Reloaded(_prospects.Shallow) != null && Reloaded(_prospects.Middle) != null, 200));
+            Assert.NotEqual(Colour(Reloaded(_prospects.Shallow)), Colour(Reloaded(_prospects.Middle)));
         }
     }
 }

@@ -71,8 +71,13 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor
             AttributeWithPresetColor = GetPresetColorAttributes().ToArray();
             SetActiveAttribute();
             // Values are requested whenever the object collection changes, only when some
-            // attribute has preset colours.
-            if (AttributeWithPresetColor.Length != 0) _subLayer.OnMapObjectCollectionChanged += SetPresetColorValues;
+            // attribute has preset colours, and at once for the objects the layer already holds
+            // (a layer is built after its objects are loaded).
+            if (AttributeWithPresetColor.Length != 0)
+            {
+                _subLayer.OnMapObjectCollectionChanged += SetPresetColorValues;
+                if (_subLayer.MapObjects.Any()) SetPresetColorValues();
+            }
             FilterManager.Instance.OnAvailableFilterAttribute -= GetFilterAttribute;
         }
 
