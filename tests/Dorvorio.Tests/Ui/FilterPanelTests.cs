@@ -14,6 +14,8 @@ using Dorvorio.Pres.MonoBehaviours.UI.Dockables.PanelComponents.SearchableList;
 using Dorvorio.Pres.MonoBehaviours.UI.Modals.FilterEditor;
 using Dorvorio.Pres.MonoBehaviours.UI.Panels;
 using Dorvorio.Pres.MonoBehaviours.UI.Panels.CustomFilterPanel;
+using Dorvorio.Pres.MonoBehaviours.UI.Panels.FiltersPanel;
+using Dorvorio.Pres.MonoBehaviours.UI.Panels.FiltersPanel.FilterControllers;
 using Dorvorio.Shared.Models.Internal;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using Dorvorio.Shared.Models.Internal.Filters;
@@ -155,6 +157,21 @@ namespace Dorvorio.Tests.Ui
         }
 
         [Fact]
+        public void TheQuickFiltersPanelSwitchesTheProspectsHasDocumentsFilter()
+        {
+            MainPanels.OpenPanel<FilterPanel>();
+            var has = MainPanels.GetPanel<FilterPanel>().GetComponentsInChildren<BooleanFilterController>()
+                .First(c => c.DataType == DataType.Prospect).transform.Find("_trueToggleRow/_trueToggle").gameObject;
+
+            // The tick starts on while the filter is off; off and on again asks for the prospects with documents (none).
+            Commands.Click(has);
+            Commands.Click(has);
+            Assert.True(FrameLoop.RunUntil(() => !_prospects.Shallow.IsActive && !_prospects.Deep.IsActive, 500));
+            Commands.Click(has);
+            Assert.True(FrameLoop.RunUntil(() => _prospects.Shallow.IsActive && _prospects.Deep.IsActive, 500));
+        }
+
+        [Fact]
         public void TheIsWithinProspectFilterKeepsTheWellboresInsideTheProspect()
         {
             var seed = Directory.CreateTempSubdirectory("dorvorio-wells").FullName;
@@ -200,32 +217,32 @@ namespace Dorvorio.Tests.Ui
             var sent = new List<BooleanToggle>();
             var filter = NewBooleanFilter(sent);
             FrameLoop.Run(1);
-            var applied = FilterManager.Instance.GetActiveFilterCount(DataType.Discovery);
+            var applied = FilterManager.Instance.GetActiveFilterCount(DataType.Coral);
             filter.SetValue(Has, true);
             FrameLoop.Run(1);
-            Assert.Equal(applied + 1, FilterManager.Instance.GetActiveFilterCount(DataType.Discovery));
+            Assert.Equal(applied + 1, FilterManager.Instance.GetActiveFilterCount(DataType.Coral));
 
             filter.SetValue(BooleanToggle.Off, true);
 
             Assert.Equal(new[] { Has }, sent);
             Assert.True(filter.IsDefault);
-            Assert.Equal(applied, FilterManager.Instance.GetActiveFilterCount(DataType.Discovery));
+            Assert.Equal(applied, FilterManager.Instance.GetActiveFilterCount(DataType.Coral));
         }
 
         /// <summary>
-        /// A boolean filter of the discoveries (none loaded) whose queries are recorded and
-        /// answered with no ids on the next frame, as the backend answers.
+        /// A boolean filter of the corals (none loaded; no Quick filters controller sets its value)
+        /// whose queries are recorded and answered with no ids on the next frame, as the backend answers.
         /// </summary>
         private static BooleanFilterModel NewBooleanFilter(List<BooleanToggle> sent)
         {
             var id = Guid.NewGuid();
-            var handler = new CloudFilterHandler<BooleanToggle>(DataType.Discovery, id, (h, value) =>
+            var handler = new CloudFilterHandler<BooleanToggle>(DataType.Coral, id, (h, value) =>
             {
                 sent.Add(value);
                 FrameLoop.Post(() => h.OnGotResults(value, new Guid[0], true));
             });
-            return new BooleanFilterModel(new LegacyFilter(id, "Has reports", DataType.Discovery, Guid.Empty, new QueryParameterDto[0], FilterType.Boolean),
-                handler, ContentManager.Instance.EnsureDataType(DataType.Discovery), "has", "has not");
+            return new BooleanFilterModel(new LegacyFilter(id, "Has reports", DataType.Coral, Guid.Empty, new QueryParameterDto[0], FilterType.Boolean),
+                handler, ContentManager.Instance.EnsureDataType(DataType.Coral), "has", "has not");
         }
     }
 }

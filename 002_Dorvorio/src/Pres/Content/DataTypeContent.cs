@@ -244,14 +244,14 @@ namespace Dorvorio.Pres.Content
         }
 
         /// <summary>
-        /// Only these types get legacy filters alongside the newer ones.
+        /// Only these types get legacy filters alongside the newer ones (those FilterCollection.InitializeFilters makes).
         /// </summary>
         private static bool GetHasLegacyFilters(DataType type) => type
-            is DataType.UTILITIES_POLYGON
-            or DataType.UTILITIES_LINE
-            or DataType.UTILITIES_POINT
-            or DataType.POLLUTION
-            or DataType.FIBER_LINE;
+            is DataType.Wellbore
+            or DataType.Prospect
+            or DataType.Discovery
+            or DataType.Field
+            or DataType.Licence;
 
         public WatchableList<IMapObjectIdentifier> GetWatchableList()
         {
