@@ -255,7 +255,8 @@ namespace Dorvorio.Player
                 return;
             text.Append(' ', depth * 2).Append(t.name).Append(" [");
             text.Append(string.Join(", ", t.GetComponents<Component>().Where(c => !(c is Transform)).Select(Describe)));
-            text.Append("]\n");
+            // The layer it is drawn on where it differs from its parent's (the map hides a visualizer by its layer).
+            text.Append(t.parent != null && t.gameObject.layer != t.parent.gameObject.layer ? $"] layer {t.gameObject.layer}\n" : "]\n");
             for (var i = 0; i < t.childCount; i++)
                 Dump(t.GetChild(i), depth + 1, text);
         }
