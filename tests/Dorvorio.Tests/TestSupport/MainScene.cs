@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using ApiServer;
 using Dorvorio.Core.Managers.AppManagers;
+using Dorvorio.Models.DataSourceLayer;
 using Dorvorio.Player;
 using Dorvorio.Startup;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 namespace Dorvorio.Tests.TestSupport
@@ -64,6 +67,18 @@ namespace Dorvorio.Tests.TestSupport
                     throw new TimeoutException("The Main scene did not finish its start.");
                 return main;
             }
+        }
+
+        /// <summary>A data source of the user's in the backend, with one layer of the content, asked for as the
+        /// program asks for one (DataManager.LoadDataSourceFromId); its id.</summary>
+        public Guid LoadSource(string sourceName, string layerName, DataTypeInfoDto type, List<Guid> content)
+        {
+            var source = Guid.NewGuid();
+            var layer = new SubLayerDto(Guid.NewGuid(), layerName, "", type, null, content);
+            Server.Store.EnsureContent(source, "DataSource", Server.Store.FindUser(Email));
+            Server.Store.PutCosmos(source, "DataSource.json", JObject.FromObject(new DataSourceDto(source, sourceName, "", DateTime.UtcNow, new List<SubLayerDto> { layer })));
+            Singleton<DataManager>.Instance.LoadDataSourceFromId(source);
+            return source;
         }
 
         private void Release()

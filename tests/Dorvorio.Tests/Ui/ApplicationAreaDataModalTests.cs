@@ -12,7 +12,6 @@ using Dorvorio.Shared.Models.NPD.Applications;
 using Dorvorio.Tests.TestSupport;
 using GeoJSON.Net.Feature;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -29,13 +28,8 @@ namespace Dorvorio.Tests.Ui
         [Fact]
         public void AnAreasMenuOpensItsDataAndTheEditedApplicantsAreSaved()
         {
-            var store = MainScene.Started.Server.Store;
-            var source = Guid.NewGuid();
-            var layerDto = new SubLayerDto(Guid.NewGuid(), "Areas", "", new DataTypeInfoDto("ApplicationArea", "MapObject", "ApplicationArea"), null, new List<Guid>());
-            store.EnsureContent(source, "DataSource", store.FindUser(MainScene.Email));
-            store.PutCosmos(source, "DataSource.json", JObject.FromObject(new DataSourceDto(source, "Areas", "", DateTime.UtcNow, new List<SubLayerDto> { layerDto })));
+            var source = MainScene.Started.LoadSource("Areas", "Areas", new DataTypeInfoDto("ApplicationArea", "MapObject", "ApplicationArea"), new List<Guid>());
             var dataManager = Singleton<DataManager>.Instance;
-            dataManager.LoadDataSourceFromId(source);
             Assert.True(FrameLoop.RunUntil(() => dataManager.DataSources.Any(s => s.ContentId == source && s.PermissionLoader.HasPermissionsLoaded), 500));
             var id = Guid.NewGuid();
             var feature = JsonConvert.DeserializeObject<Feature>(@"{""type"":""Feature"",""geometry"":{""type"":""MultiPolygon"",""coordinates"":[[[[2.0,60.0],[3.0,60.0],[3.0,61.0],[2.0,60.0]]]]},

@@ -41,16 +41,12 @@ namespace Dorvorio.Tests.Ui
                 var drawing = SurfaceEndpoints.Derive(store, me, feature, "Prospect", "Prospect", "NpdProspect", ("", "", ""), p => (JObject)p.DeepClone());
                 ids.Add(Guid.Parse((string)drawing["properties"]["ContentId"]));
             }
-            var source = Guid.NewGuid();
-            var layerDto = new SubLayerDto(Guid.NewGuid(), "Prospects", "", new DataTypeInfoDto("Prospect", "MapObject", "Prospect"), null, ids);
-            store.EnsureContent(source, "DataSource", me);
-            store.PutCosmos(source, "DataSource.json", JObject.FromObject(new DataSourceDto(source, "Table source", "", DateTime.UtcNow, new List<SubLayerDto> { layerDto })));
-            Singleton<DataManager>.Instance.LoadDataSourceFromId(source);
+            var source = MainScene.Started.LoadSource("Table source", "Prospects", new DataTypeInfoDto("Prospect", "MapObject", "Prospect"), ids);
             DataSource loaded = null;
             Assert.True(FrameLoop.RunUntil(() => (loaded = Singleton<DataManager>.Instance.DataSources.FirstOrDefault(s => s.ContentId == source)) != null && loaded.PermissionLoader.HasPermissionsLoaded, 500));
             loaded.LoadAndDrawData(loaded.SubLayers);
             MapObjectSubLayer layer = null;
-            Assert.True(FrameLoop.RunUntil(() => (layer = Singleton<LayerManager>.Instance.SubLayers.OfType<MapObjectSubLayer>().FirstOrDefault(l => l.ContentId == layerDto.ContentId)) != null && layer.MapObjects.Count() == 3, 1000));
+            Assert.True(FrameLoop.RunUntil(() => (layer = Singleton<LayerManager>.Instance.SubLayers.OfType<MapObjectSubLayer>().FirstOrDefault(l => l.ContentId == loaded.SubLayers.Single().ContentId)) != null && layer.MapObjects.Count() == 3, 1000));
             // What the start loads from the TableAttributes items (ContentManager.GotTableAttributes).
             var attributes = store.CosmosItems(me, c => c.ContentType == "TableAttributes").Single(c => (string)c.Document["TableContentType"] == "Prospect" && (string)c.Document["TableDataType"] == "Prospect").Document.ToObject<TableAttributesContent>();
             attributes.TableContentType = "NpdProspect";

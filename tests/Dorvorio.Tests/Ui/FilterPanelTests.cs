@@ -23,7 +23,6 @@ using Dorvorio.Shared.Models.API.Content;
 using Dorvorio.Shared.Models.NPD.Prospect;
 using GeoJSON.Net.Geometry;
 using Dorvorio.Tests.TestSupport;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -52,8 +51,6 @@ namespace Dorvorio.Tests.Ui
 
             public LoadedProspects()
             {
-                var store = MainScene.Started.Server.Store;
-                var me = store.FindUser(MainScene.Email);
                 var ids = new List<Guid>();
                 var saved = 0;
                 foreach (var (name, year, company, lon) in new[] { ("Alpha", 1995, "Aker", 2.0), ("Beta", 2005, "Equinor", 2.5), ("Gamma", 2015, "Aker", 3.0) })
@@ -66,12 +63,7 @@ namespace Dorvorio.Tests.Ui
                 if (!FrameLoop.RunUntil(() => saved == 3, 500))
                     throw new TimeoutException("The prospects were not saved.");
 
-                var source = Guid.NewGuid();
-                var layer = new SubLayerDto(Guid.NewGuid(), "Prospects", "", new DataTypeInfoDto("Prospect", "MapObject", "Prospect"), null, ids);
-                store.EnsureContent(source, "DataSource", me);
-                store.PutCosmos(source, "DataSource.json", JObject.FromObject(new DataSourceDto(source, "Prospects", "", DateTime.UtcNow, new List<SubLayerDto> { layer })));
-
-                Singleton<DataManager>.Instance.LoadDataSourceFromId(source);
+                MainScene.Started.LoadSource("Prospects", "Prospects", new DataTypeInfoDto("Prospect", "MapObject", "Prospect"), ids);
                 DataTypeContent content = null;
                 if (!FrameLoop.RunUntil(() => ContentManager.Instance.TryGetDataTypeContent(DataType.Prospect, out content) && ids.All(id => content.FindById(id) != null), 500))
                     throw new TimeoutException("The prospects did not load.");
@@ -180,12 +172,7 @@ namespace Dorvorio.Tests.Ui
                 File.WriteAllText(Path.Combine(seed, id + ".json"), $"{{\"type\":\"Feature\",\"geometry\":{{\"type\":\"Point\",\"coordinates\":[{lon},58.1]}}," +
                     $"\"properties\":{{\"ContentType\":\"NpdWellbore\",\"DataType\":\"NpdWellbore\",\"Name\":\"{name}\",\"Type\":\"EXPLORATION\",\"TD\":3000,\"PlotSymbol\":1,\"ContentId\":\"{id}\"}}}}");
             MainScene.Started.Server.Seed(seed);
-            var store = MainScene.Started.Server.Store;
-            var source = Guid.NewGuid();
-            var layer = new SubLayerDto(Guid.NewGuid(), "Wells", "", new DataTypeInfoDto("Wellbore", "MapObject", "NpdWellbore"), null, wells.Select(w => w.Item1).ToList());
-            store.EnsureContent(source, "DataSource", store.FindUser(MainScene.Email));
-            store.PutCosmos(source, "DataSource.json", JObject.FromObject(new DataSourceDto(source, "Wells", "", DateTime.UtcNow, new List<SubLayerDto> { layer })));
-            Singleton<DataManager>.Instance.LoadDataSourceFromId(source);
+            MainScene.Started.LoadSource("Wells", "Wells", new DataTypeInfoDto("Wellbore", "MapObject", "NpdWellbore"), wells.Select(w => w.Item1).ToList());
             DataTypeContent content = null;
             Assert.True(FrameLoop.RunUntil(() => ContentManager.Instance.TryGetDataTypeContent(DataType.Wellbore, out content) && wells.All(w => content.FindById(w.Item1) != null), 500));
 

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Dorvorio.Core.Managers;
@@ -18,7 +17,6 @@ using Dorvorio.Pres.MonoBehaviours.UI.Widgets.HoverInfoWidget;
 using Dorvorio.Pres.Utils;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using Dorvorio.Tests.TestSupport;
-using Newtonsoft.Json.Linq;
 using NPOI.SS.Util;
 using NPOI.XSSF.UserModel;
 using TMPro;
@@ -40,14 +38,8 @@ namespace Dorvorio.Tests.Ui
         /// <summary>A data source of the user's with one layer of the data type, loaded with its permissions as the program loads one.</summary>
         private static string NewLayer(DataType dataType, params Guid[] content)
         {
-            var store = MainScene.Started.Server.Store;
-            var me = store.FindUser(MainScene.Email);
-            var source = Guid.NewGuid();
-            var name = "Imported " + dataType + " " + source.ToString("N").Substring(0, 6);
-            var layer = new SubLayerDto(Guid.NewGuid(), name, "", new DataTypeInfoDto(dataType.ToString(), "MapObject", dataType.ToString()), null, content.ToList());
-            store.EnsureContent(source, "DataSource", me);
-            store.PutCosmos(source, "DataSource.json", JObject.FromObject(new DataSourceDto(source, name, "", DateTime.UtcNow, new List<SubLayerDto> { layer })));
-            Singleton<DataManager>.Instance.LoadDataSourceFromId(source);
+            var name = "Imported " + dataType + " " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            MainScene.Started.LoadSource(name, name, new DataTypeInfoDto(dataType.ToString(), "MapObject", dataType.ToString()), content.ToList());
             Assert.True(FrameLoop.RunUntil(() => Singleton<DataManager>.Instance.DataSources.Any(s => s.Name == name && s.PermissionLoader.HasPermissionsLoaded), 500));
             return name;
         }

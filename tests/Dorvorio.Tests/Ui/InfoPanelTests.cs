@@ -47,16 +47,12 @@ namespace Dorvorio.Tests.Ui
                 var drawing = SurfaceEndpoints.Derive(store, me, feature, "Prospect", "Prospect", "NpdProspect", ("", "", ""), p => (JObject)p.DeepClone());
                 ids.Add(Guid.Parse((string)drawing["properties"]["ContentId"]));
             }
-            var id = Guid.NewGuid();
-            var layerDto = new SubLayerDto(Guid.NewGuid(), "Prospects", "", new DataTypeInfoDto("Prospect", "MapObject", "Prospect"), null, ids);
-            store.EnsureContent(id, "DataSource", me);
-            store.PutCosmos(id, "DataSource.json", JObject.FromObject(new DataSourceDto(id, sourceName, "", DateTime.UtcNow, new List<SubLayerDto> { layerDto })));
-            Singleton<DataManager>.Instance.LoadDataSourceFromId(id);
+            var id = MainScene.Started.LoadSource(sourceName, "Prospects", new DataTypeInfoDto("Prospect", "MapObject", "Prospect"), ids);
             DataSource source = null;
             Assert.True(FrameLoop.RunUntil(() => (source = Singleton<DataManager>.Instance.DataSources.FirstOrDefault(s => s.ContentId == id)) != null && source.PermissionLoader.HasPermissionsLoaded, 500));
             source.LoadAndDrawData(source.SubLayers);
             MapObjectSubLayer layer = null;
-            Assert.True(FrameLoop.RunUntil(() => (layer = Singleton<LayerManager>.Instance.SubLayers.OfType<MapObjectSubLayer>().FirstOrDefault(l => l.ContentId == layerDto.ContentId)) != null && layer.MapObjects.Count() == 2, 1000));
+            Assert.True(FrameLoop.RunUntil(() => (layer = Singleton<LayerManager>.Instance.SubLayers.OfType<MapObjectSubLayer>().FirstOrDefault(l => l.ContentId == source.SubLayers.Single().ContentId)) != null && layer.MapObjects.Count() == 2, 1000));
             return (source, layer);
         }
 

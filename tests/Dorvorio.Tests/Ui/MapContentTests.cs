@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using ApiServer;
 using Dorvorio.Core.Managers.AppManagers;
@@ -74,11 +73,7 @@ namespace Dorvorio.Tests.Ui
             var ids = names.Select((name, i) => Guid.Parse((string)SurfaceEndpoints.Derive(server.Store, me, (JObject)JToken.Parse(
                     "{'type':'Feature','geometry':{'type':'Point','coordinates':[" + (2.3 + i * step) + ",56.9]},'properties':{'Name':'" + name + "','Type':'EXPLORATION','TD':3000,'PlotSymbol':1}}"),
                 "NpdWellbore", "NpdWellbore", "NpdWellbore", ("", "test", ""), p => p)["properties"]["ContentId"])).ToList();
-            var source = Guid.NewGuid();
-            var layer = new SubLayerDto(Guid.NewGuid(), "Wells", "", new DataTypeInfoDto("Wellbore", "MapObject", "Wellbore"), null, ids);
-            server.Store.EnsureContent(source, "DataSource", me);
-            server.Store.PutCosmos(source, "DataSource.json", JObject.FromObject(new DataSourceDto(source, "Wells", "", DateTime.UtcNow, new List<SubLayerDto> { layer })));
-            Singleton<DataManager>.Instance.LoadDataSourceFromId(source);
+            MainScene.Started.LoadSource("Wells", "Wells", new DataTypeInfoDto("Wellbore", "MapObject", "Wellbore"), ids);
             Assert.True(FrameLoop.RunUntil(() => ids.All(id => ContentManager.Instance.ContentFactory.FindMapObject(id) != null), 1000));
             return ids.Select(id => ContentManager.Instance.ContentFactory.FindMapObject(id)).ToArray();
         }
