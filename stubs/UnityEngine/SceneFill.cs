@@ -263,7 +263,8 @@ namespace UnityEngine
             else go.transform.SetParent((own ? Row(name, Group(owner, component, field), component, field) : owner).transform, false);
             var child = CodeUse.Child(field) ?? Bases(component).Select(CodeUse.Child).FirstOrDefault(c => c != null);
             if (child != null) Asked[go] = child.Value;
-            if (CodeUse.Children(field) > 0) Reached[go] = CodeUse.Children(field);
+            var reached = CodeUse.Children(field);
+            if (reached > 0) Reached[go] = reached;
             if (component != null) go.AddComponent(component);
             var parts = CodeUse.Parts(field).Concat(Bases(component).SelectMany(CodeUse.Parts)).Where(t => !path.Contains(t)).ToList();
             foreach (var part in parts.Where(t => !go._components.Any(t.IsInstanceOfType))) go.AddComponent(part);
@@ -280,9 +281,10 @@ namespace UnityEngine
         /// shows or hides (CodeUse.Shown) and reads no child of by index, that transform's object, which holds the group's parts as an editor layout does; else the owner.</summary>
         private static GameObject Group(GameObject owner, Type component, FieldInfo field)
         {
+            if (component == null) return owner;
             var fields = field.DeclaringType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).ToList();
             var head = fields.Take(fields.IndexOf(field) + 1).LastOrDefault(f => f.IsDefined(typeof(HeaderAttribute), false));
-            if (component == null || head == null || head == field || !typeof(Transform).IsAssignableFrom(head.FieldType)
+            if (head == null || head == field || !typeof(Transform).IsAssignableFrom(head.FieldType)
                 || !head.Name.EndsWith("Container") && !head.Name.EndsWith("Content") || !CodeUse.Shown(head) || CodeUse.Children(head) > 0) return owner;
             return (owner.transform.Find(head.Name) ?? owner.transform.Find(head.Name + "Row/" + head.Name))?._gameObject ?? owner;
         }
