@@ -1,8 +1,9 @@
 // Stand-in for the file browser plugin (Unity asset, system file dialogs): a dialog answers with
 // the path(s) the start program gave through SetNextAnswer (its `file PATH` command), or cancelled
 // when none was given. The answer is consumed by the next dialog and comes back on the next frame,
-// as the real dialog answers after it closes.
+// as the real dialog answers after it closes, with full paths, as a system dialog gives them.
 using System;
+using System.IO;
 using UnityEngine;
 
 public static class FileBrowser
@@ -37,6 +38,6 @@ public static class FileBrowser
         var paths = _nextAnswer;
         _nextAnswer = null;
         Debug.Log(paths == null ? "FileBrowser: cancelled" : "FileBrowser: " + string.Join(", ", paths));
-        FrameLoop.Post(() => reply(paths));
+        FrameLoop.Post(() => reply(paths == null ? null : Array.ConvertAll(paths, Path.GetFullPath)));
     }
 }
