@@ -8,7 +8,7 @@
 //   row of its own, "<field>Row", as editor layouts place it; but where the code gets a T from child N of the object
 //   (GetChild(N).GetComponent<T>() on the field, a copy of it or its own object), its first own part carrying a T is child N;
 //   a part in a [Header] group headed by a …Container or …Content transform the code shows or hides (….gameObject.SetActive)
-//   and reads no child of by index sits in that transform's object;
+//   sits in that transform's object, after the children the code reads of it by index (GetChild(0): after child 0);
 // - the same where the field's name says Prefab (unless the code only calls members on it, never instantiating or
 //   returning it: then it is a part of the scene) or a ...Container class outside a UI holds it: a blank prefab
 //   (outside the scene);
@@ -278,15 +278,20 @@ namespace UnityEngine
         }
 
         /// <summary>Where a part's field is in a [Header] group headed by a …Container or …Content transform the code
-        /// shows or hides (CodeUse.Shown) and reads no child of by index, that transform's object, which holds the group's parts as an editor layout does; else the owner.</summary>
+        /// shows or hides (CodeUse.Shown), that transform's object, which holds the group's parts as an editor layout does,
+        /// after the children the code reads of it by index (CodeUse.Children); else the owner.</summary>
         private static GameObject Group(GameObject owner, Type component, FieldInfo field)
         {
             if (component == null) return owner;
             var fields = field.DeclaringType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).ToList();
             var head = fields.Take(fields.IndexOf(field) + 1).LastOrDefault(f => f.IsDefined(typeof(HeaderAttribute), false));
             if (head == null || head == field || !typeof(Transform).IsAssignableFrom(head.FieldType)
-                || !head.Name.EndsWith("Container") && !head.Name.EndsWith("Content") || !CodeUse.Shown(head) || CodeUse.Children(head) > 0) return owner;
-            return (owner.transform.Find(head.Name) ?? owner.transform.Find(head.Name + "Row/" + head.Name))?._gameObject ?? owner;
+                || !head.Name.EndsWith("Container") && !head.Name.EndsWith("Content") || !CodeUse.Shown(head)) return owner;
+            var group = (owner.transform.Find(head.Name) ?? owner.transform.Find(head.Name + "Row/" + head.Name))?._gameObject;
+            if (group == null) return owner;
+            // The children the code reads by index come first: a blank object makes them when asked for the last.
+            if (CodeUse.Children(head) > 0) group.transform.GetChild(CodeUse.Children(head) - 1);
+            return group;
         }
 
         /// <summary>A control (graphic or selectable) of a UI object sits in a row of its own, as editor layouts

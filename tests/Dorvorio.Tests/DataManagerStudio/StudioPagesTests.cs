@@ -32,11 +32,11 @@ namespace Dorvorio.Tests.DataManagerStudio
             _server = ApiServerApp.Start("http://127.0.0.1:0", null, "demo@example.com:secret:Default");
             Scenes.Load(Scenes.DataManagerStudio, Path.Combine(_dir, "player"), _server.BaseUrl);
             FrameLoop.Run(2);
-            Commands.Type(Commands.Find(Canvas + "TenantNameRow/TenantName"), "Default");
-            Commands.Type(Commands.Find(Canvas + "TenantIdRow/TenantId"), "1");
-            Commands.Type(Commands.Find(Canvas + "UsernameRow/Username"), "demo@example.com");
-            Commands.Type(Commands.Find(Canvas + "PasswordRow/Password"), "secret");
-            Click("LoginBtnRow/LoginBtn", "Login successful.");
+            Commands.Type(Commands.Find(Canvas + "LoginContent/TenantNameRow/TenantName"), "Default");
+            Commands.Type(Commands.Find(Canvas + "LoginContent/TenantIdRow/TenantId"), "1");
+            Commands.Type(Commands.Find(Canvas + "LoginContent/UsernameRow/Username"), "demo@example.com");
+            Commands.Type(Commands.Find(Canvas + "LoginContent/PasswordRow/Password"), "secret");
+            Click("LoginContent/LoginBtnRow/LoginBtn", "Login successful.");
         }
 
         public void Dispose() => _server.Dispose();
