@@ -12,8 +12,8 @@ using UnityEngine.UI;
 namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.Taskbars.Notifications
 {
     /// <summary>
-    /// The user's notification list under the taskbar, one row per notification with its message;
-    /// it starts hidden.
+    /// The user's notification list under the taskbar, one row per unread notification with its
+    /// message; it starts hidden and shows when there are any.
     /// </summary>
     [RequireComponent(typeof(RectTransform))]
     public class NotificationsLayout : MonoBehaviour
@@ -52,6 +52,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.Taskbars.Notifications
             foreach (var dto in JObject.Parse(res.DataAsText)["result"]["items"].ToObject<NotificationDataDto[]>())
             {
                 var notification = new NotificationData(dto);
+                if (notification.IsRead) continue;
+                Fader.Show();
                 Instantiate(_notificationRowPrefab, transform).text = notification.Message;
             }
         }
