@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Linq;
 using System.Net;
 using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Player;
@@ -18,7 +21,7 @@ namespace Dorvorio.Tests.Start
     public class StartTests
     {
         [Fact]
-        public void SigningInRunsTheStartupAndOpensTheLayersModalAndAMenuRowOpensItsModal()
+        public void SigningInRunsTheStartupAndOpensTheLayersModalAndAMenuRowOpensItsModalOrItsOneLink()
         {
             ServicePointManager.ServerCertificateValidationCallback = null;
             MainScene.SignIn();
@@ -29,8 +32,27 @@ namespace Dorvorio.Tests.Start
             var modals = UiManager.Instance.Canvases.MainCanvas.ModalsContainer;
             Assert.IsType<LayersModal>(modals.CurrentOpenModal.Value);
 
-            Commands.Click(Commands.Find("MainCanvasPrefab(Clone)/MainTaskbar/MenuBar/Help/_clickHandler"));
-            Commands.Click(Commands.Find("MainCanvasPrefab(Clone)/PopupsContainer/_popupPrefabs_OptionsPopup(Clone)/Attributions/_buttonRow/_button"));
+            // Help opened three times (a click on the open menu closes it) deals its pooled rows out
+            // anew each time: a link row opens its one link once, and Attributions none.
+            var help = Commands.Find("MainCanvasPrefab(Clone)/MainTaskbar/MenuBar/Help/_clickHandler");
+            var rows = "MainCanvasPrefab(Clone)/PopupsContainer/_popupPrefabs_OptionsPopup(Clone)/";
+            var console = Console.Out;
+            var opened = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(opened));
+            try
+            {
+                for (var i = 0; i < 5; i++)
+                    Commands.Click(help);
+                Commands.Click(Commands.Find(rows + "Documentation/_buttonRow/_button"));
+                Commands.Click(help);
+                Commands.Click(Commands.Find(rows + "Attributions/_buttonRow/_button"));
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Equal(new[] { "[OpenURL] " + DorvorioConstants.DorvorioDocumentationUrl },
+                opened.ToString().Split(Environment.NewLine).Where(l => l.StartsWith("[OpenURL]")));
             Assert.IsType<AttributionsModal>(modals.CurrentOpenModal.Value);
         }
     }

@@ -82,10 +82,12 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.OptionsLayout
             _text.fontWeight = rowData.RowType == MenuRowType.Text ? FontWeight.Bold : FontWeight.Regular;
             _text.enableWordWrapping = rowData.RowType == MenuRowType.Text;
 
-            // Pooled rows reuse the same button and toggle, so old listeners are removed before
-            // new ones are added; otherwise a click would fire every earlier row's action.
+            // Pooled rows reuse the same button and toggle, so old listeners (and the link an
+            // earlier row opens on pointer down) are removed before new ones are added; otherwise
+            // a click would fire every earlier row's action.
             _button.onClick.RemoveAllListeners();
             _toggle.onValueChanged.RemoveAllListeners();
+            if (_button.TryGetComponent(out UnityEngine.EventSystems.EventTrigger linkTrigger)) linkTrigger.RemoveAllTriggerEvents();
             
             bool isWellLogs = rowData.Label == "Well logs";
             // This one label gets its icon mirrored horizontally and turned a quarter turn; every
