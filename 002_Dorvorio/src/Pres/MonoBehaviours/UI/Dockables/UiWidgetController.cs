@@ -57,7 +57,14 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Dockables
             else _lockToggle.isOn = locked;
         }
 
-        public void SetVisible(bool visible) => Fader.SetVisible(visible);
+        /// <summary>
+        /// Showing activates the row again, which closing its widget deactivates.
+        /// </summary>
+        public void SetVisible(bool visible)
+        {
+            if (visible) gameObject.SetActive(true);
+            Fader.SetVisible(visible);
+        }
 
         public void SetTheme(IUiStyle style)
         {
