@@ -46,7 +46,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.UsersPanel
         private void Refresh()
         {
             var me = SessionManager.Instance.CurrentUserInfo;
-            var users = new[] { me }.Concat(SessionManager.Instance.Users.Where(u => !u.Equals(me)).OrderBy(u => u.Name))
+            var users = new[] { me }.Concat(SessionManager.Instance.Users.Where(u => u.UserId != me?.UserId).OrderBy(u => u.Name))
                 .Where(u => u != null).ToArray();
 
             for (var i = 0; i < users.Length; i++)
