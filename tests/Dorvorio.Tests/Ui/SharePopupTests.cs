@@ -10,6 +10,7 @@ using Dorvorio.Pres.MonoBehaviours.UI.Popups.Permissions;
 using Dorvorio.Shared.Models.Internal.DataManagement;
 using Dorvorio.Tests.TestSupport;
 using Newtonsoft.Json.Linq;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -50,7 +51,8 @@ namespace Dorvorio.Tests.Ui
             FrameLoop.Run(2);
             Commands.Click(Commands.Find(popups + "_popupPrefabs_OptionsPopup(Clone)/Share/_trigger"));
             var share = UiManager.Instance.Canvases.MainCanvas.PopupsContainer.GetPopup<SharePopup>();
-            Assert.True(FrameLoop.RunUntil(() => share.GetComponentsInChildren<UserPermissionPrefab>().Length == 2, 500));
+            // The rows follow the tenant's users as the popup asks for them (a list loaded before may lack the second user).
+            Assert.True(FrameLoop.RunUntil(() => share.GetComponentsInChildren<TMP_Text>().Any(t => t.text == ann.Email), 500));
             var rows = popups + "_popupPrefabs_SharePopup(Clone)/_shareInterface/";
             Commands.Click(Commands.Find(rows + "_rowsContent/_userRowPrefab(Clone)/_addButtonRow/_addButton"));
             Commands.Click(Commands.Find(rows + "_applyButtonRow/_applyButton"));
