@@ -35,6 +35,8 @@ namespace Dorvorio.Player
                 }
             }
 
+            // The player's main thread resumes an await on the frame loop, as Unity's does.
+            SynchronizationContext.SetSynchronizationContext(FrameLoop.Context);
             Scenes.Load(scene, data, baseUrl);
 
             var lines = new BlockingCollection<string>();

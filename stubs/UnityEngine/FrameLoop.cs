@@ -11,6 +11,10 @@
 //                                                 //   fields, then Awake/OnEnable root by root, depth first
 //   FrameLoop.Step(); FrameLoop.Run(50); FrameLoop.RunUntil(() => done, 500);
 //   FrameLoop.Post(action);                       // any thread; runs on the loop thread at the start of the next frame
+//                                                 //   (what it throws is logged)
+//   SynchronizationContext.SetSynchronizationContext(FrameLoop.Context); // the loop's thread resumes an await on the loop,
+//                                                 //   as Unity's main thread does (the start installs it; a frame and a scene
+//                                                 //   load run with it in any case)
 //   if (FrameLoop.QuitRequested) FrameLoop.Quit(); // Application.Quit asks; Quit sends OnApplicationQuit and tears down
 // One frame (Step): posted actions, Start of new behaviours, Update, Invoke, coroutines, LateUpdate,
 // end-of-frame coroutines, deferred Destroy, Input's one-frame states cleared, then time advances by DeltaTime
@@ -42,6 +46,10 @@ namespace UnityEngine
 
         /// <summary>Application.productName.</summary>
         public static string ProductName { get; set; } = "Dorvorio";
+
+        /// <summary>Unity's synchronization context: work posted to it (the rest of an async method) runs at the start of the
+        /// next frame, and what it throws is logged.</summary>
+        public static SynchronizationContext Context { get; } = new LoopContext();
 
         /// <summary>Set by Application.Quit; the host then calls Quit().</summary>
         public static bool QuitRequested { get; internal set; }
@@ -79,6 +87,7 @@ namespace UnityEngine
 
         private sealed class SceneLoad : IDisposable
         {
+            private readonly SynchronizationContext _caller = Enter();
             private bool _disposed;
 
             public void Dispose()
@@ -104,10 +113,33 @@ namespace UnityEngine
                 {
                     if (root.IsLive) Lifecycle.ActivateTree(root);
                 }
+                SynchronizationContext.SetSynchronizationContext(_caller);
             }
         }
 
+        /// <summary>Installs the loop's context on the calling thread; the caller's, to put back.</summary>
+        private static SynchronizationContext Enter()
+        {
+            var caller = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(Context);
+            return caller;
+        }
+
+        /// <summary>One frame, run with the loop's synchronization context (the caller's is put back after it).</summary>
         public static void Step()
+        {
+            var caller = Enter();
+            try
+            {
+                Frame();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(caller);
+            }
+        }
+
+        private static void Frame()
         {
             for (var n = Posted.Count; n > 0 && Posted.TryDequeue(out var action); n--)
             {
@@ -157,6 +189,13 @@ namespace UnityEngine
         }
 
         public static void Post(Action action) => Posted.Enqueue(action);
+
+        private sealed class LoopContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) => FrameLoop.Post(() => d(state));
+
+            public override SynchronizationContext CreateCopy() => this;
+        }
 
         /// <summary>OnApplicationQuit on live behaviours, then the scene is torn down (OnDisable, OnDestroy).</summary>
         public static void Quit()
