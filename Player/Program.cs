@@ -277,6 +277,8 @@ namespace Dorvorio.Player
                 case CanvasGroup group: return $"{name} a={group.alpha}" + (group.interactable ? "" : " !interactable");
                 case Toggle toggle: return name + (toggle.isOn ? " on" : " off") + (toggle.interactable ? "" : " !interactable");
                 case Selectable selectable: return name + (selectable.interactable ? "" : " !interactable");
+                // The UI's size, as the taskbar's size toggles set it.
+                case CanvasScaler scaler: return $"{name} scale={scaler.scaleFactor}";
                 // A map object's colour, as its visualizer sets it.
                 case Renderer r when r.sharedMaterial != null && r.sharedMaterial.HasProperty("_mainColor"): return $"{name} {r.sharedMaterial.GetColor("_mainColor")}";
                 default: return name;

@@ -18,6 +18,8 @@ namespace UnityEngine
         private static HashSet<FieldInfo> _used;
         private static HashSet<FieldInfo> _instantiated;
         private static HashSet<FieldInfo> _added;
+        private static HashSet<FieldInfo> _switchedOn;
+        private static HashSet<FieldInfo> _switchedOther;
         private static HashSet<Assembly> _program;
         private static Dictionary<FieldInfo, List<(MethodBase, int)>> _loads;
         private static Dictionary<MemberInfo, int> _reach;
@@ -88,6 +90,14 @@ namespace UnityEngine
             return _added.Contains(field);
         }
 
+        /// <summary>The code switches the toggle field on (isOn = true) and never to another value, and so another toggle
+        /// field of its class: it turns on one of them and leaves switching the others off to their group.</summary>
+        internal static bool Grouped(FieldInfo field)
+        {
+            Scan();
+            return _switchedOn.Except(_switchedOther).Count(f => f.DeclaringType == field.DeclaringType) > 1 && _switchedOn.Contains(field) && !_switchedOther.Contains(field);
+        }
+
         /// <summary>The names the code tells the elements of a list field apart by: the string constants it compares an
         /// element's name with, following the element and its name through locals, captured variables and calls.</summary>
         internal static List<string> Names(FieldInfo field)
@@ -152,6 +162,8 @@ namespace UnityEngine
             _used = new HashSet<FieldInfo>();
             _instantiated = new HashSet<FieldInfo>();
             _added = new HashSet<FieldInfo>();
+            _switchedOn = new HashSet<FieldInfo>();
+            _switchedOther = new HashSet<FieldInfo>();
             _loads = new Dictionary<FieldInfo, List<(MethodBase, int)>>();
             _reach = new Dictionary<MemberInfo, int>();
             _children = new Dictionary<MemberInfo, (int, Type)>();
@@ -219,6 +231,9 @@ namespace UnityEngine
                         if (next?.Name == "get_parent" && j + 1 < code.Count && (code[j + 1].Member as MethodInfo)?.Name == "get_gameObject") _contained.Add(subject);
                         if (!(subject is FieldInfo field)) continue;
                         if (code.Skip(i + 1).FirstOrDefault(c => c.Member is MethodBase).Member is MethodInfo { Name: "Add" } add && add.DeclaringType == field.FieldType) _added.Add(field);
+                        if (code[i].Op == OpCodes.Ldfld && typeof(UI.Toggle).IsAssignableFrom(field.FieldType)
+                            && code.Skip(i + 1).FirstOrDefault(c => c.Member is MethodBase).Member is MethodInfo { Name: "set_isOn" or "SetIsOnWithoutNotify" } setter)
+                            (code[j].Op == OpCodes.Ldc_I4_1 && code[j + 1].Member == setter ? _switchedOn : _switchedOther).Add(field);
                         if (instantiates || code[j].Op == OpCodes.Ret) _instantiated.Add(field);
                         else if (next != null && !next.IsStatic && next.DeclaringType.IsAssignableFrom(field.FieldType)) _used.Add(field);
                     }

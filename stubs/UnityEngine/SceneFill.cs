@@ -8,7 +8,8 @@
 //   row of its own, "<field>Row", as editor layouts place it; but where the code gets a T from child N of the object
 //   (GetChild(N).GetComponent<T>() on the field, a copy of it or its own object), its first own part carrying a T is child N;
 //   a part in a [Header] group headed by a …Container or …Content transform the code shows or hides (….gameObject.SetActive)
-//   and reads no child of by index sits in that transform's object;
+//   and reads no child of by index sits in that transform's object; toggles of a class the code switches on (isOn = true),
+//   two or more, and never to another value, are in one ToggleGroup on their owner (the code turns on one of them);
 // - the same where the field's name says Prefab (unless the code only calls members on it, never instantiating or
 //   returning it: then it is a part of the scene) or a ...Container class outside a UI holds it: a blank prefab
 //   (outside the scene);
@@ -213,6 +214,8 @@ namespace UnityEngine
                 }
                 var holder = Holder(name, owner, prefab, concrete, field, path);
                 var component = holder.GetComponent(concrete);
+                // Toggles the code turns on one of (CodeUse.Grouped) are in one group on their owner, as the scene groups them.
+                if (component is UI.Toggle toggle && owner != null && CodeUse.Grouped(field)) toggle.m_Group = owner.GetComponent<UI.ToggleGroup>() ?? owner.AddComponent<UI.ToggleGroup>();
                 if (prefab && !own) Assets[concrete] = component;
                 FillComponents(holder, path);
                 return component;
