@@ -18,6 +18,7 @@ namespace UnityEngine
         private static HashSet<FieldInfo> _used;
         private static HashSet<FieldInfo> _instantiated;
         private static HashSet<FieldInfo> _added;
+        private static HashSet<Type> _stretched;
         private static HashSet<FieldInfo> _switchedOn;
         private static HashSet<FieldInfo> _switchedOther;
         private static HashSet<Assembly> _program;
@@ -88,6 +89,14 @@ namespace UnityEngine
         {
             Scan();
             return _added.Contains(field);
+        }
+
+        /// <summary>The class's code stretches its own object over its parent (through a method of the program that sets a rect
+        /// transform's anchors to 0 and 1): a block laid out by anchors in its parent.</summary>
+        internal static bool Stretched(Type subject)
+        {
+            Scan();
+            return _stretched.Contains(subject);
         }
 
         /// <summary>The code switches the toggle field on (isOn = true) and never to another value, and so another toggle
@@ -162,6 +171,7 @@ namespace UnityEngine
             _used = new HashSet<FieldInfo>();
             _instantiated = new HashSet<FieldInfo>();
             _added = new HashSet<FieldInfo>();
+            _stretched = new HashSet<Type>();
             _switchedOn = new HashSet<FieldInfo>();
             _switchedOther = new HashSet<FieldInfo>();
             _loads = new Dictionary<FieldInfo, List<(MethodBase, int)>>();
@@ -228,6 +238,7 @@ namespace UnityEngine
                             }
                         }
                         if ((code[j - 1].Member as MethodInfo)?.Name == "get_gameObject" && (code.Skip(j).FirstOrDefault(c => c.Member is MethodBase).Member as MethodInfo)?.Name == "SetActive") _shown.Add(subject);
+                        if (subject is Type own && next != null && Stretches(next)) _stretched.Add(own);
                         if (next?.Name == "get_parent" && j + 1 < code.Count && (code[j + 1].Member as MethodInfo)?.Name == "get_gameObject") _contained.Add(subject);
                         if (!(subject is FieldInfo field)) continue;
                         if (code.Skip(i + 1).FirstOrDefault(c => c.Member is MethodBase).Member is MethodInfo { Name: "Add" } add && add.DeclaringType == field.FieldType) _added.Add(field);
@@ -242,6 +253,17 @@ namespace UnityEngine
             // A field holding a copy of another's object (or the same object) is asked for its children in its stead.
             foreach (var (copy, source) in _copies)
                 if (_children.TryGetValue(copy, out var child)) _children[source] = child;
+        }
+
+        /// <summary>A static method of the program that stretches the rect transform it is given over its parent (anchorMin = zero,
+        /// anchorMax = one).</summary>
+        private static bool Stretches(MethodInfo m)
+        {
+            if (!m.IsStatic || !_program.Contains(m.DeclaringType.Assembly) || m.GetParameters().FirstOrDefault()?.ParameterType != typeof(RectTransform)) return false;
+            var code = Instructions(m);
+            bool Sets(string anchor, string value) => Enumerable.Range(1, Math.Max(0, code.Count - 1))
+                .Any(k => (code[k].Member as MethodInfo)?.Name == anchor && code[k - 1].Member is MethodInfo { Name: var v } g && v == value && g.DeclaringType == typeof(Vector2));
+            return Sets("set_anchorMin", "get_zero") && Sets("set_anchorMax", "get_one");
         }
 
         /// <summary>The Instantiate call that copies the object pushed at i (its first argument), or -1.</summary>

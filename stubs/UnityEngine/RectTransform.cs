@@ -78,7 +78,7 @@ namespace UnityEngine
             get
             {
                 // A root canvas covers the screen, as a screen-space canvas does in Unity.
-                var size = !(_parent is RectTransform) && GetComponent<Canvas>() != null
+                var size = IsScreen
                     ? new Vector2(Screen.width, Screen.height)
                     : Vector2.Scale(ParentRect.size, _anchorMax - _anchorMin) + _sizeDelta;
                 return new Rect(-_pivot.x * size.x, -_pivot.y * size.y, size.x, size.y);
@@ -94,9 +94,13 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>A root canvas: Unity drives its rect transform to the screen (a blank object is given no canvas for asking).</summary>
+        private bool IsScreen => !(_parent is RectTransform) && GetComponents<Canvas>().Length > 0;
+
         internal override Vector3 GetLocalPosition()
         {
-            var p = AnchorReference + _anchoredPosition;
+            // A root canvas lies on the screen, its pivot at that point of it (the centre), in pixels.
+            var p = IsScreen ? Vector2.Scale(_pivot, new Vector2(Screen.width, Screen.height)) : AnchorReference + _anchoredPosition;
             return new Vector3(p.x, p.y, _localPosition.z);
         }
 

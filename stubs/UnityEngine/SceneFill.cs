@@ -9,7 +9,9 @@
 //   (GetChild(N).GetComponent<T>() on the field, a copy of it or its own object), its first own part carrying a T is child N;
 //   a part in a [Header] group headed by a …Container or …Content transform the code shows or hides (….gameObject.SetActive)
 //   and reads no child of by index sits in that transform's object; toggles of a class the code switches on (isOn = true),
-//   two or more, and never to another value, are in one ToggleGroup on their owner (the code turns on one of them);
+//   two or more, and never to another value, are in one ToggleGroup on their owner (the code turns on one of them); a part
+//   in its owner's object whose class's code stretches its own object over its parent (a block of a layout by anchors,
+//   CodeUse.Stretched) is stretched over its parent (anchors 0 and 1, no offsets);
 // - the same where the field's name says Prefab (unless the code only calls members on it, never instantiating or
 //   returning it: then it is a part of the scene) or a ...Container class outside a UI holds it: a blank prefab
 //   (outside the scene);
@@ -269,6 +271,13 @@ namespace UnityEngine
             var reached = CodeUse.Children(field);
             if (reached > 0) Reached[go] = reached;
             if (component != null) go.AddComponent(component);
+            // A part of a class that stretches its own object (CodeUse.Stretched) is laid out over its parent, as the scene has it.
+            if (!prefab && go.transform is RectTransform rt && Bases(component).Any(CodeUse.Stretched))
+            {
+                rt.anchorMin = Vector2.zero;
+                rt.anchorMax = Vector2.one;
+                rt.sizeDelta = Vector2.zero;
+            }
             var parts = CodeUse.Parts(field).Concat(Bases(component).SelectMany(CodeUse.Parts)).Where(t => !path.Contains(t)).ToList();
             foreach (var part in parts.Where(t => !go._components.Any(t.IsInstanceOfType))) go.AddComponent(part);
             if (component == null && parts.Count > 0) FillComponents(go, path);
