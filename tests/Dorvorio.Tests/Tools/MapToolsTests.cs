@@ -109,6 +109,40 @@ namespace Dorvorio.Tests.Tools
         }
 
         [Fact]
+        public void AClickOnAWellInALicenceSelectsTheWellAndAClickInTheLicenceAwayFromItSelectsTheLicence()
+        {
+            // A source with a layer of one wellbore over a layer of one licence around it, seeded in the backend.
+            var (source, licence, well) = (System.Guid.NewGuid(), System.Guid.NewGuid(), System.Guid.NewGuid());
+            var seed = Directory.CreateTempSubdirectory("dorvorio-pick").FullName;
+            File.WriteAllText(Path.Combine(seed, "licence.json"), $@"{{""type"":""Feature"",""geometry"":{{""type"":""Polygon"",""coordinates"":[[[12,66],[13,66],[13,67],[12,66]]]}},
+                ""properties"":{{""ContentType"":""NpdLicence"",""DataType"":""NpdLicence"",""Name"":""PL990"",""ContentId"":""{licence}""}}}}");
+            File.WriteAllText(Path.Combine(seed, "well.json"), $@"{{""type"":""Feature"",""geometry"":{{""type"":""Point"",""coordinates"":[12.8,66.2]}},
+                ""properties"":{{""ContentType"":""NpdWellbore"",""DataType"":""NpdWellbore"",""Name"":""99/1-1"",""Type"":""EXPLORATION"",""TD"":""3000"",""PlotSymbol"":""1"",""ContentId"":""{well}""}}}}");
+            File.WriteAllText(Path.Combine(seed, "source.json"), $@"{{""ContentId"":""{source}"",""ContentType"":""DataSource"",""FileName"":""DataSource.json"",""Document"":{{""ContentId"":""{source}"",""Name"":""Pick"",""SubLayers"":[
+                {{""ContentId"":""{System.Guid.NewGuid()}"",""Name"":""Wells"",""DataTypeInfoDto"":{{""Type"":""Wellbore"",""Kind"":""MapObject"",""ContentType"":""NpdWellbore""}},""LayerContent"":[""{well}""]}},
+                {{""ContentId"":""{System.Guid.NewGuid()}"",""Name"":""Licences"",""DataTypeInfoDto"":{{""Type"":""Licence"",""Kind"":""MapObject"",""ContentType"":""NpdLicence""}},""LayerContent"":[""{licence}""]}}]}}}}");
+            MainScene.Started.Server.Seed(seed);
+            Singleton<DataManager>.Instance.LoadDataSourceFromId(source);
+            MapObject wellObject = null, licenceObject = null;
+            Assert.True(FrameLoop.RunUntil(() => (wellObject = ContentManager.Instance.FindMapObject(well)) != null
+                                                 && (licenceObject = ContentManager.Instance.FindMapObject(licence)) != null, 1000));
+            var map = CameraManager.Instance.MapCamera;
+            map.RepositionCameraInstantly(wellObject.BoundingBox.CenterWorld);
+            map.Zoom(12 - map.CameraZoom);
+            Assert.True(FrameLoop.RunUntil(() => wellObject.CanGetVisualizer, 200));
+            Vector2 onWell = map.Camera.WorldToScreenPoint(wellObject.BoundingBox.CenterWorld);
+
+            Click(onWell);
+            Assert.Equal(new IMapObjectIdentifier[] { wellObject }, SelectionManager.Instance.SelectedMapObjects);
+            SelectionManager.Instance.ClearSelection();
+
+            Click(onWell + new Vector2(0, 100));
+            Assert.Equal(new IMapObjectIdentifier[] { licenceObject }, SelectionManager.Instance.SelectedMapObjects);
+            SelectionManager.Instance.ClearSelection();
+            ShowMap();
+        }
+
+        [Fact]
         public void ABoxSelectionSelectsTheObjectsInsideIt()
         {
             ToolsManager.Instance.ActivateTool(new BoxSelectionTool());

@@ -336,7 +336,7 @@ namespace Dorvorio.Core.Managers.AppManagers
 				case ViewType.Map:
 					// When several objects lie under the point, the one whose layer has the lowest
 					// OrderIndex is picked; a point with none clears the selection.
-					var selected = SelectablesInArea(screenPosition.CreateFrom())
+					var selected = ContentManager.Instance.GetAtPoint(screenPosition)
 					              .OrderBy(m => m.Layer.Settings.OrderIndex)
 					              .FirstOrDefault();
 					if (selected == null)
