@@ -166,6 +166,7 @@ namespace Dorvorio.Models.ApplicationSettings.UserPreferences
                 Theme = prefs.Theme;
                 FontSize = prefs.FontSize;
                 DisplayMapRulerFrame = prefs.DisplayMapRulerFrame;
+                MapRulerFrameFormatting = prefs.MapRulerFrameFormatting;
                 MapSetup2d = prefs.MapSetup2d;
                 MapSetupGlobe = prefs.MapSetupGlobe;
                 Retina = prefs.Retina;
@@ -238,7 +239,7 @@ namespace Dorvorio.Models.ApplicationSettings.UserPreferences
 
             // Every watchable listed here marks the preferences dirty on change. A new watchable
             // must be added to this list, or its changes are only saved alongside some other
-            // change. MapRulerFrameFormatting and WellViewPrefs are not in it.
+            // change. WellViewPrefs is not in it.
             foreach (IWatchable wWatchable in new IWatchable[]
             {
                 _wNavigation,
@@ -251,6 +252,7 @@ namespace Dorvorio.Models.ApplicationSettings.UserPreferences
                 _wFontSize,
                 ColorMappingCloudUserSettings,
                 _wDisplayMapRulerFrame,
+                _wMapRulerFrameFormatting,
                 _wMapSetup2d,
                 _wMapSetupGlobe,
                 _wRetina, _wCompression, _wMipMap,
