@@ -31,6 +31,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.Taskbars
                 _isDarkMode = false;
             }
 
+            _switchThemeButton.isOn = _isDarkMode;
             _switchThemeButton.onValueChanged.AddListener(SwitchTheme);
             // Called directly so the highlight position and active theme match the stored setting
             // on start.
