@@ -139,8 +139,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.Layers
         public NewLayerDrawer InitSubLayer(LayersLayout.Settings settings, IEditableDataSource dataSource)
         {
             _inputSettings = settings;
-            Init(settings, false);
             _dataSource = dataSource;
+            Init(settings, false);
             SubLayerReset();
             return this;
         }
