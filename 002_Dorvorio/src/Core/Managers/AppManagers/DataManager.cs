@@ -309,10 +309,11 @@ namespace Dorvorio.Core.Managers.AppManagers {
         public DataSource CreateAndUploadNewDataSource(Guid id, string sourceName, string description, List<SubLayerDto> subLayers) {
             DataSourceDto dataSourceNew = new DataSourceDto(id, sourceName, description, DateTime.Now, subLayers);
             // The new DTO is added before the server knows of it, so the next sync will not add it
-            // twice. The new source is uploaded only when it later raises OnUpdated.
+            // twice.
             _dataSourcesDto.Add(dataSourceNew);
             var dataSource = CreateAndEnableDataSourceFromDto(dataSourceNew); 
             _dataSources.Add(dataSource);
+            DirtyDataSource(dataSource);
             OnDataSourcesUpdated?.Invoke(_dataSources);
             return dataSource;
         }

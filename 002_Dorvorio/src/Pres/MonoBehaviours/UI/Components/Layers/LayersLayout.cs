@@ -64,6 +64,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.Layers
             {
                 _isSubscribed = true;
                 Singleton<DataManager>.Instance.OnDataSourcesUpdated += OnDataSourcesUpdated;
+                Singleton<DataManager>.Instance.DataSourceUploaded += OnDataSourceUploaded;
             }
 
             Refresh();
@@ -79,9 +80,20 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.Layers
 
         private void OnDataSourcesUpdated(IEnumerable<DataSource> _) => Refresh();
 
+        /// <summary>
+        /// A source not listed (a new one, which the filter drops while its permissions are unknown)
+        /// is listed anew once the permissions its upload reloads have come.
+        /// </summary>
+        private void OnDataSourceUploaded(IEditableDataSource dataSource)
+        {
+            if (!_sourceRows.ContainsKey(dataSource))
+                dataSource.PermissionLoader.GetPermissions(_ => Refresh());
+        }
+
         private void OnDestroy()
         {
             if (_isSubscribed) Singleton<DataManager>.Instance.OnDataSourcesUpdated -= OnDataSourcesUpdated;
+            if (_isSubscribed) Singleton<DataManager>.Instance.DataSourceUploaded -= OnDataSourceUploaded;
         }
 
         private void Refresh()
