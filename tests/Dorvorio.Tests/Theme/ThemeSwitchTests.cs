@@ -39,6 +39,7 @@ namespace Dorvorio.Tests.Theme
             var toggle = Commands.Find("MainCanvasPrefab(Clone)/MainTaskbar/_switchThemePrefab/_switchThemeButtonRow/_switchThemeButton");
             Assert.False(toggle.GetComponent<Toggle>().isOn);
             Commands.Click(toggle);
+            UnityEngine.EventSystems.EventSystem.current.hoveredGameObject = null;
             Assert.Equal(0, ApplicationSettings.Theme.Index);
         }
     }
