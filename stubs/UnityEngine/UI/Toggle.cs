@@ -1,6 +1,8 @@
 // Plain stand-in for Unity UI's Toggle: isOn as a value, onValueChanged when it really changes, a click
 // flips it. A toggle starts on, as Unity's does; one in a ToggleGroup switches the group's others off.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -13,7 +15,7 @@ namespace UnityEngine.UI
 
         private bool m_IsOn = true;
 
-        // Copied with the toggle, not filled blank: the scene fill sets it for grouped toggles (SceneFill.cs).
+        // Its ToggleGroup, copied with the toggle: the scene fill sets it for grouped toggles (SceneFill.cs).
         internal ToggleGroup m_Group;
 
         public Graphic graphic;
@@ -25,35 +27,22 @@ namespace UnityEngine.UI
             set => Set(value, true);
         }
 
-        public ToggleGroup group
+        /// <summary>The scene has one toggle of a group on: one that is on when it comes in switches the others off.</summary>
+        protected override void OnEnable()
         {
-            get => m_Group;
-            set => SetToggleGroup(value, true);
-        }
-
-        protected override void OnEnable() => SetToggleGroup(m_Group, false);
-
-        protected override void OnDisable() => SetToggleGroup(null, false);
-
-        private void SetToggleGroup(ToggleGroup newGroup, bool setMemberValue)
-        {
-            if (m_Group != null)
+            if (m_IsOn)
             {
-                m_Group.UnregisterToggle(this);
-            }
-            if (setMemberValue)
-            {
-                m_Group = newGroup;
-            }
-            if (newGroup != null && IsActive())
-            {
-                newGroup.RegisterToggle(this);
-                if (isOn)
+                foreach (var other in Others())
                 {
-                    newGroup.NotifyToggleOn(this);
+                    other.Set(false, false);
                 }
             }
         }
+
+        /// <summary>The other toggles of its group, where it is in an active one.</summary>
+        private IEnumerable<Toggle> Others() => m_Group != null && m_Group.isActiveAndEnabled && IsActive()
+            ? m_Group.GetComponentsInChildren<Toggle>().Where(t => t != this && t.m_Group == m_Group)
+            : Enumerable.Empty<Toggle>();
 
         public void SetIsOnWithoutNotify(bool value) => Set(value, false);
 
@@ -63,12 +52,16 @@ namespace UnityEngine.UI
             {
                 return;
             }
-            m_IsOn = value;
-            // In an active group, one switched on switches the others off; the last one on stays on unless the group allows none.
-            if (m_Group != null && m_Group.isActiveAndEnabled && IsActive() && (m_IsOn || !m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff))
+            // In a group, the one on stays on until another is switched on, which switches the others off.
+            var others = Others().ToList();
+            if (!value && others.Count > 0 && !others.Any(t => t.m_IsOn))
             {
-                m_IsOn = true;
-                m_Group.NotifyToggleOn(this, sendCallback);
+                return;
+            }
+            m_IsOn = value;
+            if (value)
+            {
+                others.ForEach(t => t.Set(false, sendCallback));
             }
             if (sendCallback)
             {
