@@ -9,10 +9,10 @@
 //   (GetChild(N).GetComponent<T>() on the field, a copy of it or its own object), its first own part carrying a T is child N;
 //   a part in a [Header] group headed by a …Container or …Content transform the code shows or hides (….gameObject.SetActive)
 //   sits in that transform's object, after the children the code reads of it by index (GetChild(0): after child 0);
-//   toggles of a class the code switches on (isOn = true),
-//   two or more, and never to another value, are in one ToggleGroup on their owner (the code turns on one of them); a part
-//   in its owner's object whose class's code stretches its own object over its parent (a block of a layout by anchors,
-//   CodeUse.Stretched) is stretched over its parent (anchors 0 and 1, no offsets);
+//   toggles of a class the code switches on (isOn = true), two or more, and never to another value, are in one ToggleGroup
+//   on their owner (the code turns on one of them); a part in its owner's object whose class's code stretches its own
+//   object over its parent (a block of a layout by anchors, CodeUse.Stretched) is stretched over its parent (anchors 0
+//   and 1, no offsets);
 // - the same where the field's name says Prefab (unless the code only calls members on it, never instantiating or
 //   returning it: then it is a part of the scene) or a ...Container class outside a UI holds it: a blank prefab
 //   (outside the scene);
@@ -303,7 +303,8 @@ namespace UnityEngine
             var group = (owner.transform.Find(head.Name) ?? owner.transform.Find(head.Name + "Row/" + head.Name))?._gameObject;
             if (group == null) return owner;
             // The children the code reads by index come first: a blank object makes them when asked for the last.
-            if (CodeUse.Children(head) > 0) group.transform.GetChild(CodeUse.Children(head) - 1);
+            var reached = CodeUse.Children(head);
+            if (reached > 0) group.transform.GetChild(reached - 1);
             return group;
         }
 
