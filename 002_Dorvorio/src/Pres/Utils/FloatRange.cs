@@ -23,10 +23,11 @@ namespace Dorvorio.Pres.Utils
         }
 
         /// <summary>
-        /// Same as FloatRange(from, to): the bounds are kept as given, not ordered. The map ruler
-        /// passes true for ranges that may come out empty or inverted, which it checks itself.
+        /// With allowInverted, bounds given high first are taken in order (From the lower), as the
+        /// map ruler's latitudes come top first; without it they are kept as given.
         /// </summary>
-        public FloatRange(float from, float to, bool allowInverted) : this(from, to)
+        public FloatRange(float from, float to, bool allowInverted)
+            : this(allowInverted ? Math.Min(from, to) : from, allowInverted ? Math.Max(from, to) : to)
         {
         }
 
