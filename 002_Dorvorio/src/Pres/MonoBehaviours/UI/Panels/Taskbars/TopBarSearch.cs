@@ -232,14 +232,15 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.Taskbars
                     (from x in _foundGeometries.Features select x.Geometry into geo select geo.Type).Select(
                             val => SearchUtils.GetEstimatedSize(val.ToString()))
                         .Max();
-                // Padding is zero or negative, so after subtracting half of it each bound grows
-                // around its centre to at least the marker size. With width 10 and size 30,
-                // padding is -20, and the rect becomes 30 wide and starts 10 units further left.
+                // Padding is zero or negative, so after subtracting it from the size and adding half
+                // of it to the position each bound grows around its centre to at least the marker
+                // size. With width 10 and size 30, padding is -20, and the rect becomes 30 wide and
+                // starts 10 units further left.
                 var padding = new Vector2(
                     r.width - Mathf.Max(markerPixelSize, r.width),
                     r.height - Mathf.Max(markerPixelSize, r.height));
-                r.size += padding;
-                r.position -= padding * .5f;
+                r.size -= padding;
+                r.position += padding * .5f;
 
                 var name = $"{feature.Properties["Name"]}";
                 
