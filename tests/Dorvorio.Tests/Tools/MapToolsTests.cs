@@ -8,6 +8,7 @@ using Dorvorio.Pres.MapObjects.Tags;
 using Dorvorio.Pres.MonoBehaviours.Map.MapTools;
 using Dorvorio.Pres.MonoBehaviours.Navigation;
 using Dorvorio.Pres.MonoBehaviours.UI.Panels.TagsPanel;
+using Dorvorio.Pres.MonoBehaviours.UI.Views.PolygonEditView;
 using Dorvorio.Startup;
 using Dorvorio.Tests.TestSupport;
 using TMPro;
@@ -193,6 +194,37 @@ namespace Dorvorio.Tests.Tools
             CtrlTap(KeyCode.Y);
             Assert.Equal(moved, vertex.GeoPosition);
             ToolsManager.Instance.ExitMapObjectEdit(false);
+        }
+
+        [Fact]
+        public void ATrianglesVerticesCanBeDeletedInItsEditViewOnlyOnceAFourthIsAdded()
+        {
+            UnityEngine.EventSystems.EventSystem.current.hoveredGameObject = null;
+            bool[] Deletable() => Object.FindObjectsOfType<GeoPositionInput>().Select(r => r.GetComponentInChildren<UnityEngine.UI.Button>().interactable).ToArray();
+            Edit(new Vector2(800, 450));
+            Assert.Equal(new[] { false, false, false }, Deletable());
+
+            // A press on the triangle's base inserts a vertex there.
+            ShowMap();
+            Click(new Vector2(800, 400));
+            Assert.Equal(4, ToolsManager.Instance.GetComponentsInChildren<PolygonToolObject>().Single().Points.Count());
+            Assert.True(FrameLoop.RunUntil(() => Deletable().All(d => d), 50));
+
+            // The other triangle's rows, the same ones taken over, are disabled again.
+            ToolsManager.Instance.ExitMapObjectEdit(false);
+            Edit(new Vector2(1200, 450));
+            Assert.Equal(new[] { false, false, false }, Deletable());
+            ToolsManager.Instance.ExitMapObjectEdit(false);
+            ShowMap();
+        }
+
+        /// <summary>A double click on the polygon at the point opens its edit view.</summary>
+        private static void Edit(Vector2 at)
+        {
+            ShowMap();
+            Click(at, 0);
+            Click(at);
+            FrameLoop.Run(150);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Linq;
 using Dorvorio.Pres.MonoBehaviours.Map.MapTools;
 using Dorvorio.Pres.MonoBehaviours.UI.Components;
 using Dorvorio.Pres.Theme;
@@ -38,8 +39,12 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Views.PolygonEditView
             _longitudeInput.onEndEdit.RemoveAllListeners();
             _longitudeInput.onEndEdit.AddListener(_ => ApplyTexts());
 
+            // The edit view's rule (a point can be deleted while more than three remain) holds from
+            // the moment the row is bound; the view applies it again on each change.
+            var geoPoints = point.GetComponentInParent<AbstractGeoPointObject>();
+            SetCanDelete(geoPoints.Points.Count() > 3);
             _deleteButton.onClick.RemoveAllListeners();
-            _deleteButton.onClick.AddListener(() => point.GetComponentInParent<AbstractGeoPointObject>().RemovePoint(point));
+            _deleteButton.onClick.AddListener(() => geoPoints.RemovePoint(point));
         }
 
         public void SetCanDelete(bool canDelete)
