@@ -161,7 +161,8 @@ namespace ApiServer
 
         /// <summary>
         /// Loads each *.json file of folder, as the first user's: a GeoJSON feature whose
-        /// properties give its ContentType, DataType and Name, through the create path of an upload,
+        /// properties give its ContentType, DataType (the draw name), optionally ReferenceDataType (the
+        /// program's name of the data type) and Name, through the create path of an upload,
         /// so its derived items are made; or a cosmos item in the form the store keeps it
         /// (ContentId, FileName, ContentType, Document), made as CreateAndAddToCosmos makes it.
         /// </summary>
@@ -178,8 +179,13 @@ namespace ApiServer
                     continue;
                 }
 
+                // The items that refer to it are filed under the program's name of the data type (ReferenceDataType,
+                // e.g. Licence), its drawing under the draw name (DataType, e.g. NpdLicence); one name serves both
+                // where no ReferenceDataType is given.
                 var props = (JObject)feature["properties"];
-                SurfaceEndpoints.Derive(Store, Store.Users.First(), feature, (string)props["ContentType"], (string)props["DataType"],
+                var dataType = (string)props["ReferenceDataType"] ?? (string)props["DataType"];
+                props.Remove("ReferenceDataType");
+                SurfaceEndpoints.Derive(Store, Store.Users.First(), feature, (string)props["ContentType"], dataType,
                     (string)props["DataType"], ("", "seed", ""), p => (JObject)p.DeepClone());
             }
         }
