@@ -177,16 +177,19 @@ namespace Dorvorio.Shared.Models.NOD.Prospect
             P10Polygon = p10Poly;
             P90Polygon = p90Poly;
             // Geometry may be stored as a multipolygon or a single polygon; the polygon fallback
-            // is wrapped so Geometry is always a MultiPolygon. A null geometry throws here.
-            try
+            // is wrapped so Geometry is always a MultiPolygon. A null geometry leaves Geometry null.
+            if (geometry != null)
             {
-                var mp = JsonConvert.DeserializeObject<MultiPolygon>(geometry.ToString());
-                Geometry = mp;
-            }
-            catch (Exception)
-            {
-                var feature = JsonConvert.DeserializeObject<GeoJSON.Net.Geometry.Polygon>(geometry.ToString());
-                Geometry = new MultiPolygon(new[] { feature });
+                try
+                {
+                    var mp = JsonConvert.DeserializeObject<MultiPolygon>(geometry.ToString());
+                    Geometry = mp;
+                }
+                catch (Exception)
+                {
+                    var feature = JsonConvert.DeserializeObject<GeoJSON.Net.Geometry.Polygon>(geometry.ToString());
+                    Geometry = new MultiPolygon(new[] { feature });
+                }
             }
         }
     }
