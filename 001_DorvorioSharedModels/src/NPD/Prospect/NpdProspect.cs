@@ -165,7 +165,7 @@ namespace Dorvorio.Shared.Models.NPD.Prospect {
         /// </summary>
         [JsonConstructor]
         public NpdProspect(string name, Guid contentId, ProspectType prospectType,
-            HydrocarbonCase hcHcCase, string play, Polygon polygon) : base(polygon) {
+            [JsonProperty("Case")] HydrocarbonCase hcHcCase, string play, Polygon polygon) : base(polygon) {
             ContentId = contentId;
             // ObjectId is 0 for prospects identified by a Guid.
             ObjectId = 0;
