@@ -48,9 +48,9 @@ namespace Dorvorio.Core.Filters
                     else
                     {
                         Debug.LogError($"Search failed: {res.FormatMessage()}");
-                        // On failure the callback gets default(TValue), null results and success
+                        // On failure the callback gets the requested value, null results and success
                         // false.
-                        OnGotResults(default, null, false);
+                        OnGotResults(value, null, false);
                     }
                 });
             };
