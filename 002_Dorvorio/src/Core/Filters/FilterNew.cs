@@ -72,6 +72,13 @@ namespace Dorvorio.Core.Filters
                        .Select(x => new SelectedFilterParameters(x))
                        .ToList();
             AuditInfo = new AuditInfo(dto.AuditInfo);
+            
+            PermissionLoader = new PermissionLoader(ContentId, Name);
+            // Permission loading is retried when it returns no permissions.
+            PermissionLoader.AutoRetryOnEmptyPermissions = true;
+            PermissionLoader.Refresh();
+            
+            OnAnyChange += AuditInfo.MarkModified;
         }
 
         /// <summary>
