@@ -116,13 +116,19 @@ namespace Dorvorio.Core.Filters
                 }
 
                 //then for each such geo, do a spatial query using geoJson as string
-                _numberOfQueries = geos.Count;
+                _numberOfQueries = geos.Count(g => g != null);
+                RefreshIsLoading();
 
                 foreach (var geo in geos)
                 {
                     if (geo != null)
                         FindApaAreas(geo);
                 }
+            }
+            else
+            {
+                _numberOfQueries = 0;
+                RefreshIsLoading();
             }
         }
 
@@ -143,15 +149,19 @@ namespace Dorvorio.Core.Filters
             SessionManager.Instance.WebClient.Filter(qPs, AddHitToList);
         }
 
-        //merges list of multipolygons into a multipolygon
+        //merges list of polygons and multipolygons into a multipolygon
         private IGeometryObject MergePolys(List<IGeometryObject> objects)
         {
-            //when multipolygons, new multipolygon from all polygons in all
-            if (objects.First().Type == GeoJSONObjectType.MultiPolygon)
+            //new multipolygon from all polygons in all
+            var multis = objects
+                .Select(o => o as MultiPolygon ?? (o is Polygon ? new MultiPolygon(new List<Polygon> { (Polygon)o }) : null))
+                .Where(m => m != null)
+                .ToList();
+            if (multis.Count > 0)
             {
-                // Only a batch whose first item is a MultiPolygon is merged, and the cast needs
-                // every item to be one. Any other batch gives null and sends no query.
-                return GetFromMultiPolygonList(objects.Cast<MultiPolygon>().ToList());
+                // Polygons and MultiPolygons in the batch are merged. A batch with neither gives
+                // null and sends no query.
+                return GetFromMultiPolygonList(multis);
             }
 
             return null;
@@ -176,10 +186,11 @@ namespace Dorvorio.Core.Filters
         private void AddHitToList(HTTPRequest req, HTTPResponse res)
         {
             //update _numberOfResults
+            // Counted before the success check, so a failed query still counts as answered.
+            _numberOfResults++;
+
             if (res != null)
             {
-                // Counted before the success check, so a failed query still counts as answered.
-                _numberOfResults++;
 
                 //store hits
                 if (res.IsSuccess)
@@ -196,9 +207,9 @@ namespace Dorvorio.Core.Filters
 
                     FilterManager.Instance.ApplyFilterResult(DataType, Id, _apaFilterHits.ToArray());
                 }
-
-                RefreshIsLoading();
             }
+
+            RefreshIsLoading();
         }
     }
 }
