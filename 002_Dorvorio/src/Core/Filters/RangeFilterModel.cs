@@ -56,7 +56,7 @@ namespace Dorvorio.Core.Filters
                         {
                             if (property.Values().Count() == 1)
                             {
-                                var x = result.GetValue(value).Value<float>();
+                                var x = (float) property.Values().First();
                                 allValues.Add(x);
                                 continue;
                             }
