@@ -345,12 +345,17 @@ namespace Dorvorio.Core.Import
                     DocumentValidity(new []{path});
                     break;
                 default:
-                    // An unlisted extension leaves FileType and FileValidity as they were.
+                    // An unlisted extension clears FileType and FileValidity.
                     string supportExtension = ext.TrimStart('.').ToLower();
                     if (Array.Exists(FileExtensionUtils.SupportedFileExtensions, ext => ext == supportExtension))
                     {
                         FileType = fileType;
                         FileValidity = DocumentValidity(new []{path});
+                    }
+                    else
+                    {
+                        FileType = ImportFileType.Unknown;
+                        FileValidity = null;
                     }
 
                     break;
