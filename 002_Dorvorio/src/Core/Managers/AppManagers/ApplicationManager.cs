@@ -87,8 +87,8 @@ namespace Dorvorio.Core.Managers.AppManagers
                 if (res != null && res.IsSuccess)
                 {
                     var result = JsonConvert.DeserializeObject<GetSingleContentModel>(res.DataAsText);
-                    // When the response succeeds but result.success is false, onLoaded is never
-                    // invoked.
+                    // When the response succeeds but result.success is false, onLoaded reports
+                    // a failed load.
                     if (result.success)
                     {
                         // The file name is matched case-insensitively. Loading takes three chained
@@ -127,6 +127,11 @@ namespace Dorvorio.Core.Managers.AppManagers
                             UnityEngine.Debug.LogError($"Can't find rawdata.json of prospect with id: {id}");
                             onLoaded?.Invoke(null, false);
                         }
+                    }
+                    else
+                    {
+                        UnityEngine.Debug.LogError($"Content request for id {id} returned success false.");
+                        onLoaded?.Invoke(null, false);
                     }
                 }
                 else
@@ -176,12 +181,13 @@ namespace Dorvorio.Core.Managers.AppManagers
         }
         
         /// <summary>
-        /// One failure message is kept per outcome, the first to arrive. The result is taken right
-        /// after the deletes are issued, so it only reflects callbacks that have already run.
+        /// One failure message is kept per outcome, the first to arrive. The result is reported
+        /// once every delete has called back.
         /// </summary>
         public void DeleteMultiple(List<Guid> ids, Action<bool, string> onFinished)
         {
             var actions = new Dictionary<bool, string>();
+            var remaining = ids.Count;
 
             foreach (var id in ids)
             {
@@ -191,22 +197,34 @@ namespace Dorvorio.Core.Managers.AppManagers
                     {
                         actions.Add(success, message);
                     }
+                    if (--remaining == 0)
+                    {
+                        Finish();
+                    }
                 });
             }
             
-            if (actions.ContainsKey(false))
+            if (ids.Count == 0)
             {
-                onFinished?.Invoke(false, actions[false]);
+                Finish();
             }
-            else
+
+            void Finish()
             {
-                onFinished?.Invoke(true, "Delete operation was successful.");
+                if (actions.ContainsKey(false))
+                {
+                    onFinished?.Invoke(false, actions[false]);
+                }
+                else
+                {
+                    onFinished?.Invoke(true, "Delete operation was successful.");
+                }
             }
         }
 
         /// <summary>
-        /// The four deletes run independently and are not ordered; each result is only logged, and
-        /// onFinished is never invoked here.
+        /// The four deletes run independently and are not ordered; onFinished reports the content
+        /// delete, and the other results are only logged.
         /// </summary>
         public void DeleteSingle(Guid id, Action<bool, string> onFinished)
             {
@@ -225,6 +243,8 @@ namespace Dorvorio.Core.Managers.AppManagers
                 {
                     UnityEngine.Debug.Log(
                         $"ApplicationArea deleted with a result of {res?.StatusCode} {res?.Message}.");
+                    onFinished?.Invoke(res != null && res.IsSuccess,
+                        $"ApplicationArea delete returned {res?.StatusCode} {res?.Message}.");
                 });
 
                 // Delete FilterData
