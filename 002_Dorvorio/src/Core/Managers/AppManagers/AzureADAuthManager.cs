@@ -64,8 +64,9 @@ namespace Dorvorio.Core.Managers.AppManagers
             _pendingTenantName = SessionManager.Instance.CurrentUserTenantName;
             _pendingTenantId = SessionManager.Instance.CurrentUserTenantId;
             // Get auth providers for the current tenant
-            _apiClient.GetExternalAuthenticationProviders(_pendingTenantId,
-                new DorvorioApiClient.OnGetExternalAuthProvidersRequestFinishedDelegate(c => { OnGotAuthProvidersCallback(_pendingTenantId, c); }));
+            var requestTenantId = _pendingTenantId;
+            _apiClient.GetExternalAuthenticationProviders(requestTenantId,
+                new DorvorioApiClient.OnGetExternalAuthProvidersRequestFinishedDelegate(c => { OnGotAuthProvidersCallback(requestTenantId, c); }));
         }
 
         // Callback for when the list of external auth providers for a given tenant is returned from the server
