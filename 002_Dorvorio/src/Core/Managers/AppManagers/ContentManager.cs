@@ -462,6 +462,7 @@ namespace Dorvorio.Core.Managers.AppManagers {
         private BrowserBridge BrowserBridge => _browserBridge ?? (_browserBridge = GameObject.FindObjectOfType<BrowserBridge>());
 
         private MapObject _uploadTarget;
+        private Action<byte[], string> _onFileImported;
         private int _numberOfFilesToLoad;
         private int _numberOfFilesLoaded;
 
@@ -476,7 +477,7 @@ namespace Dorvorio.Core.Managers.AppManagers {
             mapObject.IsUploadingImage.Value = true;
 
             BrowserBridge.OnGotNumberOfFiles += SetNumberOfFiles;
-            BrowserBridge.OnFileImported += (bytes, fileName) => { OnSelectedFileWebGl(bytes, fileName, tag, _source, mapObject); };
+            SetFileImportedHandler((bytes, fileName) => { OnSelectedFileWebGl(bytes, fileName, tag, _source, mapObject); });
 
             UploadManager.Instance.FindImageToUpload((cancelled, path) => { OnSelectedFile(cancelled, path, tag, _source, onCancel, null, mapObject); });
         }
@@ -538,7 +539,7 @@ namespace Dorvorio.Core.Managers.AppManagers {
             }
 
             BrowserBridge.OnGotNumberOfFiles += SetNumberOfFiles;
-            BrowserBridge.OnFileImported += (byte[] fileData, string a) => { OnSelectedFileWebGl(fileData, a, tag, _source, mapObject); };
+            SetFileImportedHandler((byte[] fileData, string a) => { OnSelectedFileWebGl(fileData, a, tag, _source, mapObject); });
             var fileName = UploadManager.GetUniqueName(Path.GetFileName(path), null);
 
             // A CPI file that fails to parse stops here, after the handlers were attached but
@@ -581,7 +582,7 @@ namespace Dorvorio.Core.Managers.AppManagers {
             }
 
             BrowserBridge.OnGotNumberOfFiles += SetNumberOfFiles;
-            BrowserBridge.OnFileImported += (fileData, fileName) => { OnSelectedFileWebGl(fileData, fileName, tag, _source, mapObject); };
+            SetFileImportedHandler((fileData, fileName) => { OnSelectedFileWebGl(fileData, fileName, tag, _source, mapObject); });
 
             UploadManager.Instance.FindFileToUpload(supportedFileTypes,
                 (cancelled, path) => { OnSelectedFile(cancelled, path, tag, _source, null, existingNames, mapObject); });
@@ -638,15 +639,24 @@ namespace Dorvorio.Core.Managers.AppManagers {
             // the CPI parse check.
             const string tag = "cpi";
             BrowserBridge.OnGotNumberOfFiles += SetNumberOfFiles;
-            BrowserBridge.OnFileImported += (fileData, fileName) => {
+            SetFileImportedHandler((fileData, fileName) => {
                 // Browser-imported CPI files get a name made unique against the existing
                 // attachments.
                 OnSelectedFileWebGl(fileData, UploadManager.GetUniqueName(fileName, existingNames), tag, _source, mapObject);
-            };
+            });
             UploadManager.Instance.FindCpiLogToUpload((cancelled, path) => { OnSelectedFile(cancelled, path, tag, _source, onCancel, existingNames, mapObject); });
         }
 
         private void SetNumberOfFiles(int obj) { _numberOfFilesToLoad = obj; }
+
+        /// <summary>
+        /// Replaces the browser file handler, so only the latest upload receives imported files.
+        /// </summary>
+        private void SetFileImportedHandler(Action<byte[], string> handler) {
+            BrowserBridge.OnFileImported -= _onFileImported;
+            _onFileImported = handler;
+            BrowserBridge.OnFileImported += _onFileImported;
+        }
 
         /// <summary>
         /// Desktop picker result. Cancelling finishes the upload target and then calls onCancel. A
@@ -753,10 +763,9 @@ namespace Dorvorio.Core.Managers.AppManagers {
         private void OnMediaUploadedComplete(HTTPRequest req, HTTPResponse res, Guid newFileId, string fileName, string tag, string source, MapObject mapObject) {
             if (res.IsSuccess) {
                 var blobId = JsonConvert.DeserializeObject<CreateUploadResponseModel>(res.DataAsText).result;
-                // The mapping uses the current _uploadTarget's identity, while the notification
-                // uses the mapObject argument.
-                SessionManager.Instance.WebClient.CreateAndUploadFileToContentMapping(newFileId, _uploadTarget.ContentType,
-                    _uploadTarget.ContentId, _uploadTarget.DataType.ToString(), _uploadTarget.Name.Value,
+                // Both the mapping and the notification use the mapObject argument.
+                SessionManager.Instance.WebClient.CreateAndUploadFileToContentMapping(newFileId, mapObject.ContentType,
+                    mapObject.ContentId, mapObject.DataType.ToString(), mapObject.Name.Value,
                     fileName, blobId, tag, source, (req2, res2) => { FinishAttachment(mapObject, res2.IsNonNullAndSuccess(), fileName); });
             } else {
                 // On failure the created content item is deleted and the target is finished
@@ -770,8 +779,6 @@ namespace Dorvorio.Core.Managers.AppManagers {
                 ClearUploadTarget();
             }
         }
-
-        private void BrowserBridgeOnOnFileImported(byte[] fileContent, string fileName) { OnSelectedFileWebGl(fileContent, fileName, string.Empty, string.Empty, null); }
 
         /// <summary>
         /// Shows success or failure, notifies listeners, and then finishes the upload state on the
@@ -805,13 +812,15 @@ namespace Dorvorio.Core.Managers.AppManagers {
         }
 
         /// <summary>
-        /// Clears the batch counters and the upload target, and detaches the file-count handler.
+        /// Clears the batch counters and the upload target, and detaches the file-count and file
+        /// handlers.
         /// </summary>
         private void Reset() {
             _numberOfFilesLoaded = 0;
             _numberOfFilesToLoad = 0;
             BrowserBridge.OnGotNumberOfFiles -= SetNumberOfFiles;
-            BrowserBridge.OnFileImported -= BrowserBridgeOnOnFileImported;
+            BrowserBridge.OnFileImported -= _onFileImported;
+            _onFileImported = null;
             ClearUploadTarget();
         }
 
@@ -942,11 +951,12 @@ namespace Dorvorio.Core.Managers.AppManagers {
         }
 
         private void TryExport(Feature f) {
-            _exportObjects.Add(f);
+            if (f != null) {
+                _exportObjects.Add(f);
+            }
 
-            // The downloaded count rises when each URL response arrives, whether it failed or not.
-            // This check therefore compares URL responses seen, not features gathered, and the
-            // file may hold fewer features than the layer.
+            // The downloaded count rises when each object's requests have ended, whether they
+            // failed or not. The file may therefore hold fewer features than the layer.
             if (_numberOfObjectsDownloaded.Equals(_numberOfObjectsToExport)) {
                 var path = _exportName + ".geojson";
                 var fc = new FeatureCollection(_exportObjects);
@@ -960,18 +970,23 @@ namespace Dorvorio.Core.Managers.AppManagers {
         private event Action<Feature> OnGotFeature;
         private void GetFeature(Guid contentId) {
             SessionManager.Instance.WebClient.GetDownloadUrl(contentId, FileNameConstants.RawDataFileName, (req, res) => {
-                _numberOfObjectsDownloaded++;
-
                 if (res.IsNonNullAndSuccess()) {
                     var temp1 = JsonConvert.DeserializeObject<GetDownloadUrlModel>(res.DataAsText);
                     var url = temp1.result;
 
                     SessionManager.Instance.WebClient.GetContentFromUrl(url, (req2, res2) => {
+                        _numberOfObjectsDownloaded++;
+
                         if (res2.IsNonNullAndSuccess()) {
                             var item = JsonConvert.DeserializeObject<Feature>(res2.DataAsText);
                             OnGotFeature?.Invoke(item);
+                        } else {
+                            OnGotFeature?.Invoke(null);
                         }
                     });
+                } else {
+                    _numberOfObjectsDownloaded++;
+                    OnGotFeature?.Invoke(null);
                 }
             });
         }
@@ -1321,8 +1336,13 @@ namespace Dorvorio.Core.Managers.AppManagers {
                     }
                 } else {
                     Debug.LogError("Error: " + res.FormatMessage());
-                    // A failed search reissues the whole request with no retry limit.
-                    GetColorAttrValForSingleMapObject(layer, mapObject);
+                    // A failed search is resent at most MaxRetries times.
+                    _retryRequests.TryGetValue(req, out var numberOfRetries);
+
+                    if (numberOfRetries < MaxRetries) {
+                        _retryRequests[req] = numberOfRetries + 1;
+                        req.Send();
+                    }
                 }
             });
         }
