@@ -297,11 +297,18 @@ namespace Dorvorio.Core.Managers.AppManagers {
             }
             else {
                 // When the source is unknown, a handler is added and the list is refetched, and
-                // the load is retried on the next update. That handler is never removed, so every
-                // later update retries this id again.
-                OnDataSourcesUpdated += sources => {
-                    LoadDataSourceFromId(contentId);
+                // the load is retried on the next update. That handler removes itself once the
+                // source is found or a data source fetch has completed.
+                Action<IEnumerable<DataSource>> onUpdated = null;
+                onUpdated = sources => {
+                    var found = DataSources.FirstOrDefault(x => x.ContentId.Equals(contentId));
+                    if (found == null && IsLoadingDataSources.Value)
+                        return;
+                    OnDataSourcesUpdated -= onUpdated;
+                    if (found != null)
+                        Singleton<ContentManager>.Instance.LoadAndDrawData(found, found.SubLayers);
                 };
+                OnDataSourcesUpdated += onUpdated;
                 GetDataSources();
             }
         }
@@ -404,6 +411,9 @@ namespace Dorvorio.Core.Managers.AppManagers {
         }
 
         public void MoveItemsToNewSublayer(List<Guid> contentIds, IEditableSublayer fromLayer, IEditableSublayer toLayer) {
+            if (fromLayer.ContentId == toLayer.ContentId) {
+                return;
+            }
 
             toLayer.AddContent(contentIds, false);
             fromLayer.RemoveContent(contentIds);
@@ -415,12 +425,12 @@ namespace Dorvorio.Core.Managers.AppManagers {
         
         public void MoveAllItemsBetweenSubLayers(IEditableSublayer fromLayer, IEditableSublayer toLayer) {
             // The content is added before the old layer is emptied. The later SetMapObjectLayer
-            // reads fromLayer.LayerContent after that removal, so it only sees what RemoveContent
-            // leaves behind.
+            // uses a copy of the content taken before that removal.
+            var movedContent = fromLayer.LayerContent.ToList();
             toLayer.AddContent(fromLayer.LayerContent, false);
             fromLayer.RemoveContent(fromLayer.LayerContent);
             if (fromLayer.State == LoadingState.Loaded && toLayer.State == LoadingState.Loaded) {
-                Singleton<ContentManager>.Instance.SetMapObjectLayer(fromLayer.LayerContent, toLayer);
+                Singleton<ContentManager>.Instance.SetMapObjectLayer(movedContent, toLayer);
             }
 
         }
@@ -526,10 +536,10 @@ namespace Dorvorio.Core.Managers.AppManagers {
         /// </summary>
         private void DeleteDataSourceFromCloud(IEditableDataSource dataSource) {
             SessionManager.Instance.WebClient.DeleteCosmosItem(dataSource.ContentId, "DataSource", FileNameConstants.DataSourceFileName, (req, res) => {
-                Debug.Log($"Delete DataSource {dataSource.Name} from Cosmos returned with message: {res.Message}");
+                Debug.Log($"Delete DataSource {dataSource.Name} from Cosmos returned with message: {res?.Message}");
 
                 SessionManager.Instance.WebClient.DeleteContent(dataSource.ContentId, (req2, res2) => {
-                    Debug.Log($"Delete DataSource {dataSource.Name} from Content returned with message: {res2.Message}");
+                    Debug.Log($"Delete DataSource {dataSource.Name} from Content returned with message: {res2?.Message}");
 
                     GetDataSources();
                 });
@@ -608,12 +618,11 @@ namespace Dorvorio.Core.Managers.AppManagers {
             string referenceDataType, string referenceContentName, byte[] fileAsBytes, string fileName, string tag, string source,
             Action<bool> onSuccess) {
             // Creates the doc-ref content, uploads the file, then maps the blob URL to the
-            // referenced content. Any failed step reports false, and a null response at the first
-            // two steps throws.
+            // referenced content. Any failed step, including a null response, reports false.
             _client.CreateContent(docRefId, ContentTypeConstants.DocRef, (req, res) => {
-                if (res.IsSuccess) {
+                if (res != null && res.IsSuccess) {
                     _client.Upload(docRefId, fileAsBytes, fileName, (req2, res2) => {
-                        if (res2.IsSuccess) {
+                        if (res2 != null && res2.IsSuccess) {
                             var parsed = JsonConvert.DeserializeObject<UploadFileResponseModel>(res2.DataAsText);
                             var blobUrl = parsed.result;
                             _client.CreateAndUploadFileToContentMapping(docRefId, referenceContentType, referenceContentId,
