@@ -68,12 +68,14 @@ namespace Dorvorio.Core.Managers.AppManagers
                         return;
                     }
 
-                    // An empty result never invokes the callback, which means TransferPermissions
-                    // does nothing when either the parent or the child has no permissions.
+                    // An empty result is reported as success with an empty permission set, so
+                    // TransferPermissions also runs when either the parent or the child has no
+                    // permissions.
                     if (permissions.result.IsNullOrEmpty())
                     {
                         // No permissions in the result? 
                         // Happens with root directory of every user.
+                        callback?.Invoke(true, new ContentPermissions(Array.Empty<PermissionDto>()));
                     }
                     else
                     {
