@@ -89,15 +89,15 @@ namespace Dorvorio.Core.Managers.AppManagers
         
         /// <summary>
         /// Adds "(n)" before the extension until no file exists at that path, for example "a.png",
-        /// then "a(1).png", then "a(2).png". Only the text before the first dot and between the
-        /// first and second dots is kept, and a path with no dot makes extensionSplit[1] throw.
+        /// then "a(1).png", then "a(2).png". The suffix goes before the last extension of the file
+        /// name, and a path with no extension gets the suffix at its end.
         /// </summary>
         public static string GetUniquePath(string preferredPath)
         {
-            var extensionSplit = preferredPath.Split('.');
+            var extensionIndex = preferredPath.Length - Path.GetExtension(preferredPath).Length;
             var i = 1;
             string indexString = "";
-            string FixedPath() => extensionSplit[0] + indexString + "." + extensionSplit[1];
+            string FixedPath() => preferredPath.Substring(0, extensionIndex) + indexString + preferredPath.Substring(extensionIndex);
             while (File.Exists(FixedPath()))
             {
                 indexString = $"({i++})";
@@ -119,7 +119,7 @@ namespace Dorvorio.Core.Managers.AppManagers
             
             int i = 1;
 
-            var split = preferredName.Split('.');
+            var split = preferredName.Split(new[] { '.' }, 2);
             var fixedName = split.FirstOrDefault();
             
             while (existingNames.Select(n => n.Split('.').FirstOrDefault()).Contains(fixedName))
@@ -127,8 +127,7 @@ namespace Dorvorio.Core.Managers.AppManagers
                 fixedName = $"{split.FirstOrDefault()} ({i++})";
             }
 
-            // Only the last dot-separated segment is kept as the extension, so any middle segments
-            // are dropped.
+            // Everything after the first dot is kept as the extension, so no segments are dropped.
             return split.Length > 1 ? string.Join(".", fixedName, split.GetLast()) : fixedName;
         }
         
