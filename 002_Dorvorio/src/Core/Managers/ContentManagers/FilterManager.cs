@@ -465,7 +465,7 @@ namespace Dorvorio.Core.Managers.ContentManagers
 
         private void GotFilters(HTTPRequest request, HTTPResponse response)
         {
-            if (response.IsSuccess)
+            if (response != null && response.IsSuccess)
             {
                 var rawResult = JsonConvert.DeserializeObject<GetCosmosItemsAsStringModel>(response.DataAsText);
                 var filters =
@@ -623,6 +623,7 @@ namespace Dorvorio.Core.Managers.ContentManagers
 
             // find new attributes
             var names = _prospectFilterAttributes.Attributes.Select(x => x.Name).ToArray();
+            _tempFilterAttributes.Attributes.Clear();
 
             foreach (var attribute in incomingFilterAttributes.Attributes)
             {
