@@ -582,7 +582,7 @@ namespace Dorvorio.Core.Managers.ContentManagers
         {
             OnProfileAndSetLoading?.Invoke(true);
 
-            // Nothing is reported when the profile lookup fails.
+            // A failed profile lookup is reported as a failed delete.
             GetProductionProfilesInProfileSet(profileSet, (profiles, success) =>
             {
                 if (success)
@@ -591,8 +591,10 @@ namespace Dorvorio.Core.Managers.ContentManagers
                     if (profiles.Any())
                     {
                         // Each profile delete is sent without waiting. The set delete below is
-                        // issued right after, not after these finish. Per-profile failures can
-                        // call onFinished with false on top of the set's own result.
+                        // issued only after all of them have finished. The first profile failure
+                        // is reported once and the set is not deleted.
+                        int remainingProfiles = profiles.Length;
+                        bool profileDeleteFailed = false;
                         foreach (var profile in profiles)
                         {
                             SessionManager.Instance.WebClient.DeleteCosmosItem(profile.ContentId, ContentTypeConstants.ProductionProfile, FileNameConstants.MetaDataFileName, ((request, response) =>
@@ -602,41 +604,56 @@ namespace Dorvorio.Core.Managers.ContentManagers
                                     // Delete blobs
                                     SessionManager.Instance.WebClient.DeleteContent(profile.ContentId, ((_, response2) =>
                                     {
+                                        if (--remainingProfiles == 0 && !profileDeleteFailed)
+                                            DeleteSet();
                                     }));
                                 }
-                                else
+                                else if (!profileDeleteFailed)
                                 {
+                                    profileDeleteFailed = true;
                                     onFinished?.Invoke(false, response.Message);
                                 }
                             }));
                         }
                     }
+                    else
+                    {
+                        DeleteSet();
+                    }
 
                     // Delete profile set
-                    var profileName = profileSet.Name;
-                    var idToDelete = profileSet.ContentId;
-                    SessionManager.Instance.WebClient.DeleteCosmosItem(idToDelete, ContentTypeConstants.ProductionProfileSet, FileNameConstants.MetaDataFileName, ((request, response) =>
+                    void DeleteSet()
                     {
-                        if (response.IsSuccess)
+                        var profileName = profileSet.Name;
+                        var idToDelete = profileSet.ContentId;
+                        SessionManager.Instance.WebClient.DeleteCosmosItem(idToDelete, ContentTypeConstants.ProductionProfileSet, FileNameConstants.MetaDataFileName, ((request, response) =>
                         {
-                            SessionManager.Instance.WebClient.DeleteContent(idToDelete, ((_, response2) =>
+                            if (response.IsSuccess)
                             {
-                                if (response2.IsSuccess)
+                                SessionManager.Instance.WebClient.DeleteContent(idToDelete, ((_, response2) =>
                                 {
-                                    onFinished?.Invoke(true, $"Successfully deleted {profileName}.");
-                                    SyncProfileSet(profileSet as ProfileSet, false);
-                                }
-                                else
-                                {
-                                    onFinished?.Invoke(false, response.Message);
-                                }
-                            }));
-                        }
-                        else
-                        {
-                            onFinished?.Invoke(false, response.Message);
-                        }
-                    }));
+                                    if (response2.IsSuccess)
+                                    {
+                                        onFinished?.Invoke(true, $"Successfully deleted {profileName}.");
+                                        SyncProfileSet(profileSet as ProfileSet, false);
+                                    }
+                                    else
+                                    {
+                                        onFinished?.Invoke(false, response.Message);
+                                    }
+                                }));
+                            }
+                            else
+                            {
+                                onFinished?.Invoke(false, response.Message);
+                            }
+                        }));
+                    }
+                }
+                else
+                {
+                    OnProfileAndSetLoading?.Invoke(false);
+                    onFinished?.Invoke(false, "Failed to get production profiles in profile set.");
                 }
             });
         }
@@ -704,10 +721,11 @@ namespace Dorvorio.Core.Managers.ContentManagers
                 if (isAdding)
                 {
                     // The stored profiles are read through the old key before that key is removed.
-                    // Reversing these two lines would lose the profiles. The new ProfileSet object
-                    // becomes the key, so later lookups see its updated name.
-                    _profilesSets.TryAdd(profileSetModified, _profilesSets[profileSetToSync]);
+                    // The new ProfileSet object becomes the key, so later lookups see its updated
+                    // name.
+                    var storedProfiles = _profilesSets[profileSetToSync];
                     _profilesSets.Remove(profileSetToSync);
+                    _profilesSets.TryAdd(profileSetModified, storedProfiles);
                 }
                 // Delete
                 else
@@ -830,6 +848,7 @@ namespace Dorvorio.Core.Managers.ContentManagers
                 else
                 {
                     scenario.MarkIsDeleting(false);
+                    success?.Invoke(false);
                 }
             }));
         }
