@@ -454,14 +454,23 @@ namespace Dorvorio.Core.Managers.ContentManagers {
 		public void CreateAndSavePresentationToCloud(Presentation presentation) {
 			Debug.Log(presentation.Name);
 			Debug.Log(presentation.ContentId.ToString());
-			SessionManager.Instance.WebClient.CreateContent(presentation.ContentId, presentation.ContentType, PresentationCreated);
+			SessionManager.Instance.WebClient.CreateContent(presentation.ContentId, presentation.ContentType, (req, res) => {
+				PresentationCreated(req, res);
+
+				// Save it to cloud now
+				if (res != null && res.IsSuccess) SavePresentationToCloud(presentation);
+			});
 		}
 
 		private void PresentationCreated(HTTPRequest req, HTTPResponse res) {
+			if (res == null) {
+				Debug.LogError("Presentation creation failed with no response.");
+				return;
+			}
+
 			Debug.Log(string.Format("Presentation Created with a result of {0} {1}.", res.StatusCode, res.Message));
 
-			// Save it to cloud now
-			SavePresentationToCloud((Presentation) ActivePresentation);
+			if (!res.IsSuccess) Debug.LogError("Presentation creation failed: " + res.FormatMessage());
 		}
 
 		public void SavePresentationToCloud(Presentation presentation) {
