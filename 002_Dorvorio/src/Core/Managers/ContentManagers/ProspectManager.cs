@@ -126,8 +126,8 @@ namespace Dorvorio.Core.Managers.ContentManagers
                     if (cosmosItems != null)
                     {
                         var itemResult = JsonConvert.DeserializeObject<JObject[]>(cosmosItems.result.ToString());
-                        // Exactly one ProspectRaw record is expected. With more than one, no
-                        // branch calls onLoaded, so the caller is never notified.
+                        // Exactly one ProspectRaw record is expected. With more than one,
+                        // onLoaded(null, false) is called after the block below.
                         if(itemResult.Length <= 1)
                         {
                             // No cosmos record means the raw data lives only as a rawdata.json
@@ -141,13 +141,16 @@ namespace Dorvorio.Core.Managers.ContentManagers
                     
                             var data = itemResult[0].ToString();
                             var loadedPropspect = _ioNpdProspect.LoadFromRawDataCosmos(data);
-                            // When the raw data cannot be parsed, onLoaded is not called either.
+                            // When the raw data cannot be parsed, onLoaded(null, false) is
+                            // called as well.
                             if (loadedPropspect != null)
                             {
                                 onLoaded.Invoke(loadedPropspect, true);
                                 return;
                             }
                         }
+                        Debug.LogError($"Can't load raw data of prospect with id: {id}");
+                        onLoaded?.Invoke(null, false);
                     }
                     else
                     {
@@ -175,7 +178,7 @@ namespace Dorvorio.Core.Managers.ContentManagers
                 if (res != null && res.IsSuccess)
                 {
                     var c = JsonConvert.DeserializeObject<GetSingleContentModel>(res.DataAsText);
-                    // When the content lookup reports no success, onLoaded is not called.
+                    // When the content lookup reports no success, onLoaded(null, false) is called.
                     if (c.success)
                     {
                         // The file name is matched case-insensitively, because
@@ -214,6 +217,11 @@ namespace Dorvorio.Core.Managers.ContentManagers
                             Debug.LogError($"Can't find rawdata.json of prospect with id: {id}");
                             onLoaded?.Invoke(null, false);
                         }
+                    }
+                    else
+                    {
+                        Debug.LogError($"Content lookup failed for prospect with id: {id}");
+                        onLoaded?.Invoke(null, false);
                     }
                 }
                 else
@@ -392,25 +400,31 @@ namespace Dorvorio.Core.Managers.ContentManagers
         public void DeleteMultiple(List<Guid> ids, Action<bool, string> onFinished)
         {
             var actions = new Dictionary<bool, string>();
+            var remaining = ids.Count;
+            Action report = () =>
+            {
+                if (actions.ContainsKey(false))
+                    onFinished?.Invoke(false, actions[false]);
+                else
+                    onFinished?.Invoke(true, "Delete operation was successful.");
+            };
             foreach (var id in ids)
             {
-                // DeleteSingle never calls its onFinished, so nothing is ever added to actions.
+                // Each DeleteSingle calls back once; the result is reported after the last one.
                 DeleteSingle(id, (success, message) =>
                 {
                     // Only the first message for each outcome is kept, so at most one failure
                     // message is passed to onFinished.
                     if (!actions.ContainsKey(success))
                         actions.Add(success, message);
+                    if (--remaining == 0)
+                        report();
                 });
             }
 
-            // This runs right after DeleteSingle is started for each id. The actions callbacks
-            // fire only from nested web requests, so actions can still be empty here and the
-            // reported result may not match the deletes.
-            if (actions.ContainsKey(false))
-                onFinished?.Invoke(false, actions[false]);
-            else
-                onFinished?.Invoke(true, "Delete operation was successful.");
+            // With no ids there is nothing to wait for, so the result is reported at once.
+            if (ids.Count == 0)
+                report();
         }
 
         public void DeleteSingle(Guid id, Action<bool, string> onFinished)
@@ -474,6 +488,23 @@ namespace Dorvorio.Core.Managers.ContentManagers
                 if (res.IsSuccess)
                 {
                     var model = JsonConvert.DeserializeObject<GetRawDataModel>(res.DataAsText);
+                    // The prospect's own drawing data item and content are deleted once, after
+                    // every raw data record and its content have been deleted, or at once when
+                    // there is no raw data record.
+                    var pending = model.result.Length;
+                    var rawFailed = false;
+                    if (pending == 0)
+                        DeleteProspectDrawing(id, onFinished);
+                    Action<bool> rawDone = ok =>
+                    {
+                        rawFailed |= !ok;
+                        if (--pending > 0)
+                            return;
+                        if (rawFailed)
+                            onFinished?.Invoke(false, $"Failed deleting raw data of prospect with id: {id}");
+                        else
+                            DeleteProspectDrawing(id, onFinished);
+                    };
                     foreach (Dictionary<string,object> rawData in model.result)
                     {
                         Guid rawId = Guid.Parse(rawData["ContentId"].ToString());
@@ -486,34 +517,37 @@ namespace Dorvorio.Core.Managers.ContentManagers
                                     SessionManager.Instance.WebClient.DeleteContent(rawId, (req3, res3) =>
                                     {
                                         Debug.Log($"Prospect RawData Content deleted with a result of {res3?.StatusCode} {res3?.Message}.");
-                                        if (res3.IsSuccess)
-                                        {
-                                            // The prospect's own drawing data item and content are
-                                            // deleted only after a raw data record and its content
-                                            // have both been deleted. A prospect with no raw data
-                                            // record is therefore not removed by this chain, and
-                                            // one with several records triggers this delete once
-                                            // per record.
-                                            SessionManager.Instance.WebClient.DeleteCosmosItem(id, "Prospect",
-                                                FileNameConstants.DrawingDataFileName, (req4, res4) =>
-                                                {
-                                                    Debug.Log($"Prospect DrawingData Cosmos Item deleted with a result of {res4?.StatusCode}: {res4?.Message}");
-                                                    if (res4.IsSuccess)
-                                                    {
-                                                        SessionManager.Instance.WebClient.DeleteContent(id, (req5, res5) =>
-                                                        {
-                                                            Debug.Log(
-                                                                $"Prospect deleted with a result of {res5?.StatusCode} {res5?.Message}.");
-                                                        });
-                                                    }
-                                                });
-                                        }
+                                        rawDone(res3 != null && res3.IsSuccess);
                                     });
                                 }
+                                else
+                                    rawDone(false);
                             });
                     }
                 }
+                else
+                    onFinished?.Invoke(false, res.FormatMessage());
             });
+        }
+
+        private void DeleteProspectDrawing(Guid id, Action<bool, string> onFinished)
+        {
+            SessionManager.Instance.WebClient.DeleteCosmosItem(id, "Prospect",
+                FileNameConstants.DrawingDataFileName, (req4, res4) =>
+                {
+                    Debug.Log($"Prospect DrawingData Cosmos Item deleted with a result of {res4?.StatusCode}: {res4?.Message}");
+                    if (res4.IsSuccess)
+                    {
+                        SessionManager.Instance.WebClient.DeleteContent(id, (req5, res5) =>
+                        {
+                            Debug.Log(
+                                $"Prospect deleted with a result of {res5?.StatusCode} {res5?.Message}.");
+                            onFinished?.Invoke(res5 != null && res5.IsSuccess, $"Prospect deleted with a result of {res5?.StatusCode} {res5?.Message}.");
+                        });
+                    }
+                    else
+                        onFinished?.Invoke(false, $"Prospect DrawingData Cosmos Item deleted with a result of {res4?.StatusCode}: {res4?.Message}");
+                });
         }
     }
 }
