@@ -73,8 +73,7 @@ namespace Dorvorio.Core.Managers.ContentManagers
         public void GetAvailableLogs(Guid wellId, List<ILogInfo> logCollection, Action onLoaded, Action onFailed)
         {
             // A second request for a well that is still loading returns without calling onLoaded
-            // or onFailed. The id is removed only when the documents arrive, so a failed
-            // GetDocuments leaves the well blocked for every later call.
+            // or onFailed. The id is removed when the documents arrive or when GetDocuments fails.
             if (_loadingWells.Contains(wellId)) return;
             _loadingWells.Add(wellId);
 
@@ -98,7 +97,7 @@ namespace Dorvorio.Core.Managers.ContentManagers
                 // when both are present, and only the first match of each is used.
                 var qemscanMain = logCollection.FirstOrDefault(l => l.Type == LogType.QemScan && !l.Name.Split('.').First().EndsWith("_RAW_1") && l.Name.Split('.').First().EndsWith("_1")) as LogInfo;
                 var qemscanRaw = logCollection.FirstOrDefault(l => l.Type == LogType.QemScan && l.Name.Split('.').First().EndsWith("_RAW_1")) as LogInfo;
-                if (qemscanMain != null && qemscanRaw != null)
+                if (qemscanMain != null && qemscanRaw != null && !HasForName("QEMSCAN combined"))
                 {
                     PlotItemType[] plotItemTypes = { PlotItemType.Mineral };
                     PlotInputType[] plotInputTypes = { PlotInputType.Selection };
@@ -109,7 +108,11 @@ namespace Dorvorio.Core.Managers.ContentManagers
                 _loadingWells.Remove(wellId);
                 onLoaded?.Invoke();
             }
-            GetDocuments(wellId, CollectDocuments, onFailed);
+            GetDocuments(wellId, CollectDocuments, () =>
+            {
+                _loadingWells.Remove(wellId);
+                onFailed?.Invoke();
+            });
         }
 
         private void CheckLogs(LogInfo logInfo)
