@@ -129,6 +129,7 @@ namespace Dorvorio.Core.Managers.ContentManagers
         {
             _devWellsIo = new WellInfoIoDevelopmentCsv();
             var stream = new System.IO.StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(source)));
+            _devWellsIo.Load(stream);
         }
 
         public void LoadOtherWellsFromStream(string source)
