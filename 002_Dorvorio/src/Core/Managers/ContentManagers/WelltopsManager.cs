@@ -60,6 +60,9 @@ namespace Dorvorio.Core.Managers.ContentManagers
             // The reader format is chosen from the file extension. SaveWelltops later writes with
             // this same IO object.
             _welltopsIo = DataManagerIoFactory.GetWelltopsIo(DataFormatUtils.GetDataFormatFromFileExtension(source));
+            _dictWellWelltops.Clear();
+            _dictWelltopWells.Clear();
+            _idxWelltopWellKey.Clear();
             StreamReader streamReader = new StreamReader(source, System.Text.Encoding.UTF8);
             _welltops = _welltopsIo.LoadWelltops(streamReader);
             int count = 0;
@@ -111,6 +114,9 @@ namespace Dorvorio.Core.Managers.ContentManagers
         {
             // Text input is always read as CSV, so a later SaveWelltops writes through the CSV IO.
             _welltopsIo = new WelltopsIoCsv();
+            _dictWellWelltops.Clear();
+            _dictWelltopWells.Clear();
+            _idxWelltopWellKey.Clear();
             // The string is encoded to UTF-8 bytes so that the reader decodes it back to the same
             // text.
             StreamReader streamReader = new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(source)));
