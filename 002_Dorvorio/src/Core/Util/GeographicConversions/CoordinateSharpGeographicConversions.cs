@@ -91,13 +91,14 @@ namespace Dorvorio.Core.Util.GeographicConversions
             // 1 = 32.
             var zone = (int) System.Math.Floor((lonZone + 180) / 6) + 1;
 
-            // Between 56° and 64° N, longitudes 0 to 24 map to zones 31 to 34 with inclusive upper
-            // bounds. Longitude 6 therefore gives 31, where the formula gives 32.
+            // Between 56° and 64° N, longitudes 0 to 24 map to zones 31 to 34, with zone 31 covering
+            // 0 to 3 and zone 32 widened to 3 to 12. Longitude 4 therefore gives 32, where the
+            // formula gives 31.
             if (latitude >= 56.0 && latitude < 64.0)
             {
-                if (lonZone >= 0 && lonZone <= 6)
+                if (lonZone >= 0 && lonZone < 3)
                     zone = 31;
-                if (lonZone > 6 && lonZone <= 12)
+                if (lonZone >= 3 && lonZone <= 12)
                     zone = 32;
                 if (lonZone > 12 && lonZone <= 18) 
                     zone = 33;
