@@ -220,9 +220,9 @@ namespace Dorvorio.Core.Util.GeographicConversions
 
             if (latitude >= 56.0 && latitude < 64.0)
             {
-                if (lonZone >= 0 && lonZone <= 6)
+                if (lonZone >= 0 && lonZone < 3)
                     zone = 31;
-                if (lonZone > 6 && lonZone <= 12)
+                if (lonZone >= 3 && lonZone <= 12)
                     zone = 32;
                 if (lonZone > 12 && lonZone <= 18)
                     zone = 33;
