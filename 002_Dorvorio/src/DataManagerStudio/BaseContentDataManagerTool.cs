@@ -62,10 +62,15 @@ namespace Dorvorio.DataManagerStudio
 
         /// <summary>
         /// The path is joined to the file name with no separator, so it must already end with one.
-        /// A canceled pick still writes files.
+        /// A canceled pick writes nothing.
         /// </summary>
         protected void OnSelectedOutputFolder(bool canceled, string path)
         {
+            if (canceled)
+            {
+                return;
+            }
+
             foreach (var metaFile in MetaFiles)
             {
                 // Example: Id 42 with ContentType "NpdWellbore" gives "42_NpdWellbore.json".
