@@ -33,7 +33,7 @@ namespace Dorvorio.Tests.Session
         public SessionManagerTests()
         {
             FrameLoop.Reset(Directory.CreateTempSubdirectory("dorvorio-session").FullName);
-            _server = ApiServerApp.Start("http://127.0.0.1:0", null, "ann@example.com:secret:Acme");
+            _server = ApiServerApp.Start("http://127.0.0.1:0", null, "ann@example.com:secret:Acme", "bo+maps@example.com:secret:Acme");
             new GameObject("Managers");
             DorvorioConstants.ProdBaseUrl = _server.BaseUrl + "/";
             SceneInitBase.CurrentBuildType = SceneInitBase.BuildType.Production;
@@ -57,6 +57,16 @@ namespace Dorvorio.Tests.Session
             Assert.Equal("ann@example.com", got.EmailAddress);
             Assert.Equal("ann@example.com", session.CurrentUserInfo.EmailAddress);
             Assert.Equal("Acme", session.CurrentUserTenantName);
+        }
+
+        [Fact]
+        public void AnAddressWithAPlusSignSignsInAsItself()
+        {
+            var session = SessionManager.Instance;
+            session.SignIn("bo+maps@example.com", "secret");
+
+            Assert.True(FrameLoop.RunUntil(() => session.CurrentUserInfo != null, 5000));
+            Assert.Equal("bo+maps@example.com", session.CurrentUserInfo.EmailAddress);
         }
 
         [Fact]

@@ -134,11 +134,11 @@ namespace Dorvorio.IO.API
 
         /// <summary>
         /// Sent without tenant or authorization headers, so it can run before the tenant is known.
-        /// The email is appended unescaped.
+        /// The email is escaped before it is appended.
         /// </summary>
         public void GetUserTenantId(string email, OnRequestFinishedDelegate callback)
         {
-            var path = "/api/services/app/User/GetUserTenantId?usernameOrEmailAddress=" + email;
+            var path = "/api/services/app/User/GetUserTenantId?usernameOrEmailAddress=" + Uri.EscapeDataString(email);
             var request = new HTTPRequest(
                 new Uri(_baseUrl + path),
                 HTTPMethods.Get,
