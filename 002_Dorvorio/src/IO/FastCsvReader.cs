@@ -112,12 +112,18 @@ namespace Dorvorio.IO
                     while (!endOfValue)
                     {
                         int readChar = reader.Read();
-                        // A last line with no trailing newline ends here and is reported as EOF
-                        // rather than returned.
+                        // A last line with no trailing newline ends its final value here and is
+                        // still returned.
                         if (readChar == -1)
                         {
                             // EOF
-                            return false;
+                            if (i < values.Length - 1)
+                            {
+                                return false;
+                            }
+                            values[i] = builder.ToString();
+                            builder.Clear();
+                            break;
                         }
                         char c = (char) readChar;
     
