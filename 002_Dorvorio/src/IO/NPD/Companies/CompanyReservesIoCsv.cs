@@ -53,7 +53,7 @@ namespace Dorvorio.IO.NPD.Companies
             {
                 // Opened as ISO-8859-1 rather than UTF-8 so non-ASCII letters in company and field
                 // names decode from this export.
-                var reader = new StreamReader(source, Encoding.GetEncoding("iso-8859-1"));
+                using var reader = new StreamReader(source, Encoding.GetEncoding("iso-8859-1"));
                 CsvReader csvReader = new CsvReader(new CsvParser(reader, cnf));
 
                 csvReader.Read();
@@ -144,7 +144,6 @@ namespace Dorvorio.IO.NPD.Companies
                 Console.WriteLine($"Error reading CompanyReserves CSV file at line {csvLineIndex} : {e.Message}");
             }
 
-            // The StreamReader is never closed in this method.
             return reserves;
         }
 
