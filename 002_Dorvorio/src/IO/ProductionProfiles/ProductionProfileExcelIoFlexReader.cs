@@ -181,7 +181,7 @@ namespace Dorvorio.IO.ProductionProfiles
 
             // The currency code is parsed as written, with no case change; anything unknown
             // becomes NOK.
-            if (!Enum.TryParse(moneyData[1], 
+            if (!Enum.TryParse(moneyData.Length > 1 ? moneyData[1] : string.Empty,
                 out Dorvorio.Shared.Models.Generic.Currency.CurrencyCode
                     currencyCode)) currencyCode = Dorvorio.Shared.Models.Generic.Currency.CurrencyCode.NOK;
 
