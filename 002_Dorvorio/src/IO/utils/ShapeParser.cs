@@ -205,7 +205,7 @@ namespace Dorvorio.IO.utils
                         // Takes the text after the final comma and strips trailing ']' to get the
                         // code.
                         var epsgCode = text.Split(',').Last().Trim(']');
-                        var fixedECode = "\"" + epsgCode + "\"";
+                        var fixedECode = epsgCode.StartsWith("\"") ? epsgCode : "\"" + epsgCode + "\"";
                         newText = text.Replace(epsgCode, fixedECode);
                     }
                 }
@@ -419,18 +419,31 @@ namespace Dorvorio.IO.utils
         }
 
         /// <summary>
-        /// Every part becomes its own single-ring polygon, so holes are emitted as separate
-        /// polygons rather than as inner rings.
+        /// Each clockwise part starts a new polygon; counter-clockwise parts are added to the
+        /// current polygon as inner rings.
         /// </summary>
         private static MultiPolygon GetMultiPolygon(List<List<IPosition>> geos) {
             var polygons = new List<Polygon>();
+            var rings = new List<LineString>();
             foreach (var geo in geos) {
                 if (!FirstPointMatchesLastPoint(geo.First(), geo.Last()))
                     geo.Add(geo.First());
-                var polygon = new Polygon(new List<LineString> { new LineString(geo) });
-                polygons.Add(polygon);
+                if (IsClockwise(geo) && rings.Count > 0) {
+                    polygons.Add(new Polygon(rings));
+                    rings = new List<LineString>();
+                }
+                rings.Add(new LineString(geo));
             }
+            if (rings.Count > 0)
+                polygons.Add(new Polygon(rings));
             return new MultiPolygon(polygons);
+        }
+
+        private static bool IsClockwise(List<IPosition> ring) {
+            double sum = 0;
+            for (var k = 0; k < ring.Count - 1; k++)
+                sum += (ring[k + 1].Longitude - ring[k].Longitude) * (ring[k + 1].Latitude + ring[k].Latitude);
+            return sum > 0;
         }
 
         private static bool FirstPointMatchesLastPoint(IPosition first, IPosition last) {
