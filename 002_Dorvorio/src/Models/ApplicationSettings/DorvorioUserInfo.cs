@@ -71,7 +71,10 @@ namespace Dorvorio.Models.ApplicationSettings
         private void TrySetProfileImage(int userId , byte[] imageData)
         {
             if(UserId.Equals(userId))
+            {
+                SessionManager.Instance.WebClient.OnGotFriendProfilePicture -= TrySetProfileImage;
                 SetProfileImage(imageData);
+            }
         }
 
         /// <summary>
