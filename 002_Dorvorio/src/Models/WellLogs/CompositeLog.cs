@@ -50,9 +50,8 @@ namespace Dorvorio.Models.WellLogs
                 switch (key)
                 {
                     case "DT": return SonicKey;
-                    // The trailing space is part of the matched key, so "ILD" without the space is
-                    // not mapped.
-                    case "ILD ": return DeepResistivityKey;
+                    // The key is matched exactly as given, without surrounding spaces.
+                    case "ILD": return DeepResistivityKey;
                     case "NPHI": return NeutronKey;
                     case "RHOB": return DensityKey;
                     default: return key;
