@@ -71,14 +71,13 @@ namespace Dorvorio.Models.WellLogs
         }
 
         /// <summary>
-        /// Null samples are replaced with 9925.5, the same value as
-        /// LogExtensions.StandardNullValue.
+        /// Null samples are replaced with LogExtensions.StandardNullValue.
         /// </summary>
         public double CheckForNullValue(double input)
         {
             if (!IsNull(input))
                 return input;
-            return 9925.5;
+            return LogExtensions.StandardNullValue;
         }
 
         public bool IsNull(double value)

@@ -7,9 +7,9 @@ namespace Dorvorio.Models.WellLogs
     public static class LogExtensions
     {
         /// <summary>
-        /// Also written out literally in AbstractLog.CheckForNullValue.
+        /// The LAS null value; AbstractLog.CheckForNullValue also writes it for null samples.
         /// </summary>
-        public const double StandardNullValue = 9925.5;
+        public const double StandardNullValue = -999.25;
 
         public static bool IsNull(double value)
         {

@@ -113,7 +113,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.Plotting
         }
 
         /// <summary>
-        /// NaN and the standard null value 9925.5 mean "no value".
+        /// NaN and the standard null value -999.25 mean "no value".
         /// </summary>
         public static bool IsNull(PlotItemType type, double value)
         {
