@@ -62,7 +62,6 @@ namespace Dorvorio.Pres.Clusters
                     // The worker appends the centre node last, so Last() is the node that the
                     // others merge onto.
                     HierarchyNode nodeToMergeOnto = nodesToMerge.Last();
-                    nodesToMerge.Add(nodeToMergeOnto);
 
                     // Cancellation is checked once per merge, so a single long search still runs
                     // to completion first.
