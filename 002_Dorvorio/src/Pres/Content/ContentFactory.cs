@@ -63,9 +63,8 @@ namespace Dorvorio.Pres.Content
         }
 
         /// <summary>
-        /// Only the first content that has a layer is searched; the method returns from that
-        /// content even if the id is not among its child layers. Contents without a layer before it
-        /// are logged and skipped.
+        /// Every content that has a layer is searched in order; the first content whose child layers
+        /// contain the id decides the result. Contents without a layer are logged and skipped.
         /// </summary>
         public MapObjectSubLayer GetMapObjectSubLayerFromId(Guid contentId)
         {
@@ -75,8 +74,11 @@ namespace Dorvorio.Pres.Content
                 {
                     // The cast yields null when the matching child layer is not a
                     // MapObjectSubLayer.
-                    return content.Layer.ChildLayers
-                        .FirstOrDefault(x => x.ContentId.Equals(contentId)) as MapObjectSubLayer;
+                    var match = content.Layer.ChildLayers
+                        .FirstOrDefault(x => x.ContentId.Equals(contentId));
+                    if (match != null)
+                        return match as MapObjectSubLayer;
+                    continue;
                 }
 
                 Debug.LogError("Content " + content.ContentName + " has no layer either it is deleted or not loaded.");
@@ -94,9 +96,9 @@ namespace Dorvorio.Pres.Content
 
         public IEnumerable<MapObject> GetAllObjectsOfType(DataType dataType)
         {
-            // Unlike GetAllObjects this dereferences every content's Layer directly, and the Cast
-            // throws if a child layer of the requested type is not a MapObjectSubLayer.
-            return ContentList.SelectMany(c => c.Layer.ChildLayers.Where(l => l.DataType == dataType)
+            // Contents without a layer are skipped, and the Cast throws if a child layer of the
+            // requested type is not a MapObjectSubLayer.
+            return ContentList.Where(c => c.Layer != null).SelectMany(c => c.Layer.ChildLayers.Where(l => l.DataType == dataType)
                 .Cast<MapObjectSubLayer>()).SelectMany(l => l.MapObjects);
         }
 
