@@ -52,6 +52,9 @@ namespace Dorvorio.Pres.Content
         {
             DataType = dataType;
             Filters = new FilterCollection(this, GetHasLegacyFilters(dataType));
+            // Keeps every held object in step with filters added or removed later.
+            Filters.OnFilterAddedNew += filter => _mapObjects.ForEach(m => m.AddFilterId(filter.Id));
+            Filters.OnFilterRemovedNew += filter => _mapObjects.ForEach(m => m.RemoveFilterId(filter.Id));
             
             // Filters are restored each time HasMapObjects turns true, i.e. on first load and
             // again after everything was removed and content reloaded.
@@ -94,11 +97,6 @@ namespace Dorvorio.Pres.Content
             {
                 mapObject.AddFilterIds(Filters.IdsLegacy);
                 mapObject.AddFilterIds(Filters.IdsNew);
-                
-                // Every existing filter id is copied onto the object first; these handlers keep it
-                // in step with filters added or removed later.
-                Filters.OnFilterAddedNew += filter => mapObject.AddFilterId(filter.Id);
-                Filters.OnFilterRemovedNew += filter => mapObject.RemoveFilterId(filter.Id);
             }
         }
         
@@ -107,11 +105,6 @@ namespace Dorvorio.Pres.Content
             foreach (MapObject mapObject in mapObjects)
             {
                 _mapObjects.Remove(mapObject);
-
-                // Each lambda is a new delegate instance, so these removals do not match the
-                // handlers subscribed in AddMapObjects.
-                Filters.OnFilterAddedNew -= filter => mapObject.AddFilterId(filter.Id);
-                Filters.OnFilterRemovedNew -= filter => mapObject.RemoveFilterId(filter.Id);
             }
 
             OnMapObjectCollectionChanged?.Invoke();
@@ -167,6 +160,8 @@ namespace Dorvorio.Pres.Content
             
             RemoveMapObjects(layer.MapObjects);
             RefreshHasMapObjects();
+            RefreshIsBeingFiltered();
+            RefreshIsBeingCustomOverridden();
         }
 
         private void DirtyActiveMapObjects()
@@ -213,9 +208,11 @@ namespace Dorvorio.Pres.Content
 
             foreach (var setting in contentSettings.AdvanceFilterSettings)
             { 
-                // First throws if a saved filter refers to a spec no longer available for this
-                // type.
-                FilterModelCustom filter = new FilterModelCustom(availableFiltersSpec.First(f => f.ContentId == setting.Key), this);
+                // A saved filter that refers to a spec no longer available for this type is
+                // skipped.
+                int specIndex = availableFiltersSpec.FindIndex(f => f.ContentId == setting.Key);
+                if (specIndex < 0) continue;
+                FilterModelCustom filter = new FilterModelCustom(availableFiltersSpec[specIndex], this);
                 Filters.AddFilter(filter);
                 // The value is set after AddFilter so the filter is already registered when it
                 // takes effect.
