@@ -541,8 +541,8 @@ namespace Dorvorio.Pres.Content
         }
 
         /// <summary>
-        /// Subsections are disposed first, then each legacy filter is deleted. The legacy id list
-        /// and new filters are left as they are.
+        /// Subsections are disposed first, then each legacy filter is deleted and the legacy id
+        /// list is cleared. New filters are left as they are.
         /// </summary>
         public void DeleteAllFilters()
         {
@@ -555,6 +555,7 @@ namespace Dorvorio.Pres.Content
                 filter.Delete();
 
             _filtersLegacy.Clear();
+            _filterIdsLegacy.Clear();
         }
 
         #endregion
