@@ -73,9 +73,8 @@ namespace Dorvorio.Pres.Content
                     }
                     else
                     {
-                        // The cache field is reused between calls and cleared only after a
-                        // successful create, so an exception midway can leave stale features that
-                        // the next call creates again.
+                        // The cache field is reused between calls; it is cleared after a create
+                        // and also when an exception stops the call.
                         _createOrUpdateCache.Add(feature);
                     }
                 }
@@ -95,6 +94,7 @@ namespace Dorvorio.Pres.Content
             catch (Exception e)
             {
                 PlatformSpecificCodeSwitcher.Log("Stopped during CreateOrUpdate with message: " + e.Message + ".");
+                _createOrUpdateCache.Clear();
             }
         }
 
@@ -149,10 +149,10 @@ namespace Dorvorio.Pres.Content
                 }
                 catch (Exception e)
                 {
-                    // Throws if "Name" or "ContentId" is absent or ContentId is not a valid Guid,
-                    // and that exception escapes the iterator and ends the whole batch.
-                    var name = feature.Properties["Name"]?.ToString();
-                    var id = Guid.Parse(feature.Properties["ContentId"].ToString());
+                    // A missing "Name" or "ContentId" is logged as empty, so only this feature is
+                    // skipped.
+                    var name = feature.Properties.TryGetValue("Name", out var nameObject) ? nameObject?.ToString() : null;
+                    var id = feature.Properties.TryGetValue("ContentId", out var idObject) ? idObject?.ToString() : null;
                     Debug.LogError($"Failed MapObjectConstructor: {name}: {id}\n{e}");
                     continue;
                 }
