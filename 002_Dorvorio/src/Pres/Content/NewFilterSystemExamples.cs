@@ -183,8 +183,8 @@ namespace Dorvorio.Pres.Content
                 new QueryParameter("and", "ReferenceContentType", "=", "NpdField"),
                 new SubQueryParameter("and", new []
                 {
-                    new QueryParameter("and", "FilterValues.Reserves.OriginalRecoverableOil", "<", "5"),
-                    new QueryParameter("and", "FilterValues.Reserves.OriginalRecoverableOil", ">", "15")
+                    new QueryParameter("and", "FilterValues.Reserves.OriginalRecoverableOil", ">", "5"),
+                    new QueryParameter("and", "FilterValues.Reserves.OriginalRecoverableOil", "<", "15")
                 })
             };
             var queryParameters = new List<SelectedFilterParameters>();
