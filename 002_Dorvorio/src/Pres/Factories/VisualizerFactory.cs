@@ -78,12 +78,12 @@ namespace Dorvorio.Pres.Factories
         private static Pool<LineVisualizer> _lineVisualizerPool;
 
         private static Pool<LineVisualizer> LineVisualizerPool =>
-            _lineVisualizerPool ?? (_lineVisualizerPool = new Pool<LineVisualizer>(() => UnityEngine.Object.Instantiate(LineVisualizerPrefab.InitBase() as LineVisualizer)));
+            _lineVisualizerPool ?? (_lineVisualizerPool = new Pool<LineVisualizer>(() => UnityEngine.Object.Instantiate(LineVisualizerPrefab).InitBase() as LineVisualizer));
 
         private static Pool<PointVisualizer> _pointVisualizerPool;
 
         private static Pool<PointVisualizer> PointVisualizerPool =>
-            _pointVisualizerPool ?? (_pointVisualizerPool = new Pool<PointVisualizer>(() => UnityEngine.Object.Instantiate(PointVisualizerPrefab.InitBase() as PointVisualizer)));
+            _pointVisualizerPool ?? (_pointVisualizerPool = new Pool<PointVisualizer>(() => UnityEngine.Object.Instantiate(PointVisualizerPrefab).InitBase() as PointVisualizer));
 
         #endregion
 
