@@ -71,8 +71,11 @@ namespace Dorvorio.Pres.Layers
             var settings = sublayerSettings as EditableSubLayerSettings ?? new EditableSubLayerSettings(sublayerSettings.ContentId, sublayerSettings.DataType).ChangeTo(sublayerSettings);
             settings.ContentId = layerId;
             settings.DataType = dataType;
-            WatchableSubLayers.Add(settings);
-            settings.OnChanged += TriggerChanged;
+            if (existingState == null)
+            {
+                WatchableSubLayers.Add(settings);
+                settings.OnChanged += TriggerChanged;
+            }
             return settings;
         }
 
@@ -408,7 +411,8 @@ namespace Dorvorio.Pres.Layers
             {
                 PointSizeFloat = PointSizeFloat,
                 PolygonRenderType = PolygonRenderType,
-                LineThickness = LineThickness
+                LineThickness = LineThickness,
+                TintEnabled = TintEnabled
             };
         }
 
@@ -466,6 +470,7 @@ namespace Dorvorio.Pres.Layers
         {
             PolygonRenderType = copy.PolygonRenderType;
             LineThickness = copy.LineThickness;
+            TintEnabled = copy.TintEnabled;
         }
 
         public SubLayerSettings(Guid id,
