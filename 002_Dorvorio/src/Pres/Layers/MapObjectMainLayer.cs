@@ -110,6 +110,7 @@ namespace Dorvorio.Pres.Layers
             // Unsubscribed before deletion so that deleting does not trigger RefreshHasMapObjects
             // on this parent.
             layerToDelete.DeleteLayer();
+            RefreshHasMapObjects();
         }
 
         protected override bool GetIsOverrideInactive()
