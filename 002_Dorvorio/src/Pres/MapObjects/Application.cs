@@ -36,10 +36,10 @@ namespace Dorvorio.Pres.MapObjects
         {
             SetProperties(applicationArea);
 
-            // Both watchables share one id, and the property callback is deferred to the next
+            // Both watchables of this object share one id, and the property callback is deferred to the next
             // frame instead of running inside a setter.
             void SuggestPropertyUpdate()
-            => InputHandler.Instance.CallNextFrameId("application_area-properties", () => OnPropertiesUpdated?.Invoke());
+            => InputHandler.Instance.CallNextFrameId("application_area-properties-" + ContentId, () => OnPropertiesUpdated?.Invoke());
 
             ApplicationYear.OnValueChanged += SuggestPropertyUpdate;
             Operator.OnValueChanged += SuggestPropertyUpdate;
