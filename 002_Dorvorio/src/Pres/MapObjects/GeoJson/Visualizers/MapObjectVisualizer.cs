@@ -314,8 +314,9 @@ namespace Dorvorio.Pres.MapObjects.GeoJson.Visualizers
 
                 AssignMaterial(_material, _contrastMaterial);
                 // New material instances lose the theme colour and the hover and selection values,
-                // so the theme is set again here, just as AssignMaterial refreshes hover.
+                // so the theme and selection are set again here, just as AssignMaterial refreshes hover.
                 SetTheme(ApplicationSettings.Theme.UiStyle);
+                SetSelected(MapObject.IsSelected);
             }
 
             if (_material == null)
@@ -413,6 +414,7 @@ namespace Dorvorio.Pres.MapObjects.GeoJson.Visualizers
         private const string _useGradientKey = "_useGradient";
 
         private DG.Tweening.Tween _hoverTween;
+        private DG.Tweening.Tween _contrastHoverTween;
 
         private void RefreshHovered()
         {
@@ -420,23 +422,22 @@ namespace Dorvorio.Pres.MapObjects.GeoJson.Visualizers
         }
         protected void SetHovered(bool isHovered)
         {
-            void SetMaterial(Material mat)
+            void SetMaterial(Material mat, ref DG.Tweening.Tween tween)
             {
                 if (mat == null) return;
 
                 var targetValue = (isHovered ? 1f : 0f);
 
-                // A single tween is shared by both materials, so the contrast material's tween
-                // kills the main one. Only the last material set is sure to finish animating.
-                _hoverTween?.Kill();
+                // Each material has its own tween, so only that material's previous tween is killed.
+                tween?.Kill();
                 // Hover fades in over 0.1 s and out over 0.4 s. OnComplete writes the exact end
                 // value.
-                _hoverTween = DOTween.To(() => mat.GetFloat(_hoveredKey), value => mat.SetFloat(_hoveredKey, value), targetValue, isHovered ? 0.1f : 0.4f)
+                tween = DOTween.To(() => mat.GetFloat(_hoveredKey), value => mat.SetFloat(_hoveredKey, value), targetValue, isHovered ? 0.1f : 0.4f)
                     .OnComplete(() => mat.SetFloat(_hoveredKey, targetValue));
             }
 
-            SetMaterial(_material);
-            SetMaterial(_contrastMaterial);
+            SetMaterial(_material, ref _hoverTween);
+            SetMaterial(_contrastMaterial, ref _contrastHoverTween);
         }
 
         protected virtual void SetSelected(bool isSelected)
@@ -571,6 +572,27 @@ namespace Dorvorio.Pres.MapObjects.GeoJson.Visualizers
         [UsedImplicitly]
         private void OnDestroy()
         {
+            if (MapObject != null)
+            {
+                MapObject.IsSelected.OnChanged -= SetSelected;
+                MapObject.IsHovered.OnChanged -= SetHovered;
+                MapObject.OnGeometryUpdated -= FullRefresh;
+                MapObject.WatchableHighlightFadeState.OnValueChanged -= RefreshHighlightFade;
+                MapObject.ActiveAttribute.OnValueChanged -= ForceUpdateMaterial;
+                MapObject.Layer.Settings.WatchableOpacity.OnValueChanged -= UpdateColorsTints;
+                MapObject.AttributeValUpdate -= UpdateMaterial;
+                ApplicationSettings.UserPreferences._wHighlightFadeMapObjects.OnValueChanged -= RefreshHighlightFade;
+                Singleton<ColorManager>.Instance.OnMappingLayerUpdated -= ColorDataModalUpdated;
+            }
+
+            if (Layer != null)
+            {
+                Layer.Settings.WatchableOpacity.OnValueChanged -= UpdateColorsTints;
+                Layer.Settings.WatchableSaturation.OnValueChanged -= UpdateColorsTints;
+                Layer.Settings.WatchableUseGradient.OnValueChanged -= UpdateColorsTints;
+                Layer.Settings.WatchableColorAttribute.OnValueChanged -= ForceUpdateMaterial;
+            }
+
             OnDestroying?.Invoke();
         }
     }
