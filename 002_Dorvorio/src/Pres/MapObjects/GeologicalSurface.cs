@@ -20,7 +20,7 @@ namespace Dorvorio.Pres.MapObjects
     public class GeologicalSurface : AbstractPolygonMapObject
     {
         public override Action OnPropertiesUpdated { get; set; }
-        public string ContentType => ContentType;
+        public string ContentType => base.ContentType;
         public Guid surfaceContentId => ContentId;
         public string SurfaceName { get; set; }
         public UtmCoordinate UtmPosition { get; set; }
