@@ -30,9 +30,8 @@ namespace Dorvorio.Pres.MapObjects
 
 		public MapObjectCollection()
 		{
-			// Subscribes whatever delegate OnCollectionChanged holds at construction time;
-			// assigning OnCollectionChanged later does not reach this subscription.
-			TotalCount.OnValueChanged += OnCollectionChanged;
+			// Invokes whatever delegate OnCollectionChanged holds when the total count changes.
+			TotalCount.OnValueChanged += () => OnCollectionChanged?.Invoke();
 			TotalCount.OnValueChanged += RefreshIsBeingFiltered;
 			ActiveCount.OnValueChanged += RefreshIsBeingFiltered;
 			return;
@@ -69,8 +68,8 @@ namespace Dorvorio.Pres.MapObjects
 		{
 			_childCollections.Add(collection);
 			
-			// Copies the child's current objects into this list, so later counts include them both
-			// directly and through the child's own totals.
+			// Copies the child's current objects into this list, so later counts include them
+			// directly.
 			Add(collection);
 			collection.OnAdded += Add;
 			collection.OnRemoved += RemoveRange;
@@ -139,12 +138,12 @@ namespace Dorvorio.Pres.MapObjects
 
 		private void RefreshTotalCount()
 		{
-			TotalCount.Value = _mapObjects.Count + _childCollections.Select(c => c.TotalCount.Value).Sum();
+			TotalCount.Value = _mapObjects.Count;
 		}
 
 		private void RefreshActiveCount()
 		{
-			ActiveCount.Value = _mapObjects.Count(m => m.IsActive) + _childCollections.Select(c => c.ActiveCount.Value).Sum();
+			ActiveCount.Value = _mapObjects.Count(m => m.IsActive);
 		}
 
 		public void Clear()
