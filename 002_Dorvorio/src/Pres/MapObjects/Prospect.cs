@@ -37,9 +37,9 @@ namespace Dorvorio.Pres.MapObjects
             
             foreach (var w in watchables)
             {
-                // Every watchable shares one id, so several changes in the same frame should
+                // Every watchable of this prospect shares one id, so several changes in the same frame should
                 // collapse into a single OnPropertiesUpdated call on the next frame.
-                w.OnValueChanged += () => InputHandler.Instance.CallNextFrameId("prospect-properties", () => OnPropertiesUpdated?.Invoke());
+                w.OnValueChanged += () => InputHandler.Instance.CallNextFrameId("prospect-properties-" + ContentId, () => OnPropertiesUpdated?.Invoke());
             }
         }
 
