@@ -203,7 +203,7 @@ namespace Dorvorio.Pres.MapObjects.Tags
         /// <param name="tag">The tag to remove.</param>
         public void DeleteTag(MapObjectTag tag)
         {
-            for (int i = 0; i < tag.ReferencedTaggedMapObjects.Count(); i++)
+            for (int i = tag.ReferencedTaggedMapObjects.Count() - 1; i >= 0; i--)
             {
                 var t = tag.ReferencedTaggedMapObjects.ElementAt(i);
                 UnTagMapObject(tag, t);
@@ -212,6 +212,15 @@ namespace Dorvorio.Pres.MapObjects.Tags
             // Listeners are notified while the tag is still in Tags.
             OnTagRemoved?.Invoke(tag);
             Tags.Remove(tag);
+            // The active tag moves to the first remaining tag. With none left it is only cleared,
+            // since OnActiveTagChange listeners expect a tag.
+            if (ReferenceEquals(_activeTag, tag))
+            {
+                if (Tags.Any())
+                    SetActiveTag(Tags.First());
+                else
+                    _activeTag = null;
+            }
             OnTagsUpdate?.Invoke();
         }
 
@@ -244,6 +253,7 @@ namespace Dorvorio.Pres.MapObjects.Tags
         /// <param name="mapObject">The map object to tag or untag.</param>
         public void ToggleTagged(MapObject mapObject)
         {
+            if (_activeTag == null) return;
             ToggleTagged(_activeTag, mapObject);
         }
 
