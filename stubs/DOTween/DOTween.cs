@@ -34,6 +34,17 @@ namespace DG.Tweening
             return all.Length;
         }
 
+        /// <summary>Kills the running tweens of target; with complete each jumps to its end first.</summary>
+        public static int Kill(object target, bool complete = false)
+        {
+            var killed = _tweens.FindAll(t => t.IsActive() && ReferenceEquals(t.Target, target));
+            foreach (var tween in killed)
+            {
+                tween.Kill(complete);
+            }
+            return killed.Count;
+        }
+
         internal static void Add(Tween tween)
         {
             DropAfterLoopReset();

@@ -6,6 +6,10 @@ namespace DG.Tweening
 {
     public static class ShortcutExtensions
     {
+        // Component
+
+        public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
+
         // Transform
 
         public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)

@@ -26,6 +26,7 @@ namespace Dorvorio.Pres.MonoBehaviours.Animation
         public Transform ObjectRoot;
         private List<Transform> _objectsToAnimate;
         private Dictionary<GameObject, Material> _originalObjectMaterials;
+        private Dictionary<Transform, Vector3> _restingPositions;
         public float AnimationSpeed => _animationSpeed;
         private Collider _collider;
         private  bool _hasCollided = false;
@@ -41,9 +42,11 @@ namespace Dorvorio.Pres.MonoBehaviours.Animation
 
             _objectsToAnimate = new List<Transform>();
             _originalObjectMaterials = new Dictionary<GameObject, Material>();
+            _restingPositions = new Dictionary<Transform, Vector3>();
             foreach (Transform objectTransform in ObjectRoot)
             {
                 _objectsToAnimate.Add(objectTransform);
+                _restingPositions[objectTransform] = objectTransform.position;
 
                 // The recorded key set also decides which renderers DropObject fades in later.
                 if (objectTransform.gameObject.HasComponent<MeshRenderer>())
@@ -121,6 +124,7 @@ namespace Dorvorio.Pres.MonoBehaviours.Animation
 
         public void StartAnimation()
         {
+            StopAllCoroutines();
             StartCoroutine(AnimateObject());
         }
 
@@ -143,12 +147,13 @@ namespace Dorvorio.Pres.MonoBehaviours.Animation
 
         private void DropObject(Transform objectToDrop)
         {
-            // The resting position is captured before lifting, so the tween returns the object to
+            // The resting position is captured in Start, so the tween returns the object to
             // where it was.
-            var defaultPosition = objectToDrop.transform.position;
-            var newPositionAbove = new Vector3(objectToDrop.transform.position.x,
-                objectToDrop.transform.position.y + _offsetHeight,
-                objectToDrop.transform.position.z);
+            objectToDrop.DOKill();
+            var defaultPosition = _restingPositions[objectToDrop];
+            var newPositionAbove = new Vector3(defaultPosition.x,
+                defaultPosition.y + _offsetHeight,
+                defaultPosition.z);
 
             objectToDrop.transform.position = newPositionAbove;
 
