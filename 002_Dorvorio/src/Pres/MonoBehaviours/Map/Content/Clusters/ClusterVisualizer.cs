@@ -91,13 +91,15 @@ namespace Dorvorio.Pres.MonoBehaviours.Map.Content.Clusters
 
 		public ClusterVisualizer Init()
 		{
-			// These subscriptions are made on every call to Init. Only the theme handler is
-			// removed in OnDestroying.
+			// These subscriptions are made on every call to Init. Each one is removed in
+			// OnDestroying.
 			EditableSubLayerSettings.OnAnyClusterChange += UpdateContent;
 
-			AppManagers.ToolsManager.Instance.IsInEditMode.OnChanged += (isEditing) =>
+			AppManagers.ToolsManager.Instance.IsInEditMode.OnChanged += OnEditModeChanged;
+			OnDestroying += () =>
 			{
-				SetInteractible(!isEditing);
+				EditableSubLayerSettings.OnAnyClusterChange -= UpdateContent;
+				AppManagers.ToolsManager.Instance.IsInEditMode.OnChanged -= OnEditModeChanged;
 			};
 			SetInteractible(true);
 
@@ -270,6 +272,11 @@ namespace Dorvorio.Pres.MonoBehaviours.Map.Content.Clusters
 			var duration = tween ? 0.2f : 0f;
 			_canvasGroup.DOFade(isScattered ? 0.25f : _visibleAlpha, duration);
 			RectTr.DOScale(isScattered ? 0.75f : 1f, duration);
+		}
+
+		private void OnEditModeChanged(bool isEditing)
+		{
+			SetInteractible(!isEditing);
 		}
 
 		private void SetInteractible(bool interactible)
