@@ -291,6 +291,11 @@ namespace Dorvorio.Pres.MonoBehaviours.Map.Content
             }
             
             SubLayer.OnAnyLayerSettingChanged -= RefreshVisibility;
+
+            if (_settings != null)
+            {
+                _settings.OnChanged -= UpdateSettings;
+            }
         }
     }
 }
