@@ -67,8 +67,8 @@ namespace Dorvorio.Pres.MonoBehaviours.Map.Content
         public void Init(Vector2 worldPosV2, Sprite sprite, Color spriteColor)
         {
             // The 2D map position maps x to world x and y to world z, with height 0.
-            CenterPoint = worldPosV2;
-            transform.localPosition = new Vector3(CenterPoint.x, 0, CenterPoint.y);
+            CenterPoint = new Vector3(worldPosV2.x, 0, worldPosV2.y);
+            transform.localPosition = CenterPoint;
             Sprite = sprite;
             SpriteRenderer.color = spriteColor;
         }
