@@ -303,7 +303,7 @@ namespace Dorvorio.Pres.MonoBehaviours.Map.Content.WellboreBar
                     {
                         if (iterateUper > 0)
                         {
-                            Destroy(graph.Key);
+                            Destroy(graph.Key.gameObject);
                         }
                         iterateUper++;
                     }
@@ -317,7 +317,7 @@ namespace Dorvorio.Pres.MonoBehaviours.Map.Content.WellboreBar
                     {
                         if (iterateLower < (dictGraphs.Count) - 1)
                         {
-                            Destroy(graph.Key);
+                            Destroy(graph.Key.gameObject);
                         }
                         iterateLower++;
                     }
