@@ -105,6 +105,11 @@ namespace Dorvorio.Pres.MonoBehaviours.Map.Globe
         private void OnDestroy()
         {
             _onDestroying?.Invoke();
+
+            if (_label)
+            {
+                Destroy(_label.gameObject);
+            }
         }
     }
 }
