@@ -361,8 +361,8 @@ namespace Dorvorio.Pres.MonoBehaviours.Map.MapTools
 
         public IRevertableState SetState()
         {
-            // Captures the point's current state before restoring, so the change can be redone.
-            var currentState = RevertableObject.GetState();
+            // Captures the ruler's current state before restoring, so the change can be redone.
+            var currentState = new RadiusRulerState(_rulerVertex);
             _rulerVertex._geoPoint.SetGeoPosition(_geoPosition);
             _rulerVertex.SetRadiusSegments(_geoRadiuses);
             return currentState;
