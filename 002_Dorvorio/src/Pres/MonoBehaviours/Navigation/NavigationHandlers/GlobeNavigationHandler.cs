@@ -29,6 +29,7 @@ namespace Dorvorio.Pres.MonoBehaviours.Navigation.NavigationHandlers
 
         [Space] [SerializeField] private Transform _globeSurfaceRoot;
         public static bool IsAnimating { get; private set; }
+        private Coroutine _animationBoolRoutine;
         public float GlobeRadius { get; private set; }
         protected override float MouseZoomSpeed => 20f;
         protected override float PinchZoomSpeed => 0.5f;
@@ -299,23 +300,25 @@ namespace Dorvorio.Pres.MonoBehaviours.Navigation.NavigationHandlers
         /// position is ignored; only rotation, tilt and the animated zoom target are applied.
         /// </summary>
         public override void SetCamera(Vector3 position, float rotation, float tilt, float zoom, float transition) {
-            StartCoroutine(AnimationBool());
+            if (_animationBoolRoutine != null) {
+                StopCoroutine(_animationBoolRoutine);
+            }
+            _animationBoolRoutine = StartCoroutine(AnimationBool());
             SetRotation(rotation, transition);
             SetTilt(tilt, transition);
             TargetAnimatedZoom = zoom;
         }
 
         /// <summary>
-        /// The loop never ends, so IsAnimating goes true again on each new call and false every 4
-        /// seconds. Each SetCamera call adds another coroutine of this kind.
+        /// IsAnimating goes true on each new call and false 4 seconds later. Each SetCamera call
+        /// replaces the previous coroutine of this kind.
         /// </summary>
         private IEnumerator AnimationBool() {
             
             IsAnimating = true;
-            while (true) {
-                yield return new WaitForSeconds(4);
-                IsAnimating = false;
-            }
+            yield return new WaitForSeconds(4);
+            IsAnimating = false;
+            _animationBoolRoutine = null;
         }
         
 
@@ -343,7 +346,7 @@ namespace Dorvorio.Pres.MonoBehaviours.Navigation.NavigationHandlers
             _cameraTilt.DOLocalRotate(Vector3.zero, 4);
             CameraTr.DOLocalMoveZ(-2500, 4);
 
-            CameraZoom = -2500;
+            CameraZoom = MathHelper.RemapFloatRange(ZoomRange, MapZoomRange, -2500);
             TargetAnimatedZoom = CameraZoom;
         }
 
@@ -363,8 +366,8 @@ namespace Dorvorio.Pres.MonoBehaviours.Navigation.NavigationHandlers
             var earthRadius = MapManager.Instance.GlobeMap.Map.Terrain as IGlobeTerrainLayer;
             var pos = Conversions.GeoToWorldGlobePosition(new Vector2d(lat, lon), earthRadius.EarthRadius);
 
-            var newPos = new Vector3(0, -pos.x, 0);
-            var newPosZ = new Vector3(-pos.y, 0, 0);
+            var newPos = new Vector3(0, (float)(-90 - lon), 0);
+            var newPosZ = new Vector3((float)lat, 0, 0);
             
             DG.Tweening.DOTween.KillAll(false);
             
