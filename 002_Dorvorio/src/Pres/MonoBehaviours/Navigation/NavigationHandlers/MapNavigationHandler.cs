@@ -248,8 +248,8 @@ namespace Dorvorio.Pres.MonoBehaviours.Navigation.NavigationHandlers
             // size, which zooms further out.
             float ratio = uiSpaceSmallestSize / canvasSmallestSide;
             // The factors 2 and 0.5 cancel. Example: a largest side of 30, multiplier 3, aspect
-            // 1.5 and ratio 0.8 give 90 / 1.5 * 0.8 = 48.
-            float orthographicSize = rectLargestSize / (camera.aspect) * ratio * 2f * .5f;
+            // 1.5 and ratio 0.8 give 90 / 1.5 / 0.8 = 75.
+            float orthographicSize = rectLargestSize / (camera.aspect) / ratio * 2f * .5f;
             float zoom = Mathf.Min(OrthographicSizeToZoom(orthographicSize), MaxRectZoomLevel);
             
             Vector2 center = rect.center;
@@ -318,10 +318,9 @@ namespace Dorvorio.Pres.MonoBehaviours.Navigation.NavigationHandlers
                             PanMap(oldWorldMousePos - newWorldMousePos);
                         }
                     }
-                    // Beyond 0.6 levels the zoom is eased toward the target. Closer than that the
-                    // target is snapped to the current zoom, so the last 0.6 levels are never
-                    // animated.
-                    if (Mathf.Abs(CameraZoom - TargetAnimatedZoom) > 0.6f)
+                    // The zoom is eased toward the target until it is approximately reached, then
+                    // the target is synced to the current zoom.
+                    if (!Mathf.Approximately(CameraZoom, TargetAnimatedZoom))
                         CameraZoom = Mathf.SmoothDamp(CameraZoom, TargetAnimatedZoom, ref _animatedZoomSpeed,
                             AnimatedZoomTime);
                     else
