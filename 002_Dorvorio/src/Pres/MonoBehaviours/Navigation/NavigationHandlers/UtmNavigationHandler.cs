@@ -38,6 +38,7 @@ namespace Dorvorio.Pres.MonoBehaviours.Navigation.NavigationHandlers
         private bool _autoRotate;
 
         public static bool IsAnimating { get; private set; }
+        private Coroutine _animationBoolRoutine;
         
         public override Vector2d GeoPosition => MapManager.Instance.WorldToGeoPosition(CameraManager.Instance.GetMapPosFromUtmPos());
 
@@ -422,26 +423,23 @@ namespace Dorvorio.Pres.MonoBehaviours.Navigation.NavigationHandlers
             {
                 // The animation flag can only be set by a coroutine on an active object; when
                 // inactive, the camera still moves but IsAnimating is left unchanged.
-                StartCoroutine(AnimationBool());
+                if (_animationBoolRoutine != null) StopCoroutine(_animationBoolRoutine);
+                _animationBoolRoutine = StartCoroutine(AnimationBool());
             }
             SetPosition(position, transition);
             SetRotation(rotation, transition);
             SetTilt(tilt, transition);
         }
         /// <summary>
-        /// IsAnimating stays true for four seconds after a camera move. The loop then keeps setting
-        /// it false every four seconds, so each call to SetCamera leaves one more coroutine
-        /// running.
+        /// IsAnimating stays true for four seconds after a camera move. A newer call to SetCamera
+        /// replaces the running coroutine, so only the latest move clears the flag.
         /// </summary>
         IEnumerator AnimationBool()
         {
             IsAnimating = true;
-            while (true)
-            {
-                yield return new WaitForSeconds(4f);
-                IsAnimating = false;
-            }
-           
+            yield return new WaitForSeconds(4f);
+            IsAnimating = false;
+            _animationBoolRoutine = null;
         }
     }
 }
