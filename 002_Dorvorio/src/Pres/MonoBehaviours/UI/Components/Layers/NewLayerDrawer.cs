@@ -112,7 +112,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.Layers
             {
                 if (_isMainLayer)
                 {
-                    if (_dataSourceModel.Name.Value.IsNullOrWhitespace()) return;
+                    if (_dataSourceModel.Name.Value.IsNullOrWhitespace() || !_dataSourceModel.IsValidByNameAndDescription.Value) return;
                     // The filled model is handed over before the reset replaces it, so the
                     // receiver keeps its own instance.
                     OnCreateDataSource?.Invoke(_dataSourceModel);
