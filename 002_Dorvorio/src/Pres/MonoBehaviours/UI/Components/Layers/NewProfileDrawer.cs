@@ -64,7 +64,11 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.Layers
             
             SelectableTabber tabber = gameObject.EnsureComponent<SelectableTabber>();
             tabber.InitTabbing(_labeledNameInput.InputFieldTmp, _labeledDescriptionInput.InputFieldTmp, _labeledDataTypeInput.DropdownTmp);
-            tabber.OnSubmit = CreateClicked;
+            tabber.OnSubmit = () =>
+            {
+                if (!_createButton.interactable) return;
+                CreateClicked();
+            };
             OnOpenedManually += () =>
             {
                 if (tabber.AnySelected) return;
