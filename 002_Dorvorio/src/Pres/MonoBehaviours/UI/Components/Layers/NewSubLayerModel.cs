@@ -46,9 +46,9 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.Layers
         {
             bool Valid()
             {
-                // Only the exact empty string fails here; a whitespace-only name passes and is
+                // Only a null or exact empty string fails here; a whitespace-only name passes and is
                 // turned away later by the drawer's create handler.
-                var validName = Name.Value != string.Empty;
+                var validName = !string.IsNullOrEmpty(Name.Value);
                 // In restricted mode only the single restricted type passes; otherwise any type
                 // listed in the settings does.
                 var typeSelected = _settings.RestrictDataTypeSelection
