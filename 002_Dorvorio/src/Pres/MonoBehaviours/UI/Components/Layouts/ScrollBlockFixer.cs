@@ -84,10 +84,19 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.Layouts
         }
 
         [UsedImplicitly]
+        private void OnEnable()
+        {
+            // Before Start's init callback has run there is nothing to resubscribe.
+            if (_canvasGroup == null) return;
+            InputHandler.IsScrolling.OnChanged -= ScrollingChanged;
+            InputHandler.IsScrolling.OnChanged += ScrollingChanged;
+            ScrollingChanged(InputHandler.IsScrolling);
+        }
+
+        [UsedImplicitly]
         private void OnDisable()
         {
-            // Start subscribes only once, so after a disable and enable this object stops
-            // following scroll state.
+            // OnEnable subscribes again and reapplies the current scroll state.
             InputHandler.IsScrolling.OnChanged -= ScrollingChanged;
             StopAllCoroutines();
         }
