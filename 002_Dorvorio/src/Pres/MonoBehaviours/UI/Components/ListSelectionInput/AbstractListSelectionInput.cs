@@ -208,11 +208,11 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.ListSelectionInput
 
         public void RemoveSelected(TItem item)
         {
-            RemoveSelected(item, false);
+            RemoveSelected(item, true);
         }
 
         /// <summary>
-        /// The public overload passes false, so removing an item through it never raises
+        /// The public overload passes true, so removing an item through it raises
         /// OnSelectionChanged.
         /// </summary>
         private void RemoveSelected(TItem item, bool invokeChanged)
