@@ -77,7 +77,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.OptionsLayout
                 // alignment.
                 var item = _itemsPool.Get().Init(rowData, default, RowHeight);
                 item.OnShowSubMenu = OnShowSubMenu;
-                item.OnAction += () => OnAnyAction?.Invoke();
+                item.OnAction -= RaiseAnyAction;
+                item.OnAction += RaiseAnyAction;
                 _activeItems.Add(rowData, item);
             }
 
@@ -101,6 +102,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.OptionsLayout
             }
         }
 
+        void RaiseAnyAction() => OnAnyAction?.Invoke();
         void ClearSearch() => SearchOptions(string.Empty);
         void SearchOptions(string searchText)
         {
