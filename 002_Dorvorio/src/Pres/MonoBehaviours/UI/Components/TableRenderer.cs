@@ -125,6 +125,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components
                 
                 // Get row bg
                 Image rowBg = _rowBackgroundPool.Get();
+                rowBg.gameObject.SetActive(true);
                 _activeRowBackgrounds.Add(rowBg);
                 rowBg.name = $"row_{y}";
                 RectTransform rowRectTr = rowBg.rectTransform;
