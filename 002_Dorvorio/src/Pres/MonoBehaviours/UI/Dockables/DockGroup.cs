@@ -307,7 +307,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Dockables
                     
                     dividor = totalMinX / Width;
                     SetBlockAnchors(_blocks[0], 0f, 0f + _blocks[0].GetMinSize().x/Width*dividor);
-                    SetBlockAnchors(_blocks[_blocks.Count - 1], 0f,1f - _blocks[_blocks.Count - 1].GetMinSize().x/Width*dividor );
+                    SetBlockAnchors(_blocks[_blocks.Count - 1], 1f - _blocks[_blocks.Count - 1].GetMinSize().x/Width*dividor, 1f);
                     break;
 
                 case AlignmentAxis.Vertical:
