@@ -146,10 +146,10 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Dockables.PanelComponents
         /// </summary>
         private int GetIndexTarget()
         {
-            var currentIndex = transform.GetSiblingIndex();
             var posY = UnityEngine.Input.mousePosition.y;
 
             var siblings = GetSiblings();
+            var currentIndex = Array.IndexOf(siblings, this);
             var centers = new float[siblings.Length];
 
             for (var i = 0; i < siblings.Length; i++)
@@ -163,7 +163,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Dockables.PanelComponents
                 // Siblings are taken in top-to-bottom order, so centres decrease as the index
                 // rises.
                 if (posY >= centers.First()) return 0;
-                if (posY <= centers.Last()) return ElementsCount - 1;
+                if (posY <= centers.Last()) return siblings.Length - 1;
                 if (siblings.Length > 2)
                 {
                     for (var i = 0; i < centers.Length; i++)
@@ -185,7 +185,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Dockables.PanelComponents
                 return currentIndex;
             }
 
-            return GetIndex();
+            return siblings[GetIndex()].transform.GetSiblingIndex();
         }
 
         private RearrangableElement[] GetSiblings()
