@@ -49,6 +49,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Dockables {
         public Action OnDestroying;
         private RectTransform _rectTr;
         private bool _baseIsHovered;
+        private bool _isRetryingDock;
         public bool IsDestroying { get; private set; }
         public static Action OnAnyLayoutChanges;
 
@@ -157,14 +158,15 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Dockables {
 
                 if (RectTr.offsetMin.y != 0 || RectTr.offsetMax.y != 0) {
                     var anchorY = RectTr.rect.position.y * -1;
-                    // The vertical edges divide by the height alone with no origin term, unlike
-                    // the horizontal ones. For example, a block 200 high in a space 800 high gets
-                    // a bottom anchor of 0.25.
+                    // The vertical edges add the origin term of the rect space, as the
+                    // horizontal ones do.
                     var rectYSpaceFrom = GetAnchorRectSpace(Alignment.Bottom).rect.height;
-                    SetAnchor(Alignment.Bottom, anchorY / rectYSpaceFrom);
+                    var rectYOrigin = GetAnchorRectSpace(Alignment.Bottom).rect.position.y;
+                    SetAnchor(Alignment.Bottom, (anchorY + rectYOrigin) / rectYSpaceFrom);
                     var anchorYMax = RectTr.rect.position.y * -1 + Height;
                     var rectYMax = GetAnchorRectSpace(Alignment.Top).rect.height;
-                    SetAnchor(Alignment.Top, (anchorYMax) / rectYMax);
+                    var rectYMaxOrigin = GetAnchorRectSpace(Alignment.Top).rect.position.y;
+                    SetAnchor(Alignment.Top, (anchorYMax + rectYMaxOrigin) / rectYMax);
                 }
 
                 // Anchors now carry the whole layout, so the offsets are zeroed to stop them
@@ -321,7 +323,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Dockables {
             if (GetAlignBlock(onSide.Opposite()) == uiBlockTarget) return;
             if (!uiBlockTarget.IsDocked) return;
 
-            if (!IsDocked) UnDock();
+            if (IsDocked) UnDock();
             ResetOffset();
             var layoutMatchesDirection = IsAlignmentMatchingDirection(onSide, uiBlockTarget.DockParent.ContentAlignment);
             var hasLoosEnoughSpace = uiBlockTarget.HasSufficientExtraSpace(onSide, GetMinSize());
@@ -385,11 +387,13 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Dockables {
                 ResetOffset();
                 DockParent.Refresh(true);
 
-                // A zero size after the split makes the call run again with the same arguments. It
-                // has no depth limit, so it only ends once a try gives a non-zero size.
-                if (Width == 0 || Height == 0) {
+                // A zero size after the split makes the call run again with the same arguments. The
+                // retry runs at most once and leaves SetMinSize and OnDock to this call.
+                if ((Width == 0 || Height == 0) && !_isRetryingDock) {
                     print("docking bug");
+                    _isRetryingDock = true;
                     DockAt(uiBlockTarget, onSide);
+                    _isRetryingDock = false;
                 }
             }
 
@@ -443,6 +447,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Dockables {
                 dockGroup.Init(direction);
             }
 
+            if (_isRetryingDock) return;
             // Tries to shrink this block to its minimum from the far edge on the docking side,
             // leaving the rest of the space to the neighbours.
             SetMinSize(onSide);
@@ -696,9 +701,9 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Dockables {
         public void SetPreferredSize() => SetSize(PreferredSize);
         private void SetSize(Vector2 size) {
             if (IsDocked) {
-                // Passes size.x to the vertical call and size.y to the horizontal one.
-                SetLinearSize(Alignment.Top, size.x, true);
-                SetLinearSize(Alignment.Left, size.y, true);
+                // Passes size.y to the vertical call and size.x to the horizontal one.
+                SetLinearSize(Alignment.Top, size.y, true);
+                SetLinearSize(Alignment.Left, size.x, true);
             } 
             else
                 SetSizeDelta(size, true);
