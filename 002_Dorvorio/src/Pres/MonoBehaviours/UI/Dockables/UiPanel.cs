@@ -631,7 +631,10 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Dockables
             _resizingValid.Value = false;
             OnMoved = null;
             if (AppManagers.UiManager.Instance && MainCanvas)
+            {
                 MainCanvas.OnScreenResize -= KeepPanelInsideWindow;
+                MainCanvas.MainTaskbar.TotalTaskbarHeight.OnValueChanged -= KeepPanelInsideWindow;
+            }
         }
 
         #region Focus
