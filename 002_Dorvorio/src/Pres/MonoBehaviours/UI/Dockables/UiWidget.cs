@@ -128,15 +128,17 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Dockables
             OnClose += () => Controller.gameObject.SetActive(false);
             
             AutoStick();
-            // Every widget adds itself to this static event, and it is never removed.
-            // ResetControllers centres the controllers of every widget created so far.
-            OnResetControllers += () =>
+            // Every widget adds itself to this static event, and it is removed through OnDestroying.
+            // ResetControllers centres the controllers of every widget that still exists.
+            Action resetControllerAction = () =>
             {
                 Controller.RectTr.anchorMin = Vector2.one * 0.5f;
                 Controller.RectTr.anchorMax = Vector2.one * 0.5f;
                 Controller.RectTr.pivot = Vector2.one * 0.5f;
                 Controller.RectTr.anchoredPosition = Vector2.zero;
             };
+            OnResetControllers += resetControllerAction;
+            OnDestroying += () => OnResetControllers -= resetControllerAction;
             DirtyControllerPosition();
             SetParent(Parent);
 
