@@ -50,10 +50,10 @@ namespace Dorvorio.pres.MonoBehaviours.UI.Modals.AttributeColorModal.ColorScheme
         public void RemoveSelectedActiveMap(ColorMapping colorMapping) {
             if (_activeColorMap.Any()) {
                 foreach (var keyVal in colorMapping.MappedValues) {
-                    // Keys are stored lower-cased, so a mixed-case MappedValues key passes this
-                    // check but Remove does nothing.
+                    // Keys are stored lower-cased, so a mixed-case MappedValues key is removed by
+                    // its lower-cased form.
                     if (_activeColorMap.Keys.Contains(keyVal.Key, System.StringComparer.OrdinalIgnoreCase)) {
-                        _activeColorMap.Remove(keyVal.Key);
+                        _activeColorMap.Remove(keyVal.Key.ToLower());
                     }
                 }
 
