@@ -22,9 +22,18 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals
         {
             _changeLogVersionText.text = $"{item.Version}";
 
-            // Restyles on every theme change. Repeated Init calls add repeated subscriptions.
-            ApplicationSettings.OnSetTheme += delegate { SetTheme(); };
+            // Restyles on every theme change. Each button holds at most one theme handler, removed
+            // again in OnDestroy.
+            ApplicationSettings.OnSetTheme -= OnThemeSet;
+            ApplicationSettings.OnSetTheme += OnThemeSet;
             SetTheme();
+        }
+
+        private void OnThemeSet(ITheme theme) => SetTheme();
+
+        private void OnDestroy()
+        {
+            ApplicationSettings.OnSetTheme -= OnThemeSet;
         }
 
         public void SetTheme()
