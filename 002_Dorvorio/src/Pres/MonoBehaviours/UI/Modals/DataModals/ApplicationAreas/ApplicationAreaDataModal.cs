@@ -193,9 +193,10 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ApplicationAreas
 		private int ParseInput(TMP_InputField input, int defaultValue = -1)
 		{
             var result = defaultValue;
-            // TryParse always overwrites result, and on failure it sets it to 0, so a non-numeric
-            // entry gives 0 here and the -1 default never survives.
-            int.TryParse(input.text, NumberStyles.Integer, CultureInfo.InvariantCulture, out result);
+            // TryParse always overwrites result, and on failure it sets it to 0, so the default is
+            // restored when parsing fails.
+            if (!int.TryParse(input.text, NumberStyles.Integer, CultureInfo.InvariantCulture, out result))
+                result = defaultValue;
 
             return result;
         }
@@ -209,10 +210,11 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ApplicationAreas
             foreach (var dropDown in _dropdowns)
                 dropDown.value = 0;
 
-            // Rows are found through the hierarchy, but _partnerInputFields is not cleared here,
-            // so destroyed rows stay in that list.
+            // Rows are found through the hierarchy, and _partnerInputFields is cleared here,
+            // so destroyed rows do not stay in that list.
             foreach (var partnerInput in _partnerInputFieldParent.GetComponentsInChildren<DeleteElement>(true))
                 Destroy(partnerInput.gameObject);
+            _partnerInputFields.Clear();
         }
 
         public IApplicationArea GetCurrent()
@@ -328,8 +330,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ApplicationAreas
             if (!IsOpen) return;
 
             // Filling the fields below fires their change listeners; the pause flag stops that
-            // programmatic fill from being reported as a user edit. Nothing in this class clears
-            // the flag except a call with resetPause set to true.
+            // programmatic fill from being reported as a user edit. The flag is cleared once the
+            // fill has completed.
             _pauseChange = true;
 
             // Runs before the id and geometry are assigned because clearing resets the id to
@@ -340,6 +342,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ApplicationAreas
             _currentApplicationAreaGeo = applicationArea.GetMultiPolygon();
 
             SetInput(applicationArea);
+            _pauseChange = false;
         }
 
         private void SetInput(IApplicationArea applicationArea)
