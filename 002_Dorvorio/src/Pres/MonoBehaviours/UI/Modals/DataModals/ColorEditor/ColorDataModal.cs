@@ -150,14 +150,13 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor
                     _content._toggleStackView.gameObject.SetActive(false);
 
                     // The menu lists sections in sorted order, but the grid shown first is the
-                    // first section in manager order. First() needs at least one library section
-                    // to exist, or it throws.
+                    // first section in manager order. With no library section, no grid is shown.
                     var colorSection = ColorManager.ColorRgbSections.OrderBy(item => item);
                     _content._colorLibraryMenuScrollRect.content.GetComponent<OptionsLayout>().InitOptions(colorSection.Select(s => new LabeledAction(s, () =>
                     {
                         GenerateLibraryColorGrid(s);
                     })));
-                    GenerateLibraryColorGrid(ColorManager.ColorRgbSections.First());
+                    GenerateLibraryColorGrid(ColorManager.ColorRgbSections.FirstOrDefault());
                     SetCreateRgbButtonVisibility(false);
                     break;
                 }
@@ -448,9 +447,9 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor
         {
             _isOnEditMode = false;
             _activeColorSectionOptionDrawer.SetDrawerOpen(false);
-            // FirstOrDefault can return null when the sub-option layout has no items, and the call
-            // on it is made without a null check.
-            var prevActiveSubOption = _activeColorSectionOptionDrawer.GetSubOptionLayout().LayoutUiItems.FirstOrDefault().GetActiveSubOption();
+            // FirstOrDefault can return null when the sub-option layout has no items, and then no
+            // sub-option is active.
+            var prevActiveSubOption = _activeColorSectionOptionDrawer.GetSubOptionLayout().LayoutUiItems.FirstOrDefault()?.GetActiveSubOption();
             
             if (prevActiveSubOption != null)
             {
@@ -511,14 +510,10 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor
         
         /// <summary>
         /// The mapping is registered with ColorManager and the services, and its settings are
-        /// stored, before the result flag is checked. This happens on both outcomes.
+        /// stored, only after the result flag reports success.
         /// </summary>
         private void OnColorMappingSaved(bool obj)
         {
-            Singleton<ColorManager>.Instance.PresetColorMappings.Add(_newColorMapping);
-            Singleton<ColorDataModalServices>.Instance.CustomColorMappings.Add(_newColorMapping);
-            Singleton<ColorManager>.Instance.AddUpdateColorMappingSetting(_newColorMapping.DataAttributeName, _newColorMapping.ContentId, true);
-            Singleton<ColorManager>.Instance.AddUpdateColorMappingUserSetting(_newColorMapping.DataAttributeName);
             _activeColorSectionOptionDrawer.SetDrawerLoading(false);
             
             if (!obj)
@@ -526,6 +521,11 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor
                 SetNotificationText(true, $" There was an issue creating a color map for {_newColorMapping.DataAttributeName}. Please try again.");
                 return;
             }
+
+            Singleton<ColorManager>.Instance.PresetColorMappings.Add(_newColorMapping);
+            Singleton<ColorDataModalServices>.Instance.CustomColorMappings.Add(_newColorMapping);
+            Singleton<ColorManager>.Instance.AddUpdateColorMappingSetting(_newColorMapping.DataAttributeName, _newColorMapping.ContentId, true);
+            Singleton<ColorManager>.Instance.AddUpdateColorMappingUserSetting(_newColorMapping.DataAttributeName);
 
             SetNotificationText(true, $"New color mapping for {_newColorMapping.DataAttributeName} has been created successfully. " +
                                           "You can continue editing or view it in the Color set editor tab.");
@@ -610,7 +610,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor
             // mapping, and an empty string otherwise. The array therefore has one entry per
             // attribute, and the non-empty entry is the match.
             var attributeName = FilterManager.Instance.AdvancedFilterAttributes.FirstOrDefault((filterAttributes) => filterAttributes.FilterDataType == _selectedDataType)?.Attributes.Select(attribute => ColorManager.ColorAttributeName(attribute.Name) == editColorMap.DataAttributeName ? attribute.Name : string.Empty).ToArray();
-            if (attributeName != null && attributeName.Any())
+            if (attributeName != null && attributeName.Any(name => name != string.Empty))
             {
                 _newColorMapping = editColorMap;
                 _selectedAttributeName = attributeName.FirstOrDefault(name => name != string.Empty);
@@ -665,8 +665,9 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor
 
             //4. Save
             ColorDataModalServices.Instance.EditColorMapping(_newColorMapping);
-            // The edit-result handler is subscribed on every save. It unsubscribes itself only
-            // when a save completes with a blank name.
+            // Any earlier edit-result subscription is removed first, so the handler is subscribed
+            // once. It unsubscribes itself only when a save completes with a blank name.
+            ColorDataModalServices.Instance.OnColorMappingEdited -= OnColorMappingUpdated;
             ColorDataModalServices.Instance.OnColorMappingEdited += OnColorMappingUpdated;
         }
         
