@@ -446,9 +446,9 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor.ColorSch
                             subOption.gameObject.SetActive(false);
                         }
 
-                        // This adds a new handler on every expand, so the callback can fire once
-                        // per prior expand.
-                        subOption.OnSubOptionClicked += mapping => { OnSubOptionButtonClicked?.Invoke(mapping); };
+                        // The handler is removed before it is added, so each sub-option holds it once.
+                        subOption.OnSubOptionClicked -= InvokeSubOptionButtonClicked;
+                        subOption.OnSubOptionClicked += InvokeSubOptionButtonClicked;
                     }
 
                     // delete temporarily edited data
@@ -464,6 +464,11 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor.ColorSch
                     // throw.
                     throw new ArgumentOutOfRangeException();
             }
+        }
+
+        private void InvokeSubOptionButtonClicked(ColorMapping mapping)
+        {
+            OnSubOptionButtonClicked?.Invoke(mapping);
         }
 
         private void DisableActiveSubOption()
