@@ -102,12 +102,13 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor
         private void SetActiveAttribute()
         {
             List<string> temp = AttributeWithPresetColor.ToList();
-            // A stored attribute no longer available falls back to the first preset; that index
-            // throws if the preset list is empty.
+            // A stored attribute no longer available falls back to the first preset, if there is
+            // one.
             if (!string.IsNullOrEmpty(_subLayer.Settings.ActiveColorAttribute.Value))
             {
                 if (!temp.Contains(_subLayer.Settings.ActiveColorAttribute.Value))
                 {
+                    if (AttributeWithPresetColor.Length == 0) return;
                     ActiveAttribute = new ParamValue(AttributeWithPresetColor[0]);
                     _subLayer.Settings.ActiveColorAttribute = ActiveAttribute;
                 }
