@@ -158,12 +158,14 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
             {
                 _subscribedHierarchyItem.IsActive.OnValueChanged -= DirtyIsActiveIndicator;
                 _subscribedHierarchyItem.IsActiveInHierarchy.OnValueChanged -= RefreshIsActiveInHierarchyIndication;
+                _subscribedHierarchyItem.IsExpanded.OnChanged -= SetIsExpandedIndication;
             }
 
             if (data != null)
             {
                 data.IsActive.OnValueChanged += DirtyIsActiveIndicator;
                 data.IsActiveInHierarchy.OnValueChanged += RefreshIsActiveInHierarchyIndication;
+                data.IsExpanded.OnChanged += SetIsExpandedIndication;
                 _hideToggle = data.HideActiveToggle;
                 SetIsActiveIndicator(data.IsActive);
                 SetIsExpandedIndication(data.IsExpanded, tween: false);
