@@ -307,13 +307,14 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
             _formulaButtonHovered.OnValueChanged += RefreshFormulasVisible;
             _formulaContentHovered.OnValueChanged += RefreshFormulasVisible;
 
-            // Tab indices outside the current _plotTabs are ignored, which covers events raised
-            // before data is initialised.
+            // Tab indices map to TabType. Tabs not in the current _plotTabs are ignored, which
+            // covers events raised before data is initialised.
             _plotTypeTabController.OnTabChanged += index =>
             {
-                if (_plotTabs != null && index >= 0 && index < _plotTabs.Length)
+                string tabName = GetTabName(index);
+                if (_plotTabs != null && tabName != null && _plotTabs.Contains(tabName))
                 {
-                    SetTabType(_plotTabs[index], false);
+                    SetTabType(tabName, false);
                 }
             };
 
@@ -327,6 +328,28 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
             _overlay.gameObject.SetActive(false);
             _overlay.OnSaveScenario += SaveCurrentScenario;
             _overlay.OnLoadScenario += LoadFromScenario;
+        }
+
+        private static string GetTabName(int index)
+        {
+            switch ((TabType) index)
+            {
+                case TabType.Production: return ProductionName;
+                case TabType.CashFlow: return CashFlowName;
+                case TabType.Emissions: return EmissionsName;
+                default: return null;
+            }
+        }
+
+        private static int GetTabIndex(string tab)
+        {
+            switch (tab)
+            {
+                case ProductionName: return (int) TabType.Production;
+                case CashFlowName: return (int) TabType.CashFlow;
+                case EmissionsName: return (int) TabType.Emissions;
+                default: return -1;
+            }
         }
 
         private void InitJallatorProperties(JallatorProperties props, bool success)
@@ -480,7 +503,13 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
             // order in the hierarchy, the header and the plot stacking.
             assets.Sort((m1, m2) => m1.CompareTo(m2));
 
+            foreach (AssetData old in _assetData.Values)
+            {
+                old.Dispose();
+            }
+
             _assetData.Clear();
+            _profileSets.Clear();
             foreach (MapObject asset in assets)
             {
                 AssetData data = new AssetData(asset);
@@ -561,9 +590,12 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
                 return;
             }
 
-            // When the request succeeds but returns no sets, IsLoadingProfiles is left unchanged
-            // here.
-            if (!profileSets.HasContent()) return;
+            // When the request succeeds but returns no sets, profiles are marked as not loading.
+            if (!profileSets.HasContent())
+            {
+                data.IsLoadingProfiles.Value = false;
+                return;
+            }
 
             // Profile sets are shared across assets by ContentId. Each asset is added to the state
             // of every set it has.
@@ -930,15 +962,15 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
             // first interactable tab. Production is the fallback even if it has no data.
             string GetInitialTab()
             {
-                // _plotTabs is rebuilt just below, before this local function is called, so the
-                // index refers to the new tab list. If _currentPlotTab is missing, IndexOf returns
-                // -1.
-                int savedTabIndex = _plotTabs.IndexOf(_currentPlotTab);
-                if (_plotTypeTabController.Tabs[savedTabIndex].Button.interactable) return _currentPlotTab;
+                // _plotTabs is rebuilt just below, before this local function is called. The
+                // index refers to the tab controller, in TabType order. If _currentPlotTab is
+                // missing, the index is -1.
+                int savedTabIndex = GetTabIndex(_currentPlotTab);
+                if (savedTabIndex >= 0 && _plotTypeTabController.Tabs[savedTabIndex].Button.interactable) return _currentPlotTab;
 
                 for (int i = 0; i < _plotTypeTabController.Tabs.Length; i++)
                 {
-                    if (_plotTypeTabController.Tabs[i].Button.interactable) return _plotTabs[i];
+                    if (_plotTypeTabController.Tabs[i].Button.interactable) return GetTabName(i);
                 }
                 
                 Debug.LogError("All tabs are empty");
@@ -946,7 +978,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
             }
 
             // The order here must match TabType (Production, CashFlow, Emissions). Tab controller
-            // indices are mapped through _plotTabs by name, but interactability is set by TabType
+            // indices are mapped through TabType to names, and interactability is set by TabType
             // index.
             if (_hasProdData) _tabCache.Add(ProductionName);
             if (_hasCfData) _tabCache.Add(CashFlowName);
@@ -988,7 +1020,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
             RefreshPlotData();
 
             string initialTab = GetInitialTab();
-            _plotTypeTabController.SetTab(_plotTabs.IndexOf(initialTab));
+            _plotTypeTabController.SetTab(GetTabIndex(initialTab));
             // Index 0 of the unit radio group corresponds to kboepd. RefreshUnit maps index + 1
             // onto HcUnit, skipping None.
             _unitRadioButtonGroup.Value = 0;
