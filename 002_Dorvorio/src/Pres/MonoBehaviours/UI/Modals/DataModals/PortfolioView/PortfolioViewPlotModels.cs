@@ -572,6 +572,21 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
                 return new[] { new AxisPlotRenderer.TickStack(string.Empty, GetProfileModelsOfAllRcGroups().ToArray()) };
             }
 
+            AxisPlotRenderer.TickStack[] GetAssetsPerRcGroupPlotData()
+            {
+                IEnumerable<AxisGraphModel> GetAssetModelsOfAllRcGroups()
+                {
+                    for (var rcGroupIndex = 0; rcGroupIndex < rcGroups.Length; rcGroupIndex++)
+                    {
+                        var rcGroup = rcGroups[rcGroupIndex];
+                        foreach (var model in GetAssetModelsPerRcGroup(rcGroup, rcGroupIndex))
+                            yield return model;
+                    }
+                }
+
+                return new[] { new AxisPlotRenderer.TickStack(string.Empty, GetAssetModelsOfAllRcGroups().ToArray()) };
+            }
+
             AxisPlotRenderer.TickStack[] GetProfileSetsByProfilesPerRcGroupPlotData()
             {
                 if (_dep.Assets.Length == 0 || !_dep.ProfileSets.HasContent())
@@ -673,7 +688,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
                         case DataStackingType.Phase:
                             return GetProfilesPerRcGroupPlotData();
                         case DataStackingType.Asset:
-                            return GetProfilesPerRcGroupPlotData();
+                            return GetAssetsPerRcGroupPlotData();
                         default:
                             throw new ArgumentOutOfRangeException();
                     }
