@@ -238,6 +238,10 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ProspectData
             // Case1Of1 is index 0, the value the loop above already set. The call keeps this reset
             // tied to the enum.
             SetProspectCase(Case.ProspectCaseNumber.Case1Of1);
+
+            NearestRelevantInfrastructureRef = null;
+            _nearestRelevantInfrastructureButton.gameObject.SetActive(false);
+            _nearestRelevantInfrastructureInput.SetValue(0);
         }
 
         public Case GetCurrent()
