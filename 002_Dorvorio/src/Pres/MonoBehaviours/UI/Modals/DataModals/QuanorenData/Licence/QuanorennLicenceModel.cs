@@ -74,9 +74,9 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.QuanorenData.Licence
                 var splitOnComma = fullRow.Split(',');
 
                 string beforeComma = splitOnComma[0];
-                // Drops the first three characters after trimming, e.g. "CoS= 0.15" gives " 0.15"
-                // with its leading space kept.
-                string cosVolume = splitOnComma[1].Trim().Substring(3);
+                // Drops the three-letter label and the equals sign after trimming, e.g. "CoS= 0.15"
+                // gives "0.15".
+                string cosVolume = splitOnComma[1].Trim().Substring(3).TrimStart('=').Trim();
 
                 var splitOnWhiteSpaceBeforeComma = beforeComma.Split(' ');
                 // Takes the second-to-last space-separated token, which assumes a unit follows the
@@ -117,13 +117,13 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.QuanorenData.Licence
                 }
             }
 
-            // Throws if the key was missing, because a null value has no ToString.
-            string[] GetStringArray(object data) => JsonConvert.DeserializeObject<string[]>(data.ToString());
+            // A missing key gives an empty array.
+            string[] GetStringArray(object data) => data == null ? new string[0] : JsonConvert.DeserializeObject<string[]>(data.ToString());
 
             // Multiple volume rows are separated by ';' inside one string, and each row is parsed
             // on its own.
             PreDrillVolume[] GetPreDrillVolumes(object data) =>
-                data.ToString().Split(';').Select(r =>
+                data == null ? new PreDrillVolume[0] : data.ToString().Split(';').Select(r =>
                 {
                     var values = SplitPreDrillVolumes(r);
                     return new PreDrillVolume(values[0], values[1], values[2]);
