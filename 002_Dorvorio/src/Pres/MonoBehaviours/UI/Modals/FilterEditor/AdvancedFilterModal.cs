@@ -416,6 +416,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.FilterEditor
       // The response can arrive after Clear has set _model to null, for example when the type
       // changed or the modal closed. Such a response is ignored.
       if (_model == null) return;
+      _validFilter = true;
       if (_model.FilterQueries.Count <= 1)
       {
         RefreshFilterValidationUi(false, "No filter selected");
@@ -424,7 +425,6 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.FilterEditor
       {
         HandleFilterMatches(objects);
       }
-      _validFilter = true;
       UpdateButtonTextAndIcon();
     }
     private void HandleFilterMatches(JToken[] objects)
