@@ -68,8 +68,16 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.FilterEditor
         {
             InitBase(attribute);
             SetTheme(ApplicationSettings.Theme.UiStyle);
-            // Each call adds another theme handler, and it is never removed.
-            ApplicationSettings.OnSetTheme += (theme) => SetTheme(theme.UiStyle);
+            // Each row holds at most one theme handler, removed again in OnDestroy.
+            ApplicationSettings.OnSetTheme -= OnThemeSet;
+            ApplicationSettings.OnSetTheme += OnThemeSet;
+        }
+
+        private void OnThemeSet(ITheme theme) => SetTheme(theme.UiStyle);
+
+        private void OnDestroy()
+        {
+            ApplicationSettings.OnSetTheme -= OnThemeSet;
         }
 
         private void SetTheme(IUiStyle style)
