@@ -211,11 +211,13 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.FilterEditor
         private void SetSliderValue(string val, FilterQuery queryParams, FilterAttribute attr)
         {
 
-            // Empty text is ignored. Otherwise Convert.ToDecimal uses the current culture and
-            // throws on text it cannot parse.
+            // Empty text, and text that does not parse as an invariant-culture number, is
+            // ignored.
             if (val == "")
                 return;
-            var result = (float)Convert.ToDecimal(val);
+            if (!decimal.TryParse(val, NumberStyles.Float, CultureInfo.InvariantCulture, out var parsed))
+                return;
+            var result = (float)parsed;
             // Values outside the slider bounds are dropped without feedback, and changes of 0.01
             // or less are ignored, so writing the same value back into the field does not store
             // twice.
@@ -538,7 +540,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.FilterEditor
                         var index = subquery.IndexOf(RowParams.Query);
                         RowParams = new FilterQuery(_rowIsEnabled,
                             new QueryParameterDto(logicalOperator, propertyType,
-                            ParseComparisonOperator(comparisonOperator), valueCompared,null));    
+                            ParseComparisonOperator(comparisonOperator), ConvertNumericType(attr.ValueType),null));    
                         subquery[index] = RowParams.Query;
                     }
 
@@ -578,7 +580,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.FilterEditor
 
         /// <summary>
         /// Turns "op value&amp;op value" into one AND query part per side. A date side becomes
-        /// January 1 of that year; parsing uses the current culture.
+        /// January 1 of that year; decimal sides parse with the invariant culture, others with the current culture.
         /// </summary>
         private static QueryParameterDto[] ParseRangeValue(string propertyType, string input, string valueType)
         {
@@ -595,7 +597,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.FilterEditor
                 }
                 else if (valueType == "DECIMAL")
                 {
-                    parsedValue = Convert.ToDecimal(v[1]);
+                    parsedValue = Convert.ToDecimal(v[1], CultureInfo.InvariantCulture);
                 }
                 else if (valueType == "DATETIME")
                 {
