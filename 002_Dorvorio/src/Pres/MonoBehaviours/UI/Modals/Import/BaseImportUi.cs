@@ -263,7 +263,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Import
             _importModalContent.CoordinateIndicator.gameObject.SetActive(hasFile);
             if (hasFile)
             {
-                bool isUtmActive = !fileImportValidity.IsUtmCoordinates;
+                bool isUtmActive = fileImportValidity.IsUtmCoordinates;
 
                 var utmR = _importModalContent.CoordinateIndicator.GetChild(0).GetComponent<RoundedRect>();
                 var geographicR = _importModalContent.CoordinateIndicator.GetChild(1).GetComponent<RoundedRect>();
