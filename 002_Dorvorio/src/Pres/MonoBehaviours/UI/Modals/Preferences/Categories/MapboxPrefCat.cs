@@ -99,8 +99,6 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Preferences.Categories
 
         public void SetTheme(IUiStyle style)
         {
-            // Init runs again on every theme change, adding another set of listeners each time.
-            Init();
             _displayRulerFrameToggle.GetComponent<ToggleButtonSpriteSwap>().SetTheme(style);
             _rulerFrameFormattingDropdown.SetTheme(style);
             _2dMapStylesDropdown.StyleDropdown(style);
