@@ -78,7 +78,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals
       // Cleared before the selection is set, so programmatic selection does not write back to the
       // slide.
       _fitSelectionLayout.ClearEvents();
-      _fitSelectionLayout.SetSelected(ImageFitSetting.Fit);
+      _fitSelectionLayout.SetSelected(slide?.GraphicsOverlay.BackgroundImageFit ?? ImageFitSetting.Fit);
       
       if (!slideDefined)
       {
