@@ -83,7 +83,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.ColorLegends
             // match.
             if (color.StrippedColor.Length > 1)
             {
-                _baseColor = color.StrippedColor;
+                _baseColor = (Color[])color.StrippedColor.Clone();
             }
             else
             {
@@ -107,7 +107,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.ColorLegends
                 // dark image.
                 if (!contentId.Equals(Guid.Empty) && AppManagers.Singleton<ColorManager>.Instance.ColorDataModalState == ColorDataModalState.ViewingLibrary)
                 {
-                    _editColorButton.gameObject.SetActive(false);
+                    _editColorButton.gameObject.SetActive(true);
                     _editColorButton.targetGraphic = _editButtonOptionIcon;
 
                     SetColorLegendButtonActiveIndicator(false);
