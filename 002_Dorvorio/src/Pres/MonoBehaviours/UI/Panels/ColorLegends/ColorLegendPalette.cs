@@ -59,13 +59,12 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.ColorLegends
 
         public ColorLegendPalette InitPalette(string paletteName, IEnumerable<NamedColor> colors, Action<string, string, Color> attributeValueCustomColor)
         {
-            if (paletteName.Contains("theme"))
+            if (paletteName.EndsWith("theme", StringComparison.Ordinal))
             {
-                // For a name ending in "theme", Remove(Length - 6) drops the last six characters,
-                // e.g. "Oceantheme" becomes "Ocean(Theme)"; names shorter than six characters make
-                // the index negative and Remove throws.
+                // For a name ending in "theme", Remove(Length - 5) drops the last five characters,
+                // e.g. "Oceantheme" becomes "Ocean(Theme)".
                 var index = paletteName.Length - 1;
-                var label = paletteName.Remove(index - 5) + "(Theme)";
+                var label = paletteName.Remove(index - 4) + "(Theme)";
                 _paletteLabel.text = label;
             }
             else
