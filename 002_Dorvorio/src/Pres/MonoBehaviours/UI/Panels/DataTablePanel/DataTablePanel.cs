@@ -129,7 +129,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.DataTablePanel
 
             // Only the last valid object's tab is refreshed, and only if that tab is already the
             // active one.
-            if (IsActiveContentTypeButton(activeKeyValue))
+            if (activeKeyValue.Key != 0 && IsActiveContentTypeButton(activeKeyValue))
             {
                 RefreshTableView(activeKeyValue);
             }
@@ -347,9 +347,9 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.DataTablePanel
                     }
                     Destroy(button.gameObject);
 
-                    // The first tab was removed. The table, row search and add-row controls are
+                    // No tab remains. The table, row search and add-row controls are
                     // hidden, and the data type picker is reopened.
-                    if (index == 0)
+                    if (_content.DataTypeButtons.Count == 0)
                     {
                         _content.deleteRowButton.gameObject.SetActive(false);
                         if (_tableView)
@@ -544,10 +544,9 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.DataTablePanel
             _content.RowSearchInputField.ResetOptions();
             // Option 0 is a placeholder label, for example "--Add Wells --". Real map objects
             // start at option 1, which is why the handler below subtracts one from the selected
-            // index. Union drops duplicate names, so two objects with the same name would shift
-            // the later indexes.
+            // index. Every name is kept, even a repeated one, so the indexes stay aligned.
             string[] tableContentType =
-                new[] { "--Add " + (tabKey.Value == "Prospect" ? tabKey.Value : tabKey.Value.Remove(0, 3)) + "s --"}.Union(
+                new[] { "--Add " + (tabKey.Value == "Prospect" ? tabKey.Value : tabKey.Value.Remove(0, 3)) + "s --"}.Concat(
                     _rowMapObjects
                         .Select(x => x.Name.Value)
                         .ToArray()).ToArray();
@@ -818,7 +817,11 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.DataTablePanel
                         // tab activated.
                         AddToTablePanel(tableContent);
                         //Load row data first then the tab
-                        RefreshDataTablePanel(GetContentTypeButton(attributeTableModel.ActiveTabKeyVal));
+                        var activeTabButton = GetContentTypeButton(attributeTableModel.ActiveTabKeyVal);
+                        if (activeTabButton != null)
+                        {
+                            RefreshDataTablePanel(activeTabButton);
+                        }
                         return this;
                     }
                 }
