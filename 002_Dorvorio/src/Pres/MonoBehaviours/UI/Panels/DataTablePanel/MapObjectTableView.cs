@@ -237,7 +237,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.DataTablePanel
             column.headerIcon = growing ? "up" : "down";
             var columnIndex = column.idx;
 
-            var newRowArrays = _mapObjectTableData.Rows.Values.ToList();
+            var rowValues = _mapObjectTableData.Rows.Values.ToList();
+            var newRowArrays = rowValues.ToList();
             newRowArrays.Sort(((row1, row2) =>
             {
                 // A value with exactly two dots is treated as a day.month.year date and reordered
@@ -275,14 +276,14 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.DataTablePanel
             }));
             _tableDataRaw = newRowArrays.Select(r => r.ToArray()).ToArray();
 
-            // The rows are rebuilt with uids "0".."n-1" in sorted order, but _mapObjectTableData
-            // keeps its original order, so after a sort a uid no longer points to the same map
+            // The rows are rebuilt in sorted order, and each keeps its position in
+            // _mapObjectTableData as uid, so after a sort a uid still points to the same map
             // object.
             Table.data.Clear(true);
             
             for (int g = 0; g <_tableDataRaw.Length; g++)
             {
-                Datum _listRow = Datum.Body(g.ToString());
+                Datum _listRow = Datum.Body(rowValues.IndexOf(newRowArrays[g]).ToString());
                 foreach (var str in _tableDataRaw[g])
                 {
                     _listRow.elements.Add(str);
