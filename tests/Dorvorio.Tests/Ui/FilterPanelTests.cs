@@ -152,14 +152,13 @@ namespace Dorvorio.Tests.Ui
         public void TheQuickFiltersPanelSwitchesTheProspectsHasDocumentsFilter()
         {
             MainPanels.OpenPanel<FilterPanel>();
-            var has = MainPanels.GetPanel<FilterPanel>().GetComponentsInChildren<BooleanFilterController>()
-                .First(c => c.DataType == DataType.Prospect).transform.Find("_trueToggleRow/_trueToggle").gameObject;
+            var hasNot = MainPanels.GetPanel<FilterPanel>().GetComponentsInChildren<BooleanFilterController>()
+                .First(c => c.DataType == DataType.Prospect).transform.Find("_falseToggleRow/_falseToggle").gameObject;
 
-            // The tick starts on while the filter is off; off and on again asks for the prospects with documents (none).
-            Commands.Click(has);
-            Commands.Click(has);
+            // Both ticks start on while the filter is off; the "no" tick off asks for the prospects with documents (none).
+            Commands.Click(hasNot);
             Assert.True(FrameLoop.RunUntil(() => !_prospects.Shallow.IsActive && !_prospects.Deep.IsActive, 500));
-            Commands.Click(has);
+            Commands.Click(hasNot);
             Assert.True(FrameLoop.RunUntil(() => _prospects.Shallow.IsActive && _prospects.Deep.IsActive, 500));
         }
 

@@ -34,6 +34,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.FiltersPanel.FilterControllers
                     OnChanged?.Invoke();
                 });
 
+            _falseToggle.onValueChanged.AddListener((_) => OnChanged?.Invoke());
+
             FilterModel.OnReset += SetBothInactive;
             
             // Labels are set one frame later, relying on Model being a BooleanFilterModel by then;
@@ -63,8 +65,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.FiltersPanel.FilterControllers
         }
 
         /// <summary>
-        /// Skips the update when the value and the toggles are each undecided; only the true toggle
-        /// is ever driven.
+        /// Skips the update when the value and the toggles are each undecided; both toggles
+        /// are driven.
         /// </summary>
         protected override void SetControllerValue(BooleanToggle value)
         {
@@ -72,22 +74,24 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.FiltersPanel.FilterControllers
                 return;
             
             _trueToggle.isOn = value.True;
+            _falseToggle.isOn = value.False;
         }
 
         /// <summary>
-        /// Only the true toggle state is reported; the false side is always false.
+        /// Reports the state of both toggles.
         /// </summary>
         protected override BooleanToggle Value()
         {
-            return new(_trueToggle.isOn, false);
+            return new(_trueToggle.isOn, _falseToggle.isOn);
         }
 
         /// <summary>
-        /// Clears the true toggle on model reset and reapplies toggle styling.
+        /// Clears both toggles on model reset and reapplies toggle styling.
         /// </summary>
         private void SetBothInactive()
         {
             _trueToggle.isOn = false;
+            _falseToggle.isOn = false;
             SetThemeInherited(ApplicationSettings.Theme.UiStyle);
         }
     }
