@@ -41,13 +41,19 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.FiltersPanel
         #region Unity events
 
         /// <summary>
-        /// Adds the listener on every enable with no removal, so each extra enable adds another
-        /// CheckFilterStatus call per click.
+        /// Adds the listener on enable; OnDisable removes it again, so each click makes one
+        /// CheckFilterStatus call.
         /// </summary>
         [UsedImplicitly]
         void OnEnable()
         {
             _button.onClick.AddListener(Singleton<ContentManager>.Instance.CheckFilterStatus);
+        }
+
+        [UsedImplicitly]
+        void OnDisable()
+        {
+            _button.onClick.RemoveListener(Singleton<ContentManager>.Instance.CheckFilterStatus);
         }
         #endregion
     }
