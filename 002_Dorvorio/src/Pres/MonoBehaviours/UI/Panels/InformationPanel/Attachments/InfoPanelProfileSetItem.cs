@@ -532,8 +532,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel.Attachments
 
         /// <summary>
         /// The sheet number is the segment after the first underscore, so "Sheet_3" gives 3. Empty
-        /// names and names containing "N/A" give 0 and sort first when ascending. Other names need
-        /// a numeric second segment for int.Parse to succeed.
+        /// names and names containing "N/A" give 0 and sort first when ascending. Names without a
+        /// numeric second segment also give 0.
         /// </summary>
         private int GetSheetNumber(string sheetName)
         {
@@ -542,7 +542,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel.Attachments
                 return 0;
             }
 
-            return int.Parse(sheetName.Split('_')[1]);
+            var parts = sheetName.Split('_');
+            return parts.Length > 1 && int.TryParse(parts[1], out var number) ? number : 0;
         }
 
         private void Clear()
