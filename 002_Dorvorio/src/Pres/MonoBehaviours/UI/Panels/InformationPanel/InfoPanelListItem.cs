@@ -76,6 +76,10 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel
         public void Init(string label, string content, Action onClick, bool hasLink, bool validLink, string url)
         {
             _contentRaw = content;
+            _hasMapObjectLink = false;
+            if (_subscribedMapObject != null) SubscribeMapObject(null);
+            _mapObjectIdentifier?.Dispose();
+            _mapObjectIdentifier = null;
             
             _linkIndicator.gameObject.SetActive(false);
             _dataTypeIcon.gameObject.SetActive(false);
