@@ -126,6 +126,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.SettingsPanels
         private string _attributeParams;
         private float maxScrollViewHeight = 0;
         private float attributeHeight = 0;
+        private bool _rangeSlidersHooked;
 
         [Header("Stylables")]
         [SerializeField] private List<TextMeshProUGUI> _textTmpElements;
@@ -295,9 +296,13 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.SettingsPanels
                 _labelSizeRadioGroup.OnValueChanged += index => OnLabelSizeChanged?.Invoke((Size) index);
 
                 _layerRangeSlider.SetCurrentValue(settings.ZoomRange);
-                _layerRangeSlider.OnValueChange += range => OnLayerRangeChanged?.Invoke(range);
                 _labelRangeSlider.SetCurrentValue(settings.LabelSettings.ZoomRange);
-                _labelRangeSlider.OnValueChange += range => OnLabelRangeChanged?.Invoke(range);
+                if (!_rangeSlidersHooked)
+                {
+                    _rangeSlidersHooked = true;
+                    _layerRangeSlider.OnValueChange += range => OnLayerRangeChanged?.Invoke(range);
+                    _labelRangeSlider.OnValueChange += range => OnLabelRangeChanged?.Invoke(range);
+                }
 
                 if (availableSettings.HasPoints)
                 {
@@ -476,8 +481,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.SettingsPanels
 
                 var attributeName = key;
                 // Every key containing "theme" shares one "Theme" item, and only the first such
-                // key creates it. The dictionary check uses attributeName but stores the item
-                // under key, so it matches only when the two are equal.
+                // key creates it. The item is stored and looked up under attributeName.
                 if (key.Contains("theme"))
                     attributeName = "Theme";
                 if (!_attributeItems.ContainsKey(attributeName))
@@ -485,7 +489,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.SettingsPanels
                     bool isLicensees = key == "Licensees";
                     string attrName = isLicensees ? "Licensee" : attributeName;
                     var item = _attributeItemPool.Get().Init(attrName, gradient[0], gradient[1], attributeName == customMapSubLayer.ColorableAttribute.ActiveAttribute.Value, isLicensees);
-                    _attributeItems.Add(key, item);
+                    _attributeItems.Add(attributeName, item);
                     // A click sends attributeName. For the licensee item TriggerAttributesChange
                     // ignores it, because licensees are applied only through the dropdown.
                     item.OnClick = () => TriggerAttributesChange(attributeName, false);
