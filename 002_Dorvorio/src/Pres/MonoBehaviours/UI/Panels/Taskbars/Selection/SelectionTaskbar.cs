@@ -182,6 +182,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.Taskbars.Selection {
                     _dataTypeOptionsDrawerPool.Return(drawer);
                     drawer.IsExpanded.RemoveAllListeners();
                     drawer.CloseDrawer();
+                    drawer.IsExpanded.OnValueChanged += _selectionDrawer.RefreshHeight;
                 });
 
             // refresh all drawers with the Data List
