@@ -176,12 +176,13 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Popups
         }
 
         /// <summary>
-        /// Unlike Clear, this leaves the move button's visibility and interactable state as they
-        /// were.
+        /// Like Clear, this disables the move button, and it also hides it until a new selection.
         /// </summary>
         private void ClearSelection()
         {
             _selectedProfileSet = null;
+            _moveButton.interactable = false;
+            _moveButton.gameObject.SetActive(false);
             _WarningText.gameObject.SetActive(false);
             _selectedProfileSetText.text = "-- select ProfileSet --";
             _warningIcon.gameObject.SetActive(false);
