@@ -26,6 +26,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Popups.Filters
         public Action<bool> OnDataLoaded;
 
         bool _baseInited = false;
+        DataType _dataType;
 
         /// <summary>
         /// Listener setup runs only once per row instance, even though Init is called for each data
@@ -41,12 +42,22 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Popups.Filters
 
             _fader.HiddenAlpha = 0.6f;
             _fader.RaycastSettings = FadeableElement.RaycastSetting.AlwaysOn;
+
+            Singleton<ContentManager>.Instance.OnDataSourcesUpdated += HandleDataSourcesUpdated;
+        }
+
+        void HandleDataSourcesUpdated() => SetInteractable(_dataType);
+
+        void OnDestroy()
+        {
+            if (_baseInited) Singleton<ContentManager>.Instance.OnDataSourcesUpdated -= HandleDataSourcesUpdated;
         }
 
         public override void Init(FilterOverviewItemModel data)
         {
             InitBase();
 
+            _dataType = data.Filter.DataType;
             _dataTypeIcon.sprite = data.Filter.DataType.ToString().TryGetSprite();
             _label.text = data.Filter.Name;
             // Sets the fade without animation so a recycled row does not fade from its last state.
@@ -59,9 +70,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Popups.Filters
             // the filter.
             SetVisible(data.IsVisibleInPanel, false);
             SetTheme(ApplicationSettings.Theme.UiStyle);
-            // This handler is added on every Init and never removed, so reused rows gather one
-            // handler per data item.
-            Singleton<ContentManager>.Instance.OnDataSourcesUpdated += () => SetInteractable(data.Filter.DataType);
+            // The data sources handler is added once per row and uses the current data type.
         }
 
         public override void SetTheme(IUiStyle style)
