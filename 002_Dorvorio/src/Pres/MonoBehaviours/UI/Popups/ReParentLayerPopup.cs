@@ -106,9 +106,14 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Popups
                     dataSource.PermissionLoader.OnGotPermissions -= OnPermissionLoaded;
                     return dataSource.PermissionLoader.Permissions.CanWrite || dataSource.PermissionLoader.Permissions.IsAdmin;
                 }
-                _pendingPermissionSources.Add(dataSource);
-                dataSource.PermissionLoader.OnGotPermissions += OnPermissionLoaded;
-                dataSource.PermissionLoader.Refresh();
+                if (!_pendingPermissionSources.Contains(dataSource))
+                {
+                    _pendingPermissionSources.Add(dataSource);
+                    dataSource.PermissionLoader.OnGotPermissions += OnPermissionLoaded;
+                }
+                // A load still running is not asked again; one that failed is retried here.
+                if (!dataSource.PermissionLoader.IsLoading)
+                    dataSource.PermissionLoader.Refresh();
                 return false;
             }).ToArray();
             _dataSourceDropdown.SetOptions(_renderedDataSources.Select(d => d.Name));
