@@ -122,7 +122,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Utility.PeriodicTableUtils
 					namecorrected = namecorrected + ch.ToString() ;
 				}
 			}
-			namecorrected = namecorrected + ":" + name.Split(':')[1];
+			if (name.Contains(":"))
+				namecorrected = namecorrected + ":" + name.Split(':')[1];
 			return namecorrected;
 		}
 	}
