@@ -58,10 +58,13 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Utility.PeriodicTableUtils
             _periodicTableSelectionInput.ClearSelection();
 
             // Only the clearing is silenced; the flag is already false when the new item is set. A
-            // null item just leaves both inputs cleared.
+            // null item leaves both inputs cleared and Selection empty.
             _pauseEventTrigger = false;
             if (item == null)
+            {
+                Selection = null;
                 return;
+            }
 
             switch (item.ItemType)
             {
