@@ -21,13 +21,14 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Utility
         }
         
         /// <summary>
-        /// Builds a fresh player and audio source each time the panel is enabled, so every enable
-        /// adds another pair of components.
+        /// Builds the player and audio source on the first enable and reuses them on later enables.
         /// </summary>
         IEnumerator PlayVideo()
         {
-            _videoPlayer = gameObject.AddComponent<VideoPlayer>();
-            _audioSource = gameObject.AddComponent<AudioSource>();
+            if (_videoPlayer == null)
+                _videoPlayer = gameObject.AddComponent<VideoPlayer>();
+            if (_audioSource == null)
+                _audioSource = gameObject.AddComponent<AudioSource>();
             _videoPlayer.playOnAwake = false;
             _audioSource.playOnAwake = false;
             // Audio is routed to a paused source and the track is disabled, so the clip plays
@@ -42,13 +43,10 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Utility
             _videoPlayer.clip = _videoToPlay;
             _videoPlayer.Prepare();
             
-            WaitForSeconds waitTime = new WaitForSeconds(5);
-            // Waits at most one five-second step because of the break; if preparation takes
-            // longer, the texture is read before the player is ready.
+            // Waits frame by frame until the player is prepared before reading the texture.
             while (!_videoPlayer.isPrepared)
             {
-                yield return waitTime;
-                break;
+                yield return null;
             }
 
             _image.texture = _videoPlayer.texture;
