@@ -72,8 +72,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.Plotting
 
             _legendUi.gameObject.SetActive(hasSelection && showLegend);
 
-            // whether the legend has a lot of entries and needs to go in a small space
-            if (hasSelection && selection!.Length > 2)
+            // whether the legend is hidden, or has a lot of entries and needs to go in a small space
+            if (!(hasSelection && showLegend) || selection!.Length > 2)
             {
                 SetUnitLabelParent(RectTr);
             }
