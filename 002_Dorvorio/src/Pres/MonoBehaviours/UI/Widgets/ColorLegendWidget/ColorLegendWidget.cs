@@ -37,6 +37,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.ColorLegendWidget
         [SerializeField] private ColorLegendPrefab _prefab;
         private readonly List<ColorLegendPrefab> _activeLegendItems = new();
         private readonly List<ColorLegendPrefab> _activeTintLegendItems = new();
+        private readonly Dictionary<ColorLegendPrefab, Action> _tintUnsubscribers = new();
         private ColorLegendPrefab _colorLegendPrefab;
         private Dictionary<string, string> _colorAttributeNames = new();
         private Dictionary<string, string> _layerActiveAttribute = new();
@@ -169,7 +170,9 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.ColorLegendWidget
         {
             // Falls back to the raw attribute key when the colour manager has no display name for
             // it.
-            string layerName = subLayer.ColorableAttribute.ActiveAttribute.Value;
+            string layerName = subLayer.ColorableAttribute?.ActiveAttribute.Value;
+            if (layerName == null)
+                return;
             if (!_colorAttributeNames.TryGetValue(layerName, out string attributeName))
                 attributeName = layerName;
             string extrusionHeader = subLayer.Name + " (" + attributeName + ")";
@@ -396,10 +399,15 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.ColorLegendWidget
         {
             ColorLegendPrefab tintPrefab = _colorLegendTintPrefabPool.Get();
             tintPrefab.Init(attributeName, legendValues, subLayer, tintHeaderName);
-            // Each Get adds new handlers, and the one shown removal builds new lambdas that do not
-            // match them, so handlers build up over refreshes.
-            subLayer.Settings.WatchableSaturation.OnChanged += _ => SetTint(tintPrefab, subLayer);
-            subLayer.Settings.WatchableOpacity.OnChanged += _ => SetTint(tintPrefab, subLayer);
+            // Handlers are kept per item so returning the item to the pool removes them.
+            void OnTintSettingChanged<T>(T _) => SetTint(tintPrefab, subLayer);
+            subLayer.Settings.WatchableSaturation.OnChanged += OnTintSettingChanged;
+            subLayer.Settings.WatchableOpacity.OnChanged += OnTintSettingChanged;
+            _tintUnsubscribers[tintPrefab] = () =>
+            {
+                subLayer.Settings.WatchableSaturation.OnChanged -= OnTintSettingChanged;
+                subLayer.Settings.WatchableOpacity.OnChanged -= OnTintSettingChanged;
+            };
             return tintPrefab;
         }
 
@@ -411,10 +419,18 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.ColorLegendWidget
 
             foreach (ColorLegendPrefab colorLegendTintPrefab in cache)
             {
-                subLayer.Settings.WatchableSaturation.OnChanged -= _ => SetTint(colorLegendTintPrefab, subLayer);
-                subLayer.Settings.WatchableOpacity.OnChanged -= _ => SetTint(colorLegendTintPrefab, subLayer);
-                _colorLegendTintPrefabPool.Return(colorLegendTintPrefab);
+                ReturnTintItem(colorLegendTintPrefab);
             }
+        }
+
+        private void ReturnTintItem(ColorLegendPrefab item)
+        {
+            if (_tintUnsubscribers.TryGetValue(item, out Action unsubscribe))
+            {
+                unsubscribe();
+                _tintUnsubscribers.Remove(item);
+            }
+            _colorLegendTintPrefabPool.Return(item);
         }
         
         
@@ -463,19 +479,11 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.ColorLegendWidget
 
         private void Clear()
         {
-            // Items are destroyed while still pooled; the shown code does not take them back out
-            // of the pools.
-            _activeLegendItems.Clear();
-            _activeTintLegendItems.Clear();
-            foreach (Transform child in _currentLayout)
-            {
-                child.gameObject.TryGetComponent<ColorLegendPrefab>(out var childToRemove);
-
-                if (childToRemove != null)
-                {
-                    Destroy(childToRemove.gameObject);
-                }
-            }
+            // Items go back to their pools, hidden, so later Gets can reuse them.
+            foreach (ColorLegendPrefab item in new List<ColorLegendPrefab>(_activeLegendItems))
+                _colorLegendPrefabPool.Return(item);
+            foreach (ColorLegendPrefab item in new List<ColorLegendPrefab>(_activeTintLegendItems))
+                ReturnTintItem(item);
         }
     }
 }
