@@ -75,12 +75,14 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.HistorySlider
         {
             // DateTime.Parse throws on text it cannot read, so a bad entry leaves the slider
             // bounds unchanged and the exception propagates.
-            TimeSlider.minValue = DateFromString(input.text).Year;
+            int year;
+            TimeSlider.minValue = int.TryParse(input.text, NumberStyles.Integer, CultureInfo.InvariantCulture, out year) ? year : DateFromString(input.text).Year;
         }
 
         public void UpdateToDate(UnityEngine.UI.InputField input)
         {
-            TimeSlider.maxValue = DateFromString(input.text).Year;
+            int year;
+            TimeSlider.maxValue = int.TryParse(input.text, NumberStyles.Integer, CultureInfo.InvariantCulture, out year) ? year : DateFromString(input.text).Year;
         }
 
         private DateTime DateFromString(string inputText)
@@ -95,9 +97,9 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.HistorySlider
 
         private void MoveSliderButtonToCurrentYear()
         {
-            // Tweens the handle to the new year over 2 seconds. That tween raises onValueChanged
-            // on every step, and each step calls SelectYear.
-            TimeSlider.DOValue(_timeline.CurrentYear, 2);
+            // Tweens the handle to the new year over 2 seconds without raising onValueChanged,
+            // so the steps do not call SelectYear.
+            DOTween.To(() => TimeSlider.value, v => TimeSlider.SetValueWithoutNotify(v), _timeline.CurrentYear, 2);
         }
 
         private void OnSliderValueChanged(float value)
