@@ -72,6 +72,11 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.HoverInfoWidget
         /// </summary>
         public void Init(Guid surfaceId)
         {
+            if (surfaceObject2D != null)
+            {
+                surfaceObject2D.GradientIndexChanged -= UpdateGradient;
+                surfaceObject2D.OnColorsRangeChanged -= ColorsRangeChanged;
+            }
             surfaceObject2D = DataManagerFactory.GetSurfaceManager().GetSurface(surfaceId);
             _surfaceId = surfaceId;
             if (surfaceObject2D != null)
@@ -202,8 +207,14 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.HoverInfoWidget
 
                 var currentIndex = names.Keys.ToList().IndexOf(current);
                 // If the current surface is no longer listed, the dropdown falls back to the first
-                // entry without calling Init, so the legend keeps showing the previous surface.
-                if (currentIndex == -1) currentIndex = 0;
+                // entry and the legend is rebound to that surface.
+                if (currentIndex == -1)
+                {
+                    _dropdownTmp.value = 0;
+                    _dropdownTmp.onValueChanged.AddListener(OnDropdownValueChanged);
+                    Init(_dropdownSurfaceIds[0]);
+                    return;
+                }
 
                 _dropdownTmp.value = currentIndex;
             }
@@ -392,9 +403,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.HoverInfoWidget
                 }
                 else
                 {
-                    // Colours are read from the opposite end of gradientRange to the label index,
-                    // so label i and its colour come from mirrored stops.
-                    var startPos = gradientRange.Count - 1 - i;
+                    // Colours are read from gradientRange at the label index, as in gradient mode.
+                    var startPos = i;
                     var normalizedPos = (float)gradientRange[startPos];
                     colorSectionGO.GetComponent<Image>().color = surfaceLegendTransform.GetComponent<SurfaceGradients>().gradient[gradientIndex].Evaluate(normalizedPos);
                     if (i == gradientRange.Count - 1) // Last range color, has value to the next range (Max value)
