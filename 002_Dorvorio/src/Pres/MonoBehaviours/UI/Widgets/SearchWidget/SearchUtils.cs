@@ -65,10 +65,10 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.SearchWidget
 
         public static Rect BoundsAround(Vector2dBounds points)
         {
-            // East pairs with South and West with North; MinMaxRect expects min ≤ max, so the
+            // South pairs with West and North with East, latitude first; MinMaxRect expects min ≤ max, so the
             // order matters.
-            var min = MapManager.Instance.GeoToWorldPosition(new Vector2d(points.East, points.South));
-            var max = MapManager.Instance.GeoToWorldPosition(new Vector2d(points.West, points.North));
+            var min = MapManager.Instance.GeoToWorldPosition(new Vector2d(points.South, points.West));
+            var max = MapManager.Instance.GeoToWorldPosition(new Vector2d(points.North, points.East));
             return Rect.MinMaxRect(min.x, min.z, max.x, max.z);
         }
     }
