@@ -42,7 +42,9 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.ToggleViewButton
             // Called once for the current value, because OnChanged only covers later changes.
             SetActiveButton(CameraManager.Instance.CurrentViewType);
 
-            CameraManager.Instance.CurrentViewType.OnChanged += SetActiveButton;
+            var viewType = CameraManager.Instance.CurrentViewType;
+            viewType.OnChanged += SetActiveButton;
+            OnDestroying += () => viewType.OnChanged -= SetActiveButton;
             SetTheme2(ApplicationSettings.Theme.UiStyle);
             return this;
         }
