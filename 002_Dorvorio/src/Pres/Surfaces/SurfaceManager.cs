@@ -190,7 +190,7 @@ namespace Dorvorio.Pres.Surfaces
         /// </summary>
         public void UpdateSurfacesListWithMapobject(Guid contentId, bool visible )
         {
-            var surfaceContent = GetSurface(contentId).SurfaceClient;
+            var surfaceContent = GetSurface(contentId)?.SurfaceClient;
             if (surfaceContent == null)
             {
                 return;
@@ -285,7 +285,7 @@ namespace Dorvorio.Pres.Surfaces
                 (req, res) =>
                 {
                     
-                    if (res.IsSuccess)
+                    if (res != null && res.IsSuccess)
                     {
                         var convertZipToByte = Convert.FromBase64String(JsonConvert.DeserializeObject<Dictionary<string, string>>(res.DataAsText)["result"]);//Newtonsoft
                         var resultsData = JsonConvert.DeserializeObject<Dictionary<string, object>>(ExtractFilesFromZip(convertZipToByte));
@@ -314,11 +314,11 @@ namespace Dorvorio.Pres.Surfaces
                     string errorMessage = "";
                     // This is an exact text match on the server's size-limit page. Any other body
                     // of 300 characters or more leaves the message empty.
-                    if (res.DataAsText.ToString().Equals("The page was not displayed because the request entity is too large."))
+                    if (res != null && res.DataAsText.ToString().Equals("The page was not displayed because the request entity is too large."))
                     {
                         errorMessage = "File size exceeds limits (max 100mb)";
                     }
-                    else if (res.DataAsText.ToString().Length < 300)
+                    else if (res != null && res.DataAsText.ToString().Length < 300)
                     {
                         errorMessage = res.DataAsText.ToString();
                     }
@@ -790,7 +790,7 @@ namespace Dorvorio.Pres.Surfaces
         public List<Feature> GetDrawingData(List<ISurface> surfaces)
         {
             var drawings = new List<Feature>();
-            drawings = _surfaces.Select(GetDrawingData).ToList();
+            drawings = surfaces.Select(GetDrawingData).ToList();
 
             return drawings;
         }
