@@ -39,6 +39,6 @@ namespace Dorvorio.Pres.Utils
 
 		public bool IntersectsGeo(Vector2dBounds boundsGeo) => LatLonBounds.Intersect(boundsGeo);
 		public bool ContainsWorld(Vector3 point) => BoundsWorld.Contains(point);
-		public bool IntersectsWorld(Rect bounds) => BoundsWorld.ContainsInclusive(bounds);
+		public bool IntersectsWorld(Rect bounds) => BoundsWorld.Overlaps(bounds);
 	}
 }
