@@ -215,7 +215,7 @@ namespace Dorvorio.Pres.Utils.Collections
 		/// <summary>
 		///     Null/empty friendly method to determine if a collection has any content.
 		/// </summary>
-		public static bool HasAny<T>(this IEnumerable<T> collection) => collection != null && collection.FirstOrDefault() != null;
+		public static bool HasAny<T>(this IEnumerable<T> collection) => collection != null && collection.Any();
 
 		/// <summary>
 		///     Null/empty friendly method to determine if a collection has any content.
@@ -225,7 +225,7 @@ namespace Dorvorio.Pres.Utils.Collections
 		/// <summary>
 		///     Null/empty friendly method to determine if a collection has any content.
 		/// </summary>
-		public static bool HasAny<T>(this IEnumerable<T> collection, Func<T, bool> condition) => collection != null && collection.FirstOrDefault(condition) != null;
+		public static bool HasAny<T>(this IEnumerable<T> collection, Func<T, bool> condition) => collection != null && collection.Any(condition);
 
 		/// <summary>
 		/// Items are read after clearing, so passing an enumeration over this same list yields
