@@ -168,6 +168,7 @@ namespace Dorvorio.Pres.Utils
             {
                 lastPoint--;
             }
+            if (lastPoint != points.Count - 1) pointIndexsToKeep.Add(lastPoint);
             DouglasPeuckerReduction(points, firstPoint, lastPoint, tolerance, ref pointIndexsToKeep);
             var returnPoints = new List<IPosition>();
             // Recursion adds indices in split order, so sorting restores the sequence along the
