@@ -204,6 +204,13 @@ namespace TormeNia.Updater.Scripts.Core
 
       } while (!www.isDone);
 
+      if (!string.IsNullOrEmpty(www.error))
+      {
+        Debug.LogError($"Update download failed: {www.error}");
+        ClosePanel?.Invoke();
+        yield break;
+      }
+
       Directory.CreateDirectory(_exePath + "_tempFiles");
       File.WriteAllBytes(_exePath + "_tempFiles/" + Application.productName + "_" + _json.CurrentVersion + ".zip", www.bytes);
 
