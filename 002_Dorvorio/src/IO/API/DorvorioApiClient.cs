@@ -958,7 +958,7 @@ namespace Dorvorio.IO.API
         {
             var request =
                 new HTTPRequest(
-                    new Uri(_baseUrl + $"/api/services/app/Content/GetUnityPreferenceFile?email={email}&fileName={fileName}"),
+                    new Uri(_baseUrl + $"/api/services/app/Content/GetUnityPreferenceFile?email={Uri.EscapeDataString(email)}&fileName={fileName}"),
                     HTTPMethods.Get, callback);
 
             request.AddHeader("content-type", "application/json");
@@ -971,7 +971,7 @@ namespace Dorvorio.IO.API
         {
             var request =
                 new HTTPRequest(
-                    new Uri(_baseUrl + $"/api/services/app/Content/DeleteUnityPreferenceFile?email={email}&fileName={fileName}"),
+                    new Uri(_baseUrl + $"/api/services/app/Content/DeleteUnityPreferenceFile?email={Uri.EscapeDataString(email)}&fileName={fileName}"),
                     HTTPMethods.Delete, callback);
 
             request.AddHeader("Abp.TenantId", _tenantIdNumber);

@@ -424,6 +424,10 @@ namespace Dorvorio.Core.Managers.AppManagers {
         }
         
         public void MoveAllItemsBetweenSubLayers(IEditableSublayer fromLayer, IEditableSublayer toLayer) {
+            if (fromLayer.ContentId == toLayer.ContentId) {
+                return;
+            }
+
             // The content is added before the old layer is emptied. The later SetMapObjectLayer
             // uses a copy of the content taken before that removal.
             var movedContent = fromLayer.LayerContent.ToList();

@@ -495,7 +495,7 @@ namespace Dorvorio.Core.Managers.ContentManagers {
 		}
 
 		private void PresentationSaved(HTTPRequest req, HTTPResponse res) {
-			Debug.Log(string.Format("Presentation Uploaded with a result of {0} {1}.", res.StatusCode, res.Message));
+			Debug.Log(string.Format("Presentation Uploaded with a result of {0} {1}.", res?.StatusCode, res?.Message));
 		}
 
 		public void SavePresentationAsImages(string path) {

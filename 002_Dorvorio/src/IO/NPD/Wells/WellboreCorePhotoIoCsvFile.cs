@@ -18,9 +18,8 @@ namespace Dorvorio.IO.NPD.Wells
 
             try
             {
-                coreList = WellboreCorePhotoIoUtils.Parse(
-                    new StreamReader(source, Encoding.UTF8)
-                    );
+                using var reader = new StreamReader(source, Encoding.UTF8);
+                coreList = WellboreCorePhotoIoUtils.Parse(reader);
 
             }
             catch (DirectoryNotFoundException e)

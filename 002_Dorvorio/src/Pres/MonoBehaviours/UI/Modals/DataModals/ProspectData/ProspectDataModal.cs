@@ -499,9 +499,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ProspectData
                 // SetIsLoading clears all inputs before anything loaded is applied.
                 SetIsLoading(false);
                 _inputFader.SetVisible(success);
-                // prospectRaw is read before success is checked, so it must be non-null even on
-                // failure.
-                var matchesRequested = prospect.ContentId.Equals(prospectRaw.ContentId);
+                var matchesRequested = prospectRaw != null && prospect.ContentId.Equals(prospectRaw.ContentId);
                 if (success)
                 {
                     if (matchesRequested)
