@@ -288,6 +288,7 @@ namespace Dorvorio.Pres.Content
                     _filtersNew.Remove(filter);
                     _filterIdsNew.Remove(filter.Id);
                     filter.IsLoading.OnValueChanged -= RefreshIsLoadingNewCustom;
+                    RefreshIsLoadingNewCustom();
 
                     OnFilterRemovedNew?.Invoke(filter);
                     // FilterManager is told by Id after local listeners, so the panel-level
@@ -556,6 +557,7 @@ namespace Dorvorio.Pres.Content
 
             _filtersLegacy.Clear();
             _filterIdsLegacy.Clear();
+            RefreshIsLoadingLegacy();
         }
 
         #endregion

@@ -1054,7 +1054,7 @@ namespace Dorvorio.Pres.Surfaces
             // First fetch item from the cloud to step back up the API call 'stack'
             SessionManager.Instance.WebClient.GetContent(mapObject.ContentId, (req, res) =>
             {
-                if (res.IsSuccess)
+                if (res != null && res.IsSuccess)
                 {
                     var getContentResult = JsonConvert.DeserializeObject<SurfaceDataForContentModel>(res.DataAsText);
                     // Guid.Parse throws if the id is missing or malformed.

@@ -109,7 +109,7 @@ namespace Dorvorio.Pres.MapObjects.Geometry
             if (!_isInited) Init();
             // Keyed by name, so several calls in one frame for the same tube collapse into one
             // refresh on the next frame.
-            InputHandler.Instance.CallNextFrameId($"{name}_TubeObject-refresh", Refresh);
+            InputHandler.Instance.CallNextFrameId($"{GetInstanceID()}_TubeObject-refresh", Refresh);
         }
 
         private Action GetRefresh(TubeObject subTube) => () =>

@@ -220,7 +220,7 @@ namespace Dorvorio.Pres.Utils.Collections
 		/// <summary>
 		///     Null/empty friendly method to determine if a collection has any content.
 		/// </summary>
-		public static bool HasAny<T>(this IEnumerable<T> collection, T item) => collection != null && collection.FirstOrDefault(i => i.Equals(item)) != null;
+		public static bool HasAny<T>(this IEnumerable<T> collection, T item) => collection != null && collection.Contains(item);
 
 		/// <summary>
 		///     Null/empty friendly method to determine if a collection has any content.

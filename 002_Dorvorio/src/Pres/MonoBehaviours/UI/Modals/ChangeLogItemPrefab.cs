@@ -23,10 +23,18 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals
             _changeLogVersionText.text = $"{item.Version} Release date: {item.Date.ToShortDateString()}";
             _changeLogText.text = item.Comment;
 
-            // Restyles this entry whenever the app theme changes. Each Init call adds one more
-            // subscription.
-            ApplicationSettings.OnSetTheme += delegate { SetTheme(); };
+            // Restyles this entry whenever the app theme changes. Each entry holds at most one
+            // theme handler, removed again in OnDestroy.
+            ApplicationSettings.OnSetTheme -= OnThemeSet;
+            ApplicationSettings.OnSetTheme += OnThemeSet;
             SetTheme();
+        }
+
+        private void OnThemeSet(ITheme theme) => SetTheme();
+
+        private void OnDestroy()
+        {
+            ApplicationSettings.OnSetTheme -= OnThemeSet;
         }
 
         public void SetTheme()

@@ -72,8 +72,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Popups
                 _activeItems.Add(optionItem);
                 // Toggle rows leave the menu open after they are used. Every other row type
                 // force-hides the popup when its action runs.
-                if (row.RowType != MenuRowType.ToggleAction)
-                    optionItem.OnAction = () => SetVisibleForced(false, true);
+                optionItem.OnAction = row.RowType != MenuRowType.ToggleAction ? () => SetVisibleForced(false, true) : null;
             }
             // Styles inactive children too, so pooled items are already themed when they are
             // reused.

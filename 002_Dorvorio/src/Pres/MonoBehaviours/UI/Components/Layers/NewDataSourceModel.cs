@@ -40,7 +40,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.Layers
         {
             bool Valid()
             {
-                var validName = Name.Value != string.Empty;
+                var validName = !string.IsNullOrEmpty(Name.Value);
                 var validDescription = Description.Value != string.Empty;
 
                 return validName && validDescription;

@@ -407,6 +407,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.FilterEditor
       else
       {
         RefreshFilterValidationUi(false, "Filter is invalid");
+        UpdateButtonTextAndIcon();
       }
     }
 

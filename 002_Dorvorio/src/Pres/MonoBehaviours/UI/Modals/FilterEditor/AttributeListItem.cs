@@ -78,6 +78,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.FilterEditor
         private void OnDestroy()
         {
             ApplicationSettings.OnSetTheme -= OnThemeSet;
+            FilterRowInitializer.OnDeleteFilterRowParentClicked -= UpdateFilterAttributeToggle;
         }
 
         private void SetTheme(IUiStyle style)

@@ -527,7 +527,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.FilterEditor
                         return;
                     // The fixed-value text must parse as a number here; the displayed text is set
                     // from the range minimum.
-                    SliderSetValue = Convert.ToSingle(_valueText.text);
+                    SliderSetValue = Convert.ToSingle(_valueText.text, CultureInfo.InvariantCulture);
                     if (RowParams is null)
                     {
                         RowParams = new FilterQuery(_rowIsEnabled, new QueryParameterDto(logicalOperator, propertyType,
