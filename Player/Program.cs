@@ -1,4 +1,4 @@
-// The start: the Unity player's part (PLAN.md "The start"). Loads a scene, runs the frame loop in real
+// The start: the Unity player's part. Loads a scene, runs the frame loop in real
 // time and carries out the user's commands from standard input, one a line:
 //   frames N | click PATH | type PATH TEXT | select PATH INDEX | key KEYCODE | down KEY | up KEY | pointer X Y
 //   | scroll DELTA | file PATH [PATH ...] | dump [PATH] | quit

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: UnityEngine.Application (PLAN.md "The Unity stand-in").
+// Plain stand-in for the Unity engine: UnityEngine.Application.
 // Paths live in the folder given to FrameLoop.Reset; version and product name come from FrameLoop settings.
 using System;
 using System.IO;

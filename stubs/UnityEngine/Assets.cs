@@ -1,5 +1,5 @@
 // Plain stand-in for the Unity engine: asset types (textures, sprites, materials, shaders, fonts, text assets,
-// scriptable objects) as plain values holding what is set (PLAN.md "The Unity stand-in"). Nothing is drawn.
+// scriptable objects) as plain values holding what is set. Nothing is drawn.
 using System;
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: inspector and serialization attributes (PLAN.md "The Unity stand-in").
+// Plain stand-in for the Unity engine: inspector and serialization attributes.
 using System;
 
 namespace UnityEngine

@@ -1,5 +1,5 @@
 // Plain stand-in for the Unity engine: UnityEngine.Camera as plain values the player sets, with the real
-// screen/world formulas for an orthographic or perspective camera (PLAN.md "The Unity stand-in"). Nothing is drawn.
+// screen/world formulas for an orthographic or perspective camera. Nothing is drawn.
 using System;
 using System.Linq;
 

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: Object.Instantiate (PLAN.md "The Unity stand-in").
+// Plain stand-in for the Unity engine: Object.Instantiate.
 // Clones a GameObject tree: each component's serialized fields copied, references inside the tree pointed at
 // the clones; Awake/OnEnable of the clones run at once when the clone is active.
 using System;

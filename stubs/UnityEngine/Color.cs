@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: UnityEngine.Color and Color32 (PLAN.md "The Unity stand-in").
+// Plain stand-in for the Unity engine: UnityEngine.Color and Color32.
 using System;
 using System.Globalization;
 

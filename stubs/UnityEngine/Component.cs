@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: UnityEngine.Component (PLAN.md "The Unity stand-in").
+// Plain stand-in for the Unity engine: UnityEngine.Component.
 using System;
 using System.Collections.Generic;
 

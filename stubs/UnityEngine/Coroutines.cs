@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: coroutine yield instructions (PLAN.md "The Unity stand-in").
+// Plain stand-in for the Unity engine: coroutine yield instructions.
 using System.Collections;
 using System.Collections.Generic;
 

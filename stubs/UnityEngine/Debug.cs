@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: UnityEngine.Debug, writing to the console (PLAN.md "The Unity stand-in").
+// Plain stand-in for the Unity engine: UnityEngine.Debug, writing to the console.
 using System;
 
 namespace UnityEngine

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: the player's frame loop (PLAN.md "The Unity stand-in", "The start").
+// Plain stand-in for the Unity engine: the player's frame loop.
 // The host part that the start program (Player/) and the tests drive:
 //   FrameLoop.Reset(dataFolder);                  // fresh scene (the old one torn down), time 0, Input cleared;
 //                                                 //   persistentDataPath = dataFolder/persistent, dataPath = dataFolder/Data,

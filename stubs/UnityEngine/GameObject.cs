@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: UnityEngine.GameObject (PLAN.md "The Unity stand-in").
+// Plain stand-in for the Unity engine: UnityEngine.GameObject.
 using System;
 using System.Collections.Generic;
 using System.Linq;

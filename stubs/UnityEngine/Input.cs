@@ -1,5 +1,5 @@
-// Plain stand-in for the Unity engine: the legacy UnityEngine.Input as plain values the player sets
-// (PLAN.md "The Unity stand-in", "The start"). No device: the host presses keys and moves the mouse:
+// Plain stand-in for the Unity engine: the legacy UnityEngine.Input as plain values the player sets.
+// No device: the host presses keys and moves the mouse:
 //   Input.PressKey(KeyCode.R) / Input.ReleaseKey(KeyCode.R)   held until released
 //   Input.TapKey(KeyCode.Return)                               down for one frame, up the next
 //   Input.mousePosition = ...

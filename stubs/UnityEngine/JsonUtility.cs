@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: UnityEngine.JsonUtility, handed on to Json.NET (PLAN.md "The Unity stand-in").
+// Plain stand-in for the Unity engine: UnityEngine.JsonUtility, handed on to Json.NET.
 using Newtonsoft.Json;
 
 namespace UnityEngine

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: the MonoBehaviour messages (PLAN.md "The Unity stand-in").
+// Plain stand-in for the Unity engine: the MonoBehaviour messages.
 // Awake/OnEnable/OnDisable/OnDestroy in Unity's order; message methods found by reflection, private or public.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: UnityEngine.Mathf (PLAN.md "The Unity stand-in").
+// Plain stand-in for the Unity engine: UnityEngine.Mathf.
 using System;
 
 namespace UnityEngine

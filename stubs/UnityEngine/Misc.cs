@@ -1,5 +1,5 @@
 // Plain stand-in for the Unity engine: small value types (RectOffset, TextAnchor, Ray, Plane, Random, LayerMask,
-// Gradient...) with their real formulas (PLAN.md "The Unity stand-in").
+// Gradient...) with their real formulas.
 using System;
 using System.Linq;
 

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: UnityEngine.MonoBehaviour (PLAN.md "The Unity stand-in").
+// Plain stand-in for the Unity engine: UnityEngine.MonoBehaviour.
 // Messages (Awake, Start, Update...) are found by reflection and driven by FrameLoop (Lifecycle.cs);
 // coroutines and Invoke are kept in Scheduler.cs.
 using System.Collections;

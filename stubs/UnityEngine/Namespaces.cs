@@ -1,5 +1,5 @@
-// Plain stand-in for the Unity engine: namespaces the code imports but whose types it does not use
-// (PLAN.md "The Unity stand-in"); each holds one empty type so the import resolves.
+// Plain stand-in for the Unity engine: namespaces the code imports but whose types it does not use;
+// each holds one empty type so the import resolves.
 namespace UnityEngine.SceneManagement
 {
     public static class SceneManager

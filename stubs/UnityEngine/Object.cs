@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: UnityEngine.Object (PLAN.md "The Unity stand-in").
+// Plain stand-in for the Unity engine: UnityEngine.Object.
 // A destroyed object compares equal to null; Instantiate clones a GameObject tree (see Cloner.cs);
 // Destroy waits for the end of the frame (FrameLoop).
 using System;

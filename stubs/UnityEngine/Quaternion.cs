@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: UnityEngine.Quaternion (PLAN.md "The Unity stand-in").
+// Plain stand-in for the Unity engine: UnityEngine.Quaternion.
 // Unity's conventions: left-handed, Euler angles applied Z, then X, then Y.
 using System;
 

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: UnityEngine.Rect and Bounds (PLAN.md "The Unity stand-in").
+// Plain stand-in for the Unity engine: UnityEngine.Rect and Bounds.
 using System;
 
 namespace UnityEngine

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: UnityEngine.RectTransform (PLAN.md "The Unity stand-in").
+// Plain stand-in for the Unity engine: UnityEngine.RectTransform.
 // Keeps anchors, pivot, sizeDelta and anchoredPosition; rect and localPosition follow from them and the parent's rect.
 using System.Linq;
 

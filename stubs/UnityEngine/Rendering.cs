@@ -1,5 +1,5 @@
-// Plain stand-in for the Unity engine: renderers, meshes and colliders as plain values holding what is set
-// (PLAN.md "The Unity stand-in"). Nothing is drawn; there is no physics.
+// Plain stand-in for the Unity engine: renderers, meshes and colliders as plain values holding what is set.
+// Nothing is drawn; there is no physics.
 using System.Collections.Generic;
 using UnityEngine.Rendering;
 

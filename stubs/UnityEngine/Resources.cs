@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: UnityEngine.Resources (PLAN.md "The Unity stand-in").
+// Plain stand-in for the Unity engine: UnityEngine.Resources.
 // Loads from Application.dataPath/Resources: null unless a file is there (path as given, or without its extension).
 using System;
 using System.IO;

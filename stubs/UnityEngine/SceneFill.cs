@@ -1,5 +1,5 @@
-// Plain stand-in for the Unity engine: the scene-loading fill that stands in for scene and prefab assets
-// (PLAN.md "The Unity stand-in", last paragraph). On the objects placed in a scene load and on every prefab
+// Plain stand-in for the Unity engine: the scene-loading fill that stands in for scene and prefab assets.
+// On the objects placed in a scene load and on every prefab
 // they reach, serialized fields still empty get what a scene would assign:
 // - a component, GameObject or Transform field: a child GameObject named after the field carrying that component and
 //   the program's components, graphics and selectables the code gets from it (GetComponent on the field or a copy of it, or a component

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: coroutines and Invoke, driven by FrameLoop (PLAN.md "The Unity stand-in").
+// Plain stand-in for the Unity engine: coroutines and Invoke, driven by FrameLoop.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: UnityEngine.Screen with one resolution (PLAN.md "The Unity stand-in").
+// Plain stand-in for the Unity engine: UnityEngine.Screen with one resolution.
 namespace UnityEngine
 {
     public static class Screen

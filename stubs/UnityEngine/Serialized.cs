@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: which fields Unity's serializer keeps (PLAN.md "The Unity stand-in").
+// Plain stand-in for the Unity engine: which fields Unity's serializer keeps.
 // Used by Instantiate (Cloner.cs) and the scene-loading fill (SceneFill.cs).
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: UnityEngine.Time, advanced by FrameLoop (PLAN.md "The Unity stand-in").
+// Plain stand-in for the Unity engine: UnityEngine.Time, advanced by FrameLoop.
 namespace UnityEngine
 {
     public static class Time

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: UnityEngine.Transform (PLAN.md "The Unity stand-in").
+// Plain stand-in for the Unity engine: UnityEngine.Transform.
 // Hierarchy, sibling order, local and world position, rotation and scale.
 using System;
 using System.Collections;

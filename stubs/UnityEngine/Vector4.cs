@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: UnityEngine.Vector4 (PLAN.md "The Unity stand-in").
+// Plain stand-in for the Unity engine: UnityEngine.Vector4.
 using System;
 
 namespace UnityEngine

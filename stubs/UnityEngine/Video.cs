@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: video and audio components as plain values (PLAN.md "The Unity stand-in").
+// Plain stand-in for the Unity engine: video and audio components as plain values.
 // Nothing is decoded or played: a player with a clip is prepared at once and plays until stopped.
 namespace UnityEngine
 {

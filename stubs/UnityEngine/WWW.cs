@@ -1,5 +1,5 @@
 // Plain stand-in for the Unity engine: UnityEngine.WWW and UnityEngine.Networking.UnityWebRequest, handed on to
-// HttpClient (PLAN.md "The Unity stand-in"). The reply arrives on the loop thread (FrameLoop.Post).
+// HttpClient. The reply arrives on the loop thread (FrameLoop.Post).
 using System;
 using System.Net;
 using System.Net.Http;
