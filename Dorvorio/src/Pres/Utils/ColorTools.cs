@@ -29,7 +29,7 @@ namespace Dorvorio.Pres.Utils
         /// <summary>
         /// The colour as stored RGB; alpha is dropped and channels are rounded.
         /// </summary>
-        public static RGB ToRbg(this Color color)
+        public static RGB ToRgb(this Color color)
         {
             return new RGB(ToByte(color.r), ToByte(color.g), ToByte(color.b));
         }

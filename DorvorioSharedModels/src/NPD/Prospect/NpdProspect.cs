@@ -101,12 +101,12 @@ namespace Dorvorio.Shared.Models.NPD.Prospect {
         /// InPlaceResources.OilMainPhase without checking for null first.
         /// </summary>
         public NpdProspect(string prospectName, int objectId, ProspectType type,
-            HydrocarbonCase hcHcCase, Polygon polygon) : base(polygon) {
+            HydrocarbonCase hcCase, Polygon polygon) : base(polygon) {
             ObjectId = objectId;
             ContentId = Guid.Empty;
             Name = prospectName;
             ProspectType = type;
-            Case = hcHcCase;
+            Case = hcCase;
 
             InPlaceResources = new Resources();
             RecoverableResources = new Resources();
@@ -165,13 +165,13 @@ namespace Dorvorio.Shared.Models.NPD.Prospect {
         /// </summary>
         [JsonConstructor]
         public NpdProspect(string name, Guid contentId, ProspectType prospectType,
-            [JsonProperty("Case")] HydrocarbonCase hcHcCase, string play, Polygon polygon) : base(polygon) {
+            [JsonProperty("Case")] HydrocarbonCase hcCase, string play, Polygon polygon) : base(polygon) {
             ContentId = contentId;
             // ObjectId is 0 for prospects identified by a Guid.
             ObjectId = 0;
             Name = name;
             ProspectType = prospectType;
-            Case = hcHcCase;
+            Case = hcCase;
             Play = play;
 
             InPlaceResources = new Resources();

@@ -50,7 +50,7 @@ namespace Dorvorio.Core.Managers.AppManagers
         /// </summary>
         public Action<string> OnMappingLayerUpdated;
         public Action<ColorRGB> OnColorRgbUpdated;
-        public Action<ColorRGB> OnColorRggDeleted;
+        public Action<ColorRGB> OnColorRgbDeleted;
 
         public IEnumerable<string> ColorSections =>
             PresetColorMappings.Select(m => m.DataAttributeName).Distinct(StringComparer.OrdinalIgnoreCase);

@@ -182,11 +182,11 @@ namespace Dorvorio.Core.Managers.ContentManagers
         {
             return new Dictionary<string, RGB>
             {
-                { "approved for production", UnityEngine.Color.yellow.ToRbg() },
-                { "producing", UnityEngine.Color.green.ToRbg() },
-                { "shut down", UnityEngine.Color.red.ToRbg() },
-                { "active", UnityEngine.Color.green.ToRbg() },
-                { "inactive", UnityEngine.Color.red.ToRbg() },
+                { "approved for production", UnityEngine.Color.yellow.ToRgb() },
+                { "producing", UnityEngine.Color.green.ToRgb() },
+                { "shut down", UnityEngine.Color.red.ToRgb() },
+                { "active", UnityEngine.Color.green.ToRgb() },
+                { "inactive", UnityEngine.Color.red.ToRgb() },
             };
         }
 
@@ -198,8 +198,8 @@ namespace Dorvorio.Core.Managers.ContentManagers
         {
             return new Dictionary<string, RGB>
             {
-                { "true", UnityEngine.Color.yellow.ToRbg() },
-                { "false", UnityEngine.Color.clear.ToRbg() },
+                { "true", UnityEngine.Color.yellow.ToRgb() },
+                { "false", UnityEngine.Color.clear.ToRgb() },
             };
         }
 
@@ -207,10 +207,10 @@ namespace Dorvorio.Core.Managers.ContentManagers
         {
             return new Dictionary<string, RGB>
             {
-                { "production", UnityEngine.Color.green.ToRbg() },
-                { "production extended", UnityEngine.Color.green.ToRbg() },
-                { "initial", UnityEngine.Color.yellow.ToRbg() },
-                { "initial extended", UnityEngine.Color.yellow.ToRbg() },
+                { "production", UnityEngine.Color.green.ToRgb() },
+                { "production extended", UnityEngine.Color.green.ToRgb() },
+                { "initial", UnityEngine.Color.yellow.ToRgb() },
+                { "initial extended", UnityEngine.Color.yellow.ToRgb() },
             };
         }
         

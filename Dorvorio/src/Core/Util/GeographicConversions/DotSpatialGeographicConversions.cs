@@ -24,13 +24,13 @@ namespace Dorvorio.Core.Util.GeographicConversions
         /// <summary>
         /// EPSG codes of geographic ED50 and WGS84.
         /// </summary>
-        private const int EPGS_ED50_CODE = 4230;
-        private const int EPGS_WGS84_CODE = 4326;
+        private const int EPSG_ED50_CODE = 4230;
+        private const int EPSG_WGS84_CODE = 4326;
         /// <summary>
         /// Joined with the zone number to form the UTM EPSG code, whichever datum is selected: zone
         /// 32 gives 23032, and zone 5 gives 2305.
         /// </summary>
-        private string EpgsUtmAuthCode = "230";
+        private string EpsgUtmAuthCode = "230";
 
         private DotSpatialGeographicConversions(string datum)
         {
@@ -40,11 +40,11 @@ namespace Dorvorio.Core.Util.GeographicConversions
             switch (datum)
             {
                 case "ED50":
-                    _srcLatLon = ProjectionInfo.FromEpsgCode(EPGS_ED50_CODE);
+                    _srcLatLon = ProjectionInfo.FromEpsgCode(EPSG_ED50_CODE);
                     _currentDatum = datum;
                     break;
                 case "WGS84":
-                    _srcLatLon = ProjectionInfo.FromEpsgCode(EPGS_WGS84_CODE);
+                    _srcLatLon = ProjectionInfo.FromEpsgCode(EPSG_WGS84_CODE);
                     _currentDatum = datum;
                     break;
             }
@@ -94,7 +94,7 @@ namespace Dorvorio.Core.Util.GeographicConversions
                 {
                     lastZone = zone;
                     var zoneString = lastZone.ToString();
-                    _srcUtm = ProjectionInfo.FromEpsgCode(Convert.ToInt32(EpgsUtmAuthCode + zoneString));
+                    _srcUtm = ProjectionInfo.FromEpsgCode(Convert.ToInt32(EpsgUtmAuthCode + zoneString));
                 }
 
                 // DotSpatial takes x then y, so longitude comes first.
@@ -136,7 +136,7 @@ namespace Dorvorio.Core.Util.GeographicConversions
                 {
                     lastZone = zone;
                     var zoneString = lastZone.ToString();
-                    _srcUtm = ProjectionInfo.FromEpsgCode(Convert.ToInt32(EpgsUtmAuthCode + zoneString));
+                    _srcUtm = ProjectionInfo.FromEpsgCode(Convert.ToInt32(EpsgUtmAuthCode + zoneString));
                 }
 
                 // Longitude goes first as x, and a missing altitude is reprojected as 0. The
@@ -161,7 +161,7 @@ namespace Dorvorio.Core.Util.GeographicConversions
         public IPosition[] UtmToLatLon(double[] utmX, double[] utmY, int zone)
         {
             // One zone applies to all points, and this replaces the shared UTM projection.
-            _srcUtm = ProjectionInfo.FromEpsgCode(Convert.ToInt32(EpgsUtmAuthCode + zone.ToString()));
+            _srcUtm = ProjectionInfo.FromEpsgCode(Convert.ToInt32(EpsgUtmAuthCode + zone.ToString()));
 
             var count = utmX.Length;
             // utmX and utmY must have equal lengths. Interleave builds the x0, y0, x1, y1 layout

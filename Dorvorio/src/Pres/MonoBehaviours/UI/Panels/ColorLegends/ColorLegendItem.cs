@@ -249,7 +249,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.ColorLegends
         {
             // Comparison is on RGB only, so an alpha-only change neither marks the item edited nor
             // updates the swatches.
-            if (!color.ToRbg().Equals(_image[0].color.ToRbg())) 
+            if (!color.ToRgb().Equals(_image[0].color.ToRgb())) 
             {
                 ChangeEditedIndicatorColor(true);
                 _image[0].color = color;

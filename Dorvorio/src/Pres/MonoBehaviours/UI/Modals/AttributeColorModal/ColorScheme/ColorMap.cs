@@ -60,8 +60,8 @@ namespace Dorvorio.pres.MonoBehaviours.UI.Modals.AttributeColorModal.ColorScheme
         /// </summary>
         public void AddOverrideColor(string attributeColorName, string sectionElementName, Color overrideColor) {
             if (_colorValues.ContainsKey(sectionElementName)) {
-                if (_colorValues[sectionElementName].OverrideColors.Contains(overrideColor.ToRbg())) return;
-                _colorValues[sectionElementName].OverrideColors.Add(overrideColor.ToRbg());
+                if (_colorValues[sectionElementName].OverrideColors.Contains(overrideColor.ToRgb())) return;
+                _colorValues[sectionElementName].OverrideColors.Add(overrideColor.ToRgb());
                 _colorValues[sectionElementName].SelectedIndex = _colorValues[sectionElementName].OverrideColors.Count -1;
             }
             else {
@@ -71,7 +71,7 @@ namespace Dorvorio.pres.MonoBehaviours.UI.Modals.AttributeColorModal.ColorScheme
                 // index 0 when the default is the fallback.
                 if (!defaultColor.Equals(FallbackGrayColor)) // The fallback color is not kept as default color.
                     rgbList.Add(defaultColor);
-                rgbList.Add(overrideColor.ToRbg());
+                rgbList.Add(overrideColor.ToRgb());
                 _colorValues.Add(sectionElementName, new OverrideColor(rgbList, rgbList.Count -1, Guid.NewGuid()));
             }
         }

@@ -49,7 +49,7 @@ namespace Dorvorio.pres.MonoBehaviours.UI.Modals.AttributeColorModal.ColorScheme
                 var defaultColor = ColorManager.Instance.GetColor(attributeColorName, selectedAttributeValue);
                 if (!defaultColor.Equals(FallbackGrayColor)) // The fallback color is not kept as default color.
                     listRGB.Add(defaultColor);
-                listRGB.Add(customColor.ToRbg());
+                listRGB.Add(customColor.ToRgb());
                 
                 var colorMap = new Dictionary<string, OverrideColor>();
                 // Selects the last entry, which is the custom colour, whether or not a default was

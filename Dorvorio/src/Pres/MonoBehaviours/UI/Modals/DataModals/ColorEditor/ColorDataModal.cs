@@ -69,7 +69,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor
             _content.dataModelColorPickerPopup.GetComponent<VerticalLayoutGroup>().childAlignment = TextAnchor.MiddleRight;
 
             ColorManager.OnColorRgbUpdated += OnColorRgbUpdated;
-            ColorManager.OnColorRggDeleted += OnColorRgbDeleted;
+            ColorManager.OnColorRgbDeleted += OnColorRgbDeleted;
             
             _content._presetColorContainer.gameObject.SetActive(false);
             _content._missingColorContainer.gameObject.SetActive(false);
@@ -719,7 +719,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor
             // The value is lower-cased for the ColorRGB. The picked color is also recorded against
             // a missing value, but only if that value is already pending.
             var rgbCustomColor = new ColorRGB(Guid.NewGuid(),ColorManager.ColorAttributeName(_selectedAttributeName),
-                selectedAttributeValue.ToLower(), customColor.ToRbg());
+                selectedAttributeValue.ToLower(), customColor.ToRgb());
             if (newColorValForMissAttribute.ContainsKey(selectedAttributeValue))
             {
                 newColorValForMissAttribute[selectedAttributeValue] = customColor;
@@ -792,12 +792,12 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor
                     // picked color differs from the one stored for it.
                     if (!isColorFromColorPicker)
                     {
-                        RefreshPresetColorLayout(item, mappedColor.ToRbg());
+                        RefreshPresetColorLayout(item, mappedColor.ToRgb());
                         continue;
                     }
                     
                     if(!tempData[item].Equals(mappedColor))
-                        RefreshPresetColorLayout(item, mappedColor.ToRbg());
+                        RefreshPresetColorLayout(item, mappedColor.ToRgb());
 
                 }
             }
@@ -1030,7 +1030,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor
             var attributeValueColorMap = new List<NamedColor>();
             var isEditableStatus = new List<bool>();
 
-            var currRGB = Color.gray.ToRbg();
+            var currRGB = Color.gray.ToRgb();
 
             var iter = 0;
             var mappingName = ColorManager.ColorAttributeName(_selectedAttributeName);
@@ -1060,7 +1060,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor
                         currRGB = ColorManager.GetSectionElementColorFromId(colorMapping.MappedValues[attributeValue.ToLower()].ContentId);
                     }else
                     {
-                        currRGB = Color.gray.ToRbg();
+                        currRGB = Color.gray.ToRgb();
                     }
                 }
                 
@@ -1087,7 +1087,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor
             var attributeValueColorMap = new List<NamedColor>();
             var isEditableStatus = new List<bool>();
 
-            var currRGB = Color.gray.ToRbg();
+            var currRGB = Color.gray.ToRgb();
 
             var iter = 0;
             var mappingName = ColorManager.ColorAttributeName(_selectedAttributeName);
@@ -1105,7 +1105,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor
                 // manager color.
                 if (newColorValForMissAttribute.ContainsKey(attributeValue))
                 {
-                    currRGB = newColorValForMissAttribute[attributeValue].ToRbg();
+                    currRGB = newColorValForMissAttribute[attributeValue].ToRgb();
                 }
                 
                 if (_isOnEditMode && _newColorMapping.MappedValues != null && _newColorMapping.MappedValues.Any())
@@ -1119,7 +1119,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor
                         currRGB = ColorManager.GetSectionElementColorFromId(colorMapping.MappedValues[attributeValue.ToLower()].ContentId);
                     }else
                     {
-                        currRGB = Color.gray.ToRbg();
+                        currRGB = Color.gray.ToRgb();
                     }
                 }
 
@@ -1142,7 +1142,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor
             // Keying by content id drops library colors that appear more than once. The editable
             // flags are added in step with the entries that remain.
             var attributeValueColorMap = new Dictionary<Guid, NamedColor>();
-            var rbgList = new ColorRGB[0];
+            var rgbList = new ColorRGB[0];
             var isEditableStatus = new List<bool>();
 
             //change var of grid layout header
@@ -1151,8 +1151,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor
 
             // The library colors of a section are those whose Type equals the section name
             // exactly.
-            rbgList = ColorManager.PresetRGBColor.Where(item => string.Equals(item.Type, s)).ToList().ToArray();
-            foreach (var item in rbgList)
+            rgbList = ColorManager.PresetRGBColor.Where(item => string.Equals(item.Type, s)).ToList().ToArray();
+            foreach (var item in rgbList)
             {
                 if(!attributeValueColorMap.Keys.Contains(item.ContentId))
                 {
@@ -1391,11 +1391,11 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor
                     
                     if (_tempColorMappingValues.Keys.Contains(legendItem.GetLabelText(), StringComparer.OrdinalIgnoreCase))
                     {
-                        _tempColorMappingValues[legendItem.GetLabelText().ToLower()] = new ColorFromColorPicker(Guid.NewGuid(), customColor.ToRbg());
+                        _tempColorMappingValues[legendItem.GetLabelText().ToLower()] = new ColorFromColorPicker(Guid.NewGuid(), customColor.ToRgb());
                     }
                     else
                     {
-                        _tempColorMappingValues.Add(legendItem.GetLabelText().ToLower(), new ColorFromColorPicker(Guid.NewGuid(), customColor.ToRbg()));
+                        _tempColorMappingValues.Add(legendItem.GetLabelText().ToLower(), new ColorFromColorPicker(Guid.NewGuid(), customColor.ToRgb()));
                     }
                     SetSaveButtonInteraction(true);
                 }

@@ -63,7 +63,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor.ColorRgb
         private void Save()
         {
             var color = new ColorRGB(_isUpdate ? _contentId : Guid.NewGuid(), _sectionInput.text.Trim(), _nameInput.text.Trim(),
-                _colorPicker.CurrentColor.ToRbg());
+                _colorPicker.CurrentColor.ToRgb());
             if (_isUpdate)
                 Singleton<ColorDataModalServices>.Instance.EditColorRgb(color);
             else
