@@ -415,24 +415,24 @@ namespace Dorvorio.Core.Import
             switch (DataType)
             {
                 case DataType.Prospect:
-                    INpdProspectIo victim = new NpdProspectIoJsonNet();
+                    INpdProspectIo prospectIo = new NpdProspectIoJsonNet();
                     var dataObject = new NpdProspect(dataName, Guid.NewGuid(), ProspectType.Other, HydrocarbonCase.C, "Not Set");
                     var poly = geo.ToPolygon();
-                    var npdProspect = victim.LoadFromText(GetJson(poly, dataObject));
+                    var npdProspect = prospectIo.LoadFromText(GetJson(poly, dataObject));
                     return new Feature(npdProspect.GetPolygon(), npdProspect);
 
                 case DataType.ApplicationArea:
-                    Shared.Models.NPD.Applications.IApplicationAreaIo vic2 = new IO.NPD.Applications.ApplicationAreaIoJsonNet();
+                    Shared.Models.NPD.Applications.IApplicationAreaIo applicationAreaIo = new IO.NPD.Applications.ApplicationAreaIoJsonNet();
                     var dataObject2 = new Shared.Models.NPD.Applications.ApplicationArea(dataName, Guid.NewGuid());
                     var poly2 = geo.ToMultiPolygon();
-                    var applicationArea = vic2.LoadFromText(GetJson(poly2, dataObject2));
+                    var applicationArea = applicationAreaIo.LoadFromText(GetJson(poly2, dataObject2));
                     return new Feature(applicationArea.GetMultiPolygon(), applicationArea);
                 
                 case DataType.Surface:
-                    ISurfaceIo vic3 = new SurfaceIoJson();
+                    ISurfaceIo surfaceIo = new SurfaceIoJson();
                     var poly3 = geo.ToMultiPolygon();
                     var dataObject3 = new Surface(dataName, Guid.NewGuid(), "Surface", DataType.Surface, 31, "ED50:20231", poly3);
-                    var surface = vic3.LoadFromText(GetJson(poly3, dataObject3));
+                    var surface = surfaceIo.LoadFromText(GetJson(poly3, dataObject3));
                     return new Feature(surface.GetMultiPolygon(), surface);
                 
                 default:

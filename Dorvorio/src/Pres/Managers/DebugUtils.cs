@@ -43,13 +43,13 @@ namespace Dorvorio.Pres.Managers
             
 
 			var go = new GameObject(name, typeof(RectTransform), typeof(Image));
-			var go2 = go.GetComponent<Image>();
-			go2.color = color;
-			go2.raycastTarget = false;
-			var go3 = go.RectTr();
-			go3.anchoredPosition = position;
-			go3.sizeDelta = Vector2.one * 10;
-			go3.SetParent(AppManagers.UiManager.Instance.Canvases.MainCanvas.RectTr());
+			var image = go.GetComponent<Image>();
+			image.color = color;
+			image.raycastTarget = false;
+			var rectTr = go.RectTr();
+			rectTr.anchoredPosition = position;
+			rectTr.sizeDelta = Vector2.one * 10;
+			rectTr.SetParent(AppManagers.UiManager.Instance.Canvases.MainCanvas.RectTr());
 			// Layer 5 is Unity's built-in UI layer.
 			go.layer = 5;
 			return go.GetComponent<RectTransform>();

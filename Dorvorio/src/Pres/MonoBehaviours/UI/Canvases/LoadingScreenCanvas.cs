@@ -27,7 +27,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Canvases
         public DotNetWarningUi DotNetWarningPanel;
         public LoadingScreenUi LoadingPanel;
         public LogInPanelUi LogInPanel;
-        public SendPasswordRequestUi1 SendPwRequestPanel;
+        public SendPasswordRequestUi SendPwRequestPanel;
 
 
         public event Action OnLoadingScreenOn;

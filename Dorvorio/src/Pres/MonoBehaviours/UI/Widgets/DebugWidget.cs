@@ -36,7 +36,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets
         protected override UiWidget InitWidget()
         {
             SetTheme2(ApplicationSettings.Theme.UiStyle);
-            OnUpdate += Update2;
+            OnUpdate += UpdateReadouts;
             _avgRate = new List<float>();
             WebGlMemoryLog.gameObject.SetActive(false);
             // The memory log is always switched off just above, so the width comes out as 120; the
@@ -53,7 +53,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets
                 txt.StyleText(TextType.Regular);
         }
 
-        void Update2()
+        void UpdateReadouts()
         {
             ZoomLevelText.text = $"Zoomlevel: {CameraManager.Instance.ActiveCamera.CameraZoom:0.00}";
             UtmZoneText.text = $"UtmZone: {MapManager.Instance.CurrentUtmZone}";
@@ -74,7 +74,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets
         
         void OnSecondTick()
         {
-            // The list is never empty here because Update2 adds a sample before every tick.
+            // The list is never empty here because UpdateReadouts adds a sample before every tick.
             FpsText.text = $"Fps: {_avgRate.Average():0.00}";
             _avgRate.Clear();
 

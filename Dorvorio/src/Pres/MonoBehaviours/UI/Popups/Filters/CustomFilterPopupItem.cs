@@ -86,11 +86,11 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Popups.Filters
         /// </summary>
         void SetInteractable(DataType dataType)
         {
-            var test = Singleton<ContentManager>.Instance.TryGetDataTypeContent(dataType, out var data);
-            _addButton.interactable = test;
-            _fader.SetVisible(test);
+            var hasDataTypeContent = Singleton<ContentManager>.Instance.TryGetDataTypeContent(dataType, out var data);
+            _addButton.interactable = hasDataTypeContent;
+            _fader.SetVisible(hasDataTypeContent);
 
-            if (!test)
+            if (!hasDataTypeContent)
             {
                 _dataTypeIcon.rectTransform.SetTooltip(TooltipState.PointToRectTransform($"{dataType} is not loaded", _dataTypeIcon.rectTransform));
                 _dataTypeIcon.color = ApplicationSettings.Theme.UiStyle.IconColor;

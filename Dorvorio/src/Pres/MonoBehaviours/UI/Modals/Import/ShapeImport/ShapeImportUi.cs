@@ -262,10 +262,10 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Import.ShapeImport
         protected override void DrawAttributeMap(FeatureCollectionImportModel importObject,
             List<Feature> features, string[] importedKeys, string[] availableKeys)
         {
-            var hasSerror = false;
+            var hasError = false;
             if (importObject.SkippedKeys)
             {
-                hasSerror = true;
+                hasError = true;
                 _importModalContent.MappingErrorText.text =
                     "Note: skipped some non-shared attributes.\nNot all attributes are available for every shape in the collection, these will not be mapped in the current version of Dorvorio.";
             }
@@ -417,7 +417,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Import.ShapeImport
                             }
                             catch (Exception e)
                             {
-                                hasSerror = true;
+                                hasError = true;
                                 _importModalContent.MappingErrorText.text =
                                     "Failed setting up mapping, an unknown error occured. Please contact support";
                                 Debug.LogError($"Failed validating attributes. {e}");
@@ -485,7 +485,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Import.ShapeImport
 
             // The error text is shown only when some keys were skipped or the GeoJSON setup
             // failed. Otherwise it is hidden, so a stale message does not remain.
-            _importModalContent.MappingErrorText.gameObject.SetActive(hasSerror);
+            _importModalContent.MappingErrorText.gameObject.SetActive(hasError);
         }
 
         private void SetMappingStatusText(List<string> matchedKeys)

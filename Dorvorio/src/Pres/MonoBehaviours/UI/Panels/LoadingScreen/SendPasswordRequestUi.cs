@@ -13,7 +13,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.LoadingScreen
     /// Password reset page beside the sign-in page: it finds the email's tenant and asks the
     /// server to mail a reset link, and its back button returns to the sign-in page.
     /// </summary>
-    public class SendPasswordRequestUi1 : MonoBehaviour
+    public class SendPasswordRequestUi : MonoBehaviour
     {
         [SerializeField] private TMP_InputField _emailInput;
         [SerializeField] private Button _sendButton;
