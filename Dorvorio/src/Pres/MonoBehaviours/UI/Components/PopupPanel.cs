@@ -92,9 +92,9 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components
 
         protected virtual void Awake() => BaseInit();
 
-        public void SetTheme(IUiStyle style) => SetTheme2(style);
+        public void SetTheme(IUiStyle style) => SetThemeInherited(style);
 
-        protected abstract void SetTheme2(IUiStyle style);
+        protected abstract void SetThemeInherited(IUiStyle style);
 
         /// <summary>
         /// Whether an automatic close (pointer gone, click outside) may happen now. By default not

@@ -64,7 +64,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Dockables
         protected virtual Vector2 PreferredPivot { get; } = Vector2.one * 0.5f;
         protected bool _isInited;
         protected abstract UiWidget InitWidget();
-        protected abstract void SetTheme2(IUiStyle style);
+        protected abstract void SetThemeInherited(IUiStyle style);
 
         private readonly Guid _dirtyId = Guid.NewGuid();
         
@@ -148,7 +148,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Dockables
             SetTheme(ApplicationSettings.Theme.UiStyle);
             
             // The flag is set before InitWidget, so subclasses see the widget as initialised. It
-            // is also set after SetTheme, so SetTheme2 is skipped during base init.
+            // is also set after SetTheme, so SetThemeInherited is skipped during base init.
             _isInited = true;
             return InitWidget();
         }
@@ -157,8 +157,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Dockables
         {
             Controller.SetTheme(style);
             GrabbableSurfaces.ForEach(s => s.GetComponent<Image>().color = style.UiActivePrimary.Alpha(IsHovered ? 0.5f : 0));
-            // SetTheme2 only runs after init, because subclass state may not exist yet.
-            if (_isInited) SetTheme2(style);
+            // SetThemeInherited only runs after init, because subclass state may not exist yet.
+            if (_isInited) SetThemeInherited(style);
         }
 
         public void InitDrag()

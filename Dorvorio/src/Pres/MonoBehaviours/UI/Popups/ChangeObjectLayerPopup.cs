@@ -111,10 +111,10 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Popups
             _objectsSummaryText.text = $"{objectCount} {restrictedDataType.Name(false, objectCount)}";
             
             OnSetSelectedLayer(null);
-            SetTheme2(Startup.ApplicationSettings.Theme.UiStyle);
+            SetThemeInherited(Startup.ApplicationSettings.Theme.UiStyle);
         }
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             ComponentStyling.StyleTextKeepSize(_moveLayerHeader, _selectedLayerText, _objectsSummaryText, _confirmMoveSummaryText);
             

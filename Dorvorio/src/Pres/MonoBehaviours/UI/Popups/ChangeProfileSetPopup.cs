@@ -68,7 +68,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Popups
         }
 
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             ComponentStyling.StyleTextKeepSize(_moveProfileSetHeader, _selectedProfileSetText, _confirmMoveSummaryText);
 

@@ -37,11 +37,11 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Popups
             _colorPicker.onValueChanged.RemoveAllListeners();
             _colorPicker.onValueChanged.AddListener(ColorPicked);
             
-            SetTheme2(Startup.ApplicationSettings.Theme.UiStyle);
+            SetThemeInherited(Startup.ApplicationSettings.Theme.UiStyle);
             return this;
         }
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             _colorPicker.StyleColorPicker(style);
         }

@@ -51,7 +51,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Popups
             _onDelete = () => Singleton<DataManager>.Instance.DeleteSubLayerAndObjects(dataSource, layer, () => { });
         }
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             _message.StyleText();
             _cancelButton.StyleSelectable(style, DropdownStyle.Secondary);

@@ -76,11 +76,11 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Popups
             }
             // Styles inactive children too, so pooled items are already themed when they are
             // reused.
-            SetTheme2(ApplicationSettings.Theme.UiStyle);
+            SetThemeInherited(ApplicationSettings.Theme.UiStyle);
             return this;
         }
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             foreach (var menuItem in RectTr.GetComponentsInChildren<OptionItem>(true))
                 menuItem.SetTheme(style);

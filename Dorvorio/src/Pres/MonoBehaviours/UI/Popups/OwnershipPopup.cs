@@ -41,7 +41,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Popups
             _labeledSourceDropdown.DropdownTmp.onValueChanged.AddListener(_ => RefreshOwnership());
         }
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             _labeledSourceDropdown.SetTheme(style);
             _pieChartRenderer.SetTheme(style);

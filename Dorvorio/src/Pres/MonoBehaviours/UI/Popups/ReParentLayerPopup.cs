@@ -73,7 +73,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Popups
                 dataManager.GetDataSources();
         }
         
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             _loadingBar.StyleProgressBarSubtile(style);
             _cancelButton.StyleSelectable(style, DropdownStyle.Secondary);

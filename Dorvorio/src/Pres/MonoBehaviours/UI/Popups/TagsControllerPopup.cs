@@ -59,7 +59,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Popups
             }
         }
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             _header.StyleText(TextType.Header3);
             _tagsInput.SetTheme(style);

@@ -41,9 +41,9 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Views
             _toggleVisibleButton.GetComponent<Image>().color = style.UiMedium;
             _toggleVisibleButton.SetSelectableColors(SelectableStyle.Icon);
             _toggleVisibleIcon.color = style.IconColor;
-            SetTheme2(style);
+            SetThemeInherited(style);
         }
-        public abstract void SetTheme2(IUiStyle style);
+        public abstract void SetThemeInherited(IUiStyle style);
 
         public void SetVisibleVisuals(bool visible, bool tween = true)
         {

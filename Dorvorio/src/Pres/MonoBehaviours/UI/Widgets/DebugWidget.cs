@@ -35,7 +35,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets
 
         protected override UiWidget InitWidget()
         {
-            SetTheme2(ApplicationSettings.Theme.UiStyle);
+            SetThemeInherited(ApplicationSettings.Theme.UiStyle);
             OnUpdate += UpdateReadouts;
             _avgRate = new List<float>();
             WebGlMemoryLog.gameObject.SetActive(false);
@@ -45,7 +45,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets
             return this;
         }
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             Bg.color = style.WidgetBackgroundColor;
             // FpsText, WebGlMemoryLog and NavHandlerZoomText are left out of styling.

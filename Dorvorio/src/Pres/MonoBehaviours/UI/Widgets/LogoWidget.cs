@@ -52,7 +52,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets
             return this;
         }
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
         }
 

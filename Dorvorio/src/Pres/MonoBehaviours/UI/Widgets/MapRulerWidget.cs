@@ -25,12 +25,12 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets
             CameraManager.OnCameraChanged += RefreshRuler;
             OnDestroying += () => CameraManager.OnCameraChanged -= RefreshRuler;
             OnOpen += RefreshRuler;
-            SetTheme2(ApplicationSettings.Theme.UiStyle);
+            SetThemeInherited(ApplicationSettings.Theme.UiStyle);
             RefreshRuler();
             return this;
         }
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             _background.color = style.WidgetBackgroundColor;
             _ruler.RulerText.StyleText(TextType.Regular);

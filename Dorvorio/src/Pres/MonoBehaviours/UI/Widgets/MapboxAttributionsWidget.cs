@@ -26,11 +26,11 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets
         {
             _text.text = Attribution;
             _button.onClick.AddListener(() => Application.OpenURL(AttributionUrl));
-            SetTheme2(ApplicationSettings.Theme.UiStyle);
+            SetThemeInherited(ApplicationSettings.Theme.UiStyle);
             return this;
         }
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             _background.color = style.WidgetBackgroundColor;
             _text.StyleText(TextType.Regular);

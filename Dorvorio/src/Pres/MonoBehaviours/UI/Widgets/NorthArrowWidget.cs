@@ -21,12 +21,12 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets
         {
             CameraManager.OnCameraChanged += RefreshArrow;
             OnDestroying += () => CameraManager.OnCameraChanged -= RefreshArrow;
-            SetTheme2(ApplicationSettings.Theme.UiStyle);
+            SetThemeInherited(ApplicationSettings.Theme.UiStyle);
             RefreshArrow();
             return this;
         }
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             _background.color = style.WidgetBackgroundColor;
             _arrow.color = style.IconColor;

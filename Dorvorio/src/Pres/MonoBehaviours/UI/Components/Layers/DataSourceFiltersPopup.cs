@@ -93,7 +93,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.Layers
             _pauseFilterChanged = false;
         }
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             new[] { _permissionsHeader, _sourcesHeader, _dataTypesHeader }.StyleText(TextType.Regular);
 

@@ -28,7 +28,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataSources
                     .Where(s => !string.IsNullOrWhiteSpace(s)))));
         }
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             _header.StyleText(TextType.Header3);
             _partsText.StyleText();

@@ -177,7 +177,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.SettingsPanels
             SetVisible(false, false);
         }
         
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             // Apply styling to Tmp texts
             foreach (var text in _textTmpElements)

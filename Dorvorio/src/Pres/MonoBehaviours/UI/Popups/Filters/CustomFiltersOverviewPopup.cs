@@ -58,7 +58,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Popups.Filters
             InitBase();
         }
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             _layout.SetTheme(style);
             _createFilterButton.StyleSelectable(style);

@@ -62,10 +62,10 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Popups.Permissions
             WIsVisible.OnValueChanged += Clear;
             // The user list is requested each time the popup becomes visible.
             WIsVisible.OnTrue += SessionManager.Instance.GetUsers;
-            SetTheme2(ApplicationSettings.Theme.UiStyle);
+            SetThemeInherited(ApplicationSettings.Theme.UiStyle);
         }
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             _header.StyleText(TextType.Header3);
             _shareInterface.SetTheme(style);

@@ -94,7 +94,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Popups.Surfaces
             _surface.UpdateSurfaceSettings(settings);
         }
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             _title.StyleText(TextType.Header3);
             _labels.StyleText(TextType.Regular);

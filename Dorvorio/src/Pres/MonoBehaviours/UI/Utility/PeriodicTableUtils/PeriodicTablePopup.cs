@@ -30,7 +30,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Utility.PeriodicTableUtils
             _periodicTableSelection.SetColors(PeriodicTableSelectionInput.TableColorPalette.Element);
         }
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             _periodicTableSelection.SetTheme(style);
         }

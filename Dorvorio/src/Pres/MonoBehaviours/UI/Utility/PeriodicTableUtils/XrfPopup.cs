@@ -45,7 +45,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Utility.PeriodicTableUtils
             _moleculesInput.OnSelectionChanged += OnSelectionChanged;
         }
 
-        protected override void SetTheme2(Theme.IUiStyle style)
+        protected override void SetThemeInherited(Theme.IUiStyle style)
         {
             _periodicTableSelectionInput.SetTheme(style);
             _moleculesInput.SetTheme(style);

@@ -86,7 +86,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.ColorLegendWidget
             _colorAttributeNames = GetColorAttributeNames();
 
             OnOpenUpdated += RefreshWidget;
-            SetTheme2(ApplicationSettings.Theme.UiStyle);
+            SetThemeInherited(ApplicationSettings.Theme.UiStyle);
 
             foreach (SubLayer subLayer in Singleton<LayerManager>.Instance.SubLayers)
             {
@@ -117,7 +117,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.ColorLegendWidget
             return this;
         }
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             _backgroundColor.color = style.WidgetBackgroundColor;
             if (_colorLegendPrefab != null)

@@ -57,13 +57,13 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.HistorySlider
             ToDateInputField.text = to.ToStringInvariant();
 
             UpdateSliderButtonText();
-            SetTheme2(ApplicationSettings.Theme.UiStyle);
+            SetThemeInherited(ApplicationSettings.Theme.UiStyle);
             return this;
         }
         #endregion
 
         #region - UI updating
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             TimeSlider.SetSelectableFontFromTheme(style);
             SliderHandle.color = style.UiActivePrimary;

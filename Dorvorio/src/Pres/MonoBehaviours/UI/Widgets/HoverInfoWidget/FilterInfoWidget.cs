@@ -60,14 +60,14 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.HoverInfoWidget
                 () => Instantiate(_itemPrefab, _itemsContainer),
                 _ => { },
                 i => i.gameObject.SetActive(false));
-            SetTheme2(ApplicationSettings.Theme.UiStyle);
+            SetThemeInherited(ApplicationSettings.Theme.UiStyle);
             // The first refresh runs here because only later filter toggles fire the event.
             RefreshActiveFilters();
             return this;
         }
 
         /// <inheritdoc />
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             _backgroundImage.color = style.WidgetBackgroundColor;
             _backgroundImage.sprite = style.UiElements.ButtonFill;

@@ -55,12 +55,12 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.HoverInfoWidget
                 () => Instantiate(_itemPrefab, RectTr),
                 _ => { },
                 i => i.gameObject.SetActive(false));
-            SetTheme2(ApplicationSettings.Theme.UiStyle);
+            SetThemeInherited(ApplicationSettings.Theme.UiStyle);
             return this;
         }
 
         /// <inheritdoc />
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             _backgroundImage.color = style.WidgetBackgroundColor;
             _backgroundImage.sprite = style.UiElements.ButtonFill;

@@ -133,12 +133,12 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.HoverInfoWidget
 
             noSurfacesText.gameObject.SetActive(false);
 
-            SetTheme2(ApplicationSettings.Theme.UiStyle);
+            SetThemeInherited(ApplicationSettings.Theme.UiStyle);
         }
         #endregion
 
         #region - UI updating
-        protected override void SetTheme2(Theme.IUiStyle style)
+        protected override void SetThemeInherited(Theme.IUiStyle style)
         {
             Color backgroundColor = style.UiDark;
             if (ApplicationSettings.Theme.Index == (int)Theme.UiTheme.Light)

@@ -107,12 +107,12 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.Minimap
             OnUpdate += UpdateVisibility;
             OnOpen += () => Refresh();
             Refresh();
-            SetTheme2(ApplicationSettings.Theme.UiStyle);
+            SetThemeInherited(ApplicationSettings.Theme.UiStyle);
             return this;
         }
 
         /// <inheritdoc />
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             _minimapUi.SetTheme(style);
 

@@ -30,11 +30,11 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.PresentationController
             _nextButton.onClick.AddListener(() => presMan.ActivateNextSlide());
             _lastButton.onClick.AddListener(() => presMan.ActivateLastSlide());
 
-            SetTheme2(ApplicationSettings.Theme.UiStyle);
+            SetThemeInherited(ApplicationSettings.Theme.UiStyle);
             return this;
         }
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             // Make all buttons the same color
             var buttons = _buttonsContainer.GetComponentsInChildren<Button>();

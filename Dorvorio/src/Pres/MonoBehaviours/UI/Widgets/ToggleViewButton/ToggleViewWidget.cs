@@ -45,11 +45,11 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.ToggleViewButton
             var viewType = CameraManager.Instance.CurrentViewType;
             viewType.OnChanged += SetActiveButton;
             OnDestroying += () => viewType.OnChanged -= SetActiveButton;
-            SetTheme2(ApplicationSettings.Theme.UiStyle);
+            SetThemeInherited(ApplicationSettings.Theme.UiStyle);
             return this;
         }
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             _BgImage.color = style.UiDark.Alpha(0.8f);
 

@@ -156,7 +156,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.ToolsWidget {
             tools.OnNewToolReady += SetActiveToolIndicator;
             tools.IsInEditMode.OnChanged += OnEditModeActiveChanged;
 
-            SetTheme2(ApplicationSettings.Theme.UiStyle);
+            SetThemeInherited(ApplicationSettings.Theme.UiStyle);
 
             // Only OnNewToolReady is unsubscribed here; the lambda guards on tools in case the
             // manager object is destroyed first.
@@ -168,7 +168,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.ToolsWidget {
             return this;
         }
 
-        protected override void SetTheme2(IUiStyle style) {
+        protected override void SetThemeInherited(IUiStyle style) {
             MatchAlignmentBg.color = style.UiDark;
             RefreshActiveButtonColors();
             foreach (var group in _groups)
@@ -235,7 +235,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.ToolsWidget {
         public void SetButtonActive(ToolType toolType = ToolType.Idle) {
             _activeTool = toolType;
             // SetButtonActive may be called before InitWidget has filled _toolButtons; the chosen
-            // tool is stored and then painted by SetTheme2 during init.
+            // tool is stored and then painted by SetThemeInherited during init.
             if(_isInited)
                 RefreshActiveButtonColors();
         }
@@ -374,7 +374,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.ToolsWidget {
             CanvasGroup.alpha = editActive ? 0.5f : 1f;
         }
         private void SetHasDataTypes(bool hasDataTypes) {
-            // The alpha is kept in a field so SetTheme2 can reapply it after a theme change resets
+            // The alpha is kept in a field so SetThemeInherited can reapply it after a theme change resets
             // the icon color.
             _hasDataTypesButtonAlpha = hasDataTypes ? 1f : 0.5f;
             // Without data types, the trigger stops receiving raycasts, so the popup cannot be

@@ -44,7 +44,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor
 
             _libraryColorPicker.Init();
             _libraryColorPicker.ColorPicked += LibraryColorPicked;
-            SetTheme2(Startup.ApplicationSettings.Theme.UiStyle);
+            SetThemeInherited(Startup.ApplicationSettings.Theme.UiStyle);
             return this;
         }
 
@@ -110,7 +110,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor
             }
         }
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             foreach (Button button in _tabButton)
             {

@@ -72,7 +72,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel.Attachments
             Hide();
         }
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             _uploadFileButton.StyleButton(style);
             _addLinkButton.StyleButton(style);

@@ -125,7 +125,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.Plotting
 
         void InitBase()
         {
-            // This guard makes initialisation idempotent. InitSources, SetTheme2 and SetPlotType
+            // This guard makes initialisation idempotent. InitSources, SetThemeInherited and SetPlotType
             // all call this method, so whichever runs first does the one-time setup.
             if (_baseInited) return;
             _baseInited = true;
@@ -245,7 +245,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.Plotting
             _plotTypeSelector.SetPlotType(defaultPlotType);
         }
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             InitBase();
             // SmartPositionOnUpdate is turned on every time the theme is applied, not just once.

@@ -121,7 +121,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.Plotting
             _piePlots = null;
         }
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
         }
     }

@@ -37,11 +37,11 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.Widgets
             // Display names go through GetDisplayName, so a later AssignTarget changes them
             // without rebuilding the layout.
             _selectionInput.SetLayout(ElementRatios.PreDefinedRatios, GetDisplayName);
-            SetTheme2(ApplicationSettings.Theme.UiStyle);
+            SetThemeInherited(ApplicationSettings.Theme.UiStyle);
             return this;
         }
         
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             _bg.color = style.WidgetBackgroundColor;
             SelectionInput.SetTheme(style);

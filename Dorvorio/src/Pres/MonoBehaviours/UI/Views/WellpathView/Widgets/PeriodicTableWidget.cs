@@ -43,11 +43,11 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Views.WellpathView.Widgets
 
             _sizeToggle.onValueChanged.AddListener(SetEnlarged);
 
-            SetTheme2(ApplicationSettings.Theme.UiStyle);
+            SetThemeInherited(ApplicationSettings.Theme.UiStyle);
             return this;
         }
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             _sizeToggle.StyleIconToggle(style);
             _bg.color = style.UiDark.Alpha(0.75f);

@@ -78,7 +78,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor.ColorRgb
             Hide();
         }
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             _sectionInput.StyleInputField(style);
             _nameInput.StyleInputField(style);

@@ -78,7 +78,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor.ColorRgb
         protected override bool CanHidePanelOverride() =>
             base.CanHidePanelOverride() && !_targets.Any(t => t != null && t.gameObject.activeInHierarchy && t.Intersects(InputHandler.MousePosition));
 
-        protected override void SetTheme2(IUiStyle style)
+        protected override void SetThemeInherited(IUiStyle style)
         {
             _valueLabel.StyleText(TextType.Header3);
             _attributeLabel.StyleText(TextType.SmallLabel);
