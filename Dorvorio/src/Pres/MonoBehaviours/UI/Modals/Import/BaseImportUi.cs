@@ -61,6 +61,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Import
         protected string LatestSearch = "";
         protected Guid LatestSearchRequestId = Guid.Empty;
         protected UtmZoneData UtmZoneData;
+        private readonly Dictionary<IEditableSublayer, Action> _sublayerStateHandlers = new Dictionary<IEditableSublayer, Action>();
 
         protected ImportLoader RenderedImportLoader;
         protected CosmosItem AssetSelected;
@@ -1299,8 +1300,10 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Import
                         RefreshMapObjectAction(sublayer);
                     }
 
-                    sublayer.State.OnValueChanged -= () => RefreshMapObjectAction(sublayer);
-                    sublayer.State.OnValueChanged += () => RefreshMapObjectAction(sublayer);
+                    if (_sublayerStateHandlers.TryGetValue(sublayer, out var onStateChanged))
+                        sublayer.State.OnValueChanged -= onStateChanged;
+                    _sublayerStateHandlers[sublayer] = () => RefreshMapObjectAction(sublayer);
+                    sublayer.State.OnValueChanged += _sublayerStateHandlers[sublayer];
                 }
             });
 

@@ -37,6 +37,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.DataTablePanel
         public List<MapObject> newSelectedItem = new List<MapObject>();
 
         private readonly Dictionary<DataType, string> _invalidDataType = new Dictionary<DataType, string>();
+        private readonly Dictionary<KeyValuePair<DataType, string>, Action> _dataSourcesUpdatedHandlers = new Dictionary<KeyValuePair<DataType, string>, Action>();
 
         private enum RenderType
         {
@@ -376,7 +377,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.DataTablePanel
 
                 // This subscribes once per created tab. When data sources change, the tab reloads
                 // or disables itself, but only while it is the active tab.
-                Singleton<ContentManager>.Instance.OnDataSourcesUpdated += () => { OnDatatypeChange(dataTypeContentKeyVal); };
+                _dataSourcesUpdatedHandlers[dataTypeContentKeyVal] = () => { OnDatatypeChange(dataTypeContentKeyVal); };
+                Singleton<ContentManager>.Instance.OnDataSourcesUpdated += _dataSourcesUpdatedHandlers[dataTypeContentKeyVal];
 
                 button.onClick.AddListener((() => { RefreshDataTablePanel(button); } ));
             }
@@ -643,7 +645,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.DataTablePanel
                 DeleteRow(keyVal, _tableContainer.AttributeTableModel[keyVal].Rows.Keys.ToList());
             }
             
-            Singleton<ContentManager>.Instance.OnDataSourcesUpdated -=() => { OnDatatypeChange(keyVal); };
+            if (_dataSourcesUpdatedHandlers.Remove(keyVal, out var onDataSourcesUpdated))
+                Singleton<ContentManager>.Instance.OnDataSourcesUpdated -= onDataSourcesUpdated;
             _tableContainer.AttributeTableModel.Remove(keyVal);
             _tableContainer.TableItemPool.Remove(keyVal);
             _tableContainer.SelectedMapObjectsKeVal.Remove(keyVal);
