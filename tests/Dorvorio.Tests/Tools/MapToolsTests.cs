@@ -233,8 +233,10 @@ namespace Dorvorio.Tests.Tools
             Commands.Click(Commands.Find("MainCanvasPrefab(Clone)/WidgetContainer/ToolsWidget/_tagButtonRow/_tagButton"));
             UnityEngine.EventSystems.EventSystem.current.hoveredGameObject = null;
             Click(new Vector2(800, 450));
+            Click(new Vector2(1200, 450));
             ToolsManager.Instance.CancelTool();
             var tag = TagsManager.Instance.Tags.Single(t => t.ReferencedTaggedMapObjects.Contains(_polygons.Left));
+            Assert.Contains(_polygons.Right, tag.ReferencedTaggedMapObjects);
 
             Commands.Click(Commands.Find("MainCanvasPrefab(Clone)/MainTaskbar/MenuBar/Windows/_clickHandler"));
             Commands.Click(Commands.Find("MainCanvasPrefab(Clone)/PopupsContainer/_popupPrefabs_OptionsPopup(Clone)/Tags (beta)/_buttonRow/_button"));
@@ -242,6 +244,15 @@ namespace Dorvorio.Tests.Tools
 
             var labels = Object.FindObjectOfType<TagsPanelContent>().TagsInput.GetComponentsInChildren<TMP_Text>().Select(t => t.text);
             Assert.Contains($"{tag.Name} ({tag.ReferencedTaggedMapObjects.Count()})", labels);
+
+            // A deleted tag untags each of its objects.
+            var untagged = new System.Collections.Generic.List<MapObject>();
+            TagsManager.Instance.OnUnTagged += untagged.Add;
+            TagsManager.Instance.DeleteTag(tag);
+            TagsManager.Instance.OnUnTagged -= untagged.Add;
+            Assert.Equal(2, untagged.Count);
+            Assert.Contains(_polygons.Left, untagged);
+            Assert.Contains(_polygons.Right, untagged);
         }
 
         [Fact]
