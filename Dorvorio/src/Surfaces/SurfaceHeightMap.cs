@@ -24,7 +24,7 @@ namespace Dorvorio.Surfaces
         /// <summary>
         /// Made from the height map's alpha, again whenever the height map is replaced.
         /// </summary>
-        public Texture2D GetOutLneMapTexture2D()
+        public Texture2D GetOutlineMapTexture2D()
         {
             var heightMap = GetHeightMapTexture2D();
             if (heightMap == null) return null;

@@ -89,7 +89,7 @@ namespace Dorvorio.Core.Filters
                                     {
                                         if (dict.TryGetValue("LicenseeCompany", out var licenseeCompany))
                                         {
-                                            AddOrAgnoreToStringList(licenseeCompany.ToString(),
+                                            AddOrIgnoreToStringList(licenseeCompany.ToString(),
                                                 ref returnList);
                                         }
                                     }
@@ -98,7 +98,7 @@ namespace Dorvorio.Core.Filters
                                 {
                                     var keys = JsonConvert
                                         .DeserializeObject<Dictionary<string, object>>(partString).Keys;
-                                    AddOrAgnoreToStringList(keys, ref returnList);
+                                    AddOrIgnoreToStringList(keys, ref returnList);
                                 }
                             }
                             catch (Exception e)
@@ -107,13 +107,13 @@ namespace Dorvorio.Core.Filters
                                 // string instead.
                                 foreach (var value in foundValueToken)
                                 {
-                                    AddOrAgnoreToStringList(value.ToString(), ref returnList);
+                                    AddOrIgnoreToStringList(value.ToString(), ref returnList);
                                 }
                             }
                         }
                         else if (foundValueToken != null)
                         {
-                            AddOrAgnoreToStringList(foundValueToken.ToString(), ref returnList);
+                            AddOrIgnoreToStringList(foundValueToken.ToString(), ref returnList);
                         }
                     }
 
@@ -186,11 +186,11 @@ namespace Dorvorio.Core.Filters
                    value == DefaultValue;
         }
 
-        private static void AddOrAgnoreToStringList(IEnumerable<string> v, ref List<string> returnList)
+        private static void AddOrIgnoreToStringList(IEnumerable<string> v, ref List<string> returnList)
         {
             foreach (var varS in v)
             {
-                AddOrAgnoreToStringList(varS, ref returnList);
+                AddOrIgnoreToStringList(varS, ref returnList);
             }
         }
 
@@ -198,7 +198,7 @@ namespace Dorvorio.Core.Filters
         /// Brackets and braces are stripped from both ends, then whitespace, so "[North]" becomes
         /// "North". Blank results and duplicates are skipped, which keeps the list unique.
         /// </summary>
-        private static void AddOrAgnoreToStringList(string v, ref List<string> returnList)
+        private static void AddOrIgnoreToStringList(string v, ref List<string> returnList)
         {
             var trimmed = v.Trim(new[] { '[', ']', '{', '}' }).Trim();
             if (trimmed.IsNullOrWhitespace())

@@ -54,9 +54,7 @@ namespace Dorvorio.Shared.Models.Generic.Assets
 			{
 				foreach(var l in dto.Licensees)
 				{
-					// Each DTO entry is cast to GenericLicensee; an entry of any other type throws
-					// InvalidCastException.
-					Licensees.Add((GenericLicensee)l);
+					Licensees.Add(l);
 				}
 			}
 		}

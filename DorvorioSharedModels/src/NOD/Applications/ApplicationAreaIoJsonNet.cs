@@ -81,9 +81,9 @@ namespace Dorvorio.Shared.Models.NOD.Applications
                 if (props.TryGetValue("ObjectId", out var objectIdCand))
                 {
                     objectId = objectIdCand.ToString().ParseInt();
-                }else if (props.TryGetValue("OBJECTID", out var objectIdObjectiD))
+                }else if (props.TryGetValue("OBJECTID", out var objectIdValue))
                 {
-                    objectId = objectIdObjectiD.ToString().ParseInt();
+                    objectId = objectIdValue.ToString().ParseInt();
                 }
 
                 var countryCode = Country.NotSet;

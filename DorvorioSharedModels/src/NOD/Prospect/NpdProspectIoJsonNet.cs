@@ -660,10 +660,10 @@ namespace Dorvorio.Shared.Models.NOD.Prospect
                     // existing value.
                     if (feature.Properties.TryGetValue("NearestRelevantInfrastructure", out var infrastructureObj) && infrastructureObj != null)
                     {
-                        var infraRered = Newtonsoft.Json.JsonConvert.DeserializeObject<ContentIdentifier>(infrastructureObj.ToString());
-                        if (infraRered != null)
+                        var infrastructureRef = Newtonsoft.Json.JsonConvert.DeserializeObject<ContentIdentifier>(infrastructureObj.ToString());
+                        if (infrastructureRef != null)
                         {
-                            prospect.NearestRelevantInfrastructure = infraRered;
+                            prospect.NearestRelevantInfrastructure = infrastructureRef;
                         }
                     }
                     if (feature.Properties.TryGetValue("NearestRelevantInfraKm", out var nearestRelevantInfraKmObj))

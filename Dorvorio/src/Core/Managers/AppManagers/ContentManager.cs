@@ -404,8 +404,8 @@ namespace Dorvorio.Core.Managers.AppManagers {
             if (res.IsNonNullAndSuccess()) {
                 // The response wraps the items as a JSON string in result, so it is parsed twice:
                 // first the envelope, then the list.
-                var temp = JsonConvert.DeserializeObject<GetCosmosItemsAsStringModel>(res.DataAsText);
-                var tableAttributeContents = JsonConvert.DeserializeObject<List<TableAttributesContent>>(temp.result.ToString());
+                var response = JsonConvert.DeserializeObject<GetCosmosItemsAsStringModel>(res.DataAsText);
+                var tableAttributeContents = JsonConvert.DeserializeObject<List<TableAttributesContent>>(response.result.ToString());
 
                 // An empty or missing list keeps whatever TableAttributes held before and reports
                 // failure.
@@ -838,8 +838,8 @@ namespace Dorvorio.Core.Managers.AppManagers {
                 if (res != null) {
                     if (res.IsSuccess) {
                         try {
-                            var temp = JsonConvert.DeserializeObject<GetDownloadUrlModel>(res.DataAsText);
-                            var url = temp.result;
+                            var response = JsonConvert.DeserializeObject<GetDownloadUrlModel>(res.DataAsText);
+                            var url = response.result;
                             PlatformSpecificCodeSwitcher.OpenUrl(url);
                         } catch (Exception e) {
                             PlatformSpecificCodeSwitcher.Log(e.Message, false);
@@ -860,11 +860,11 @@ namespace Dorvorio.Core.Managers.AppManagers {
                 PlatformSpecificCodeSwitcher.Log($"ExportSingleContentFileBrowser GetContent HTTPResponse success: {res?.IsSuccess}\n{res?.DataAsText}", false);
                 if (res.IsNonNullAndSuccess()) {
                     PlatformSpecificCodeSwitcher.Log("ExportSingleContentFileBrowser pre GetSingleContentModel", false);
-                    var temp = JsonConvert.DeserializeObject<GetSingleContentModel>(res.DataAsText);
+                    var response = JsonConvert.DeserializeObject<GetSingleContentModel>(res.DataAsText);
                     PlatformSpecificCodeSwitcher.Log("ExportSingleContentFileBrowser GetSingleContentModel success", false);
 
-                    if (temp.success) {
-                        foreach (var file in temp.result.files) {
+                    if (response.success) {
+                        foreach (var file in response.result.files) {
                             // Only the rawdata.json file is saved, matched without regard to case.
                             if (!file.fileName.ToLower().Equals("rawdata.json")) {
                                 continue;
@@ -909,8 +909,8 @@ namespace Dorvorio.Core.Managers.AppManagers {
             // FeatureCollection.
             SessionManager.Instance.WebClient.GetListCosmosItems(sublayer.LayerContent, (req, res) => {
                 if (res.IsNonNullAndSuccess()) {
-                    var temp = JsonConvert.DeserializeObject<GetCosmosItemsAsStringModel>(res.DataAsText);
-                    var item = JsonConvert.DeserializeObject<Feature[]>(temp.result.ToString());
+                    var response = JsonConvert.DeserializeObject<GetCosmosItemsAsStringModel>(res.DataAsText);
+                    var item = JsonConvert.DeserializeObject<Feature[]>(response.result.ToString());
                     var fc = new FeatureCollection(item.ToList());
                     PlatformSpecificCodeSwitcher.SaveJsonFileToDisk(layer.Name + ".geojson", fc);
                 }
@@ -971,8 +971,8 @@ namespace Dorvorio.Core.Managers.AppManagers {
         private void GetFeature(Guid contentId) {
             SessionManager.Instance.WebClient.GetDownloadUrl(contentId, FileNameConstants.RawDataFileName, (req, res) => {
                 if (res.IsNonNullAndSuccess()) {
-                    var temp1 = JsonConvert.DeserializeObject<GetDownloadUrlModel>(res.DataAsText);
-                    var url = temp1.result;
+                    var response = JsonConvert.DeserializeObject<GetDownloadUrlModel>(res.DataAsText);
+                    var url = response.result;
 
                     SessionManager.Instance.WebClient.GetContentFromUrl(url, (req2, res2) => {
                         _numberOfObjectsDownloaded++;
@@ -994,10 +994,10 @@ namespace Dorvorio.Core.Managers.AppManagers {
         public void ExportContent(MapObject mapObject) {
             SessionManager.Instance.WebClient.GetContent(mapObject.ContentId, (req, res) => {
                 if (res.IsNonNullAndSuccess()) {
-                    var temp = JsonConvert.DeserializeObject<GetSingleContentModel>(res.DataAsText);
+                    var response = JsonConvert.DeserializeObject<GetSingleContentModel>(res.DataAsText);
 
-                    if (temp.success) {
-                        foreach (var file in temp.result.files) {
+                    if (response.success) {
+                        foreach (var file in response.result.files) {
                             if (!file.fileName.ToLower().Equals("rawdata.json")) {
                                 continue;
                             }
@@ -1110,8 +1110,8 @@ namespace Dorvorio.Core.Managers.AppManagers {
             var contentType = layer.ContentType;
             // Asks only for the requested attributes, under the FilterValues prefix, plus the id
             // that ties each result back to a map object.
-            List<string> temp = attributeValue.Select(item => "FilterValues." + item).ToList();
-            temp.Add("ReferenceContentId");
+            List<string> returnValues = attributeValue.Select(item => "FilterValues." + item).ToList();
+            returnValues.Add("ReferenceContentId");
 
             var queryParameterDtos = new[] {
                 new QueryParameterDto("AND", "ContentType", "=", ContentTypeConstants.FilterData),
@@ -1119,18 +1119,18 @@ namespace Dorvorio.Core.Managers.AppManagers {
                 new QueryParameterDto("AND", "ReferenceContentType", "=", contentType)
             };
 
-            var filter = new SearchFilterDto(temp, queryParameterDtos);
+            var filter = new SearchFilterDto(returnValues, queryParameterDtos);
             SessionManager.Instance.WebClient.Search(filter, (req, res) => {
                 if (res.IsNonNullAndSuccess()) {
                     var responseObject = JsonConvert.DeserializeObject<JObject>(res.DataAsText);
                     var resultArray = responseObject?["result"];
-                    var temps = resultArray != null ? resultArray.Values<JObject>().ToList() : new List<JObject>();
-                    foreach (var temp1 in temps) {
-                        var dictionary = GetAttributeValue(temp1.ToObject<Dictionary<string, object>>(), attributeValue);
+                    var results = resultArray != null ? resultArray.Values<JObject>().ToList() : new List<JObject>();
+                    foreach (var result in results) {
+                        var dictionary = GetAttributeValue(result.ToObject<Dictionary<string, object>>(), attributeValue);
 
                         // A result without ReferenceContentId parses an empty string, which
                         // Guid.Parse rejects with an exception.
-                        var referenceContentId = Guid.Parse(temp1["ReferenceContentId"]?.ToString() ?? string.Empty);
+                        var referenceContentId = Guid.Parse(result["ReferenceContentId"]?.ToString() ?? string.Empty);
 
                         var mapObject = layer.FindById(referenceContentId);
 
@@ -1286,8 +1286,8 @@ namespace Dorvorio.Core.Managers.AppManagers {
             var attributeValue = layer.ColorableAttribute.AttributeWithPresetColor
                 .Where(item => item != layer.Name + " theme").ToArray();
 
-            List<string> temp = attributeValue.Select(item => "FilterValues." + item).ToList();
-            temp.Add("ReferenceContentId");
+            List<string> returnValues = attributeValue.Select(item => "FilterValues." + item).ToList();
+            returnValues.Add("ReferenceContentId");
 
             var queryParameterDtos = new[] {
                 new QueryParameterDto("AND", "ContentType", "=", "FilterData"),
@@ -1295,16 +1295,16 @@ namespace Dorvorio.Core.Managers.AppManagers {
                 new QueryParameterDto("AND", "ReferenceContentType", "=", mapObject.ContentType)
             };
 
-            var filter = new SearchFilterDto(temp, queryParameterDtos);
+            var filter = new SearchFilterDto(returnValues, queryParameterDtos);
             var json = JsonConvert.SerializeObject(filter);
             SessionManager.Instance.WebClient.Search(filter, (req, res) => {
                 if (res.IsNonNullAndSuccess()) {
                     var responseObject = JsonConvert.DeserializeObject<JObject>(res.DataAsText);
                     var resultArray = responseObject?["result"];
-                    var temps = resultArray != null ? resultArray.Values<JObject>().ToList() : new List<JObject>();
-                    foreach (var temp1 in temps) {
+                    var results = resultArray != null ? resultArray.Values<JObject>().ToList() : new List<JObject>();
+                    foreach (var result in results) {
                         try {
-                            var singleObjectId = Guid.Parse(temp1["ReferenceContentId"]?.ToString() ?? string.Empty);
+                            var singleObjectId = Guid.Parse(result["ReferenceContentId"]?.ToString() ?? string.Empty);
 
                             if (!singleObjectId.Equals(mapObject.ContentId)) {
                                 continue;
@@ -1314,7 +1314,7 @@ namespace Dorvorio.Core.Managers.AppManagers {
                             throw;
                         }
 
-                        var dictionary = GetAttributeValue(temp1.ToObject<Dictionary<string, object>>(), attributeValue);
+                        var dictionary = GetAttributeValue(result.ToObject<Dictionary<string, object>>(), attributeValue);
                         mapObject.ColorableAttributeDict.Clear();
                         // The parsed dictionary replaces the old one, so attributes not in this
                         // result are lost.

@@ -208,7 +208,7 @@ namespace Dorvorio.Core.Managers.AppManagers
 				case SelectionType.Radius:
 					_radiusMeasureShape.GeoPosition = InputHandler.MousePositionLatLong;
 					_radiusMeasureShape.gameObject.SetActive(true);
-					_radiusMeasureShape.SetEdiatble(true);
+					_radiusMeasureShape.SetEditable(true);
 					InputHandler.Instance.SetToEdit(_radiusMeasureShape);
 					_radiusMeasureShape.SetTheme(ApplicationSettings.Theme);
 					break;
@@ -235,7 +235,7 @@ namespace Dorvorio.Core.Managers.AppManagers
 					// The radius is the ruler's first segment radius. If it has no segments,
 					// FirstOrDefault yields 0.
 					AddSelection(SelectablesInRadius(_radiusMeasureShape.GeoPosition, _radiusMeasureShape.SegmentRadiuses.FirstOrDefault()), toolSelection: true);
-					_radiusMeasureShape.SetEdiatble(false);
+					_radiusMeasureShape.SetEditable(false);
 					break;
 
 				default:
@@ -435,7 +435,7 @@ namespace Dorvorio.Core.Managers.AppManagers
 			_mapObjects.Clear();
 			if (ContentManager.Instance.CurrentViewType is ViewMode2D view2D)
 			{
-				if (ContentManager.Instance.ClusterRenderer.GetLeafForRadius((Vector2d)coord, radius) != null)
+				if (ContentManager.Instance.ClusterRenderer.GetLeafForRadius(coord, radius) != null)
 				{
 					_mapObjects = ContentManager.Instance.ClusterRenderer
 					                      .GetLeafForRadius(coord, radius).ToList();

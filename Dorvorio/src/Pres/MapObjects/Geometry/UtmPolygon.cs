@@ -28,7 +28,7 @@ namespace Dorvorio.Pres.MapObjects.Geometry
 
 		public IEnumerable<Vector2> ToVector2s()
 		{
-			return Vertices.Select(x => new Vector2((float)x.x, (float)x.z));
+			return Vertices.Select(x => new Vector2(x.x, x.z));
 		}
 	}
 }

@@ -391,7 +391,7 @@ namespace Dorvorio.Pres.MapObjects.GeoJson.Visualizers
                                 throw new ArgumentNullException("HeightMap texture not found in SurfaceVisualizer");
                 var hillshade = surf.GetSurfaceHeightMapClass().GetHillshadeTexture2D() ??
                                 throw new ArgumentNullException("Hillshade texture not found in SurfaceVisualizer");
-                var outline = surf.GetSurfaceHeightMapClass().GetOutLneMapTexture2D() ??
+                var outline = surf.GetSurfaceHeightMapClass().GetOutlineMapTexture2D() ??
                               throw new ArgumentNullException("Outline texture not found in SurfaceVisualizer");
 
                 material = MaterialFactory.SurfaceObject2dMaterial(heightMap, outline, hillshade);

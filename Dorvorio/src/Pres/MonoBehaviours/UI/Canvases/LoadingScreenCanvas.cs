@@ -112,8 +112,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Canvases
         {
             CurrentLoginPage = page;
 
-            var fd1 = LogInPanel.EnsureComponent<FadeableElement>();
-            var fd2 = SendPwRequestPanel.EnsureComponent<FadeableElement>();
+            var loginFader = LogInPanel.EnsureComponent<FadeableElement>();
+            var passwordFader = SendPwRequestPanel.EnsureComponent<FadeableElement>();
 
             var loginVisible = page == LoginPage.Login;
             var passwordVisible = page == LoginPage.ResetPassword;
@@ -126,14 +126,14 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Canvases
             if (tween)
             {
                 // A fade does not activate a page that SetActiveImmediate turned off.
-                (loginVisible ? fd1 : fd2).gameObject.SetActive(true);
-                fd1.SetVisible(loginVisible);
-                fd2.SetVisible(passwordVisible);
+                (loginVisible ? loginFader : passwordFader).gameObject.SetActive(true);
+                loginFader.SetVisible(loginVisible);
+                passwordFader.SetVisible(passwordVisible);
             }
             else
             {
-                fd1.SetActiveImmediate(loginVisible);
-                fd2.SetActiveImmediate(passwordVisible);
+                loginFader.SetActiveImmediate(loginVisible);
+                passwordFader.SetActiveImmediate(passwordVisible);
             }
 
 
@@ -146,8 +146,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Canvases
             _passwordTween?.Kill();
 
             var easeFunc = Ease.OutCubic;
-            _loginTween = fd1.RectTr().DOAnchorPosX(loginMoveX, time).SetEase(easeFunc);
-            _passwordTween = fd2.RectTr().DOAnchorPosX(passwordMoveX, time).SetEase(easeFunc);
+            _loginTween = loginFader.RectTr().DOAnchorPosX(loginMoveX, time).SetEase(easeFunc);
+            _passwordTween = passwordFader.RectTr().DOAnchorPosX(passwordMoveX, time).SetEase(easeFunc);
         }
 
 
@@ -206,10 +206,10 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Canvases
             var scaleX = _referenceResolution.x * scale;
             var scaleY = _referenceResolution.y * scale;
 
-            var scale3 = new Vector2(scaleX, scaleY);
+            var referenceResolution = new Vector2(scaleX, scaleY);
 
 
-            gameObject.GetComponent<CanvasScaler>().referenceResolution = scale3;
+            gameObject.GetComponent<CanvasScaler>().referenceResolution = referenceResolution;
         }
 
         private void SetSmallScale(bool on)

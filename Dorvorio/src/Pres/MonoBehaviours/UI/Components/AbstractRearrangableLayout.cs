@@ -429,8 +429,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components
 				return currentIndex;
 			}
 
-			var index = GetIndex();
-			return index;
+			return GetIndex();
 		}
 
 		public void Clear()

@@ -33,7 +33,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components
 
 		protected readonly List<TItem> Data = new List<TItem>();
 		private readonly List<TItem> _filteredData = new List<TItem>();
-		private readonly Guid _diryGuid = Guid.NewGuid();
+		private readonly Guid _dirtyGuid = Guid.NewGuid();
 		private DataSource _dataSource;
 
 		public RectTransform RectTr => _rectTr ?? (_rectTr = GetComponent<RectTransform>());
@@ -208,7 +208,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components
 			{
 				ScrollRectTr.offsetMax = Vector2.right;
 				// A fixed id per instance lets repeated calls share one next-frame reset.
-				InputHandler.Instance.CallNextFrameId(_diryGuid.ToString(), () => { ScrollRectTr.offsetMax = Vector2.zero; });
+				InputHandler.Instance.CallNextFrameId(_dirtyGuid.ToString(), () => { ScrollRectTr.offsetMax = Vector2.zero; });
 			});
 		}
 

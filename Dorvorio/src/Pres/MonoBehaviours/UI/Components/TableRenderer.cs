@@ -35,7 +35,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components
 
         private RectTransform _rectTr;
 
-        private string[] _rendererdHeaders;
+        private string[] _renderedHeaders;
         private string[][] _renderedRows;
 
         private Pool<TMP_Text> _cellPool;
@@ -96,8 +96,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components
             // column width.
             float[] cellWidths = TextSizeMeasurer.GetColumnWidths(_textComponentReference, data.Rows);
             
-            float courserX = 0f;
-            float courserY = -data.Margin.top;
+            float cursorX = 0f;
+            float cursorY = -data.Margin.top;
 
             void SetAnchorAndPivot(RectTransform rectTr, bool stretchHor)
             {
@@ -121,7 +121,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components
                 // Every row restarts at the left margin; the X after the last row plus the right
                 // margin sets the table width, so rows that differ in cell count make the width
                 // follow the last row.
-                courserX = data.Margin.left;
+                cursorX = data.Margin.left;
                 
                 // Get row bg
                 Image rowBg = _rowBackgroundPool.Get();
@@ -132,7 +132,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components
                 // Row backgrounds stretch horizontally and take their height from the row height.
                 rowRectTr.sizeDelta = Vector2.up * data.RowHeight;
                 SetAnchorAndPivot(rowRectTr, stretchHor: true);
-                rowRectTr.anchoredPosition = Vector2.up * courserY;
+                rowRectTr.anchoredPosition = Vector2.up * cursorY;
                 
                 // Get cells
                 for (var x = 0; x < row.Length; x++)
@@ -145,7 +145,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components
                     
                     if (x > 0)
                     {
-                        courserX += data.ColumnSpacing;
+                        cursorX += data.ColumnSpacing;
                     }
 
                     float width = Mathf.Clamp(cellWidths[x], data.MinColumnWidth, data.MaxColumnWidth);
@@ -154,21 +154,21 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components
                     cellTr.SetParent(rowRectTr);
                     SetAnchorAndPivot(cellTr, stretchHor: false);
                     cellTr.sizeDelta = new Vector2(width, data.RowHeight);
-                    cellTr.anchoredPosition = Vector2.right * courserX;
+                    cellTr.anchoredPosition = Vector2.right * cursorX;
                     
                     cell.gameObject.SetActive(true);
-                    courserX += width;
+                    cursorX += width;
                 }
                 // Example with the defaults and 3 rows: height = 8 + 3×20 + 8 = 76.
-                courserY -= data.RowHeight;
+                cursorY -= data.RowHeight;
             }
 
-            courserX += data.Margin.right;
-            courserY -= data.Margin.bottom;
+            cursorX += data.Margin.right;
+            cursorY -= data.Margin.bottom;
 
             // The size is kept because later layout passes can overwrite it; the dimension-change
             // callback reapplies it.
-            _forceSize = new Vector2(courserX, Mathf.Abs(courserY));
+            _forceSize = new Vector2(cursorX, Mathf.Abs(cursorY));
             RectTr.sizeDelta = _forceSize.Value;
             LayoutRebuilder.ForceRebuildLayoutImmediate(RectTr);
             

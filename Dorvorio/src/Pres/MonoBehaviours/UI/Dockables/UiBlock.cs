@@ -326,10 +326,10 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Dockables {
             if (IsDocked) UnDock();
             ResetOffset();
             var layoutMatchesDirection = IsAlignmentMatchingDirection(onSide, uiBlockTarget.DockParent.ContentAlignment);
-            var hasLoosEnoughSpace = uiBlockTarget.HasSufficientExtraSpace(onSide, GetMinSize());
+            var hasEnoughLooseSpace = uiBlockTarget.HasSufficientExtraSpace(onSide, GetMinSize());
             // Compares the room left after taking this block's minimum from the target with the
             // spare room of the target's neighbour, and picks the side that has more.
-            if (!hasLoosEnoughSpace && uiBlockTarget.GetAlignBlock(onSide))
+            if (!hasEnoughLooseSpace && uiBlockTarget.GetAlignBlock(onSide))
                 switch (onSide) {
                     case Alignment.Top:
                     case Alignment.Bottom:
@@ -741,9 +741,9 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Dockables {
         /// </summary>
         public void ReplaceDockParent() {
             if (!IsDocked || !DockParent || DockParent.IsDockRoot) return;
-            var oldDockParatent = DockParent;
+            var oldDockParent = DockParent;
             SwitchPlaces(DockParent, false);
-            if (oldDockParatent) Destroy(oldDockParatent.gameObject);
+            if (oldDockParent) Destroy(oldDockParent.gameObject);
         }
 
         public void SwitchPlaces(UiBlock switchBlock, bool switchBack = true) {
@@ -1060,13 +1060,13 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Dockables {
                 }
             } else setting.FreeMovingSetting = new UiFreeMovingRef.Settings {
                 Position = RectTr.position,
-                Size = GetSaveSive()
+                Size = GetSaveSize()
             };
 
             return setting;
         }
 
-        protected virtual Vector2 GetSaveSive() {
+        protected virtual Vector2 GetSaveSize() {
             return new Vector2(Width, Height);
         }
 

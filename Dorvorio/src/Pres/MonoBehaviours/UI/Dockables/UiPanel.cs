@@ -884,7 +884,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Dockables
         /// <summary>
         /// A minimized panel saves its expanded size, so a reload restores the full panel.
         /// </summary>
-        protected override Vector2 GetSaveSive() => _isMinimized ? _preMinimizedSize : new Vector2(Width, Height);
+        protected override Vector2 GetSaveSize() => _isMinimized ? _preMinimizedSize : new Vector2(Width, Height);
 
         protected override void OnFreeMovingSettingsAssigned()
         {

@@ -208,7 +208,7 @@ namespace Dorvorio.Assets.Pres.MonoBehaviours.Map.Minimap
 						}
 					}
 
-					_minimapUi.UpdateMultiplePoints(_uiPosCache, (int) CamMan.WellpathCamera.UiController.HoveredWellIndex);
+					_minimapUi.UpdateMultiplePoints(_uiPosCache, CamMan.WellpathCamera.UiController.HoveredWellIndex);
 					break;
 				case ViewType.Globe:
 					var latitudeLongitude = CamMan.GlobeCamera.GeoPosition;

@@ -207,7 +207,7 @@ namespace Dorvorio.Pres.MonoBehaviours.Map.Content.Clusters
 			TweenClusterSize(true);
 		}
 
-		public void DisabeClusterWeb()
+		public void DisableClusterWeb()
 		{
 			TweenClusterSize(false);
 		}

@@ -28,7 +28,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.FilterEditor
 {
   /// <summary>
   /// Modal for building one advanced filter for a single data type. It has two modes: create, where
-  /// _edittMdel is null, and edit or view, where OpenAndEditFilter has set _edittMdel. The filter
+  /// _editModel is null, and edit or view, where OpenAndEditFilter has set _editModel. The filter
   /// rows are re-validated against the server each time they change.
   /// </summary>
   public class AdvancedFilterModal : ModalBase
@@ -53,7 +53,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.FilterEditor
     public override string ModalHeader => "Filter editor";
     public bool EditCustomModal { get; set; } = false;
     private FilterSpecs _model { get; set; } = null;
-    private FilterSpecs _edittMdel { get; set; } = null;
+    private FilterSpecs _editModel { get; set; } = null;
     private FilterAttributes[] AllAttributes { get; set; }
     private bool HasValue => FilterManager.Instance.AdvancedFilterAttributes.HasContent();
     private bool HasError => FilterManager.Instance.FilterAttributeError.Value;
@@ -72,7 +72,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.FilterEditor
       // session therefore starts from the data type placeholder.
       IsOpen.OnValueChanged += () =>
       {
-        _edittMdel = null;
+        _editModel = null;
         Clear();
       };
     }
@@ -254,10 +254,10 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.FilterEditor
 
     private void InitializeFilterModel()
     {
-      // _edittMdel is only set by SetupModel. It is only reset when IsOpen changes. Clear leaves
+      // _editModel is only set by SetupModel. It is only reset when IsOpen changes. Clear leaves
       // it alone, so a type change during an edit session still builds the model from the saved
       // filter.
-      if (_edittMdel == null)
+      if (_editModel == null)
       {
         EditCustomModal = false;
         _model = new FilterSpecs(Guid.NewGuid(), _selectedDataType, null);
@@ -265,13 +265,13 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.FilterEditor
       else
       {
         EditCustomModal = true;
-        // The query list is copied, so row edits do not change the list held by _edittMdel until
+        // The query list is copied, so row edits do not change the list held by _editModel until
         // EditFilter saves.
-        _model = new FilterSpecs(_edittMdel.ContentType, _edittMdel.ContentId, _edittMdel.Name,
-          _edittMdel.Description,
-          _edittMdel.DataType, _edittMdel.ContentTypes, _edittMdel.AuditInfo)
+        _model = new FilterSpecs(_editModel.ContentType, _editModel.ContentId, _editModel.Name,
+          _editModel.Description,
+          _editModel.DataType, _editModel.ContentTypes, _editModel.AuditInfo)
         {
-          FilterQueries = new List<FilterQuery>(_edittMdel.FilterQueries)
+          FilterQueries = new List<FilterQuery>(_editModel.FilterQueries)
         };
 
         AdvanceFilterContent._nameInput.InputFieldTmp.text = _model.Name;
@@ -484,7 +484,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.FilterEditor
       SetLoading(false);
       SetupUiElementsEdit(isViewOnly);
       // SetupModel must run before the dropdown selects the type, because InitializeFilterModel
-      // reads _edittMdel. The attribute list service used on the next lines is created by
+      // reads _editModel. The attribute list service used on the next lines is created by
       // PrepareAttributeSetting.
       SetupModel(filter);
       SetupDataTypeDropdown(filter);
@@ -529,10 +529,10 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.FilterEditor
 
     private void SetupModel(FilterSpecs filter)
     {
-      _edittMdel = filter;
+      _editModel = filter;
       // Replaces the caller's list reference on the same object with a copy. Later changes to the
-      // caller's original list do not reach _edittMdel.
-      _edittMdel.FilterQueries = new List<FilterQuery>(filter.FilterQueries);
+      // caller's original list do not reach _editModel.
+      _editModel.FilterQueries = new List<FilterQuery>(filter.FilterQueries);
     }
 
     private void SetupButtons(bool isViewOnly)

@@ -96,7 +96,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.DataTablePanel
         {
             _content.ExportButton.interactable = false;
             KeyValuePair<DataType, string> activeKeyValue = new KeyValuePair<DataType, string>();
-            GetContentTypeDropDown( false);
+            ShowContentTypeDropdown( false);
             newSelectedItem.Clear();
             foreach (var mapObject in mapObjects)
             {
@@ -168,7 +168,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.DataTablePanel
         /// </summary>
         private void AddToTablePanel(MapObject mapObject)
         {
-            GetContentTypeDropDown( false);
+            ShowContentTypeDropdown( false);
             AddContentTypeButton(mapObject.DataTypeContentKeyVal);
             // Child 0 of the tab button is shown for a single added object.
             GetContentTypeButton(mapObject.DataTypeContentKeyVal).transform.GetChild(0).gameObject.SetActive(true);
@@ -203,12 +203,12 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.DataTablePanel
             
             InitUiPanel(_content.RectTr());
             Header.SetIcon(ApplicationSettings.Theme.UiStyle.UiIcons.Table);
-            GetContentTypeDropDown(true);
+            ShowContentTypeDropdown(true);
             _content.deleteRowButton.gameObject.SetActive(false);
             _content.ExportButton.interactable = false;
             _content.addNewDataType.onClick.AddListener(() =>
             {
-                GetContentTypeDropDown( true);
+                ShowContentTypeDropdown( true);
             });
             
             _tableContainer.GotRawAttribute += OnGotRawValue;
@@ -245,12 +245,12 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.DataTablePanel
             }
         }
 
-        private void GetContentTypeDropDown(bool isActive)
+        private void ShowContentTypeDropdown(bool show)
         {
             if (_tableContainer.TableAttr.Count != 0)
             {
-                _content.DataTypeSearchInputField.gameObject.SetActive(isActive);
-                if (isActive)
+                _content.DataTypeSearchInputField.gameObject.SetActive(show);
+                if (show)
                 {
                     // Table content types carry a three-character prefix, which is dropped for
                     // display. Option 0 is a placeholder, so a real choice has an index of 1 or
@@ -270,7 +270,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.DataTablePanel
                     if (_content.DataTypeButtons.Count > 0)
                     {
                         InputHandler.Instance.SetClickOutside(() => {
-                            GetContentTypeDropDown(false);
+                            ShowContentTypeDropdown(false);
                         }, _content.DataTypeSearchInputField.RectTr(), _content.DataTypeSearchInputField.DropdownContent);
                     }
                 }
@@ -360,7 +360,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.DataTablePanel
                             
                         _content.RowSearchInputField.gameObject.SetActive(false);
                         _content.AddNewRow.gameObject.SetActive(false);
-                        GetContentTypeDropDown(true);
+                        ShowContentTypeDropdown(true);
                     }
                 }));
 

@@ -16,7 +16,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Utility.Graphs
         readonly int _ticksX;
         readonly int _skipIntervalsX;
         readonly bool _autoShrinkMinX;
-        readonly bool _autoGrowkMinX;
+        readonly bool _autoGrowMinX;
         readonly bool _autoShrinkMaxX;
         readonly bool _autoGrowMaxX;
         
@@ -25,7 +25,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Utility.Graphs
         readonly int _ticksY;
         readonly int _skipIntervalsY;
         readonly bool _autoShrinkMinY;
-        readonly bool _autoGrowkMinY;
+        readonly bool _autoGrowMinY;
         readonly bool _autoShrinkMaxY;
         readonly bool _autoGrowMaxY;
         
@@ -40,7 +40,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Utility.Graphs
             _ticksX    = graph.xAxis.AxisNumTicks;
             _skipIntervalsX = graph.xAxis.AxisLabelSkipInterval;
             _autoShrinkMinX = graph.xAxis.MinAutoShrink;
-            _autoGrowkMinX  = graph.xAxis.MinAutoGrow;
+            _autoGrowMinX  = graph.xAxis.MinAutoGrow;
             _autoShrinkMaxX = graph.xAxis.MaxAutoShrink;
             _autoGrowMaxX   = graph.xAxis.MaxAutoGrow;
 
@@ -49,7 +49,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Utility.Graphs
             _ticksY    = graph.yAxis.AxisNumTicks;
             _skipIntervalsY = graph.yAxis.AxisLabelSkipInterval;
             _autoShrinkMinY = graph.yAxis.MinAutoShrink;
-            _autoGrowkMinY  = graph.yAxis.MinAutoGrow;
+            _autoGrowMinY  = graph.yAxis.MinAutoGrow;
             _autoShrinkMaxY = graph.yAxis.MaxAutoShrink;
             _autoGrowMaxY   = graph.yAxis.MaxAutoGrow;
         }
@@ -59,7 +59,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Utility.Graphs
             // On both axes the auto grow/shrink flags are written before the min and max values.
             // Keep that order when adding fields.
             _graph.xAxis.MinAutoShrink = _autoShrinkMinX;
-            _graph.xAxis.MinAutoGrow   = _autoGrowkMinX;
+            _graph.xAxis.MinAutoGrow   = _autoGrowMinX;
             _graph.xAxis.MaxAutoShrink = _autoShrinkMaxX;
             _graph.xAxis.MaxAutoGrow   = _autoGrowMaxX;
 
@@ -69,7 +69,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Utility.Graphs
             _graph.xAxis.AxisLabelSkipInterval = _skipIntervalsX;
 
             _graph.yAxis.MinAutoShrink = _autoShrinkMinY;
-            _graph.yAxis.MinAutoGrow   = _autoGrowkMinY;
+            _graph.yAxis.MinAutoGrow   = _autoGrowMinY;
             _graph.yAxis.MaxAutoShrink = _autoShrinkMaxY;
             _graph.yAxis.MaxAutoGrow   = _autoGrowMaxY;
 

@@ -29,7 +29,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Utility.Tooltip
 			=> new TooltipState(text, arrowTarget, alignment);
 		public static TooltipState PointToScreenPosition(string text, Func<Vector2> getScreenPosition, Alignment alignment = Alignment.Top)
 			=> new TooltipState(text, getScreenPosition, alignment);
-		public static TooltipState PointToWortldPosition(string text, Func<Vector3> getWorldPosition, Alignment alignment = Alignment.Top)
+		public static TooltipState PointToWorldPosition(string text, Func<Vector3> getWorldPosition, Alignment alignment = Alignment.Top)
 			=> new TooltipState(text, getWorldPosition, alignment);
 
 		/// <summary>

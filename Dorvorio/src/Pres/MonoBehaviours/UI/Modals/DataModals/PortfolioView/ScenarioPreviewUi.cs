@@ -108,7 +108,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
             sharePopup.Clear();
             // With no loaded permissions the share level falls back to 0.
             sharePopup.InitPermissions(_scenario.PermissionLoader, _scenario.Name, _scenario.ContentId,
-                (Core.PermissionHandling.ShareLevel)(_scenario.PermissionLoader.Permissions?.ShareLevel ?? 0));
+                _scenario.PermissionLoader.Permissions?.ShareLevel ?? 0);
         }
 
         /// <summary>

@@ -141,8 +141,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.Preferences.Categories
             _2dMapStylesDropdown.onValueChanged.AddListener(index =>
                 AppManagers.MapManager.Instance.Activate2dMapSetup(_mapSetupCache[index].ContentId, true));
 
-            var mapSetupGlogbe = _mapSetupCache.FirstOrDefault(m => m.ContentId.Equals(savedPreferences.MapSetupGlobe));
-            int indexGlobe = mapSetupGlogbe != null ? _mapSetupCache.IndexOf(mapSetupGlogbe) : 0;
+            var mapSetupGlobe = _mapSetupCache.FirstOrDefault(m => m.ContentId.Equals(savedPreferences.MapSetupGlobe));
+            int indexGlobe = mapSetupGlobe != null ? _mapSetupCache.IndexOf(mapSetupGlobe) : 0;
             _globeMapStylesDropdown.value = indexGlobe;
             _globeMapStylesDropdown.onValueChanged.AddListener(index =>
                 AppManagers.MapManager.Instance.ActivateGlobeMapSetup(_mapSetupCache[index].ContentId, true));

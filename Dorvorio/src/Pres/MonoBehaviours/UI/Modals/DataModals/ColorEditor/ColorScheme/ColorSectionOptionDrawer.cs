@@ -268,7 +268,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor.ColorSch
                         // here instead.
                         hasPermissionToAttr |= item.CheckPermissionForMappingAttribute();
                         if (item.ColorMap.Name != "Default")
-                            item.ColorMap.PermissionLoader.OnGotPermissions += IsAllSubOptionPermissionLoaded;
+                            item.ColorMap.PermissionLoader.OnGotPermissions += OnSubOptionPermissionsLoaded;
                     }
 
                     if (!hasPermissionToAttr)
@@ -284,7 +284,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor.ColorSch
             }
         }
 
-        private void IsAllSubOptionPermissionLoaded(IContentPermissions permission)
+        private void OnSubOptionPermissionsLoaded(IContentPermissions permission)
         {
             var countLoaded = _subOptionLayout.LayoutUiItems.Count(item =>
                 item.ColorMap.PermissionLoader?.HasPermissionsLoaded ?? false);
@@ -302,7 +302,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.ColorEditor.ColorSch
                 {
                     // Unsubscribes once everything is loaded so that later permission events do
                     // not re-run this.
-                    item.ColorMap.PermissionLoader.OnGotPermissions -= IsAllSubOptionPermissionLoaded;
+                    item.ColorMap.PermissionLoader.OnGotPermissions -= OnSubOptionPermissionsLoaded;
                 }
             }
         }
