@@ -69,7 +69,7 @@ namespace Dorvorio.DataManagerStudio
                         });
 
 
-                        DataManagerStudio.Instance.WebClient.Search(filter, (req, res) =>OnGotWellboreId(req,res,(CuttingsXrfLog)cpiRaw,file));
+                        DataManagerStudio.Instance.WebClient.Search(filter, (req, res) =>OnGotWellboreId(req,res,cpiRaw,file));
                     }
                     else
                     {

@@ -457,8 +457,7 @@ namespace Dorvorio.IO.API
             };
 
 
-            var url = _baseUrl + string.Format("TenantCustomization/GetTenantLogo/{0}/{1}", palette, tenantId);
-            return url;
+            return _baseUrl + string.Format("TenantCustomization/GetTenantLogo/{0}/{1}", palette, tenantId);
         }
 
 
@@ -1249,7 +1248,7 @@ namespace Dorvorio.IO.API
             request.AddHeader("Abp.TenantId", _tenantIdNumber);
             request.AddHeader("authorization", "Bearer " + _accessToken);
             var geoJson = new Feature(prospect.GetPolygon(),
-                (object) prospect);
+                prospect);
             geoJson.Properties.Remove("geometry");
             var jsonObject = JsonConvert.SerializeObject(geoJson);
             var bytes = Encoding.UTF8.GetBytes(jsonObject);
@@ -1270,7 +1269,7 @@ namespace Dorvorio.IO.API
             request.AddHeader("authorization", "Bearer " + _accessToken);
 
             var geojson = new Feature(area.GetMultiPolygon(),
-                (object) area);
+                area);
             geojson.Properties.Remove("geometry");
             var jsonObject = JsonConvert.SerializeObject(geojson);
             var bytes = Encoding.UTF8.GetBytes(jsonObject);
@@ -1293,7 +1292,7 @@ namespace Dorvorio.IO.API
             request.AddHeader("authorization", "Bearer " + _accessToken);
 
             var geojson = new Feature(surface.GetMultiPolygon(),
-                (object) surface);
+                surface);
             geojson.Properties.Remove("geometry");
             var jsonObject = JsonConvert.SerializeObject(geojson);
             var bytes = DataManagerFactory.GetSurfaceManager().CreateZipFromText(jsonObject, surface.Name + ".txt");

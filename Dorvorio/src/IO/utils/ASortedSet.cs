@@ -9,29 +9,29 @@ namespace Dorvorio.IO.utils
     /// </summary>
     public class ASortedSet : IEnumerable<string>
     {
-        private readonly List<string> _myList;
+        private readonly List<string> _items;
         private bool _isSorted;
         private readonly bool _isNumericalData;
 
         public ASortedSet()
         {
-            _myList = new List<string>();
+            _items = new List<string>();
             _isSorted = false;
             _isNumericalData = false;
         }
 
         public ASortedSet (bool isNumericData)
         {
-            _myList = new List<string>();
+            _items = new List<string>();
             _isSorted = false;
             _isNumericalData = isNumericData;
         }
         
         public void Add(string s)
         {
-            if (!_myList.Contains(s))
+            if (!_items.Contains(s))
             {
-                _myList.Add(s);
+                _items.Add(s);
                 _isSorted = false;
             }
         }
@@ -45,16 +45,16 @@ namespace Dorvorio.IO.utils
             {
                 if(!_isSorted)
                     Sort();
-                return _myList[index];
+                return _items[index];
             }
 
             // The index is ignored. Setting behaves like Add and does nothing when the value is
             // already present.
             set
             {
-                if (!_myList.Contains(value))
+                if (!_items.Contains(value))
                 {
-                    _myList.Add(value);
+                    _items.Add(value);
                     _isSorted = false;
                 }
             }
@@ -64,7 +64,7 @@ namespace Dorvorio.IO.utils
         {
             if(!_isSorted)
                 Sort();
-            return _myList.ToArray();
+            return _items.ToArray();
         }
 
         public IEnumerator<string> GetEnumerator()
@@ -72,7 +72,7 @@ namespace Dorvorio.IO.utils
             if(!_isSorted)
                 Sort();
 
-            return _myList.GetEnumerator();
+            return _items.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
@@ -84,16 +84,16 @@ namespace Dorvorio.IO.utils
         {
             if (!_isNumericalData)
             {
-                _myList.Sort();
+                _items.Sort();
             }
             else
             {
                 // Used only when the set was constructed with isNumericData true.
-                _myList.Sort(new NumericStringComparer());
+                _items.Sort(new NumericStringComparer());
             }
             _isSorted = true;
         }
 
-        public int Count => _myList.Count;
+        public int Count => _items.Count;
     }
 }

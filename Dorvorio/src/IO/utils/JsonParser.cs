@@ -66,8 +66,7 @@ namespace Dorvorio.IO.utils {
 
         private static JObject TryParseAsJObject(string jsonText) {
             try {
-                var jobj = JObject.Parse(jsonText);
-                return jobj;
+                return JObject.Parse(jsonText);
             }
             catch (Exception e) {
                 Debug.Log("Could not parse to JObject: " + e.Message);

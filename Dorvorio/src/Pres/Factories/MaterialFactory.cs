@@ -47,21 +47,17 @@ namespace Dorvorio.Pres.Factories
             if (heightMapTexture != null)
             {
                 heightMapTexture.filterMode = FilterMode.Trilinear;
-                // The textures are passed on as the sprite's own texture; only the height map gets
-                // trilinear filtering first.
-                var spr = Sprite.Create(heightMapTexture, new Rect(0f, 0f, heightMapTexture.width, heightMapTexture.height), Vector2.one * .5f);
-
-                mat.SetTexture("_HeightMap", spr.texture);
+                // The textures are passed on as they are. The height map and the hillshade get
+                // trilinear filtering first; the outline keeps its own filter mode.
+                mat.SetTexture("_HeightMap", heightMapTexture);
                 if (hillshadeTexture != null)
                 {
                     hillshadeTexture.filterMode = FilterMode.Trilinear;
-                    var spr2 = Sprite.Create(hillshadeTexture, new Rect(0f, 0f, hillshadeTexture.width, hillshadeTexture.height), Vector2.one * .5f);
-                    mat.SetTexture("_HillshadeTexture", spr2.texture);                    
+                    mat.SetTexture("_HillshadeTexture", hillshadeTexture);                    
                 }
                 if (outlineTexture != null)
                 {
-                    var spr3 = Sprite.Create(outlineTexture, new Rect(0f, 0f, outlineTexture.width, outlineTexture.height), Vector2.one * .5f);
-                    mat.SetTexture("_OutlineTexture", spr3.texture);
+                    mat.SetTexture("_OutlineTexture", outlineTexture);
                 }
             }
             return mat;

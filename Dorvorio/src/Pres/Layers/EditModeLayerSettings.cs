@@ -150,7 +150,7 @@ namespace Dorvorio.Pres.Layers
                     newSetting.OnChanged += () => OnChanged?.Invoke();
                 }
                 else
-                    (existingState as EditableSubLayerSettings).ChangeTo(ls);
+                    existingState.ChangeTo(ls);
             }
 
             OnChanged -= setChanges;

@@ -258,8 +258,8 @@ namespace Dorvorio.Pres.Presentations
             // This goes through AssignId and not ClearImage, so an empty id updates the id but
             // leaves the old sprite loaded.
             BackgroundImage?.AssignId(BackgroundImageReferenceId);
-            // A null state falls back to Original because the nullable cast makes ?? apply.
-            BackgroundImageFit = (ImageFitSetting?)state?.BackgroundImageFit ?? ImageFitSetting.Original;
+            // A null state falls back to Original.
+            BackgroundImageFit = state?.BackgroundImageFit ?? ImageFitSetting.Original;
         }
         
         public static bool HasImageExtension(string extension)

@@ -74,8 +74,7 @@ namespace Dorvorio.Core.Managers.AppManagers
         string GetStreamingAssetsFilePath(string fileName)
         {
             // Get the path to the streamingAssets folder
-            string streamingAssetsPath = Path.Combine(Application.streamingAssetsPath, fileName);
-            return streamingAssetsPath;
+            return Path.Combine(Application.streamingAssetsPath, fileName);
         }
     }
 }

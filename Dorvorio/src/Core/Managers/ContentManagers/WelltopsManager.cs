@@ -378,7 +378,7 @@ namespace Dorvorio.Core.Managers.ContentManagers
                 double accumulator = 0;
                 int weltopItems = 0;
 
-                average = accumulator / (double)weltopItems;
+                average = accumulator / weltopItems;
             }
 
             return average;

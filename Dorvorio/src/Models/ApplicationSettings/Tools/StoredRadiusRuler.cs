@@ -65,7 +65,7 @@ namespace Dorvorio.Models.ApplicationSettings.Tools
             return new RadiusRulerData
             {
                 Name = props["Name"].ToString(),
-                Position = (point.Coordinates as IPosition).ToVector2d(),
+                Position = point.Coordinates.ToVector2d(),
                 RadiusSegments = JsonConvert.DeserializeObject<double[]>(props[RadiusSegmentsKey].ToString())
             };
         }

@@ -40,7 +40,7 @@ namespace Dorvorio.Pres.MapObjects.Geometry
 
             // Scales longitude spans down with latitude. At the equator the factor is 1; at 60° it
             // is 1 - (60/90) * 0.5 ≈ 0.667; at the poles it is 0.5.
-            float aspectRatio1 = 1-((Mathf.Abs((float)geoBoundingBox.center.y) / 90) *0.5f);
+            float aspectRatio1 = 1-((Mathf.Abs(geoBoundingBox.center.y) / 90) *0.5f);
             
             // Example: a box 2° wide and 1° tall centred at 60° gives 2 / 1 * 0.667 ≈ 1.33. Zero
             // height gives Infinity, or NaN when the width is also zero.

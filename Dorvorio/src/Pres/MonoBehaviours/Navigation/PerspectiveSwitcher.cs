@@ -17,7 +17,7 @@ namespace Dorvorio.Pres.MonoBehaviours.Navigation {
         public bool orthoOn;
 
         public void Start () {
-            aspect = (float)Screen.width / (float)Screen.height;
+            aspect = (float)Screen.width / Screen.height;
 
             // Half-width is orthographicSize scaled by aspect, so on a 1920x1080 screen with size
             // 50 the box spans about -88.9..88.9 by -50..50.
@@ -33,7 +33,7 @@ namespace Dorvorio.Pres.MonoBehaviours.Navigation {
         /// with no blend.
         /// </summary>
         public void UpdateZoom() {
-            aspect = (float)Screen.width / (float)Screen.height;
+            aspect = (float)Screen.width / Screen.height;
 
             ortho = Matrix4x4.Ortho(-orthographicSize * aspect, orthographicSize * aspect, -orthographicSize, orthographicSize, near, far);
 

@@ -297,7 +297,7 @@ namespace Dorvorio.Pres.MonoBehaviours.Map.MapTools
             _label.transform.localScale = Vector3.one * BaseScale;
         }
 
-        public void SetEdiatble(bool isEditable)
+        public void SetEditable(bool isEditable)
         {
             _isEditable = isEditable;
             _geoPoint.SetIsEditable(isEditable);
@@ -320,8 +320,7 @@ namespace Dorvorio.Pres.MonoBehaviours.Map.MapTools
         public override GeoJSON.Net.Geometry.IGeometryObject GetGeometry()
         {
             Vector2d geoPosition = _geoPoint.GeoPosition;
-            IGeometryObject pnt = new GeoJSON.Net.Geometry.Point(new Position(geoPosition.x, geoPosition.y));
-            return pnt;
+            return new GeoJSON.Net.Geometry.Point(new Position(geoPosition.x, geoPosition.y));
         }
 
         public override Dictionary<string, object> GetCustomProperties()

@@ -142,7 +142,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components
             header.Label = UiSetupProvider.NewTextObjectTMP("Label", rectTr);
             header.IsActiveToggle = UiSetupProvider.CreateUiElement<Toggle>("IsActiveToggle", rectTr);
             header.IsActiveToggleBg = UiSetupProvider.NewImageObject("Background", header.IsActiveToggle.RectTr());
-            header.ToggleButton = UiSetupProvider.NewButtonObject("ToggleButton", rectTr, (Sprite) null);
+            header.ToggleButton = UiSetupProvider.NewButtonObject("ToggleButton", rectTr, null);
             header.ToggleIcon = UiSetupProvider.NewImageObject("Arrow", header.ToggleButton.RectTr()).rectTransform;
             return header;
         }

@@ -30,7 +30,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Dockables
         /// </summary>
         public override UiSectionRef[] SectionRefChildren => _blocks
             .Where(b => b != null).OrderBy(b =>
-                (int) ContentAlignment == (int) AlignmentAxis.Horizontal
+                ContentAlignment == AlignmentAxis.Horizontal
                     ? b.RectTr.anchorMin.x
                     : Mathf.Abs(1f - b.RectTr.anchorMin.y)).Select(b => b.SectionSetting(!HasEmpty))
             .ToArray();

@@ -52,8 +52,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals
         private void ValidateForm()
         {
             string email = "support@helpdesk.example";
-            string subject = MyEscapeURL(_subjectInputField.text);
-            string body = MyEscapeURL(_messageInputField.text);
+            string subject = EscapeForMailto(_subjectInputField.text);
+            string body = EscapeForMailto(_messageInputField.text);
             // Only hands a mailto link to the OS mail client. Nothing is sent from the app, and
             // the chosen type is not part of the link.
             PlatformSpecificCodeSwitcher.OpenUrl($"mailto:{email}?subject={subject}&body={body}");
@@ -69,11 +69,11 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals
             Close();
         }
 
-        private string MyEscapeURL(string url)
+        private string EscapeForMailto(string text)
         {
             // EscapeURL encodes spaces as '+'. Mail clients show '+' as-is in mailto subject and
             // body, so spaces become %20 instead, for example "a b" becomes "a%20b".
-            return UnityWebRequest.EscapeURL(url).Replace("+", "%20");
+            return UnityWebRequest.EscapeURL(text).Replace("+", "%20");
         }
     }
 }

@@ -274,7 +274,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.Layers
 
             SubscribeLoadingState();
 
-            SetWaringActive(false);
+            SetWarningActive(false);
             _menuFader.ShowImmediate();
 
             SyncUi();
@@ -404,7 +404,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.Layers
 
                 // When permissions have not loaded or failed, the level falls back to 0. The menu
                 // is then built for that lowest level.
-                var sharePermissions = (ShareLevel)(_dataSource.PermissionLoader.Permissions?.ShareLevel ?? 0);
+                var sharePermissions = _dataSource.PermissionLoader.Permissions?.ShareLevel ?? 0;
 
                 if (_isTemplate)
                 {
@@ -439,7 +439,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.Layers
                                         _dataSource.Name,
                                         _dataSource.ContentId,
                                         _dataSource.SubLayers.SelectMany(x => x.LayerContent).ToArray(),
-                                        (ShareLevel)(_dataSource.PermissionLoader.Permissions?.ShareLevel ?? 0)
+                                        _dataSource.PermissionLoader.Permissions?.ShareLevel ?? 0
                                     );
                                 }
                                 else if (_type == Type.Layer)
@@ -448,7 +448,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.Layers
                                         _dataSource.PermissionLoader,
                                         _layer.Name,
                                         _layer.ContentId,
-                                        (ShareLevel)(_dataSource.PermissionLoader.Permissions?.ShareLevel ?? 0)
+                                        _dataSource.PermissionLoader.Permissions?.ShareLevel ?? 0
                                     );
                                 }
                             }));
@@ -565,12 +565,12 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.Layers
             _button.interactable = !_isMainLayer && !_isTemplate;
         }
 
-        public void SetWaringActive(bool active)
+        public void SetWarningActive(bool active)
         {
-            SetWaringActive(active, string.Empty);
+            SetWarningActive(active, string.Empty);
         }
 
-        public void SetWaringActive(bool active, string tooltip)
+        public void SetWarningActive(bool active, string tooltip)
         {
             _warningIcon.gameObject.SetActive(active);
             _warningIndicator.gameObject.SetActive(active);

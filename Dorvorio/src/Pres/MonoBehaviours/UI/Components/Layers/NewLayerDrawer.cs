@@ -187,7 +187,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.Layers
                 {
                     // Defaults to the type of the source's last sub-layer, matched by display
                     // name; with no match, index 0 is used.
-                    var type = ((ISubLayer)_dataSource.SubLayers.Last()).DataTypeInfo.Type;
+                    var type = _dataSource.SubLayers.Last().DataTypeInfo.Type;
                     var index = 0;
                     for (var i = 0; i < typeNames.Length; i++)
                     {

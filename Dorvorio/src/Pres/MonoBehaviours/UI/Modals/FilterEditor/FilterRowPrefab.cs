@@ -486,14 +486,10 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.FilterEditor
                 else if (_valueRangeSlider.isActiveAndEnabled)
                 {
                     SliderSetValue = minSliderValue;
-                    var value = minSliderValue;
-                    var ops0 = operatorL;
-                    var ops1 = maxSliderValue;
-                    var ops2 = operatorH;
                     // Encodes the range as "op min&op max", e.g. "< 10&<= 20", which
                     // ParseRangeValue splits on '&' and then on a space.
-                    var compareValue = ops0 + " " + value.ToString(CultureInfo.InvariantCulture) + "&" + ops2 + " " +
-                                       ops1.ToString(CultureInfo.InvariantCulture);
+                    var compareValue = operatorL + " " + minSliderValue.ToString(CultureInfo.InvariantCulture) + "&" + operatorH + " " +
+                                       maxSliderValue.ToString(CultureInfo.InvariantCulture);
                     if (RowParams is null)
                     {
                         RowParams = new FilterQuery(_rowIsEnabled, new QueryParameterDto(logicalOperator, propertyType,

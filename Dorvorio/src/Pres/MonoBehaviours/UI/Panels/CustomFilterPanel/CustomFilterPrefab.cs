@@ -198,8 +198,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.CustomFilterPanel
             try
             {
                 // A missing share level falls back to 0 cast to ShareLevel.
-                shareLevel = (ShareLevel)(Model.PermissionLoader.Permissions?.ShareLevel ?? 0);
-                _optionsCache.Add(new SubMenu(SharePopup.GetShareOptionName((ShareLevel)((Model.PermissionLoader.Permissions?.ShareLevel) ?? 0)), icons.Share, Popups.GetPopup<SharePopup>, SetShareDialog));
+                shareLevel = Model.PermissionLoader.Permissions?.ShareLevel ?? 0;
+                _optionsCache.Add(new SubMenu(SharePopup.GetShareOptionName((Model.PermissionLoader.Permissions?.ShareLevel) ?? 0), icons.Share, Popups.GetPopup<SharePopup>, SetShareDialog));
             }
             catch (Exception e)
             {
@@ -242,7 +242,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.CustomFilterPanel
             _popups.GetPopupNullable<DataSourcePartsPopup>()?.Hide();
             if (popup is SharePopup sharePopup)
             {
-                sharePopup.InitPermissions(Model.PermissionLoader, Model.Name, Model.Id, (ShareLevel)((Model.PermissionLoader.Permissions?.ShareLevel) ?? 0));
+                sharePopup.InitPermissions(Model.PermissionLoader, Model.Name, Model.Id, (Model.PermissionLoader.Permissions?.ShareLevel) ?? 0);
             }
         }
         private void SetOptionsPopup()

@@ -384,7 +384,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.SettingsPanels
                 // The palette list grows with the number of preset attributes and is capped at the
                 // height read from the layout in Init. For example, 4 items of 30 units give 120,
                 // and with a cap of 200 the list is 120 high.
-                float height = (float)mapLayer.ColorableAttribute.AttributeWithPresetColor.Length * attributeHeight;
+                float height = mapLayer.ColorableAttribute.AttributeWithPresetColor.Length * attributeHeight;
                 if (height < maxScrollViewHeight)
                     _scrollRectPaletteListContainer.GetComponent<RectTransform>().sizeDelta = new Vector2(_scrollRectPaletteListContainer.GetComponent<RectTransform>().sizeDelta.x, height);
                 else

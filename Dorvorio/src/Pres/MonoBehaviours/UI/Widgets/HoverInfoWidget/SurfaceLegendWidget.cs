@@ -276,7 +276,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.HoverInfoWidget
             // Round is for cleaner range values
             int minDepth = RoundDown(Mathf.FloorToInt(minMaxDepth.x), colorsSections);
             int maxDepth = RoundUp(Mathf.CeilToInt(minMaxDepth.y), colorsSections);
-            float sizeOfSection = (float)(maxDepth - minDepth);
+            float sizeOfSection = maxDepth - minDepth;
             int amountOfLegendBars = Mathf.CeilToInt(sizeOfSection / colorsSections); // original color section size
             var newColorSections = colorsSections;
             var amountOfColorsExceeded = false;

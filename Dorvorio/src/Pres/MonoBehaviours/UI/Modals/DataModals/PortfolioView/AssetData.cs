@@ -137,7 +137,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
 
             // Stored as a whole percentage, e.g. 0.27 becomes 27; a total of zero or below leaves
             // it null.
-            ProspectPgPercentage = prospectTotalP > 0 ? (float?)Mathf.Round((float)prospectTotalP * 100) : null;
+            ProspectPgPercentage = prospectTotalP > 0 ? Mathf.Round((float)prospectTotalP * 100) : null;
 
             if (ProspectPgPercentage.HasValue)
             {

@@ -62,8 +62,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
             var colorManager = Singleton<ColorManager>.Instance;
             static Color GetCompanyUnityColor(string company, ColorManager colorManager)
             {
-                var rgbLikeon = colorManager.GetColor("Companies", company);
-                return rgbLikeon.ToUnityColor(1f);
+                var companyColor = colorManager.GetColor("Companies", company);
+                return companyColor.ToUnityColor(1f);
             }
             foreach (var licensee in Licensees)
             {

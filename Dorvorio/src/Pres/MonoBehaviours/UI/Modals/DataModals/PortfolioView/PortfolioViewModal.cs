@@ -1496,7 +1496,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
             // The x-axis covers the union of year ranges of active profiles. With none, the
             // renderer chooses the scale.
             IntRange[] visibleYearRanges = GetAllActiveProfilesStates().Select(p => p.YearRange).Where(r => r != null).ToArray();
-            FloatRange? yearRange = !visibleYearRanges.HasContent() ? (FloatRange?) null : new FloatRange(visibleYearRanges.Min(r => r.From), visibleYearRanges.Max(r => r.To));
+            FloatRange? yearRange = !visibleYearRanges.HasContent() ? null : new FloatRange(visibleYearRanges.Min(r => r.From), visibleYearRanges.Max(r => r.To));
 
             // The y scale for an empty plot is taken from the plain models only when no licensee
             // is selected.

@@ -202,7 +202,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
 
             sortName += Profile.OriginalFileName;
 
-            if (!float.IsNaN((float)Profile.SheetNumber))
+            if (!float.IsNaN(Profile.SheetNumber))
             {
                 // Numbers that are already 3 or more characters long get no padding, because the
                 // loop does not run for a zero or negative difference.
@@ -237,8 +237,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.DataModals.PortfolioView
             if (ReferenceEquals(y, null)) return 1;
             if (ReferenceEquals(x, null)) return -1;
 
-            int result = string.Compare(x.GetSortName(), y.GetSortName(), StringComparison.Ordinal);
-            return result;
+            return string.Compare(x.GetSortName(), y.GetSortName(), StringComparison.Ordinal);
         }
 
         public int CompareTo(ProfileState other)

@@ -240,7 +240,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel.Attachments
             {
                 // Despite its name, readOnly holds the share level. Missing permissions fall back
                 // to 0.
-                var readOnly = (ShareLevel)(_permissionProfileSet.PermissionLoader.Permissions?.ShareLevel ?? 0);
+                var readOnly = _permissionProfileSet.PermissionLoader.Permissions?.ShareLevel ?? 0;
 
                 yield return new MenuRowText(header, MenuRowTextType.Header);
                 if (!description.IsNullOrWhitespace() && description != header)
@@ -263,7 +263,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.InformationPanel.Attachments
                         (popup as SharePopup).InitPermissions(_permissionProfileSet.PermissionLoader, ProfileSetName,
                             ProfileSet.ContentId,
                             _productionProfile.Select(x => x.ContentId).ToArray(),
-                            (ShareLevel)(_permissionProfileSet.PermissionLoader.Permissions?.ShareLevel ?? 0));
+                            _permissionProfileSet.PermissionLoader.Permissions?.ShareLevel ?? 0);
                         _permissionProfileSet.PermissionLoader.OnPermissionsLoaded += RefreshProductionProfilePermission;
                     });
                 // Rename and delete are offered only at admin level; other levels see a note
