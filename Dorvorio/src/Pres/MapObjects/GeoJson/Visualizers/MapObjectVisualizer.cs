@@ -145,17 +145,7 @@ namespace Dorvorio.Pres.MapObjects.GeoJson.Visualizers
             {
                 // Unhooks the previous object before hooking the new one, so that re-running Init
                 // on the same object does not stack duplicate handlers.
-                if (MapObject != null)
-                {
-                    MapObject.IsSelected.OnChanged -= SetSelected;
-                    MapObject.IsHovered.OnChanged -= SetHovered;
-                    MapObject.OnGeometryUpdated -= FullRefresh;
-                    MapObject.WatchableHighlightFadeState.OnValueChanged -= RefreshHighlightFade;
-                    MapObject.ActiveAttribute.OnValueChanged -= ForceUpdateMaterial;
-                    MapObject.AttributeValUpdate -= UpdateMaterial;
-                    ApplicationSettings.UserPreferences._wHighlightFadeMapObjects.OnValueChanged -= RefreshHighlightFade;
-                    Singleton<ColorManager>.Instance.OnMappingLayerUpdated -= ColorDataModalUpdated;
-                }
+                UnsubscribeMapObject();
 
                 if (mapObject != null)
                 {
@@ -185,13 +175,7 @@ namespace Dorvorio.Pres.MapObjects.GeoJson.Visualizers
 
             void SubscribeLayer(MapObjectSubLayer layer)
             {
-                if (Layer != null)
-                {
-                    Layer.Settings.WatchableOpacity.OnValueChanged -= UpdateColorsTints;
-                    Layer.Settings.WatchableSaturation.OnValueChanged -= UpdateColorsTints;
-                    Layer.Settings.WatchableUseGradient.OnValueChanged -= UpdateColorsTints;
-                    Layer.Settings.WatchableColorAttribute.OnValueChanged -= ForceUpdateMaterial;
-                } 
+                UnsubscribeLayer();
                 
                 // layer must not be null here. A MapObject whose Layer is not a MapObjectSubLayer
                 // arrives as null from the as cast and throws at this line.
@@ -574,26 +558,36 @@ namespace Dorvorio.Pres.MapObjects.GeoJson.Visualizers
         {
             if (MapObject != null)
             {
-                MapObject.IsSelected.OnChanged -= SetSelected;
-                MapObject.IsHovered.OnChanged -= SetHovered;
-                MapObject.OnGeometryUpdated -= FullRefresh;
-                MapObject.WatchableHighlightFadeState.OnValueChanged -= RefreshHighlightFade;
-                MapObject.ActiveAttribute.OnValueChanged -= ForceUpdateMaterial;
                 MapObject.Layer.Settings.WatchableOpacity.OnValueChanged -= UpdateColorsTints;
-                MapObject.AttributeValUpdate -= UpdateMaterial;
-                ApplicationSettings.UserPreferences._wHighlightFadeMapObjects.OnValueChanged -= RefreshHighlightFade;
-                Singleton<ColorManager>.Instance.OnMappingLayerUpdated -= ColorDataModalUpdated;
             }
 
-            if (Layer != null)
-            {
-                Layer.Settings.WatchableOpacity.OnValueChanged -= UpdateColorsTints;
-                Layer.Settings.WatchableSaturation.OnValueChanged -= UpdateColorsTints;
-                Layer.Settings.WatchableUseGradient.OnValueChanged -= UpdateColorsTints;
-                Layer.Settings.WatchableColorAttribute.OnValueChanged -= ForceUpdateMaterial;
-            }
-
+            UnsubscribeMapObject();
+            UnsubscribeLayer();
             OnDestroying?.Invoke();
+        }
+
+        private void UnsubscribeMapObject()
+        {
+            if (MapObject == null) return;
+
+            MapObject.IsSelected.OnChanged -= SetSelected;
+            MapObject.IsHovered.OnChanged -= SetHovered;
+            MapObject.OnGeometryUpdated -= FullRefresh;
+            MapObject.WatchableHighlightFadeState.OnValueChanged -= RefreshHighlightFade;
+            MapObject.ActiveAttribute.OnValueChanged -= ForceUpdateMaterial;
+            MapObject.AttributeValUpdate -= UpdateMaterial;
+            ApplicationSettings.UserPreferences._wHighlightFadeMapObjects.OnValueChanged -= RefreshHighlightFade;
+            Singleton<ColorManager>.Instance.OnMappingLayerUpdated -= ColorDataModalUpdated;
+        }
+
+        private void UnsubscribeLayer()
+        {
+            if (Layer == null) return;
+
+            Layer.Settings.WatchableOpacity.OnValueChanged -= UpdateColorsTints;
+            Layer.Settings.WatchableSaturation.OnValueChanged -= UpdateColorsTints;
+            Layer.Settings.WatchableUseGradient.OnValueChanged -= UpdateColorsTints;
+            Layer.Settings.WatchableColorAttribute.OnValueChanged -= ForceUpdateMaterial;
         }
     }
 }
