@@ -25,7 +25,6 @@ namespace Dorvorio.Tests.Updater
             using var server = ApiServerApp.Start("http://127.0.0.1:0", null);
             var config = ScriptableObject.CreateInstance<UpdaterConfig>();
             config.StorageAccount = server.BaseUrl;
-            config.AccessKey = "key";
             config.BaseUrl = server.BaseUrl + "/";
             config.ContainerDev = "updates";
             var updater = new GameObject("Updater").AddComponent<UpdaterController>();
@@ -48,6 +47,9 @@ namespace Dorvorio.Tests.Updater
             {
                 entry.Write(Encoding.UTF8.GetBytes("build 1.1.0"));
             }
+            // Publishing from the editor holds the access key; the player above needs none.
+            config.AccessKey = "key";
+            updater.GetChangeLog();
             updater.UploadChangeLog(new ChangeLog(new List<ChangeLogItem>
             {
                 new ChangeLogItem("1.0.0", "First release", "2024-01-10"),

@@ -32,9 +32,14 @@ namespace TormeNia.Updater.Scripts.Core
 
     public void Init()
     {
-      if (string.IsNullOrEmpty(Config.StorageAccount) || string.IsNullOrEmpty(Config.AccessKey)) Debug.LogError("Storage account and access key are required. Enter storage account and access key in Unity Editor");
-      _client = StorageServiceClient.Create(Config.StorageAccount, Config.AccessKey, "2017-04-17");
-      _blobService = _client.GetBlobService();
+      // The access key is for uploading builds from the editor; a player reads the public
+      // BaseUrl and neither needs nor holds the key.
+      if (Application.isEditor)
+      {
+        if (string.IsNullOrEmpty(Config.StorageAccount) || string.IsNullOrEmpty(Config.AccessKey)) Debug.LogError("Storage account and access key are required. Enter storage account and access key in Unity Editor");
+        _client = StorageServiceClient.Create(Config.StorageAccount, Config.AccessKey, "2017-04-17");
+        _blobService = _client.GetBlobService();
+      }
 
       _exePath = Application.dataPath;
       if (Application.platform == RuntimePlatform.OSXPlayer)
