@@ -37,6 +37,8 @@ namespace Dorvorio.Tests.SharedModels
 
             Assert.Equal(12f, Conversions.ParseFloat("12 m", float.NaN, cleaner));
             Assert.Equal(1200, Conversions.ParseInt("1 200", 0, cleaner));
+            Assert.Equal(12.0, Conversions.ParseDouble("12 m", double.NaN, cleaner));
+            Assert.Equal(5, Conversions.ParseInt(null, 5, cleaner));
             Assert.True(float.IsNaN(Conversions.ParseFloat("12 m")));
         }
 
@@ -50,12 +52,13 @@ namespace Dorvorio.Tests.SharedModels
         [Fact]
         public void DatesFromARowAreReadWithThePatternAndNullMeansMissing()
         {
-            var row = new Dictionary<string, string> { { "Spud", "01.02.2020" }, { "Completed", "null" } };
+            var row = new Dictionary<string, string> { { "Spud", "01.02.2020" }, { "Completed", "null" }, { "Survey", "spring 2020" } };
             var fallback = new DateTime(1900, 1, 1);
 
             Assert.Equal(new DateTime(2020, 2, 1), Conversions.ParseDate(row, "Spud", "dd.MM.yyyy", fallback));
             Assert.Equal(fallback, Conversions.ParseDate(row, "Completed", "dd.MM.yyyy", fallback));
             Assert.Equal(fallback, Conversions.ParseDate(row, "Absent", "dd.MM.yyyy", fallback));
+            Assert.Equal(fallback, Conversions.ParseDate(row, "Survey", "dd.MM.yyyy", fallback));
         }
 
         [Fact]

@@ -19,6 +19,8 @@ namespace Dorvorio.Tests.SharedModels
             Assert.Equal(250.0, Utils.ParseDouble("250 m", double.NaN, cleaner));
             Assert.True(double.IsNaN(Utils.ParseDouble(null)));
             Assert.Equal(0, Utils.ParseInt("two"));
+            Assert.Equal(4, Utils.ParseInt(null, 4, cleaner));
+            Assert.Equal(4, Shared.Models.NOD.Prospect.Utils.ParseInt(null, 4, new Shared.Models.NOD.Prospect.StandardStringNumberCleaner(new[] { " m" })));
             Assert.Equal(string.Empty, Utils.TryParseString(null));
         }
     }

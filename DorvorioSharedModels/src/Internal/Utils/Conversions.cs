@@ -35,12 +35,11 @@ namespace Dorvorio.Shared.Models.Internal.Utils
         }
 
         /// <summary>
-        /// Returns an empty string, not the input, when there is no comma. The retry that follows
-        /// then parses "" and falls through to the default or the cleaner.
+        /// Returns the input with each ',' turned into '.', or unchanged when there is no comma.
         /// </summary>
         private static string TryReplaceDelimiter(string input)
         {
-            var res = "";
+            var res = input;
             if (input.Contains(","))
             {
                 res = input.Replace(",", ".");
@@ -67,8 +66,6 @@ namespace Dorvorio.Shared.Models.Internal.Utils
                 {
                     if (cleaner != null)
                     {
-                        // The cleaner receives the comma-replaced text, which is empty when the
-                        // input had no comma.
                         if (!double.TryParse(cleaner.CleanString(strDoubleVal), NumberStyles.Float, CultureInfo.InvariantCulture, out value))
                         {
                             value = defaultValue;
@@ -112,6 +109,7 @@ namespace Dorvorio.Shared.Models.Internal.Utils
         /// </summary>
         public static float ParseFloat(string strFloatVal, float defaultValue, [CanBeNull] IStringNumberCleaner cleaner = null)
         {
+            if (strFloatVal == null) return defaultValue;
             if (!float.TryParse (strFloatVal, NumberStyles.Float, _cultureFormat, out var value))
             {
                 if (cleaner != null)
@@ -167,6 +165,7 @@ namespace Dorvorio.Shared.Models.Internal.Utils
 
         public static int ParseInt(string strIntVal, int defaultValue, [CanBeNull] IStringNumberCleaner cleaner = null)
         {
+            if (strIntVal == null) return defaultValue;
             // Integer style with invariant culture rejects decimals and group separators, so "1.0"
             // falls back to the default.
             if (!int.TryParse (strIntVal, NumberStyles.Integer, _cultureFormat, out var value))
@@ -301,11 +300,9 @@ namespace Dorvorio.Shared.Models.Internal.Utils
                 datePattern = datePattern.Replace (".", "/");
                 strDate = strDate.Replace (".", "/");
 
-                // The result of TryParseExact is ignored. A failed parse returns
-                // DateTime.MinValue, not defaultValue.
-                DateTime.TryParseExact(strDate, datePattern, _cultureFormat, DateTimeStyles.None, out var date);
-
-                return date;
+                // A value that does not match the pattern gives defaultValue.
+                return DateTime.TryParseExact(strDate, datePattern, _cultureFormat, DateTimeStyles.None, out var date)
+                    ? date : defaultValue;
 
             }
 

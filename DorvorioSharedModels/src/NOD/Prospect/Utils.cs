@@ -31,10 +31,15 @@ namespace Dorvorio.Shared.Models.NOD.Prospect
 
         /// <summary>
         /// Tries a plain parse, then a cleaned parse if a cleaner is given, then falls back to the
-        /// default. A null string gives the default, or reaches the cleaner.
+        /// default. A null string gives the default.
         /// </summary>
         public static int ParseInt(this string strIntVal, int defaultValue, IStringNumberCleaner cleaner = null)
         {
+            if (strIntVal == null)
+            {
+                return defaultValue;
+            }
+
             if (!int.TryParse(strIntVal, NumberStyles.Integer, _cultureFormat,
                 out var result))
             {

@@ -32,6 +32,10 @@ namespace Dorvorio.Shared.Models.NPD.Prospect
         /// </summary>
         public static int ParseInt(string strIntVal, int defaultValue, IStringNumberCleaner cleaner = null)
         {
+            if (strIntVal == null)
+            {
+                return defaultValue;
+            }
             var result = 0;
             if (!int.TryParse(strIntVal, NumberStyles.Integer, _cultureFormat, out result))
             {
