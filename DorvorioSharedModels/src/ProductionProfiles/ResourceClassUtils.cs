@@ -32,6 +32,9 @@ namespace Dorvorio.Shared.Models.ProductionProfiles
                 case ResourceClass.ZeroPlusOne:
                     return "0+1 (Produced and in production)";
 
+                case ResourceClass.ZeroToThree:
+                    return "0-3 (Produced to decided for production)";
+
                 case ResourceClass.One:
                     return "1 (In production)";
 
@@ -44,6 +47,9 @@ namespace Dorvorio.Shared.Models.ProductionProfiles
                 // OPPURTUNITY FRAME WORK
                 case ResourceClass.Four:
                     return "4 (Production in clarification phase)";
+
+                case ResourceClass.FourToFive:
+                    return "4-5 (Production in clarification phase to likely, but unclarified)";
 
                 case ResourceClass.Five:
                     return "5 (Production likely, but unclarified)";
