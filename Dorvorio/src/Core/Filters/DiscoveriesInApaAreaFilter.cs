@@ -113,7 +113,8 @@ namespace Dorvorio.Core.Filters
             {
                 var geometryFilter = new[]
                 {
-                    new QueryParameterDto("and", "ContentType", "=", "NpdDiscovery")
+                    new QueryParameterDto("and", "ContentType", "=", "NpdDiscovery"),
+                    new SpatialIntersectsQueryParameterDto("and", geoJsonPoint)
                 };
                 
                 SessionManager.Instance.WebClient.Filter(geometryFilter, AddHitToList);

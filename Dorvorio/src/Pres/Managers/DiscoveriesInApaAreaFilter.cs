@@ -117,7 +117,8 @@ namespace Dorvorio.Pres.Managers
             {
                 var query = new[]
                 {
-                    new QueryParameterDto("and", "ContentType", "=", "NpdDiscovery")
+                    new QueryParameterDto("and", "ContentType", "=", "NpdDiscovery"),
+                    new SpatialIntersectsQueryParameterDto("and", val)
                 };
 
                 SessionManager.Instance.WebClient.Filter(query, AddHitToList);
