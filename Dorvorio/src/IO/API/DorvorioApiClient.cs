@@ -1147,7 +1147,7 @@ namespace Dorvorio.IO.API
             Guid permissionId, OnRequestFinishedDelegate callback)
         {
             var path = "/api/services/app/RoleContentPermissions/CreateOrEdit";
-            var body = new CreateRoleContentPermissionModel(canWrite, isAdmin, roleId, contentId);
+            var body = new UpdateRoleContentPermissionModel(canWrite, isAdmin, roleId, contentId, permissionId);
             var req = NewPostHttpRequest(path, callback);
 
             var stringBody = JsonConvert.SerializeObject(body);
