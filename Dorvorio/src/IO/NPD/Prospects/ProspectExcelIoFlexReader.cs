@@ -288,10 +288,9 @@ namespace Dorvorio.IO.NPD.Prospects
             if (cell.Value.Equals(string.Empty))
                 return ProspectType.NotSet;
 
-            // Enum.Parse is case-sensitive and throws on an unknown name. Through the byte
-            // overload this ends as a logged null result; through the path overload it reaches the
-            // caller.
-            return (ProspectType)Enum.Parse(typeof(ProspectType), FlexReaderUtils.TryParseString(cell));
+            // Matching ignores case; an unknown name gives NotSet, as an empty cell does.
+            return Enum.TryParse(FlexReaderUtils.TryParseString(cell), true, out ProspectType prospectType)
+                ? prospectType : ProspectType.NotSet;
         }
     }
 }

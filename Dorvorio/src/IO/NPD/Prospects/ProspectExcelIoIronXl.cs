@@ -39,11 +39,10 @@ namespace Dorvorio.IO.NPD.Prospects
         Case ParseCase(WorkSheet sheet)
         {
             string caseName = sheet["E2"].StringValue;
-            // Enum.Parse is case-sensitive here and throws on empty text or a name not in
-            // ProspectType, so a blank or misspelt G2 aborts the whole import.
-            ProspectType prospectType = (ProspectType)Enum.Parse(typeof(ProspectType), sheet["G2"].StringValue);
+            // Matching ignores case; a blank or unknown name gives NotSet, as in the FlexReader import.
+            ProspectType prospectType = Enum.TryParse(sheet["G2"].StringValue, true, out ProspectType type) ? type : ProspectType.NotSet;
             HydrocarbonCase hydrocarbonCase =
-                (HydrocarbonCase)Enum.Parse(typeof(HydrocarbonCase), sheet["C4"].StringValue);
+                Enum.TryParse(sheet["C4"].StringValue, true, out HydrocarbonCase hcCase) ? hcCase : HydrocarbonCase.NotSet;
             // IntValue is used, so a fractional number in C5 does not come back as entered.
             int caseNumber = sheet["C5"].IntValue;
 
@@ -240,7 +239,7 @@ namespace Dorvorio.IO.NPD.Prospects
         void SetCaseSheet(WorkSheet sheet, INpdProspect prospectCase)
         {
             sheet["E2"].StringValue = prospectCase.Name;
-            // Writes enum names, which ParseCase turns back with Enum.Parse.
+            // Writes enum names, which ParseCase turns back with Enum.TryParse.
             sheet["G2"].StringValue = prospectCase.ProspectType.ToString();
             sheet["C4"].StringValue = prospectCase.Case.ToString();
             sheet["C5"].IntValue = prospectCase.CaseNumber;
