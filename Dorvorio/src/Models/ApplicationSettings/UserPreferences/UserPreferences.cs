@@ -143,12 +143,13 @@ namespace Dorvorio.Models.ApplicationSettings.UserPreferences
                 if (prefs.SurfaceSettingsCollection != null)
                 {
                     SurfaceSettingsCollection = prefs.SurfaceSettingsCollection;
-                    // Only a restored collection is hooked to SetDirty here; a newly created one
-                    // is not.
                     SurfaceSettingsCollection.OnSettingsChanged += SetDirty;
                 }
                 else
+                {
                     SurfaceSettingsCollection = new SurfaceSettingsCollection();
+                    SurfaceSettingsCollection.OnSettingsChanged += SetDirty;
+                }
                 
                 
                 if (prefs.LayerSettings != null)
@@ -199,6 +200,7 @@ namespace Dorvorio.Models.ApplicationSettings.UserPreferences
                 UiLayoutSettings = UiLayoutSettings.Default;
                 ColorMappingCloudUserSettings = new WatchableList<ColorMappingCloudUserSetting>();
                 SurfaceSettingsCollection = new SurfaceSettingsCollection();
+                SurfaceSettingsCollection.OnSettingsChanged += SetDirty;
                 
                 Theme = 0;
                 MapSetup2d = Guid.Empty;
