@@ -49,9 +49,12 @@ namespace Dorvorio.Tests.Logs
         {
             var log = GenericLog.Parse("25_8-4_CPI.las", Las("FT"));
 
-            Assert.Equal(UnitSystem.Imperial, log.DepthUnitSystem);
+            Assert.Equal(UnitSystem.Metric, log.DepthUnitSystem);
             Assert.Equal(1500.0 * 0.3048, log.DepthValues[0], 3);
             Assert.Equal(log.DepthValues, log.Values["DEPT"]);
+
+            // The composite log is built again from the parsed log and keeps its metres.
+            Assert.Equal(1500.0 * 0.3048, CompositeLog.Parse("25_8-4_CPI.las", Las("FT")).DepthValues[0], 3);
         }
 
         [Fact]

@@ -52,7 +52,8 @@ namespace Dorvorio.Models.WellLogs
                 if (values.TryGetValue(depthKey, out var depthValues))
                 {
                     // Imperial depths are converted to metres and written back into the caller's
-                    // dictionary, so depth is metric from here on.
+                    // dictionary, so depth is metric from here on and the log says so; a log built
+                    // again from these values does not convert them twice.
                     if (DepthUnitSystem.Equals(UnitSystem.Imperial))
                     {
                         var depthValuesMeters = depthValues.ToList().FeetToMeters().ToArray();
@@ -60,6 +61,7 @@ namespace Dorvorio.Models.WellLogs
                         DepthRange = DepthValues.ValueRange();
                         //update values dictionary to hold metric values
                         values[depthKey] = depthValuesMeters;
+                        DepthUnitSystem = UnitSystem.Metric;
                     }
                     else
                     {

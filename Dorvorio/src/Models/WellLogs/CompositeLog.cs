@@ -127,8 +127,8 @@ namespace Dorvorio.Models.WellLogs
 
         public static CompositeLog Parse(string fileName, string logRaw)
         {
-            // GenericLog.Parse has already converted imperial depths, and DepthUnitSystem is
-            // passed on again.
+            // GenericLog.Parse has already converted imperial depths, so DepthUnitSystem is
+            // Metric here.
             var genericLog = GenericLog.Parse(fileName, logRaw);
             var wellbore = genericLog.WellboreName;
             return new CompositeLog(fileName, wellbore, genericLog.NullValues, genericLog.Units, genericLog.Values,
