@@ -29,8 +29,12 @@ namespace Dorvorio.Pres.Attributes
         private ITheme _theme;
         private readonly Func<IMapStyle, Color> _extractColor;
 
-        public ApaAreaStripedMaterialAttribute()
+        /// <summary>
+        /// extractColor picks the stripe colour from the active theme's map style.
+        /// </summary>
+        public ApaAreaStripedMaterialAttribute(Func<IMapStyle, Color> extractColor)
         {
+            _extractColor = extractColor;
             _theme = ApplicationSettings.Theme;
             // After this, a theme change updates _theme, which later colour and material calls
             // use.
