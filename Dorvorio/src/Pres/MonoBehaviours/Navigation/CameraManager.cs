@@ -113,7 +113,7 @@ namespace Dorvorio.Pres.MonoBehaviours.Navigation
                 MapManager.Instance.On2dMapSetupChanged += Set2dMapSetupAttributes;
                 Set2dMapSetupAttributes(MapManager.Instance.Active2dMapSetup);
                 
-                MapManager.Instance.On2dMapSetupChanged += SetGlobeMapSetupAttributes;
+                MapManager.Instance.OnGlobeMapSetupChanged += SetGlobeMapSetupAttributes;
                 SetGlobeMapSetupAttributes(MapManager.Instance.ActiveGlobeMapSetup);
 
                 UiManager.Instance.Canvases.MainCanvas.OnScreenResize += () => OnCameraChangedLightLate?.Invoke();
