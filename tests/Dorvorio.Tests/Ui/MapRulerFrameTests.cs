@@ -37,6 +37,16 @@ namespace Dorvorio.Tests.Ui
             AssertLabelsSpan(60.5, 5.2);
             AssertLabelsSpan(-33.9, -18.4);
 
+            // Views > Well view hides the frame; Views > Map view brings the user's frame back.
+            var cameras = CameraManager.Instance;
+            foreach (var (row, view, frameOn) in new[] { ("Well view", ViewType.Wellbore, false), ("Map view", ViewType.Map, true) })
+            {
+                Commands.Click(Commands.Find("MainCanvasPrefab(Clone)/MainTaskbar/MenuBar/Views/_clickHandler"));
+                Commands.Click(Commands.Find("MainCanvasPrefab(Clone)/PopupsContainer/_popupPrefabs_OptionsPopup(Clone)/" + row + "/_buttonRow/_button"));
+                Assert.True(FrameLoop.RunUntil(() => cameras.CurrentViewType == view && !cameras.InCameraSwitchTransition, 500));
+                Assert.Equal(frameOn, UiManager.Instance.Canvases.MainCanvas.MapRulerFrameOn);
+            }
+
             UiManager.Instance.Canvases.MainCanvas.SetRulerFrameVisible(false);
             Assert.Empty(Object.FindObjectsOfType<MapRulerSectionText>());
         }

@@ -191,9 +191,8 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Canvases
         {
             bool inWellView = view == ViewType.Wellbore;
             WellViewScreenOverlay.gameObject.SetActive(inWellView);
-            // Leaves the map but keeps _rulerFrameActive. When the view is something other than
-            // Map, the frame is forced off and _rulerFrameActive is set to false, so the frame
-            // comes back only through a later explicit SetRulerFrameVisible call.
+            // Outside the Map view the frame is hidden; _rulerFrameActive keeps the user's choice,
+            // so the frame comes back on returning to the map.
             SetRulerFrameVisible(view == ViewType.Map && _rulerFrameActive, false);
             WidgetContainer.SetVisible(!inWellView);
         }
@@ -324,7 +323,7 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Canvases
         /// </summary>
         public void SetRulerFrameVisible(bool visible, bool saveToPrefs)
         {
-            _rulerFrameActive = visible;
+            if (saveToPrefs) _rulerFrameActive = visible;
             // Insets the map by the ruler size on each axis so the ruler does not cover map
             // content.
             _innerMapContainer.SetOffset(visible ? Vector2.one * MapRulerFrame.RulerSize : Vector2.zero);
