@@ -32,6 +32,10 @@ namespace Dorvorio.Tests.Start
             var modals = UiManager.Instance.Canvases.MainCanvas.ModalsContainer;
             Assert.IsType<LayersModal>(modals.CurrentOpenModal.Value);
 
+            // The Layers modal is made fullscreen; a modal opened over it leaves that as it is.
+            Commands.Click(Commands.Find("MainCanvasPrefab(Clone)/ModalsContainer/_fullscreenButtonRow/_fullscreenButton"));
+            Assert.True(modals.GetModal<LayersModal>().FullscreenOn);
+
             // Help opened three times (a click on the open menu closes it) deals its pooled rows out
             // anew each time: a link row opens its one link once, and Attributions none.
             var help = Commands.Find("MainCanvasPrefab(Clone)/MainTaskbar/MenuBar/Help/_clickHandler");
@@ -54,6 +58,8 @@ namespace Dorvorio.Tests.Start
             Assert.Equal(new[] { "[OpenURL] " + DorvorioConstants.DorvorioDocumentationUrl },
                 opened.ToString().Split(Environment.NewLine).Where(l => l.StartsWith("[OpenURL]")));
             Assert.IsType<AttributionsModal>(modals.CurrentOpenModal.Value);
+            Assert.True(modals.GetModal<LayersModal>().FullscreenOn);
+            modals.GetModal<LayersModal>().FullscreenOn = false;
         }
     }
 }

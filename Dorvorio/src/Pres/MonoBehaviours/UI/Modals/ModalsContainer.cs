@@ -196,6 +196,9 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals
       _optionsButton.gameObject.SetActive(modal.Options.HasContent());
       _fullscreenButton.gameObject.SetActive(modal.AllowFullscreenStretch);
       _infoButton.gameObject.SetActive(modal.ContainsDocumentation);
+      // Assigned before sizing so HasOpenModal is true for anything reacting to the change, and
+      // the fullscreen state below is the new modal's.
+      CurrentOpenModal.Value = modal;
       // Lightbox without fullscreen support keeps whatever frame layout the previous call left.
       if (modal.AllowFullscreenStretch)
       {
@@ -204,8 +207,6 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals
       {
         SetFullscreen(false);
       }
-      // Assigned before sizing so HasOpenModal is true for anything reacting to the change.
-      CurrentOpenModal.Value = modal;
       _modalBase.sizeDelta = modal.ModalSize;
       modal.gameObject.SetActive(true);
       modal.IsOpen.Value = true;
