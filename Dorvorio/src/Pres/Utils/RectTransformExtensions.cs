@@ -396,7 +396,7 @@ namespace Dorvorio.Pres.Utils
             }
 
             if(resetOffSet)
-                rectTr.ResetOffset();
+                rectTr.anchoredPosition = Vector2.zero;
             return rectTr;
         }
         
