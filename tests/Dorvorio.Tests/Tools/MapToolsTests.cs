@@ -153,6 +153,23 @@ namespace Dorvorio.Tests.Tools
 
             Assert.Equal(new IMapObjectIdentifier[] { _polygons.Left }, SelectionManager.Instance.SelectedMapObjects);
             SelectionManager.Instance.ClearSelection();
+
+            // A box started with Ctrl held is cancelled when Ctrl is let go first; the mouse
+            // release after it selects nothing.
+            UnityEngine.Input.mousePosition = new Vector2(650, 350);
+            UnityEngine.Input.PressKey(KeyCode.LeftControl);
+            FrameLoop.Run(2);
+            UnityEngine.Input.PressKey(KeyCode.Mouse0);
+            FrameLoop.Run(1);
+            UnityEngine.Input.mousePosition = new Vector2(950, 650);
+            FrameLoop.Run(1);
+            Assert.True(SelectionManager.Instance.SelectionActive);
+            UnityEngine.Input.ReleaseKey(KeyCode.LeftControl);
+            FrameLoop.Run(2);
+            Assert.False(SelectionManager.Instance.SelectionActive);
+            UnityEngine.Input.ReleaseKey(KeyCode.Mouse0);
+            FrameLoop.Run(2);
+            Assert.Empty(SelectionManager.Instance.SelectedMapObjects);
         }
 
         [Fact]

@@ -249,7 +249,12 @@ namespace Dorvorio.Core.Managers.AppManagers
 
 		public void EndSelection() => EndSelection(InputHandler.MousePosition);
 
-		public void CancelSelection() => StartCoroutine(HideSelectionVisualization(0));
+		public void CancelSelection()
+		{
+			// The cancelled selection no longer ends on the next mouse release.
+			SelectionActive = false;
+			StartCoroutine(HideSelectionVisualization(0));
+		}
 
 		private IEnumerator HideSelectionVisualization(float timer = 1.5f)
 		{
