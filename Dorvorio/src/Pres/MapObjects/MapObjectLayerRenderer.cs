@@ -285,14 +285,13 @@ namespace Dorvorio.Pres.MapObjects
 
 		private void ShowVisualizer(MapObjectVisualizer visualizer)
 		{
-			// Compares this renderer's own layer, not the visualizer's.
-			if (gameObject.layer != _visibleLayerIndex)
+			if (visualizer.gameObject.layer != _visibleLayerIndex)
 				SetLayerRecursively(visualizer.gameObject, _visibleLayerIndex);
 		}
 
 		private void HideVisualizer(MapObjectVisualizer visualizer)
 		{
-			if (gameObject.layer != _hiddenLayerIndex)
+			if (visualizer.gameObject.layer != _hiddenLayerIndex)
 				SetLayerRecursively(visualizer.gameObject, _hiddenLayerIndex);
 		}
 		
