@@ -171,10 +171,10 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Widgets.Minimap
             var distance = Vector3.Distance(elementWorldPos, mouseWorldPos);
             var direction = (mouseWorldPos - elementWorldPos).normalized;
 
-            // The 3.75 factor is scaled by the current width against the small width, e.g. 285 /
-            // 194 ≈ 1.47 when enlarged, so a click at the same relative spot moves the camera by
-            // the same world amount at either size.
-            distance *= 3.75f * ((base.gameObject.RectTr().sizeDelta.x/_smallSize.x));
+            // The 3.75 factor is scaled by the small width against the current width, e.g. 194 /
+            // 285 when enlarged, as the pixel distance already grows with the size, so a click at
+            // the same relative spot moves the camera by the same world amount at either size.
+            distance *= 3.75f * ((_smallSize.x/base.gameObject.RectTr().sizeDelta.x));
 
             // Dividing by canvas scale turns screen pixels into canvas units, and dividing by the
             // minimap's x scale accounts for how far it is zoomed.
