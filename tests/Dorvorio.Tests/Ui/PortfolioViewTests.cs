@@ -104,6 +104,13 @@ namespace Dorvorio.Tests.Ui
             double Value(string sheet, int column) => written.GetSheet(sheet).GetRow(9).GetCell(column).NumericCellValue;
             Assert.Equal((2025, 5, 2, 7), (Value("Summary", 0), Value("Summary", 2), Value("Summary", 7), Value("Summary", 9)));
             Assert.Equal((2, 3), (Value("01_Alpha_RNB", 2), Value("02_Beta_RNB", 2)));
+
+            // Unloading the source lets its field and discovery go: the licence manager holds them no more.
+            var assets = new[] { content.FindMapObject(field), content.FindMapObject(discovery) };
+            UiManager.Instance.Canvases.MainCanvas.ModalsContainer.CloseModal();
+            content.RemoveData(source);
+            FrameLoop.Run(5);
+            Assert.DoesNotContain(DataManagerFactory.GetJallatorLicenceManager().OnFieldDataLoaded?.GetInvocationList() ?? Array.Empty<Delegate>(), d => assets.Contains(d.Target));
         }
     }
 }

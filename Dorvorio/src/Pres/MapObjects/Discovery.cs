@@ -45,8 +45,9 @@ namespace Dorvorio.Pres.MapObjects
             Depth = 0;
 
             // The licence manager's event holds a delegate to this object and keeps it reachable
-            // while subscribed.
+            // until the object is disposed.
             DataManagerFactory.GetJallatorLicenceManager().OnFieldDataLoaded += RefreshOptions;
+            OnDestroying += () => DataManagerFactory.GetJallatorLicenceManager().OnFieldDataLoaded -= RefreshOptions;
         }
 
         protected override void CheckDependencies()

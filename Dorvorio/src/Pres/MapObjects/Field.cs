@@ -89,7 +89,7 @@ namespace Dorvorio.Pres.MapObjects
 
         /// <summary>
         /// Licensees, investments and reserves all start empty here. The event subscription keeps
-        /// this object reachable from the licence manager.
+        /// this object reachable from the licence manager until it is disposed.
         /// </summary>
         public Field(Feature field, SubLayer layer) : base(field, layer)
         {
@@ -99,6 +99,7 @@ namespace Dorvorio.Pres.MapObjects
             Reserves = new Utils.Reserves();
 
             DataManagerFactory.GetJallatorLicenceManager().OnFieldDataLoaded += RefreshOptions;
+            OnDestroying += () => DataManagerFactory.GetJallatorLicenceManager().OnFieldDataLoaded -= RefreshOptions;
         }
 
         /// <summary>
