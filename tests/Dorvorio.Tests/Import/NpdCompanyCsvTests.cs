@@ -49,6 +49,7 @@ namespace Dorvorio.Tests.Import
             Assert.Equal(27.56, reserve.CompanyShare);
             Assert.Equal(1234567, reserve.NpdIdField);
             Assert.Equal(3225, reserve.NpdIdCompany);
+            Assert.Throws<FileNotFoundException>(() => new CompanyReservesIoCsv().Load(path + ".missing"));
         }
     }
 }

@@ -12,7 +12,7 @@ namespace Dorvorio.IO.NPD.Companies
 {
     /// <summary>
     /// Reads company reserve shares by fixed column position; unlike the company loader, a field
-    /// that fails to parse gets a default instead of stopping the load.
+    /// that fails to parse gets a default instead of stopping the load. A missing file throws.
     /// </summary>
     public class CompanyReservesIoCsv : ICompanyReservesIo
     {
@@ -134,10 +134,12 @@ namespace Dorvorio.IO.NPD.Companies
             catch (DirectoryNotFoundException exception)
             {
                 Console.WriteLine($"Error reading CompanyReserves CSV file: {exception.Message}");
+                throw;
             }
             catch (FileNotFoundException exception)
             {
                 Console.WriteLine($"Error reading CompanyReserves CSV file: {exception.Message}");
+                throw;
             }
             catch (System.Exception e)
             {
