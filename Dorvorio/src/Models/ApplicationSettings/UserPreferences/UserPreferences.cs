@@ -143,13 +143,9 @@ namespace Dorvorio.Models.ApplicationSettings.UserPreferences
                 if (prefs.SurfaceSettingsCollection != null)
                 {
                     SurfaceSettingsCollection = prefs.SurfaceSettingsCollection;
-                    SurfaceSettingsCollection.OnSettingsChanged += SetDirty;
                 }
                 else
-                {
                     SurfaceSettingsCollection = new SurfaceSettingsCollection();
-                    SurfaceSettingsCollection.OnSettingsChanged += SetDirty;
-                }
                 
                 
                 if (prefs.LayerSettings != null)
@@ -200,7 +196,6 @@ namespace Dorvorio.Models.ApplicationSettings.UserPreferences
                 UiLayoutSettings = UiLayoutSettings.Default;
                 ColorMappingCloudUserSettings = new WatchableList<ColorMappingCloudUserSetting>();
                 SurfaceSettingsCollection = new SurfaceSettingsCollection();
-                SurfaceSettingsCollection.OnSettingsChanged += SetDirty;
                 
                 Theme = 0;
                 MapSetup2d = Guid.Empty;
@@ -209,6 +204,9 @@ namespace Dorvorio.Models.ApplicationSettings.UserPreferences
                 Retina = true;
                 CanvasScale = 0.5f;
             }
+
+            // Restored or new, the surface settings collection schedules a save on each change.
+            SurfaceSettingsCollection.OnSettingsChanged += SetDirty;
 
             // Well view preferences are set on both paths, using a new default object when the
             // profile has none.
