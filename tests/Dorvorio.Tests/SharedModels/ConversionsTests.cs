@@ -43,10 +43,26 @@ namespace Dorvorio.Tests.SharedModels
         }
 
         [Fact]
-        public void BlankDateGivesTheDefaultButUnreadableTextGivesMinValue()
+        public void BlankOrUnreadableDateGivesTheDefault()
         {
             Assert.Equal(DateTime.MaxValue, Conversions.ParseDate("  "));
-            Assert.Equal(DateTime.MinValue, Conversions.ParseDate("not a date"));
+            Assert.Equal(DateTime.MaxValue, Conversions.ParseDate("not a date"));
+        }
+
+        [Fact]
+        public void CommaDecimalsAndSmallFloatsKeepTheirValue()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+            try
+            {
+                Assert.Equal(1.5, Conversions.TryConvertDouble("1,5"));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+            Assert.Equal(0.00001, Conversions.FloatToDouble(1e-5f));
         }
 
         [Fact]

@@ -17,17 +17,18 @@ namespace Dorvorio.Shared.Models.Internal.Utils
         public const double RAD2DEG = 57.29577951308232;
         
         /// <summary>
-        /// Tries the current culture first, then again with '.' replaced by ','. Unparseable text
-        /// gives 0.0, not NaN. A null argument throws on Trim().
+        /// Tries the current culture first, without group separators, then the invariant culture
+        /// with ',' replaced by '.', so "1,5" is 1.5 in any culture. Unparseable text gives 0.0,
+        /// not NaN. A null argument throws on Trim().
         /// </summary>
         public static double TryConvertDouble(string strValue)
         {
             strValue = strValue.Trim();
             var retVal = 0.0;
          
-            if (double.TryParse(strValue, out var d)) {
+            if (double.TryParse(strValue, NumberStyles.Float, CultureInfo.CurrentCulture, out var d)) {
                 retVal = d;
-            } else if (double.TryParse(strValue.Replace(".", ","), out d)) {
+            } else if (double.TryParse(strValue.Replace(",", "."), NumberStyles.Float, _cultureFormat, out d)) {
                 retVal = d;
             }
 
@@ -147,12 +148,12 @@ namespace Dorvorio.Shared.Models.Internal.Utils
         
         /// <summary>
         /// Rounds the widened value to the number of decimals in the float's string form, removing
-        /// widening noise. Example: 0.1f becomes 0.1, not 0.100000001490116. Exponent strings such
-        /// as "1E-05" have no '.', so they get 0 decimals and round to 0.
+        /// widening noise. Example: 0.1f becomes 0.1, not 0.100000001490116. The string is
+        /// written without exponent, so 1E-05f keeps its 5 decimals; Math.Round takes at most 15.
         /// </summary>
         public static double FloatToDouble(float value)
         {
-            var tmp = value.ToString().Replace(',','.').Split('.');
+            var tmp = value.ToString("0.###############", CultureInfo.InvariantCulture).Replace(',','.').Split('.');
             var decimals = tmp.Length == 2 ? tmp[1].Length : 0;
 
             return Math.Round(value, decimals);
@@ -268,13 +269,8 @@ namespace Dorvorio.Shared.Models.Internal.Utils
             {
                 return tempDate;
             }
-            // Only blank input gets defaultDateValue. Other unparseable text returns
-            // DateTime.MinValue from the failed TryParse.
-            if (string.IsNullOrWhiteSpace(date) || date.Equals(string.Empty))
-            {
-                tempDate = defaultDateValue;
-            }
-            return tempDate;
+            // Blank or unparseable text gets defaultDateValue.
+            return defaultDateValue;
         }
 
         public static DateTime ParseDate(string date, string datePattern)
