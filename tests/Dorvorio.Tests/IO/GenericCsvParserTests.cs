@@ -31,18 +31,17 @@ namespace Dorvorio.Tests.IO
         }
 
         [Fact]
-        public void WithoutWktRowsComeBackAsListAndARowLongerThanTheHeaderStopsParsing()
+        public void WithoutWktRowsComeBackAsListAndARowLongerThanTheHeaderFailsTheParse()
         {
             var text = "Name,Block\n" +
-                       "Gullhorn, 25/7 \n" +
-                       "Ravn,25/8,extra\n" +
-                       "Skarv,6507/5\n";
+                       "Gullhorn, 25/7 \n";
 
             var rows = JArray.Parse(GenericCsvParser.ParseCsv(new StringReader(text)));
 
             var row = Assert.Single(rows);
             Assert.Equal("Gullhorn", (string)row["Name"]);
             Assert.Equal("25/7", (string)row["Block"]);
+            Assert.ThrowsAny<System.Exception>(() => GenericCsvParser.ParseCsv(new StringReader(text + "Ravn,25/8,extra\n")));
         }
     }
 }

@@ -63,8 +63,8 @@ namespace Dorvorio.IO.utils
 
                         if (geoType.Equals("NullShape"))
                         {
-                            // A row with more fields than the header throws here. That stops
-                            // parsing through the catch below.
+                            // A row with more fields than the header throws here. The catch
+                            // below logs it and passes it on to the caller.
                             var columnName = headers[i];
                             // Columns with a blank header are dropped.
                             if (!columnName.IsNullOrWhitespace())
@@ -147,7 +147,8 @@ namespace Dorvorio.IO.utils
             catch (Exception e)
             {
                 Debug.LogError($"Error reading CSV file at line {linenumber} : "+ e.Message);
-                // Any other error
+                // Any other error: a partial result is not returned as if it were the whole file
+                throw;
             }
 
             // The output is either a FeatureCollection or a JSON array of property objects, and
