@@ -511,12 +511,12 @@ namespace Dorvorio.Core.Managers.AppManagers
 		public void ClearSelection()
 		{
 			// If nothing is selected, this returns early and VisibilityButtonVal keeps its current
-			// value.
+			// value. Otherwise the visibility goes back to None, which resets the objects' visuals.
 			if (!AnySelected)
 				return;
 
 			_selectedMapObjects.ReplaceAllWith(MapObject.EmptyCollection, false);
-			VisibilityButtonVal.Value = TagVisibilityControlType.None;
+			SetSelectionVisibility(TagVisibilityControlType.None);
 		}
 
 		public readonly SWatchable<TagVisibilityControlType> VisibilityButtonVal = new SWatchable<TagVisibilityControlType>();
