@@ -23,6 +23,7 @@ namespace Dorvorio.Pres.MapObjects
 	public class MapObjectLayerRenderer : MonoBehaviour
 	{
 		private Func<MapObject, MapObjectVisualizer> _getVisualizer;
+		private Action<MapObjectVisualizer> _returnVisualizer;
 
 		private QuadTree<MapObject> _quadTree;
 		private MapObjectSubLayer _layer;
@@ -54,6 +55,7 @@ namespace Dorvorio.Pres.MapObjects
 		{
 			_layer = layer;
 			this._getVisualizer = getVisualizer;
+			_returnVisualizer = returnVisualizer;
 			var mapObjArr = layer.MapObjects.ToArray();
 			
 			// The tree starts with the bounds of the initial objects; later additions extend it.
@@ -62,10 +64,13 @@ namespace Dorvorio.Pres.MapObjects
 			foreach (var m in mapObjArr)
 			{
 				Add(m);
+				m.OnPropertiesUpdated += SetVisibilityDirty;
+				m.OnGeometryUpdatedRef += RefreshBoundingBox;
 			}
 			
 			layer.OnMapObjectsAdded += AddRange;
 			layer.OnMapObjectsRemoved += RemoveRange;
+			layer.OnMapObjectsRemoved += ReturnVisualizers;
 			
 			// View type and layer visibility changes wait half a second before refreshing; other
 			// triggers refresh next frame.
@@ -126,6 +131,20 @@ namespace Dorvorio.Pres.MapObjects
 			{
 				m.OnPropertiesUpdated -= SetVisibilityDirty;
 				m.OnGeometryUpdatedRef -= RefreshBoundingBox;
+			}
+		}
+
+		/// <summary>
+		/// Objects removed from the layer hand their visualizers back to the pool.
+		/// </summary>
+		private void ReturnVisualizers(IEnumerable<MapObject> mapObjects)
+		{
+			foreach (var m in mapObjects)
+			{
+				_currentlyVisibleObjects.Remove(m);
+				if (!_activeVisualizers.TryGetValue(m, out var visualizer)) continue;
+				_activeVisualizers.Remove(m);
+				_returnVisualizer(visualizer);
 			}
 		}
 
@@ -313,6 +332,16 @@ namespace Dorvorio.Pres.MapObjects
 			// During quit, static events are not unsubscribed.
 			if (_isQuitting) return;
 			CamMan.OnCameraChangedLight -= SetVisibilityDirty;
+			CamMan.CurrentViewType.OnValueChanged -= SetVisibilityDirtyDelayed;
+			if (_layer != null)
+			{
+				_layer.OnMapObjectsAdded -= AddRange;
+				_layer.OnMapObjectsRemoved -= RemoveRange;
+				_layer.OnMapObjectsRemoved -= ReturnVisualizers;
+				_layer.IsVisible.OnValueChanged -= SetVisibilityDirtyDelayed;
+				_layer.OnActiveMapObjectsChanged -= SetVisibilityDirty;
+				_layer.Settings.WatchableUseClusters.OnValueChanged -= SetVisibilityDirty;
+			}
 			if (_layer != null && _layer.DataType.GeoType() == Shared.Models.GeoJson.GeoType.Point)
 				ClusterRenderer.OnScatterChanges -= SetVisibilityDirty;
 		}
