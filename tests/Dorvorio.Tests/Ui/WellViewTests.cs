@@ -53,6 +53,8 @@ namespace Dorvorio.Tests.Ui
             Singleton<DataManager>.Instance.LoadDataSourceFromId(source);
             DataTypeContent content = null;
             Assert.True(FrameLoop.RunUntil(() => ContentManager.Instance.TryGetDataTypeContent(DataType.Wellbore, out content) && ids.All(id => content.FindById(id) != null), 500));
+            // A wellbore's own menu offers the well view, which its constructor sets after the base one's.
+            Assert.Contains(content.FindById(ids[0]).AllOptions, o => o.Label == "Well view");
             SelectionManager.Instance.AddSelection(ids.Select(content.FindById));
             var open = "MainCanvasPrefab(Clone)/MainTaskbar/SelectionTaskbar/_selectionActionDrawersContainer/DataTypeOptionsDrawerPrefab(Clone)/_drawer/_options/Open in Well view/_buttonRow/_button";
             Commands.Click(Commands.Find(open));

@@ -104,7 +104,7 @@ namespace Dorvorio.Pres.MapObjects
             Fade
         }
 
-        private readonly IMenuRow[] _coreOptions;
+        private readonly IEnumerable<IMenuRow> _coreOptions;
         private readonly IMenuRow[] _standardMenuOptions;
         private bool _isOverridden;
         public Action<IMenuRow[]> OnOptionsRefreshed;
@@ -217,7 +217,9 @@ namespace Dorvorio.Pres.MapObjects
                 throw;
             }
 
-            IMenuRow[] GetCoreOptions()
+            // The options are built on each read, so EnterInspectView set by a derived
+            // constructor, after this one, still adds its row.
+            IEnumerable<IMenuRow> GetCoreOptions()
             {
                 var style = ApplicationSettings.Theme.UiStyle;
 
@@ -232,7 +234,7 @@ namespace Dorvorio.Pres.MapObjects
                     }
                 }
 
-                return GetOptions().ToArray();
+                return GetOptions();
             }
 
             IMenuRow[] GetStandardMenuOptions()
