@@ -4,6 +4,7 @@ using Dorvorio.Core.Managers.AppManagers;
 using Dorvorio.Player;
 using Dorvorio.Pres.Input.Tools;
 using Dorvorio.Pres.MapObjects;
+using Dorvorio.Pres.MapObjects.GeoJson.Visualizers;
 using Dorvorio.Pres.MapObjects.Tags;
 using Dorvorio.Pres.MonoBehaviours.Map.MapTools;
 using Dorvorio.Pres.MonoBehaviours.Navigation;
@@ -40,7 +41,7 @@ namespace Dorvorio.Tests.Tools
                 Right = Draw(1100);
             }
 
-            private static MapObject Draw(float x)
+            internal static MapObject Draw(float x)
             {
                 var drawn = ToolsManager.Instance.PolygonsLayer.MapObjects.ToList();
                 ToolsManager.Instance.ActivateTool(new ClickDrawTool());
@@ -144,6 +145,19 @@ namespace Dorvorio.Tests.Tools
         }
 
         [Fact]
+        public void ADeletedPolygonHandsBackItsVisualizer()
+        {
+            var third = DrawnPolygons.Draw(300);
+            Assert.True(FrameLoop.RunUntil(() => Object.FindObjectsOfType<PolygonVisualizer>().Any(v => v.MapObject == third), 50));
+
+            ((GenericPolygonMapObject)third).DeleteObject();
+            Commands.Click(UiManager.Instance.Canvases.MainCanvas.DeleteWarning.transform.Find("_confirmButtonRow/_confirmButton").gameObject);
+            FrameLoop.Run(2);
+
+            Assert.DoesNotContain(Object.FindObjectsOfType<PolygonVisualizer>(), v => v.MapObject == third);
+        }
+
+        [Fact]
         public void ABoxSelectionSelectsTheObjectsInsideIt()
         {
             ToolsManager.Instance.ActivateTool(new BoxSelectionTool());
@@ -185,8 +199,12 @@ namespace Dorvorio.Tests.Tools
             Assert.True(FrameLoop.RunUntil(() => !_polygons.Right.IsActive && _polygons.Left.IsActive, 50));
             Commands.Click(Commands.Find(Taskbar + "_customVisibilityContainer/_resetCustomVisibilityButtonRow/_resetCustomVisibilityButton"));
             Assert.True(FrameLoop.RunUntil(() => _polygons.Right.IsActive, 50));
+            Commands.Click(Commands.Find(Taskbar + "_selectionContainer/_visibilityRadioButtons/_buttons_1Row/_buttons_1"));
+            Assert.True(FrameLoop.RunUntil(() => !_polygons.Left.IsActive, 50));
 
+            // Clearing the selection also shows the objects that only-selected hid.
             Commands.Click(Commands.Find(Taskbar + "_selectionContainer/_clearSelectionButtonRow/_clearSelectionButton"));
+            Assert.True(FrameLoop.RunUntil(() => _polygons.Left.IsActive, 50));
             Assert.Equal(0, SelectionManager.Instance.SelectionCount);
             Assert.Null(GameObject.Find(Taskbar + "_selectionContainer"));
         }
