@@ -1,6 +1,8 @@
 using System.IO;
 using System.Linq;
+using Dorvorio.Core.Managers.ContentManagers;
 using Dorvorio.IO.NPD.Welltops;
+using Dorvorio.Models.NPD.Welltops;
 using Xunit;
 
 namespace Dorvorio.Tests.IO
@@ -38,6 +40,18 @@ namespace Dorvorio.Tests.IO
             var reloaded = io.LoadWelltops(new StreamReader(file));
             Assert.Equal(tops.Select(t => (t.Well, t.NpdId, t.Name, t.Top, t.TvdTop)),
                 reloaded.Select(t => (t.Well, t.NpdId, t.Name, t.Top, t.TvdTop)));
+        }
+
+        [Fact]
+        public void TheManagerGivesAFormationsThicknessesTheirAverageAndBases()
+        {
+            var manager = new WelltopsManager();
+            manager.LoadWelltopsFromStream(Header + "25/8-4,1234,UTSIRA FM,1000,990\n25/8-5,1235,UTSIRA FM,1100,1090\n");
+            foreach (Welltop top in manager.GetAllWelltops()) top.Base = top.Top + (top.Well == "25/8-4" ? 100 : 200);
+
+            Assert.Equal(150, manager.GetFormationAverageThickness("UTSIRA FM"));
+            Assert.Equal(new[] { 200.0, 0 }, manager.GetFormationThicknesses("UTSIRA FM", new[] { "25/8-5", "15/9-1" }));
+            Assert.Equal(new[] { 1100.0 }, manager.GetWelltopBaseDepths("UTSIRA FM", new[] { "25/8-4" }));
         }
 
         [Fact]

@@ -377,6 +377,12 @@ namespace Dorvorio.Core.Managers.ContentManagers
             {
                 double accumulator = 0;
                 int weltopItems = 0;
+                foreach (IWelltop welltop in _welltops)
+                {
+                    if (!welltop.Name.Equals(welltopName)) continue;
+                    accumulator += welltop.MdThickness;
+                    weltopItems++;
+                }
 
                 average = accumulator / weltopItems;
             }
@@ -599,6 +605,12 @@ namespace Dorvorio.Core.Managers.ContentManagers
             }
 
             thicknesses = new double[wellboreNames.Length];
+            // Lined up with wellboreNames; a well without the formation keeps 0.
+            for (var i = 0; i < wellboreNames.Length; i++)
+            {
+                if (_idxWelltopWellKey.TryGetValue(formationName + "_" + wellboreNames[i], out var indices))
+                    thicknesses[i] = _welltops[indices.FirstOrDefault()].MdThickness;
+            }
 
             return thicknesses;
         }
@@ -636,6 +648,14 @@ namespace Dorvorio.Core.Managers.ContentManagers
             if (IsNotNull(welltop, wellboreNames))
             {
                 welltopBaseDepths = new double[wellboreNames.Length];
+                // The base lies the welltop's MD thickness below its top; as in the top depths, a
+                // well without the welltop keeps 0.
+                for (var i = 0; i < wellboreNames.Length; i++)
+                {
+                    if (!_idxWelltopWellKey.TryGetValue(welltop + "_" + wellboreNames[i], out var indices)) continue;
+                    IWelltop welltopObject = _welltops[indices.FirstOrDefault()];
+                    welltopBaseDepths[i] = welltopObject.Top + welltopObject.MdThickness;
+                }
             }
 
             return welltopBaseDepths;
