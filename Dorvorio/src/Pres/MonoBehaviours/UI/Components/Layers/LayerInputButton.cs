@@ -174,9 +174,10 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Components.Layers
         public LayerInputButton InitDataSource(IEditableDataSource dataSource, LayersLayout.Settings settings)
         {
             // A row is either a data-source row or a layer row. Clearing the layer subscription
-            // here drops any sub-layer hooks left from earlier use.
-            SubscribeDataSource(dataSource);
+            // first drops any sub-layer hooks left from earlier use, and its permission reset
+            // comes before the new data source binds the permission visualizer.
             SubscribeSubLayer(null);
+            SubscribeDataSource(dataSource);
 
             _type = Type.DataSource;
             OnLoad = () => { _dataSource.LoadAndDrawData(_dataSource.SubLayers); };
