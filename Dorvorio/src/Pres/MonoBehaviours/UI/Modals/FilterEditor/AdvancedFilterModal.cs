@@ -485,9 +485,11 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Modals.FilterEditor
       SetupUiElementsEdit(isViewOnly);
       // SetupModel must run before the dropdown selects the type, because InitializeFilterModel
       // reads _editModel. The attribute list service used on the next lines is created by
-      // PrepareAttributeSetting.
+      // PrepareAttributeSetting: through the dropdown, or, when the dropdown could not select the
+      // type (types not loaded yet, or the type missing from the list), from the filter's type.
       SetupModel(filter);
       SetupDataTypeDropdown(filter);
+      if (_model == null) PrepareAttributeSetting(GetAttributes(filter.DataType.ToString()));
       _attributeListService.SetEditFilterQuery(filter.FilterQueries);
       SetupButtons(isViewOnly);
       RefreshFilterCanvasGroup(isViewOnly);
