@@ -89,6 +89,9 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.FiltersPanel.FilterControllers
         protected override void SetControllerValue(CuttingsFilterValue value)
         {
             _selected = value.Selected;
+            // The item goes first: a type change reinits the slider, which would drop the range
+            // set below.
+            SetSelected(value.Selected, false);
 
             var currentRange = FilterModel.OptionRange;
 
@@ -101,8 +104,6 @@ namespace Dorvorio.Pres.MonoBehaviours.UI.Panels.FiltersPanel.FilterControllers
                     _rangeSlider.SetCurrentValue(value.ValueRange);
                 }
             }
-
-            SetSelected(value.Selected, false);
         }
 
         protected override CuttingsFilterValue Value()
