@@ -823,7 +823,7 @@ namespace Dorvorio.Pres.Surfaces
         {
             var feature = GetDrawingData(newSurface2D);
             
-            // When the texture step fails, the error is logged and callback is never invoked.
+            // When the texture step fails, the error is logged and callback gets false.
             GetSurfaceTextureFromCloud(newSurface2D, (meta, success) =>
             {
                 if (success)
@@ -896,17 +896,19 @@ namespace Dorvorio.Pres.Surfaces
                 else
                 {
                     Debug.LogError($"Surface heightmap and hillShade was not received with error message");
+                    callback?.Invoke(feature, false);
                 }
             });
         }
         
         /// <summary>
         /// Only entries stored as SurfaceOriginalPng produce textures. For any other entry, or
-        /// none, callBack is never invoked.
+        /// none, callBack gets false at once.
         /// </summary>
         private void GetSurfaceTextureFromCloud(ISurface newSurface2D, OnGettingMetaDataFinishedDelegate callBack)
             {
                 var surface = SurfaceCloudServices.FirstOrDefault(item => item.ContentId.Equals(newSurface2D.ContentId));
+                if (surface is not SurfaceOriginalPng) callBack.Invoke(null, false);
 
                 if (surface != null)
                 {
