@@ -209,7 +209,10 @@ namespace Dorvorio.Pres.MonoBehaviours.Navigation.NavigationHandlers
         }
 
         public override void ZoomToRectAnimated(Rect pos) {
-            SetCamera(pos.position.ToVector3xz(), 0, 15, 5);
+            // SetCamera ignores the position, so the rect's centre is turned into the rotation and
+            // tilt that SetPosition(latLong) would give.
+            var latLong = MapManager.Instance.WorldToGeoPosition(pos.center.ToVector3xz());
+            SetCamera(pos.position.ToVector3xz(), (float)(-90 - latLong.y), (float)latLong.x, 5);
         }
 
         protected override void Zoom() {
