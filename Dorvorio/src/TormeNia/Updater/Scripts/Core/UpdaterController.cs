@@ -239,7 +239,9 @@ namespace TormeNia.Updater.Scripts.Core
     public void OnRestartClick()
     {
 
-      Process.Start(_exePath + "_tempFiles/" + Application.productName + ".exe");
+      // A macOS player is an .app bundle, not an .exe.
+      var extension = Application.platform == RuntimePlatform.OSXPlayer ? ".app" : ".exe";
+      Process.Start(_exePath + "_tempFiles/" + Application.productName + extension);
       Application.Quit();
 
     }
