@@ -608,8 +608,7 @@ namespace Dorvorio.Core.Managers.ContentManagers
             // Lined up with wellboreNames; a well without the formation keeps 0.
             for (var i = 0; i < wellboreNames.Length; i++)
             {
-                if (_idxWelltopWellKey.TryGetValue(formationName + "_" + wellboreNames[i], out var indices))
-                    thicknesses[i] = _welltops[indices.FirstOrDefault()].MdThickness;
+                thicknesses[i] = GetWelltops(formationName, wellboreNames[i]).FirstOrDefault()?.MdThickness ?? 0;
             }
 
             return thicknesses;
@@ -652,9 +651,8 @@ namespace Dorvorio.Core.Managers.ContentManagers
                 // well without the welltop keeps 0.
                 for (var i = 0; i < wellboreNames.Length; i++)
                 {
-                    if (!_idxWelltopWellKey.TryGetValue(welltop + "_" + wellboreNames[i], out var indices)) continue;
-                    IWelltop welltopObject = _welltops[indices.FirstOrDefault()];
-                    welltopBaseDepths[i] = welltopObject.Top + welltopObject.MdThickness;
+                    IWelltop welltopObject = GetWelltops(welltop, wellboreNames[i]).FirstOrDefault();
+                    if (welltopObject != null) welltopBaseDepths[i] = welltopObject.Top + welltopObject.MdThickness;
                 }
             }
 
