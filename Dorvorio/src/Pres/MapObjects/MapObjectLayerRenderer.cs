@@ -341,9 +341,9 @@ namespace Dorvorio.Pres.MapObjects
 				_layer.IsVisible.OnValueChanged -= SetVisibilityDirtyDelayed;
 				_layer.OnActiveMapObjectsChanged -= SetVisibilityDirty;
 				_layer.Settings.WatchableUseClusters.OnValueChanged -= SetVisibilityDirty;
+				if (_layer.DataType.GeoType() == Shared.Models.GeoJson.GeoType.Point)
+					ClusterRenderer.OnScatterChanges -= SetVisibilityDirty;
 			}
-			if (_layer != null && _layer.DataType.GeoType() == Shared.Models.GeoJson.GeoType.Point)
-				ClusterRenderer.OnScatterChanges -= SetVisibilityDirty;
 		}
 	}
 }
